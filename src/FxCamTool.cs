@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Placeholder with no behaviour.
+/// </summary>
+public class FxCamTool : MonoBehaviour {
+	
+	// Use this for initialization
+	void Start () {
+	
+	}
+}

@@ -1,0 +1,64 @@
+using System;
+using UnityEngine;
+
+namespace JALVEDOR.Animation
+{
+    /// <summary>
+    /// Drives Animator state names. Pausing uses Animator playback mode; queueing does nothing and
+    /// looping is always reported false.
+    /// </summary>
+    public class AnimatorPlaybackAdapter: AbstractAnimationPlaybackAdapter
+    {
+        private bool isPaused;
+        private Animator animator;
+
+        public AnimatorPlaybackAdapter(GameObject pGameObject, Animator pAnimator): base(pGameObject)
+        {
+            this.animator = pAnimator;
+        }
+
+        public override void LoadAnimationAsync(int pAnimationId, Action pOnLoadedCallback)
+        {
+            if (this.animator == null) {
+            }
+
+            // Nothing to load, so the callback runs synchronously.
+            pOnLoadedCallback();
+        }
+
+        public override void PlayAnimation(AnimationPlaybackInfo pPlaybackInfo)
+        {
+            // Leave playback mode first so the animator advances normally again.
+            if (this.isPaused) {
+                this.animator.StopPlayback();
+                this.isPaused = false;
+            }
+
+            this.animator.Play(pPlaybackInfo.AnimationName);
+        }
+
+        public override void GoToPausedFrame(string pAnimationName, float pNormalizedFrameTime)
+        {
+            // Playback mode is entered once; repeated pauses only change the state and time.
+            if (!this.isPaused) {
+                this.animator.StartPlayback();
+                this.isPaused = true;
+            }
+
+            this.animator.Play(pAnimationName);
+            this.animator.playbackTime = pNormalizedFrameTime;
+        }
+        #region AbstractAnimationPlaybackAdapter implementation
+
+        protected override void SetQueuedAnimation(AnimationPlaybackInfo pPlaybackInfo)
+        {
+            
+        }
+
+        protected override bool IsCurrentAnimationLooping()
+        {
+            return false;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+using JALVEDOR.Util;
+
+using System.Collections.Generic;
+
+namespace JALVEDOR.Animation
+{
+	/// <summary>
+	/// Subscribes to the provider's selection event in Start. OnDestroy unsubscribes only when the
+	/// provider is set.
+	/// </summary>
+	public class BuildingInputAnimationController : MonoBehaviourBase
+	{
+		[SerializeField]
+		protected List<string> ClickAnimationNames = new List<string>();
+
+		private IEntitySelectionInputProvider selectionInputProvder;
+		protected IEntitySelectionInputProvider provider;
+
+		#region MonoBehaviourBase overrides
+		// Use this for initialization
+		void Start()
+		{
+			provider.OnEntitySelected += HandleAction;
+		}
+		
+		private void HandleAction (Point2D obj)
+		{
+		}
+		
+		void OnLoad()
+		{
+		}
+
+		void OnDestroy()
+		{
+			if(provider != null)
+			{
+				provider.OnEntitySelected -= HandleAction;
+			}
+		}
+		#endregion
+	}
+}
