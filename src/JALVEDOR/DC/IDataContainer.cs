@@ -1,6 +1,3 @@
-using JALVEDOR.ZenriTia.SharedData;
-using JALVEDOR.ZenriTia.System;
-using JALVEDOR.ZenriTia.Util;
 using JALVEDOR.DC;
 using UnityEngine;
 
