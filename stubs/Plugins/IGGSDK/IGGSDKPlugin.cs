@@ -1,0 +1,145 @@
+// Stand-in for the platform SDK plugin (IGGSDKPlugin): sign-in answers with a local account kept in
+// PlayerPrefs, purchases answer unpaid (only a test's own call to SetPurchasesPaidForTest changes that),
+// and the SDK's pages, offer walls, ads and push sign-up are only recorded in Calls.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The native SDK answers by sending a message to the "JALVEDORGameSDK" object, as the device
+/// plugin would; a login answer is "id;key;device;bind" with bind "0" (no linked account).
+/// </summary>
+public static class IGGSDKPlugin
+{
+	private const string ReceiverName = "JALVEDORGameSDK";
+	private const string AccountIdKey = "IGGSDKPlugin.LocalAccountId";
+	private const string AccountKeyKey = "IGGSDKPlugin.LocalAccountKey";
+	private const string DeviceKey = "IGGSDKPlugin.LocalDevice";
+
+	private static bool purchasesPaidForTest;
+	private static int orderCount;
+
+	/// <summary>Every call that has no answer besides being made, by name (and argument).</summary>
+	public static readonly List<string> Calls = new List<string>();
+
+	public static bool IsInitialised { get; private set; }
+
+	public static bool IsPushNotificationOpen { get; private set; }
+
+	public static void InitPlugin()
+	{
+		IsInitialised = true;
+	}
+
+	public static void AutoLogin()
+	{
+		Answer("AutoLoginSuccessfulCallBack", LocalAccountAnswer());
+	}
+
+	public static void GeustLogin()
+	{
+		Answer("GuestLoginSuccessfulCallBack", LocalAccountAnswer());
+	}
+
+	/// <summary>This device has no Google accounts (see GetGoogleEmailAcount), so the login fails.</summary>
+	public static void GoogleAccountLogin(string pAccountName)
+	{
+		Answer("SwitchingGoogleAccountFailedCallBack", "no such account: " + pAccountName);
+	}
+
+	/// <summary>No Google account to link on this device, so linking fails.</summary>
+	public static void LinkingGoogleAccount(string pAccountName)
+	{
+		Answer("BindingGoogleFailedCallBack", "no such account: " + pAccountName);
+	}
+
+	public static List<string> GetGoogleEmailAcount()
+	{
+		return new List<string>();
+	}
+
+	public static bool IsPaymentReady()
+	{
+		return true;
+	}
+
+	/// <summary>Takes no money: the answer is a failed payment unless a test allowed payment.</summary>
+	public static void BuyProduct(string pProductId)
+	{
+		if (!purchasesPaidForTest)
+		{
+			Answer("payFailedCallBack", pProductId);
+			return;
+		}
+		orderCount++;
+		Answer("paySuccessCallBack", pProductId + ";test-order-" + orderCount);
+	}
+
+	/// <summary>For tests only: lets purchases succeed (true) or end unpaid again (false).</summary>
+	public static void SetPurchasesPaidForTest(bool pPaid)
+	{
+		purchasesPaidForTest = pPaid;
+	}
+
+	/// <summary>The stand-in store sells nothing: the product list is empty.</summary>
+	public static void GetProductList()
+	{
+		Answer("getProductCallBack", "[]");
+	}
+
+	/// <summary>No event configuration exists for the stand-in SDK.</summary>
+	public static void LoadEventConfig()
+	{
+		Answer("EventCarnivalCallBackFailed", "no event config");
+	}
+
+	public static void OpenPushNotification()
+	{
+		IsPushNotificationOpen = true;
+		Record("OpenPushNotification", null);
+	}
+
+	public static void AddShortcut() { Record("AddShortcut", null); }
+	public static void LoadAdLog() { Record("LoadAdLog", null); }
+	public static void LoadWebView(string pUrl) { Record("LoadWebView", pUrl); }
+	public static void PrivacyPolicy() { Record("PrivacyPolicy", null); }
+	public static void RateUs() { Record("RateUs", null); }
+	public static void SendTicket() { Record("SendTicket", null); }
+	public static void SupportLiveOnShop() { Record("SupportLiveOnShop", null); }
+	public static void TapcashInit() { Record("TapcashInit", null); }
+	public static void TapcashOfferWall() { Record("TapcashOfferWall", null); }
+	public static void TapjoyInit() { Record("TapjoyInit", null); }
+	public static void TapjoyOfferWall() { Record("TapjoyOfferWall", null); }
+	public static void TermsofService() { Record("TermsofService", null); }
+	public static void ThirdPartPayment() { Record("ThirdPartPayment", null); }
+	public static void UpdateAppInStore(string pUrl) { Record("UpdateAppInStore", pUrl); }
+	public static void VisitForum() { Record("VisitForum", null); }
+
+	/// <summary>The device's account, made on first use and kept in PlayerPrefs.</summary>
+	private static string LocalAccountAnswer()
+	{
+		string id = PlayerPrefs.GetString(AccountIdKey, string.Empty);
+		if (string.IsNullOrEmpty(id))
+		{
+			Random random = new Random();
+			id = (100000000L + random.Next(0, 900000000)).ToString();
+			PlayerPrefs.SetString(AccountIdKey, id);
+			PlayerPrefs.SetString(AccountKeyKey, Guid.NewGuid().ToString("N"));
+			PlayerPrefs.SetString(DeviceKey, Guid.NewGuid().ToString("N").Substring(0, 12));
+			PlayerPrefs.Save();
+		}
+		return id + ";" + PlayerPrefs.GetString(AccountKeyKey, string.Empty) + ";" + PlayerPrefs.GetString(DeviceKey, string.Empty) + ";0";
+	}
+
+	private static void Record(string pName, string pArgument)
+	{
+		Calls.Add(pArgument == null ? pName : pName + ":" + pArgument);
+	}
+
+	private static void Answer(string pMethod, string pPayload)
+	{
+		GameObject receiver = GameObject.Find(ReceiverName);
+		if (receiver != null)
+			receiver.SendMessage(pMethod, pPayload);
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for Unibill's PurchaseEvent: the item and receipt of a completed purchase.
+/// <summary>
+/// Given to Unibiller.onPurchaseCompleteEvent.
+/// </summary>
+public class PurchaseEvent
+{
+	public PurchaseEvent(PurchasableItem pItem, string pReceipt)
+	{
+		PurchasedItem = pItem;
+		Receipt = pReceipt;
+	}
+
+	public PurchasableItem PurchasedItem { get; private set; }
+
+	public string Receipt { get; private set; }
+}
