@@ -9,10 +9,7 @@ using Xunit;
 
 namespace Tests.Engine
 {
-	[CollectionDefinition("UnityEngine", DisableParallelization = true)]
-	public class UnityEngineCollection { }
-
-	[Collection("UnityEngine")]
+	[Collection("Engine")]
 	public class EngineTests : IDisposable
 	{
 		static readonly List<string> Log = new List<string>();
