@@ -48,7 +48,7 @@ public class SoundFXChannelData
 		}
 	}
 	
-	public Dictionary<string, int> GetChannelSettingList()
+	public Dictionary<string, int> GetAllChannels()
 	{
 		return channelList;
 	}

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace JALVEDOR.ZenriTia
+namespace JALVEDOR.ZenriTia.UI
 {
     public class TextHelper
     {

@@ -145,9 +145,9 @@ namespace JALVEDOR.ZenriTia.Asset
 			stringBuilder.Clear();
 
 			var aBuildingBaseData = GameData.Instance.BuildingData.GetBaseBuildingDataById(pBuildingId);
-			// The level is clamped to the range 0 to LevelCount(). With AssetName "X" and Battle,
-			// a level of -1 reads level 0 and yields "X_battle_prefab".
-			pBuildingLevel = Mathf.Min(Mathf.Max(0, pBuildingLevel), aBuildingBaseData.LevelCount());
+			// The level is clamped to the range 0 to LevelCount() - 1. With AssetName "X" and
+			// Battle, a level of -1 reads level 0 and yields "X_battle_prefab".
+			pBuildingLevel = Mathf.Min(Mathf.Max(0, pBuildingLevel), aBuildingBaseData.LevelCount() - 1);
 			var aBuildingData = GameData.Instance.BuildingData.GetBuildingLevelData(pBuildingId, pBuildingLevel);
 			stringBuilder.Append(aBuildingData.AssetName);
 			stringBuilder.Append("_");

@@ -4,6 +4,8 @@ using UnityEngine;
 
 namespace JALVEDOR.ZenriTia.Buildings
 {
+	using Helpers = JALVEDOR.Helpers;
+	using Season = JALVEDOR.Helpers.AnnualSeason;
 	[RequireComponent(typeof(BuildingEntityGraphics))]
 	[RequireComponent(typeof(GroundPlaneGraphic))]
 	public class SeasonalGroundPlaneGraphic : MonoBehaviour

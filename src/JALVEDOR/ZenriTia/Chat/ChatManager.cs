@@ -1,3 +1,4 @@
+using JALVEDOR.ZenriTia.UI;
 namespace JALVEDOR.ZenriTia.Chat
 {
 	using System;

@@ -303,7 +303,7 @@ namespace JALVEDOR.ZenriTia.Data
 			for (int i = 1; i <= GameData.Instance.HeroSkillLevelsData.GetHeroSkillLevelsCount(); i++)
             {
 				int nSkExp = 0;
-				if (pQuality == HeroQuality.White)
+				if (pQuality == HeroQuality.Green)
 				{
 					nSkExp = bag.GetSkillLevelsDataByIndex(i).Exp;
 				}
@@ -315,7 +315,7 @@ namespace JALVEDOR.ZenriTia.Data
 				{
 					nSkExp = (int)(bag.QualityPurple * bag.GetSkillLevelsDataByIndex(i).Exp);
 				}
-				// A zero threshold ends the scan. Any quality other than White, Blue or Purple
+				// A zero threshold ends the scan. Any quality other than Green, Blue or Purple
 				// leaves it 0, so those heroes always stay at level 1.
 				if (nSkExp == 0)
 				{
@@ -338,7 +338,7 @@ namespace JALVEDOR.ZenriTia.Data
 
 			if (nSkillIndex > 0)
             {
-				if (pQuality == HeroQuality.White)
+				if (pQuality == HeroQuality.Green)
 				{
 					nExp = bag.GetSkillLevelsDataByIndex(nSkillIndex).Exp;
 				}

@@ -4,6 +4,7 @@ using System.Xml;
 
 namespace JALVEDOR.ZenriTia.Data
 {
+	using Helpers = JALVEDOR.Helpers;
 	/// <summary>
 	/// Type 4 and Type 5 lists are purchase screens. Every other Type is a regular shop keyed by
 	/// Type, and a repeated Type overwrites the earlier one.

@@ -175,7 +175,8 @@ namespace JALVEDOR.ZenriTia.Data
     {
         Green,
         Blue,
-        Purple
+        Purple,
+        White
     }
 
     /// <summary>

@@ -5,9 +5,9 @@ namespace JALVEDOR.ZenriTia.UI
 
 	using UnityEngine;
 
-	using JALVEDOR.Helpers;
+	using Helpers = JALVEDOR.Helpers;
 
-	using JALVEDOR.ZenriTia.Stats;
+	using AnnualSeason = JALVEDOR.Helpers.AnnualSeason;
 
 	public class LoadingTipsHelper
 	{

@@ -5,6 +5,7 @@ using UnityEngine;
 using System.IO;
 using System.Xml.Serialization;
 using JALVEDOR.ZenriTia.Datas;
+using JALVEDOR.ZenriTia.Data;
 
 namespace JALVEDOR.ZenriTia.Tools.MissionEditor
 {
