@@ -9,8 +9,10 @@ using System.Runtime.InteropServices;
 public struct AchievementTask
 {
     public int TaskId;              //4
-    public byte LevelId;            //1
+    // Num before LevelId keeps it 4-byte aligned in memory: reflection reading a misaligned field
+    // of a packed struct faults on ARM64.
     public uint Num;                //4
+    public byte LevelId;            //1
     public byte CompleteFlag;       //1
     public byte GainFlag;           //1
 }

@@ -594,6 +594,15 @@ public class MSG_REQUEST_HEROINFO : BaseRequestMsg
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
 public class MSG_REQUEST_CREATEHERO : BaseRequestMsg
 {
+    /// <summary>
+    /// Values of Type for the common heroes (HeroConsts.Hero_Hire_Model Gold and Cred).
+    /// </summary>
+    public enum CreateType
+    {
+        COMMON_CHEAP = 0,
+        COMMON_EXPENSIVE = 1,
+    }
+
     public int     Type;
     /// <summary>
     /// Num is one unsigned byte, giving 0..255. MSG_RESP_CREATEHERO has room for only 5 heroes.

@@ -148,6 +148,16 @@ public class MSG_REQUEST_CREATEROLE : BaseRequestMsg
 [NetworkMsgAttr(ZenriTiaMsgTypeId = 1001)]
 public class MSG_RESP_CREATEROLE : BaseMsg
 {
+    /// <summary>
+    /// Values of ErrorCode.
+    /// </summary>
+    public enum Result : byte
+    {
+        SUCCESS = 0,
+        DISALLOWEDWORD = 1,
+        NAMEREPEAT = 2,
+    }
+
     public long UserId;
 
     public byte ErrorCode;

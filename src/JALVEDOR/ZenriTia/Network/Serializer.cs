@@ -96,7 +96,8 @@ namespace JALVEDOR.ZenriTia.Network
                     break;
                 case TypeCode.UInt64:
                     {
-                        pStart = ByteArrayConverter.Convert((float)(UInt64)pObj, pBuffer, pStart);
+                        // Mended: was written as a 4-byte float; now the 8 bytes the reader takes.
+                        pStart = ByteArrayConverter.Convert((UInt64)pObj, pBuffer, pStart);
                     }
                     break;
                 case TypeCode.Int64:
@@ -204,7 +205,8 @@ namespace JALVEDOR.ZenriTia.Network
                     case TypeCode.UInt64:
                     case TypeCode.Double:
                         {
-                            size += 4;
+                            // Mended: was 4; these are written and read as 8 bytes.
+                            size += 8;
                         }
                         break;
                     case TypeCode.Boolean:
@@ -383,6 +385,14 @@ namespace JALVEDOR.ZenriTia.Network
                                 field.SetValue(thisBoxed, tmpValue);
                                 start_index++;
                             }
+                            break;
+                        // Mended: Boolean and Char had no case, so they were skipped without
+                        // moving past their byte; they are one byte, as written.
+                        case TypeCode.Boolean:
+                            field.SetValue(thisBoxed, bytes[start_index++] != 0);
+                            break;
+                        case TypeCode.Char:
+                            field.SetValue(thisBoxed, (char)bytes[start_index++]);
                             break;
                         case TypeCode.Object:
                             {
