@@ -86,8 +86,24 @@ namespace UnityEngine
 	/// </summary>
 	public class Animation : Behaviour, IEnumerable
 	{
-		private readonly List<AnimationState> states = new List<AnimationState>();
+		// The clips and their names are what a copy (Instantiate) carries; the states are made from them.
+		[SerializeField] private List<AnimationClip> clips = new List<AnimationClip>();
+		[SerializeField] private List<string> clipNames = new List<string>();
+		private readonly List<AnimationState> stateList = new List<AnimationState>();
 		private readonly Queue<AnimationState> queued = new Queue<AnimationState>();
+
+		private List<AnimationState> states
+		{
+			get {
+				if (stateList.Count != clips.Count) {
+					stateList.Clear();
+					for (int i = 0; i < clips.Count; i++) {
+						stateList.Add(new AnimationState(clips[i], clipNames[i]));
+					}
+				}
+				return stateList;
+			}
+		}
 
 		/// <summary>The default clip, played by Play().</summary>
 		public AnimationClip clip { get; set; }
@@ -117,11 +133,16 @@ namespace UnityEngine
 
 		public void AddClip(AnimationClip pClip, string pName)
 		{
-			AnimationState existing = Find(pName);
-			if (existing != null) {
-				states.Remove(existing);
+			List<AnimationState> current = states;
+			int index = clipNames.IndexOf(pName);
+			if (index >= 0) {
+				clips.RemoveAt(index);
+				clipNames.RemoveAt(index);
+				current.RemoveAt(index);
 			}
-			states.Add(new AnimationState(pClip, pName));
+			clips.Add(pClip);
+			clipNames.Add(pName);
+			current.Add(new AnimationState(pClip, pName));
 			if (clip == null) {
 				clip = pClip;
 			}
@@ -133,7 +154,7 @@ namespace UnityEngine
 			return state != null ? state.clip : null;
 		}
 
-		public int GetClipCount() { return states.Count; }
+		public int GetClipCount() { return clips.Count; }
 
 		public bool IsPlaying(string pName)
 		{

@@ -45,9 +45,9 @@ namespace UnityEngine
 	/// <summary>
 	/// The input state of the current frame. The host or a test feeds it: SimulateKeyDown/SimulateKeyUp,
 	/// SimulateMouseButtonDown/Up, mousePosition, SetAxis, BeginTouch/MoveTouch/EndTouch, acceleration.
-	/// A "Down"/"Up" edge, a mouse-axis movement and a touch's Began/Moved/Ended phase fed between frames are seen until
-	/// the end of the next frame (fed during a frame: until the end of the following one), going by Time.frameCount, so
-	/// the frame loop needs no call; EndFrame ends them at once.
+	/// A "Down"/"Up" edge, a mouse-axis movement and a touch's Began/Moved/Ended phase fed between frames are seen through
+	/// the next frame and until the one after starts (fed during a frame: through the following frame), going by
+	/// Time.frameCount, so the frame loop needs no call; EndFrame ends them at once.
 	/// </summary>
 	public static class Input
 	{
@@ -156,9 +156,11 @@ namespace UnityEngine
 				return;
 			}
 			Touch touch = touchList[index];
-			touch.deltaPosition = touch.deltaPosition + (pPosition - touch.position);
+			// Fed again before the frame that sees the last phase has started: the moves add up in that one frame.
+			bool sameFrame = touchPhaseUntil[index] > Time.frameCount;
+			touch.deltaPosition = (sameFrame ? touch.deltaPosition : Vector2.zero) + (pPosition - touch.position);
 			touch.position = pPosition;
-			if (touch.phase != TouchPhase.Began) {
+			if (!sameFrame || touch.phase != TouchPhase.Began) {
 				touch.phase = TouchPhase.Moved;
 			}
 			touchList[index] = touch;
