@@ -4,7 +4,7 @@ using Xunit;
 namespace Tests.Engine
 {
 	/// <summary>The engine stand-in's camera projection, raycasts against scene colliders, and per-frame input edges.</summary>
-	[Collection("UnityEngine")]
+	[Collection("Engine")]
 	public class PhysicsCameraTests
 	{
 		public PhysicsCameraTests()
