@@ -52,6 +52,11 @@ namespace UnityEngine
 		public Vector2 mainTextureOffset { get; set; } = Vector2.zero;
 		public Vector2 mainTextureScale { get; set; } = new Vector2(1f, 1f);
 
+		/// <summary>A blank material (Resources placeholders).</summary>
+		private Material()
+		{
+		}
+
 		public Material(Shader pShader)
 		{
 			shader = pShader;
@@ -116,6 +121,11 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		private Color[] pixels;
+
+		/// <summary>A blank 0x0 texture (Resources placeholders).</summary>
+		private Texture2D() : this(0, 0)
+		{
+		}
 
 		public Texture2D(int pWidth, int pHeight)
 		{
