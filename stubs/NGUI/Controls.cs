@@ -432,7 +432,7 @@ public class UIToggle : UIWidgetContainer
 
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	bool mIsActive = true;
+	bool mIsActive = false;
 	bool mStarted;
 
 	public bool value
@@ -463,8 +463,9 @@ public class UIToggle : UIWidgetContainer
 	{
 		if (mStarted) return;
 		mStarted = true;
-		mIsActive = !startsActive;
-		Set(startsActive);
+		mIsActive = false;
+		if (activeSprite != null) activeSprite.alpha = 0f;
+		if (startsActive) Set(true);
 	}
 
 	protected virtual void OnClick()

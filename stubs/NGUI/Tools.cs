@@ -172,27 +172,11 @@ public class UIFont : MonoBehaviour
 /// </summary>
 public class RealTime : MonoBehaviour
 {
-	static float mLastRealTime = -1f;
-
 	/// <summary>Seconds since start-up, not scaled.</summary>
-	public static float time { get { return Time.realtimeSinceStartup; } }
+	public static float time { get { return Time.unscaledTime; } }
 
-	/// <summary>
-	/// The frame's delta without the time scale; with a zero scale, the real time passed since the
-	/// last query.
-	/// </summary>
-	public static float deltaTime
-	{
-		get
-		{
-			float now = Time.realtimeSinceStartup;
-			float result;
-			if (Time.timeScale > 0f) result = Time.deltaTime / Time.timeScale;
-			else result = mLastRealTime < 0f ? 0f : Mathf.Clamp(now - mLastRealTime, 0f, 1f);
-			mLastRealTime = now;
-			return result;
-		}
-	}
+	/// <summary>The frame's delta without the time scale.</summary>
+	public static float deltaTime { get { return Time.unscaledDeltaTime; } }
 }
 
 /// <summary>
