@@ -402,22 +402,25 @@ namespace StandInServer
 			return parts;
 		}
 
+		/// <summary>A parameter of the part's Content-Disposition header (quoted or not), or null.</summary>
 		private static string HeaderParameter(string pHeaders, string pName)
 		{
-			string key = " " + pName + "=\"";
-			int start = pHeaders.IndexOf(key, StringComparison.OrdinalIgnoreCase);
-			if (start < 0)
+			foreach (string line in pHeaders.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries))
 			{
-				key = ";" + pName + "=\"";
-				start = pHeaders.IndexOf(key, StringComparison.OrdinalIgnoreCase);
+				if (!line.StartsWith("Content-Disposition:", StringComparison.OrdinalIgnoreCase))
+				{
+					continue;
+				}
+				foreach (string parameter in line.Split(';'))
+				{
+					int equals = parameter.IndexOf('=');
+					if (equals > 0 && string.Equals(parameter.Substring(0, equals).Trim(), pName, StringComparison.OrdinalIgnoreCase))
+					{
+						return parameter.Substring(equals + 1).Trim().Trim('"');
+					}
+				}
 			}
-			if (start < 0)
-			{
-				return null;
-			}
-			start += key.Length;
-			int end = pHeaders.IndexOf('"', start);
-			return end < 0 ? null : pHeaders.Substring(start, end - start);
+			return null;
 		}
 
 		private static int IndexOf(byte[] pHaystack, byte[] pNeedle, int pFrom)
