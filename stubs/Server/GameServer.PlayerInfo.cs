@@ -197,12 +197,12 @@ namespace StandInServer
 				for (int i = 0; i < count; i++)
 				{
 					HeroState hero = pSave.Heroes[index + i];
-					message.Data[i].HeroId = hero.HeroId;
+					message.Data[i].HeroId = (ushort)hero.HeroId;
 					message.Data[i].IndexId = hero.IndexId;
-					message.Data[i].Exp = hero.Exp;
-					message.Data[i].SkillExp = hero.SkillExp;
-					message.Data[i].TalentId = hero.TalentId;
-					message.Data[i].DeathEndTime = PlayerSave.SecondsLeft(hero.DeathEndTime, now);
+					message.Data[i].Exp = (uint)hero.Exp;
+					message.Data[i].SkillExp = (uint)hero.SkillExp;
+					message.Data[i].TalentId = (ushort)hero.TalentId;
+					message.Data[i].DeathEndTime = (uint)PlayerSave.SecondsLeft(hero.DeathEndTime, now);
 				}
 				message.DataLen = (short)count;
 				message.PackNum = pack++;
@@ -254,10 +254,10 @@ namespace StandInServer
 			{
 				AchievementState task = pSave.Achievements[i];
 				message.Data[i].TaskId = task.TaskId;
-				message.Data[i].Num = task.Num;
-				message.Data[i].LevelId = task.LevelId;
-				message.Data[i].CompleteFlag = task.CompleteFlag;
-				message.Data[i].GainFlag = task.GainFlag;
+				message.Data[i].Num = (uint)task.Num;
+				message.Data[i].LevelId = (byte)task.LevelId;
+				message.Data[i].CompleteFlag = (byte)task.CompleteFlag;
+				message.Data[i].GainFlag = (byte)task.GainFlag;
 			}
 			message.DataLen = count;
 			return message;

@@ -4,6 +4,7 @@
 using System;
 using System.Text;
 using JALVEDOR.Network;
+using JALVEDOR.ZenriTia.Network;
 
 namespace StandInServer
 {
