@@ -172,8 +172,10 @@ namespace StandInServer
 	}
 
 	/// <summary>
-	/// The starting base of a new player: building ids of the client's building data (BuildingDataBag.BuildingType),
-	/// centres well inside the 84×84 grid and far enough apart for any footprint up to 7 cells.
+	/// The starting base of a new player: building ids of the client's building data (BuildingDataBag.BuildingType,
+	/// Assets/Resources/GameData/Buildings.xml), inside the 84×84 grid and far enough apart for any footprint up to 7
+	/// cells. Buildings.xml has Lattice2 0, so a position is the building's top-left cell; the counts stay within the
+	/// level-1 town hall's Number_Of_Buildings (one each, 9 of the 25 walls).
 	/// </summary>
 	public static class StartingBase
 	{
