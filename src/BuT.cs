@@ -1,0 +1,7 @@
+/// <summary>
+/// Building ids that gift boxes name.
+/// </summary>
+public enum BuT
+{
+	BuTIcMafia = 23,
+}
