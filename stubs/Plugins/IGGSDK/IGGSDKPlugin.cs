@@ -121,7 +121,7 @@ public static class IGGSDKPlugin
 		string id = PlayerPrefs.GetString(AccountIdKey, string.Empty);
 		if (string.IsNullOrEmpty(id))
 		{
-			Random random = new Random();
+			System.Random random = new System.Random();
 			id = (100000000L + random.Next(0, 900000000)).ToString();
 			PlayerPrefs.SetString(AccountIdKey, id);
 			PlayerPrefs.SetString(AccountKeyKey, Guid.NewGuid().ToString("N"));
