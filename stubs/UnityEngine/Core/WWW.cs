@@ -133,6 +133,49 @@ namespace UnityEngine
 
 		public AssetBundle assetBundle { get { return m_IsDone ? m_AssetBundle : null; } }
 
+		/// <summary>
+		/// A texture sized from the downloaded PNG or JPEG header (pixels are not decoded: nothing is drawn);
+		/// 8x8 when the data is no image, as the engine's error texture.
+		/// </summary>
+		public Texture2D texture
+		{
+			get
+			{
+				int w, h;
+				if (!m_IsDone || !ImageSize(m_Bytes, out w, out h)) { w = 8; h = 8; }
+				Texture2D t = new Texture2D(w, h);
+				t.name = m_Url;
+				return t;
+			}
+		}
+
+		static bool ImageSize(byte[] b, out int width, out int height)
+		{
+			width = height = 0;
+			if (b.Length >= 24 && b[0] == 0x89 && b[1] == (byte)'P' && b[2] == (byte)'N' && b[3] == (byte)'G')
+			{
+				width = (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19];
+				height = (b[20] << 24) | (b[21] << 16) | (b[22] << 8) | b[23];
+				return width > 0 && height > 0;
+			}
+			if (b.Length < 4 || b[0] != 0xFF || b[1] != 0xD8) return false;
+			int i = 2;
+			while (i + 9 < b.Length)
+			{
+				if (b[i] != 0xFF) { i++; continue; }
+				byte marker = b[i + 1];
+				int length = (b[i + 2] << 8) | b[i + 3];
+				if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+				{
+					height = (b[i + 5] << 8) | b[i + 6];
+					width = (b[i + 7] << 8) | b[i + 8];
+					return width > 0 && height > 0;
+				}
+				i += 2 + length;
+			}
+			return false;
+		}
+
 		public void Dispose() { m_Disposed = true; }
 
 		/// <summary>Form-style escaping: '+' for spaces, %xx for the rest.</summary>
