@@ -53,7 +53,7 @@ namespace JALVEDOR.ZenriTia.Network
 		private void RegisterForCheckingBannedPlayer()
 		{
 			JALVEDOR.DC.DataContainer<JALVEDOR.ZenriTia.SharedData.PlayerData> playerDataContainer =
-				JALVEDOR.DC.DataCenter.Instance.GetData<JALVEDOR.ZenriTia.SharedData.PlayerData>(JALVEDOR.ZenriTia.SharedData.PlayerData.NAME);
+				JALVEDOR.DC.DataCenter.Instance.GetData<JALVEDOR.ZenriTia.SharedData.PlayerData>(JALVEDOR.ZenriTia.SharedData.PlayerData.PLAYER_DATA_ID); // Mended: PlayerData has no NAME; its container key is PLAYER_DATA_ID.
 
 			playerDataContainer.OnDataChanged += CheckIfPlayerIsBanned;
 		}
@@ -74,7 +74,7 @@ namespace JALVEDOR.ZenriTia.Network
 
 		private void OnPlayerAuthenticatedCallback(JALVEDOR.ZenriTia.Authentication.AuthManager.AuthData pAuthData, JALVEDOR.ZenriTia.Authentication.AuthManager.ErrorCode pError)
 		{
-			if(pError == AuthManager.ErrorCode.Success)
+			if(pError == AuthManager.ErrorCode.None) // Mended: the success code is None (there is no Success).
 			{
 				ConnectToGameServer(pAuthData);
 			}
@@ -134,7 +134,10 @@ namespace JALVEDOR.ZenriTia.Network
 			MSG_CLIENT_LOGINTOG sendMsg = MsgFactory.Create<MSG_CLIENT_LOGINTOG>();
 
 			sendMsg.UserId = AuthData.UserId;
-			sendMsg.GameId = System.Convert.ToUInt32(SopGameProperty.GameId);
+			// Mended: GameId is the placeholder "ANDROID_GAME_ID", on which Convert.ToUInt32 threw and
+			// LOGINTOG was never sent; a non-numeric id now goes out as 0.
+			uint gameId;
+			sendMsg.GameId = uint.TryParse(SopGameProperty.GameId, out gameId) ? gameId : 0;
 			sendMsg.Version = AuthData.Version;
 			sendMsg.AuthenticationCode = AuthData.AuthenticationCode;
 			sendMsg.WebFlag = 1;

@@ -643,7 +643,8 @@ namespace JALVEDOR.ZenriTia.Network
                     // type of the message object.
                     Type msgType = MsgRegistry.GetType((ushort)entry.msg.GetTypeId());
 
-                    if (this.msgReceivedDelegateMap[entry.state.Id].ContainsKey(msgType))
+                    // Mended: an unregistered id (null type) made ContainsKey throw, ending the loop.
+                    if (msgType != null && this.msgReceivedDelegateMap[entry.state.Id].ContainsKey(msgType))
                     {
                         Action<IMessage> msgDelegate = this.msgReceivedDelegateMap[entry.state.Id][msgType];
 
@@ -685,8 +686,11 @@ namespace JALVEDOR.ZenriTia.Network
                 return;
             }
             NetworkState networkState = pConn.ConnectionState as NetworkState;
+            // Mended: this runs on a socket thread; the login handlers now run on the main thread.
+            JALVEDOR.Util.MonoBehaviourUtility.Instance.RunOnMainThread(() => {
             this.OnConnectionFailedPerStateDelegate[networkState.Id]();
             this.OnDisconnection(networkState, pErrInfo);
+            });
         }
 
         private void OnDisconnection(NetworkState pState, NetworkErrorInfo pErrInfo)
@@ -706,7 +710,8 @@ namespace JALVEDOR.ZenriTia.Network
                 return;
             }
             NetworkState networkState = pConn.ConnectionState as NetworkState;
-            this.OnConnectPerStateDelegate[networkState.Id]();
+            // Mended: this runs on a socket thread; the login handlers now run on the main thread.
+            JALVEDOR.Util.MonoBehaviourUtility.Instance.RunOnMainThread(() => this.OnConnectPerStateDelegate[networkState.Id]());
         }
 
         #endregion

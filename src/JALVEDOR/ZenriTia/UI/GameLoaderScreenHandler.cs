@@ -226,7 +226,7 @@ public class GameLoaderScreenHandler : MonoBehaviour
     private void OnPlayerLogin(AuthManager.AuthData pAuthData, AuthManager.ErrorCode pError)
     {
         // Ignored once loading has finished, so a later login cannot move the bar back.
-        bool pPlayerLoginSucceeded = (pError == AuthManager.ErrorCode.NONE) && isLoadingGame;
+        bool pPlayerLoginSucceeded = (pError == AuthManager.ErrorCode.None) /* Mended: NONE is spelled None. */ && isLoadingGame;
     
         if (pPlayerLoginSucceeded)
         {
@@ -366,7 +366,8 @@ public class GameLoaderScreenHandler : MonoBehaviour
         }
 
         AssetManager.LoadDefaultIndex();
-        AssetManager.Instance.LoadCoreBundles();
+        // Mended: LoadCoreBundles takes a callback; none is needed, IsCoreBundleLoaded is polled.
+        AssetManager.Instance.LoadCoreBundles(null);
     }
 
 
