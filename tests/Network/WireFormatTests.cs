@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using JALVEDOR.Network;
 using JALVEDOR.ZenriTia.Network;
@@ -76,20 +79,31 @@ namespace Tests.Network
         }
 
         [Fact]
-        public void UnknownIdIsSkippedAndTheNextFrameIsRead()
+        public void UnknownIdIsSkippedAndTheFramesAfterItReachTheConnection()
         {
             MsgRegistry.Create();
-            var queue = new ByteQueue();
-            queue.Enqueue(new byte[] { 7, 0, 0x0F, 0x27, 1, 2, 3 }, 0, 7);
-            var reply = new MSG_GAMESERVER_LOGINRESP { UserId = 55 };
-            reply.WriteToByteQueue(queue);
-            queue.Enqueue(new byte[] { 30, 0 }, 0, 2);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var connection = new ServerConnection(processor);
+            var received = new BlockingCollection<IMessage>();
+            connection.OnMessageReceived += (pMsg, pConn) => received.Add(pMsg);
+            connection.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            using (TcpClient server = listener.AcceptTcpClient())
+            {
+                var queue = new ByteQueue();
+                queue.Enqueue(new byte[] { 7, 0, 0x0F, 0x27, 1, 2, 3 }, 0, 7);
+                new MSG_GAMESERVER_LOGINRESP { UserId = 55 }.WriteToByteQueue(queue);
+                new MSG_RESP_ACTIVE().WriteToByteQueue(queue);
+                byte[] bytes = new byte[queue.Count];
+                server.GetStream().Write(bytes, 0, queue.Dequeue(bytes, 0, bytes.Length));
 
-            Assert.True(processor.HasMessage(queue));
-            Assert.Null(processor.ReadMessageFromQueue(queue));
-            Assert.True(processor.HasMessage(queue));
-            Assert.Equal(55, NetMsg.Cast<MSG_GAMESERVER_LOGINRESP>(processor.ReadMessageFromQueue(queue)).UserId);
-            Assert.False(processor.HasMessage(queue));
+                Assert.True(received.TryTake(out IMessage first, 5000));
+                Assert.True(received.TryTake(out IMessage second, 5000));
+                Assert.Equal(55, NetMsg.Cast<MSG_GAMESERVER_LOGINRESP>(first).UserId);
+                Assert.IsType<MSG_RESP_ACTIVE>(second);
+                connection.Disconnect();
+            }
+            listener.Stop();
         }
     }
 }
