@@ -13,7 +13,7 @@ namespace JALVEDOR.Log
         {
         }
 
-        /// <param name="pLevelMask">Bit mask of the levels to write; uint.MaxValue writes all.</param>
+        /// <param name="pLevelMask">Bit n set writes level n; uint.MaxValue writes all, 0 none.</param>
         /// <param name="pComponent">Name written in front of each line.</param>
         /// <param name="pColorFlags">Console colour of the lines; the debug log has none, so unused.</param>
         public DummyLogger(uint pLevelMask, string pComponent, int pColorFlags)
@@ -24,7 +24,7 @@ namespace JALVEDOR.Log
 
         public bool IsLoggable(int pLevel)
         {
-            return (levelMask & (uint)pLevel) != 0;
+            return (levelMask & (1u << pLevel)) != 0;
         }
 
         public void Log(params string[] pArgs)

@@ -1,7 +1,7 @@
 namespace JALVEDOR.Log
 {
     /// <summary>
-    /// Level bits for ILogger.IsLoggable and ILogger.Log.
+    /// Level numbers for ILogger.IsLoggable and ILogger.Log; a logger's mask has bit n for level n.
     /// </summary>
     public static class LogLevel
     {
