@@ -48,7 +48,7 @@ namespace JALVEDOR.ZenriTia.UI
 			return Data.GameData.Instance.Textdata.GetTextEntry (pTextEntryID).Description;
 		}
 
-        public static string GetFormattedText (int pBaseTextEntryID, object[] pFormatObjects)
+        public static string GetFormattedText (int pBaseTextEntryID, params object[] pFormatObjects)
         {
             string formattedText = Data.GameData.Instance.Textdata.GetTextEntry (pBaseTextEntryID).Text;
             // string.Format throws FormatException if the entry names a placeholder index beyond

@@ -139,7 +139,7 @@ namespace JALVEDOR.ZenriTia.UI
             }
 
             StarLabelSet.InfoLabel.text = currentHeroData.Star.ToString();
-            LevelLabelSet.InfoLabel.text = TextHelper.GetFormatedText(1887, TextHelper.GetDividedText(pLevel, currentHeroData.MaxLvl));
+            LevelLabelSet.InfoLabel.text = TextHelper.GetFormattedText(1887, TextHelper.GetDividedText(pLevel, currentHeroData.MaxLvl));
 
             ColoredBacking.spriteName = UIUtil.getHeroColorBackingSpriteName(currentHeroData.Quality);
             ColoredCorner.spriteName = UIUtil.getHeroColorCornerSpriteName(currentHeroData.Quality);
