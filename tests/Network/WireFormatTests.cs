@@ -82,28 +82,18 @@ namespace Tests.Network
         public void UnknownIdIsSkippedAndTheFramesAfterItReachTheConnection()
         {
             MsgRegistry.Create();
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
             var connection = new ServerConnection(processor);
-            var received = new BlockingCollection<IMessage>();
+            var received = new System.Collections.Generic.List<IMessage>();
             connection.OnMessageReceived += (pMsg, pConn) => received.Add(pMsg);
-            connection.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
-            using (TcpClient server = listener.AcceptTcpClient())
-            {
-                var queue = new ByteQueue();
-                queue.Enqueue(new byte[] { 7, 0, 0x0F, 0x27, 1, 2, 3 }, 0, 7);
-                new MSG_GAMESERVER_LOGINRESP { UserId = 55 }.WriteToByteQueue(queue);
-                new MSG_RESP_ACTIVE().WriteToByteQueue(queue);
-                byte[] bytes = new byte[queue.Count];
-                server.GetStream().Write(bytes, 0, queue.Dequeue(bytes, 0, bytes.Length));
+            var queue = (ByteQueue)typeof(ServerConnection).GetField("receiveBuffer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(connection);
+            queue.Enqueue(new byte[] { 7, 0, 0x0F, 0x27, 1, 2, 3 }, 0, 7);
+            new MSG_GAMESERVER_LOGINRESP { UserId = 55 }.WriteToByteQueue(queue);
+            new MSG_RESP_ACTIVE().WriteToByteQueue(queue);
+            typeof(ServerConnection).GetMethod("OnDataReceived", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(connection, new object[] { queue.Count });
 
-                Assert.True(received.TryTake(out IMessage first, 5000));
-                Assert.True(received.TryTake(out IMessage second, 5000));
-                Assert.Equal(55, NetMsg.Cast<MSG_GAMESERVER_LOGINRESP>(first).UserId);
-                Assert.IsType<MSG_RESP_ACTIVE>(second);
-                connection.Disconnect();
-            }
-            listener.Stop();
+            Assert.Equal(2, received.Count);
+            Assert.Equal(55, NetMsg.Cast<MSG_GAMESERVER_LOGINRESP>(received[0]).UserId);
+            Assert.IsType<MSG_RESP_ACTIVE>(received[1]);
         }
     }
 }

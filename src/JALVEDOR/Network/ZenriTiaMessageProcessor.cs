@@ -41,7 +41,7 @@ namespace JALVEDOR.Network
 		public static IMessage Decode(byte[] pFrame)
 		{
 			Type msgType = MsgRegistry.GetType(BitConverter.ToUInt16(pFrame, 2));
-			return Serializer.BytesToStructEX(pFrame, msgType) as IMessage;
+			return msgType == null ? null : Serializer.BytesToStructEX(pFrame, msgType) as IMessage;
 		}
 	}
 }
