@@ -119,7 +119,7 @@ namespace JALVEDOR.ZenriTia.SharedData
 		public void                                 UpdateData(MSG_RESP_RANKINFO pMsg)
 		{
 			nCurPage = pMsg.PageId;
-			DataType = pMsg.Type==0 ? RankingDataType.PERSONAL : RankingDataType.BATTLE;
+			DataType = pMsg.Type==0 ? RankingDataType.Ranking : RankingDataType.Arena;
 
 			// Rounds the page count up. For example, 25 users give 3 pages and 30 users give 3
 			// pages.
