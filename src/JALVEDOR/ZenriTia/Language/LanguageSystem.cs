@@ -1,0 +1,73 @@
+using System.Collections;
+using UnityEngine;
+using JALVEDOR.NC;
+using JALVEDOR.ZenriTia.Data;
+
+namespace JALVEDOR.ZenriTia.Language
+{
+	/// <summary>
+	/// The language of the game's texts. Reloading loads that language's text table into
+	/// GameData.Textdata and then posts "LANGUAGE_RELOADED" with the language code.
+	/// </summary>
+	public class LanguageSystem
+	{
+		public const string DEFAULT_LANGUAGE = "en";
+		public const string LANGUAGE_RELOADED = "LANGUAGE_RELOADED";
+
+		private static LanguageSystem instance;
+
+		public static LanguageSystem Instance
+		{
+			get
+			{
+				if (instance == null)
+				{
+					instance = new LanguageSystem();
+				}
+				return instance;
+			}
+		}
+
+		/// <summary>
+		/// Language code such as "en"; null until a language is set.
+		/// </summary>
+		public string Language { get; private set; }
+
+		/// <summary>
+		/// Shown while loading, before any text table is loaded.
+		/// </summary>
+		public string LanguageLoadingString
+		{
+			get { return "Loading..."; }
+		}
+
+		public string LanguageFlagSpriteName
+		{
+			get { return "flag_" + Language; }
+		}
+
+		/// <summary>
+		/// Keeps a language chosen earlier; otherwise picks the first supported language.
+		/// </summary>
+		public void SetDefaultLanguage()
+		{
+			if (string.IsNullOrEmpty(Language))
+			{
+				Language = UsableLanguage.Instance.SupportLanguages[0];
+			}
+		}
+
+		public void SetLanguageWithoutReload(string pLanguage)
+		{
+			Language = pLanguage;
+		}
+
+		public IEnumerator ReloadLanguageCoroutine(MonoBehaviour pOwner)
+		{
+			SetDefaultLanguage();
+			GameData.Instance.LoadText(Language);
+			yield return null;
+			NotificationCenter.Instance.Notify<string>(LANGUAGE_RELOADED, Language);
+		}
+	}
+}
