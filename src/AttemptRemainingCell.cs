@@ -37,7 +37,7 @@ public class AttemptRemainingCell : MonoBehaviour {
 		if( challengeRefreshTime <= 0 )
 		{ CancelUpdateEvent(); }
 		
-		secondUpdate += Time.deltaTime;
+		secondUpdate += UnityEngine.Time.deltaTime;
 		if( secondUpdate >= 1.0f )
 		{
 			// Subtracting one instead of zeroing keeps the leftover fraction, so a long frame does
