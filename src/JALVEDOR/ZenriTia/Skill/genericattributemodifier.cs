@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Skill;
 using System.Text;
 
 namespace JALVEDOR.ZenriTia.Skill
@@ -10,7 +9,7 @@ namespace JALVEDOR.ZenriTia.Skill
 	/// Keeps one AttributeModifier per attribute the provider reports and raises events when a
 	/// modification starts or expires.
 	/// </summary>
-	public class GenericAttributeModifier : IAttributeModifier
+	public class GenericAttributeModifier
 	{
 		public event Action<float, float, AttributeType, float> AttributeModificationApplied;
 		public event Action<float, float, AttributeType> AttributeModificationExpired;
