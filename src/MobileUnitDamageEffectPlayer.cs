@@ -4,13 +4,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-[Serializable]
-public class DamageEffect
-{
-    public DamageType damageType;
-    public ParticleSystem effect;
-}
-
 [DisallowMultipleComponent]
 [RequireComponent(typeof(SubtargetLocator))]
 public class MobileUnitDamageEffectPlayer : MonoBehaviour

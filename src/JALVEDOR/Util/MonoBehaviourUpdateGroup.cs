@@ -4,11 +4,6 @@ using JALVEDOR.AI;
 
 namespace JALVEDOR.Util
 {
-	public interface IUpdatableMonoBehaviour
-	{
-		void UpdateMonoBehaviour ();
-	}
-
 	public class MonoBehaviourUpdateGroup<T> where T : MonoBehaviour, IUpdatableMonoBehaviour
 	{
 		private Dictionary<int, int> monoBehaviourIdToIndex;

@@ -5,7 +5,7 @@ namespace JALVEDOR.Util.ListExtensions {
     using JALVEDOR.AI;
 
     public static class ListExtensions {
-        public static void ApplyToFirst<T>(this AStarList<T> pList, Func<T, bool> pCondition, Action<T> pAction) {
+        public static void ApplyToFirst<T>(this JALVEDOR.ZenriTia.AI.AStarList<T> pList, Func<T, bool> pCondition, Action<T> pAction) {
             foreach (T each in pList) {
                 if (pCondition(each)) {
                     pAction(each);
@@ -14,7 +14,7 @@ namespace JALVEDOR.Util.ListExtensions {
             }
         }
 
-        public static void FastRemoveUnless<T>(this AStarList<T> pList, Func<T, bool> pCondition) {
+        public static void FastRemoveUnless<T>(this JALVEDOR.ZenriTia.AI.AStarList<T> pList, Func<T, bool> pCondition) {
             for (int i = 0; i < pList.Count; i++) {
                 if (!pCondition(pList[i])) {
                     // Decrementing i re-checks this slot, which now holds the element moved in
@@ -24,7 +24,7 @@ namespace JALVEDOR.Util.ListExtensions {
             }
         }
 
-        public static void FastRemoveUnless<T, PARAM>(this AStarList<T> pList, Func<T, PARAM, bool> pCondition, PARAM pConditionParameters) {
+        public static void FastRemoveUnless<T, PARAM>(this JALVEDOR.ZenriTia.AI.AStarList<T> pList, Func<T, PARAM, bool> pCondition, PARAM pConditionParameters) {
             for (int i = 0; i < pList.Count; i++) {
                 if (!pCondition(pList[i], pConditionParameters)) {
                     pList.RemoveAtIgnoreOrdering(i--);
@@ -32,7 +32,7 @@ namespace JALVEDOR.Util.ListExtensions {
             }
         }
 
-        public static void WithCallbackFastRemoveUnless<T>(this AStarList<T> pList, Func<T, bool> pCondition, Action<T> pOnRemoveCallback) {
+        public static void WithCallbackFastRemoveUnless<T>(this JALVEDOR.ZenriTia.AI.AStarList<T> pList, Func<T, bool> pCondition, Action<T> pOnRemoveCallback) {
             for (int i = 0; i < pList.Count; i++) {
                 if (!pCondition(pList[i])) {
                     pOnRemoveCallback(pList[i]);
@@ -41,7 +41,7 @@ namespace JALVEDOR.Util.ListExtensions {
             }
         }
 
-        public static void AddRangeIf<T, U>(this AStarList<T> pList, IList<U> pSource, Func<T, bool> pCondition) where U : T {
+        public static void AddRangeIf<T, U>(this JALVEDOR.ZenriTia.AI.AStarList<T> pList, IList<U> pSource, Func<T, bool> pCondition) where U : T {
             // Reserves space for the whole source, even if the condition rejects some items.
             pList.PrepareToAdd(pSource.Count);
             for (int i = 0; i < pSource.Count; i++) {
@@ -51,7 +51,7 @@ namespace JALVEDOR.Util.ListExtensions {
             }
         }
 
-        public static void AddRangeIf<T, U, PARAM>(this AStarList<T> pList, IList<U> pSource, Func<T, PARAM, bool> pCondition, PARAM pConditionParameters) where U : T{
+        public static void AddRangeIf<T, U, PARAM>(this JALVEDOR.ZenriTia.AI.AStarList<T> pList, IList<U> pSource, Func<T, PARAM, bool> pCondition, PARAM pConditionParameters) where U : T{
             pList.PrepareToAdd(pSource.Count);
             for (int i = 0; i < pSource.Count; i++) {
                 if (pCondition(pSource[i], pConditionParameters)) {
@@ -80,7 +80,7 @@ namespace JALVEDOR.Util.ListExtensions {
             }
         }
 
-        public static void ForEach<T>(this AStarList<T> pList, Action<T> pAction) {
+        public static void ForEach<T>(this JALVEDOR.ZenriTia.AI.AStarList<T> pList, Action<T> pAction) {
             foreach(T each in pList) {
                 pAction(each);
             }

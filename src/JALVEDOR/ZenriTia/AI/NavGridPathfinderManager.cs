@@ -11,13 +11,13 @@ namespace JALVEDOR.ZenriTia.AI
         /// </summary>
         private static NavGridPathfinderManager instance;
 
-        private AStarList<Point2D> pathCache;
+        private global::AStarList<Point2D> pathCache;
         private NavGridStorage aStarStorage;
         private AStar<Point2D> aStarEngine;
 
         private NavGridPathfinderManager()
         {
-            this.pathCache = new AStarList<Point2D>();
+            this.pathCache = new global::AStarList<Point2D>();
             this.pathCache.Reserve(512);
         }
 
@@ -101,7 +101,7 @@ namespace JALVEDOR.ZenriTia.AI
         /// <summary>
         /// Returns the shared cache list, which the next call clears and refills.
         /// </summary>
-        public AStarList<Point2D> GetPath(float pRange, Point2D pTarget, Grid pGrid)
+        public global::AStarList<Point2D> GetPath(float pRange, Point2D pTarget, Grid pGrid)
         {
             this.pathCache.Clear();
             this.aStarEngine.GetPath(this.pathCache);

@@ -37,7 +37,7 @@ namespace JALVEDOR.ZenriTia.AI
         public struct ScheduledPathFindingResult
         {
             public ScheduledPathFindingResult(Point2D pStart, Point2D pEnd, AStar<Point2D>.SearchResult pResult,
-                AStarList<Point2D> pPath, int pJobId)
+                global::AStarList<Point2D> pPath, int pJobId)
             {
                 StartPoint = pStart;
                 EndPoint = pEnd;
@@ -64,7 +64,7 @@ namespace JALVEDOR.ZenriTia.AI
                 private set;
             }
 
-            public AStarList<Point2D> Path
+            public global::AStarList<Point2D> Path
             {
                 get;
                 private set;
@@ -95,7 +95,7 @@ namespace JALVEDOR.ZenriTia.AI
         private Queue<SchedulingInfo> schedulingInfoPool = new Queue<SchedulingInfo>();
 
         private AsyncAStar<Point2D> asyncAstar;
-        private AStarList<Point2D> pathCache;
+        private global::AStarList<Point2D> pathCache;
         private NavGridStorage aStarStorage;
 
         private int scheduledJobCount;
@@ -110,7 +110,7 @@ namespace JALVEDOR.ZenriTia.AI
         {
             this.aStarStorage = new NavGridStorage(new Point2D(pGrid.Size.x, pGrid.Size.y));
             this.asyncAstar = new AsyncAStar<Point2D>(this.aStarStorage, 8, 256);
-            this.pathCache = new AStarList<Point2D>();
+            this.pathCache = new global::AStarList<Point2D>();
             // Path and callback data share this list, so a callback must copy the path to keep it
             // past the next search.
             this.pathCache.Reserve(MAX_NODES_EXPLORED_PER_FRAME);

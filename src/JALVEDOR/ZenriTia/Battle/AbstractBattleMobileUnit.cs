@@ -14,7 +14,7 @@ namespace JALVEDOR.ZenriTia.Battle
 
 	using Debug = JALVEDOR.Tools.Debug;
 	
-	public abstract class AbstractBattleMobileUnit : MobileUnit, IAttackableEntity, IAttackerEntity, IAttributeModifiableEntity, IComableEntity
+	public abstract partial class AbstractBattleMobileUnit : MobileUnit, IAttackableEntity, IAttackerEntity, IAttributeModifiableEntity, IComableEntity
 	{
 		public const float MOVING_SPEED_MULTIPLIER = 0.01f;
 		public const float ROTATION_SPEED_MULTIPLIER = 1.8f;
@@ -270,7 +270,7 @@ namespace JALVEDOR.ZenriTia.Battle
 			}
 		}
 
-		public abstract void FacePoint(Point2D pPoint, System.Action pCallback);
+		public abstract void FacePoint(Point2D pPoint, System.Action pCallback = null);
 
 		public virtual void Dispose()
 		{

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using JALVEDOR.GameContext;
 using JALVEDOR.ZenriTia.Buildings;
-using JALVEDOR.ZenriTia.Buildings.Data;
 using JALVEDOR.ZenriTia.FightClub;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;

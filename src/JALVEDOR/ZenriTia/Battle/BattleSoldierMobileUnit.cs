@@ -1,6 +1,5 @@
 using JALVEDOR.ZenriTia.Battle;
 using JALVEDOR.ZenriTia.Context;
-using JALVEDOR.ZenriTia.System;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Skill;
 using JALVEDOR.DC;

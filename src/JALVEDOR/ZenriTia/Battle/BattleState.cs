@@ -8,7 +8,7 @@ namespace JALVEDOR.ZenriTia.Battle
     /// Base for attacker and defender states; holds the unit, controller and machine, plus shared
     /// helpers that switch state.
     /// </summary>
-    public abstract class BattleState : IDebugState, IState
+    public abstract partial class BattleState : IDebugState, IState
     {
         protected AbstractBattleMobileUnit Unit { get; private set; }
         protected BattleController Controller { get; private set; }

@@ -1,4 +1,3 @@
-using JALVEDOR.ZenriTia.Map;
 
 namespace JALVEDOR.ZenriTia.Battle
 {
@@ -107,7 +106,7 @@ namespace JALVEDOR.ZenriTia.Battle
         /// Shared scratch array reused by GetRandomTargetOnClosestSide so no array is allocated per
         /// call; this makes that method unsafe to call from more than one thread at once.
         /// </summary>
-        static Map.Point2D[] arrayOfCorners = new Map.Point2D[4];
+        static Point2D[] arrayOfCorners = new Point2D[4];
 
         /// <summary>
         /// Maps the damage multiplier based on what kind of attack type, and what kind of unit defense type
@@ -204,7 +203,7 @@ namespace JALVEDOR.ZenriTia.Battle
         /// <param name="pPoint">What point to measure distance from</param>
         /// <param name="pArea">The area containing the corners</param>
         /// <param name="pSquaredDistanceResult">The squared distance</param>
-        public static Map.Point2D GetClosestCorner(Map.Point2D pPoint, Map.Rectangle pArea, out int pSquaredDistanceResult)
+        public static Point2D GetClosestCorner(Point2D pPoint, Rectangle pArea, out int pSquaredDistanceResult)
         {
             Point2D result = new Point2D();
             // Starting at int.MaxValue makes the first corner always win, so result is always one
@@ -583,7 +582,7 @@ namespace JALVEDOR.ZenriTia.Battle
         /// <param name="pUnit">The unit.</param>
         /// <param name="pPoint">The position.</param>
         /// <param name="pGridUnits">The distance.</param>
-        public static bool IsWithinDistanceToPoint(IAttackableEntity pUnit1, Map.Point2D pPoint, float pGridUnits)
+        public static bool IsWithinDistanceToPoint(IAttackableEntity pUnit1, Point2D pPoint, float pGridUnits)
         {
             // Strict comparison: a unit exactly pGridUnits away counts as out of range. Squaring
             // both sides avoids a square root.

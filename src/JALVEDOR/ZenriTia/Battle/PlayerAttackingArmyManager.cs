@@ -289,7 +289,7 @@ namespace JALVEDOR.ZenriTia.Battle
                         // The spawned soldier is tied to that camp so its death can be reported
                         // for it.
                         ArmyCampSoldierData armyCampSoldierData = FindArmyCampWithSoldier(selectedUnit);
-                        battleController.MobileUnitManager.AddAttackerSoldier(pPoint, selectedUnit.Id, selectedUnit.Level, armyCampSoldierData.ArmyCampId);
+                        battleController.MobileUnitManager.AddAttackerSoldier(pPoint, selectedUnit.Id, selectedUnit.Level, armyCampSoldierData.ArmyCampId, true);
                         SoundFXManager.Instance.PlaySoundFX("Battle_Drop_Unit");
                         // The unit is spawned before the counts are reduced. Reducing the counts
                         // also chooses the next selection.
@@ -298,7 +298,7 @@ namespace JALVEDOR.ZenriTia.Battle
                     else if(selectedUnit.GetUnitType() == PlayerAttackingArmySharedData.UnitType.Hero)
                     {
                         PlayerAttackingArmySharedData.HeroInfo deployedHero = selectedUnit as PlayerAttackingArmySharedData.HeroInfo;
-                        battleController.MobileUnitManager.AddAttackerHero(pPoint, deployedHero.Id, deployedHero.ServerIndexId, deployedHero.Level, deployedHero.SkillLevel, deployedHero.TalentId);
+                        battleController.MobileUnitManager.AddAttackerHero(pPoint, deployedHero.Id, deployedHero.ServerIndexId, deployedHero.Level, deployedHero.SkillLevel, deployedHero.TalentId, true);
                         SoundFXManager.Instance.PlaySoundFX("Battle_Drop_Boss");
                         NotificationCenter.Instance.Notify<int>("HERO_DEPLOYED", selectedUnit.Id);
                         nextSelection = UpdateDeployedHero(selectedUnit);

@@ -30,7 +30,7 @@ namespace JALVEDOR.ZenriTia.Battle
             // stall on loading.
             foreach (NewGuideDataItem data in GameData.Instance.NewGuideData.GetNewGuideSoldiers().GetItems())
             {
-                AddSoldier(data.ID, data.Level, data.Num);
+                AddSoldier(data.ID, data.Level, data.Num, GadgetGarrisonSourceType.GADGET_GARRISON_SOURCE_TYPE_TUTORIAL);
                 battleController.MobileUnitManager.PreCacheAttackingSoldiers(data.ID, data.Level, data.Num);
             }
 
@@ -70,7 +70,7 @@ namespace JALVEDOR.ZenriTia.Battle
 			{
                 PlayerAttackingArmySharedData.UnitInfo newSelected = null;
 
-                if (selectedUnit.GetUnitType() == PlayerAttackingArmySharedData.UnitType.Troop) 
+                if (selectedUnit.GetUnitType() == PlayerAttackingArmySharedData.UnitType.Soldier) 
                 {
 
                     // Spawn first, then update the deployed count, so the next selection reflects

@@ -3,7 +3,7 @@ namespace JALVEDOR.ZenriTia.Battle
     using System;
     using JALVEDOR.ZenriTia.Buildings;
     using JALVEDOR.ZenriTia.Data;
-    using JALVEDOR.ZenriTia.Data.BuildingDataBag;
+    using static JALVEDOR.ZenriTia.Data.BuildingDataBag;
     using JALVEDOR.ZenriTia.SharedData;
     using JALVEDOR.ZenriTia.StateMachine;
     using JALVEDOR.DC;

@@ -24,7 +24,7 @@ namespace JALVEDOR.ZenriTia.Battle
 		
 		public void PerformAttack()
 		{
-			if (MobileUnit.WeaponSync == WeaponFireSync.NotSynchronized)
+			if (MobileUnit.WeaponSync == WeaponFireSync.NonSynchronized)
 			{
 				PlayNonSynchronizedAnimation();
 			}

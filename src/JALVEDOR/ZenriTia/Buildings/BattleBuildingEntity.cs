@@ -36,7 +36,7 @@ namespace JALVEDOR.ZenriTia.Buildings
         /// <summary>
         /// Where is that target, by integer
         /// </summary>
-        public Map.Point2D CurrentPosition
+        public Point2D CurrentPosition
         {
             get
             {

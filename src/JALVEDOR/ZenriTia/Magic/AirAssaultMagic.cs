@@ -4,6 +4,7 @@ using JALVEDOR.ZenriTia.Buildings;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.Util;
+using JALVEDOR.Util.ListExtensions;
 using System;
 using UnityEngine;
 

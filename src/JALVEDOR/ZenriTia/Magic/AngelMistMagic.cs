@@ -4,6 +4,7 @@ using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.ZenriTia.Skill;
 using JALVEDOR.Util;
+using JALVEDOR.Util.ListExtensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -32,10 +32,10 @@ namespace JALVEDOR.ZenriTia.Magic
             Instantiators.Add((int)MagicID.ADRENALINE    , (MagicDataItem magicDataItem, TargetingHelper targetingHelper) => new AdrenalineMagic(magicDataItem, targetingHelper, magicUpdater));
             Instantiators.Add((int)MagicID.EMT           , (MagicDataItem magicDataItem, TargetingHelper targetingHelper) => new EmtMagic(magicDataItem, targetingHelper, magicUpdater));
             Instantiators.Add((int)MagicID.ANGEL_MIST    , (MagicDataItem magicDataItem, TargetingHelper targetingHelper) => new AngelMistMagic(magicDataItem, targetingHelper, magicUpdater));
-            Instantiators.Add((int)MagicID.RICHES_GANG   , (MagicDataItem magicDataItem, TargetingHelper targetingHelper) => new RichesGangMagic(magicDataItem, targetingHelper, magicUpdater));
+            Instantiators.Add((int)MagicID.GANG_RICHES   , (MagicDataItem magicDataItem, TargetingHelper targetingHelper) => new RichesGangMagic(magicDataItem, targetingHelper, magicUpdater));
             // Adding a MagicID twice would make Dictionary.Add throw, so each ID appears here only
             // once.
-            Instantiators.Add((int)MagicID.PROTECTION_GANG, (MagicDataItem magicDataItem, TargetingHelper targetingHelper) => new ProtectionGangMagic(magicDataItem, targetingHelper, magicUpdater));
+            Instantiators.Add((int)MagicID.GANG_PROTECTION, (MagicDataItem magicDataItem, TargetingHelper targetingHelper) => new ProtectionGangMagic(magicDataItem, targetingHelper, magicUpdater));
         }
 
         public BattleMagic Create(MagicID pWhich, MagicDataItem pMagicStats, TargetingHelper pTargetingHelper)

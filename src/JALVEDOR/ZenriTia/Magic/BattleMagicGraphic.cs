@@ -179,7 +179,7 @@ namespace JALVEDOR.ZenriTia.Magic
 			return Vector3.zero;
 		}
 
-		public virtual void OnTargetsAffected(AI.AStarList<IAttackableEntity> pLastAffectedTargets)
+		public virtual void OnTargetsAffected(AStarList<IAttackableEntity> pLastAffectedTargets)
 		{
 			if (effectInstances != null && effectInstances.ContainsKey(MagicEffectType.OnTarget))
 			{

@@ -3,6 +3,7 @@ using JALVEDOR.ZenriTia.Battle;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Skill;
 using JALVEDOR.Util;
+using JALVEDOR.Util.ListExtensions;
 using UnityEngine;
 
 namespace JALVEDOR.ZenriTia.Magic

@@ -92,7 +92,7 @@ namespace JALVEDOR.ZenriTia.Magic
         {
             // A hero that is not an attacker becomes null here and the next line would throw.
             TargetHero = pTarget as BattleHeroAttackerMobileUnit;
-            Graphics.PreStartMagic(WorldPosition, this, StartMagic, TargetHero.SceneObject.transform.position);
+            Graphics.PreStartMagic(WorldPosition, GridAOE, StartMagic, TargetHero.SceneObject.transform.position);
         }
 
         public override void StartMagic(Point2D pPosition)

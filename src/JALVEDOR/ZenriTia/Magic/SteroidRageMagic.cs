@@ -5,7 +5,6 @@ using JALVEDOR.ZenriTia.Skill;
 using JALVEDOR.AI;
 using JALVEDOR.ZenriTia.UI;
 using JALVEDOR.ZenriTia.Buildings;
-using JALVEDOR.ZenriTia.Grid;
 using UnityEngine;
 using JALVEDOR.ZenriTia.Soldier;
 using JALVEDOR.Ash;

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace JALVEDOR.ZenriTia.Magic
 {
-    public class SteroidRageMagicGraphic : IDisposable, IBattleMagicGraphics
+    public class SteroidRageMagicGraphic : IDisposable
     {
         Shader opaqueSelectionShader;
         string shaderPath = "Custom/CC_Roidrage_FX";

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using JALVEDOR.ZenriTia.Battle;
-using JALVEDOR.ZenriTia.Grid;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Magic;
 using JALVEDOR.ZenriTia.Buildings;

@@ -31,7 +31,7 @@ namespace JALVEDOR.ZenriTia.Magic
             magicUpdater.RemoveMonoBehaviour(this);
         }
 
-        public override void StartMagic(JALVEDOR.ZenriTia.Point2D pPosition)
+        public override void StartMagic(Point2D pPosition)
         {
             base.StartMagic(pPosition);
             // The first tick fires at cast; the schedule then counts from the cast time.
