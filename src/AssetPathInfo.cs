@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MiniJSON;
+using static MiniJSON;
 
 /// <summary>
 /// Maps an asset name to its bundle path, resource path, version and CRC, and round-trips the whole

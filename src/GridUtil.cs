@@ -183,7 +183,7 @@ public static class GridUtil
 	/// <param name="pGrid"> Grid. </param>
 	/// <param name="p_ApplyNavOffset"> Apply nav offset? </param>
 	/// <param name="pOffset"> Offset. </param>
-	public static Point2D WorldPointToTileCoord( Vector3 p_planePoint, Grid pGrid, bool p_ApplyNavOffset , Vector3 pOffset )
+	public static Point2D WorldPointToTileCoord( Vector3 p_planePoint, Grid pGrid, bool p_ApplyNavOffset = false, Vector3 pOffset = default(Vector3) )
 	{
 		// Validates X length
 		float xGridMin = pOffset.x - pGrid.Size.x * 0.5f * pGrid.TileSize.x;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using JALVEDOR.ZenriTia.Buildings;
 using JALVEDOR.ZenriTia.Network;
 using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.DC;
 using JALVEDOR.NC;
 using JALVEDOR.NC.Manager;

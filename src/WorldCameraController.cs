@@ -1,6 +1,7 @@
 using System.Collections;
 using JALVEDOR.Util;
 using UnityEngine;
+using Time = UnityEngine.Time;
 
 /// <summary>
 /// Expects a four-level parent chain above this object: movement, perspective offset, rotation,

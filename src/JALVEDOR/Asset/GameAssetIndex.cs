@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MiniJSON;
+using static MiniJSON;
 
 namespace JALVEDOR.Asset
 {

@@ -1,7 +1,6 @@
 using JALVEDOR.Animation;
 using JALVEDOR.ZenriTia.Battle;
 using JALVEDOR.ZenriTia.Data;
-using JALVEDOR.ZenriTia.System;
 using JALVEDOR.ZenriTia.UI;
 using UnityEngine;
 using JALVEDOR.ZenriTia.Buildings;

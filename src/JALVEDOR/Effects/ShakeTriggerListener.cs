@@ -2,8 +2,8 @@ using JALVEDOR.ZenriTia.Buildings;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.NC;
 using JALVEDOR.NC.Manager;
-using JALVEDOR.NC.Manager.BuildingManagerNotification;
-using JALVEDOR.NC.Manager.HeroManagerNotification;
+using static JALVEDOR.NC.Manager.BuildingManagerNotification;
+using static JALVEDOR.NC.Manager.HeroManagerNotification;
 using System;
 
 namespace JALVEDOR.Effects

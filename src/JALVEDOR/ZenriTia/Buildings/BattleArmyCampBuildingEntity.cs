@@ -2,7 +2,6 @@ using JALVEDOR.ZenriTia.Battle;
 using JALVEDOR.ZenriTia.Data;
 using System.Collections.Generic;
 using UnityEngine;
-using Map = JALVEDOR.ZenriTia.Map;
 
 namespace JALVEDOR.ZenriTia.Buildings
 {
@@ -10,7 +9,7 @@ namespace JALVEDOR.ZenriTia.Buildings
     {
         List<BattleSoldierDefenderMobileUnit> defenderSoldiers;
 
-        public BattleArmyCampBuildingEntity(int pIndexId, BuildingManager pBuildingMan, BattleMobileUnitManager pUnitManager, BaseBuildingData pEntityData, int pLevel, Map.Point2D pTopLeftCoord, GameObject pInstantiatedObject) :
+        public BattleArmyCampBuildingEntity(int pIndexId, BuildingManager pBuildingMan, BattleMobileUnitManager pUnitManager, BaseBuildingData pEntityData, int pLevel, Point2D pTopLeftCoord, GameObject pInstantiatedObject) :
         base(pIndexId, pBuildingMan, pUnitManager, pEntityData, pLevel, pTopLeftCoord, pInstantiatedObject)
         {
             defenderSoldiers = new List<BattleSoldierDefenderMobileUnit>();

@@ -1,4 +1,3 @@
-using JALVEDOR.ZenriTia.Map;
 using UnityEngine;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
@@ -36,7 +35,7 @@ namespace JALVEDOR.ZenriTia.Buildings
         /// <summary>
         /// Where is that target, by integer
         /// </summary>
-        public Map.Point2D CurrentPosition
+        public Point2D CurrentPosition
         {
             get
             {

@@ -165,7 +165,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 				float modifiedYaw = rotation.eulerAngles.y;
 				modifiedYaw = FindValidFiringPositionAngle(modifiedYaw);
 
-				Vector3 firingPosition = muzzleFlashSettings.EffectPlacementPerimeterShape == BunkerMuzzleFlashSettings.PlacementPerimeterShape.Circular
+				Vector3 firingPosition = muzzleFlashSettings.EffectPlacementPerimeterShape == BunkerFXPerimeterShape.Circle
 						? CalculateFiringPositionCircular(baseMuzzleFlashOffset, modifiedYaw)
 						: CalculateFiringPositionSquare(baseMuzzleFlashOffset, modifiedYaw);
 

@@ -64,7 +64,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 		{
 			// Any nonzero arming status loads the trap as already triggered, so it never checks
 			// for targets.
-			this.CurrentTrapState = pArmingStatus == 0 ? TrapState.Armed : TrapState.Triggered;
+			this.CurrentTrapState = pArmingStatus == 0 ? TrapState.Ready : TrapState.Triggered;
 
 			TrapsManager.Instance.OnBattleTrapBuildingCreated((int)pIndexId, this, this.CurrentTrapState);
 

@@ -69,7 +69,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 			buildingInput = this.gameObject.GetComponent<BuildingEntityInput>();
 			if (buildingInput != null)
 			{
-				buildingInput.EntitySelected += HandleEntitySelected;
+				buildingInput.OnEntitySelected += HandleEntitySelected;
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 			// object is already destroyed.
 			if (!object.ReferenceEquals (this.buildingInput, null))
 			{
-				this.buildingInput.EntitySelected -= this.HandleEntitySelected;
+				this.buildingInput.OnEntitySelected -= this.HandleEntitySelected;
 			}
 		}
 

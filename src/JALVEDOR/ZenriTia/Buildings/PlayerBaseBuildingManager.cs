@@ -420,7 +420,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 			ZenriTiaServerConnection.Instance.SendMessage(msgCreateBuilding);
 	
 	        // The ghost stays alive until the server's create reply turns it into a real building.
-	        ghostBuilding.SelectableGraphics.UpdateSelection(false);
+	        ghostBuilding.SelectableGraphics.UpdateSelection(false, true);
 	    }
 	
 	    private void CancelBuilding(int pBuildingIndexId)

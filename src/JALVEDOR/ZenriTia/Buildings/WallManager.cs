@@ -159,7 +159,7 @@ namespace JALVEDOR.ZenriTia.Buildings
             }
             Point2D nextTopLeftCoords = GetNewPointByAdjacency(pEntity, lastAdjacency);
 
-            if (mx.Grid.CanPlaceGridEntity(nextTopLeftCoords, pEntity.Size))
+            if (mx.Grid.CanPlaceGridEntity(nextTopLeftCoords, pEntity.Size, BuildingConsts.NO_BUILD_BORDER))
             {
                 NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Building.DO_CREATE_GHOST_BUILDING_WITH_POSITION", pEntity.EntityData.ID, nextTopLeftCoords);
                 lastWall = pEntity;
@@ -176,7 +176,7 @@ namespace JALVEDOR.ZenriTia.Buildings
                         continue;
 
                     nextTopLeftCoords = GetNewPointByAdjacency(pEntity, a);
-                    if (mx.Grid.CanPlaceGridEntity(nextTopLeftCoords, pEntity.Size))
+                    if (mx.Grid.CanPlaceGridEntity(nextTopLeftCoords, pEntity.Size, BuildingConsts.NO_BUILD_BORDER))
                     {
                         lastAdjacency = a;
                         NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Building.DO_CREATE_GHOST_BUILDING_WITH_POSITION", pEntity.EntityData.ID, nextTopLeftCoords);

@@ -145,7 +145,7 @@ namespace JALVEDOR.ZenriTia.Buildings
             MSG_RESP_UPGRADEWALL response = NetMsg.Cast<MSG_RESP_UPGRADEWALL>(pMessage);
 
             PlayerBuildingEntity victim = null;
-            PlayerBuildingData playerBuildingData = (DataCenter.Instance.GetData<PlayerBuildingData>("JALVEDOR.ZenriTia.SharedData.PlayerBuildingData.Data") as PlayerBuildingData).Data;
+            PlayerBuildingData playerBuildingData = (DataCenter.Instance.GetData<PlayerBuildingData>("JALVEDOR.ZenriTia.SharedData.PlayerBuildingData.Data")).Data;
             WallRowManagerNotification.WallRowInfo rowInfo = new WallRowManagerNotification.WallRowInfo();
             rowInfo.wallRowLevels = new int[response.DataLen];
 

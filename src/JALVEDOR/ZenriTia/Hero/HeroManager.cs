@@ -591,7 +591,7 @@ namespace JALVEDOR.ZenriTia.Hero
                 for(uint j = 0; j<BuildingBindHero.HeroLen; j++)
                 {
                     HeroEntity heroEntity = pHeroData.GetHeroInfoByID(BuildingBindHero.HeroIndexId[j]);
-                    heroEntity.HeroTowerID = (int)BuildingBindHero.BuildingIndexId;
+                    heroEntity.HeroTowerID = (ushort)BuildingBindHero.BuildingIndexId;
                     pHeroData.ModifyHeroEntity(BuildingBindHero.HeroIndexId[j], heroEntity );
                     
                 }
