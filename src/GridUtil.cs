@@ -260,7 +260,7 @@ public static class GridUtil
 	/// <param name="pGrid"> Grid. </param>
 	/// <param name="p_ApplyNavOffset"> Apply nav offset? </param>
 	/// <param name="pOffset"> Offset. </param>
-	public static Vector3 TileCoordToWorldPoint( Point2D p_TileCoord, Grid pGrid, bool p_ApplyNavOffset, Vector3 pOffset )
+	public static Vector3 TileCoordToWorldPoint( Point2D p_TileCoord, Grid pGrid, bool p_ApplyNavOffset = false, Vector3 pOffset = default(Vector3) )
 	{
 		Vector3 toret = Vector3.zero;
 		// This returns the tile center. Tile 0 on an 84-wide 0.5 grid is at x = 0.5*(0.5-42) =
