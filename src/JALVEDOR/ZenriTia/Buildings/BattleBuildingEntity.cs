@@ -1,4 +1,3 @@
-using JALVEDOR.ZenriTia.Map;
 using UnityEngine;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
