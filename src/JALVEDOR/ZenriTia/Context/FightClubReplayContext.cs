@@ -1,8 +1,6 @@
 using JALVEDOR.Analytics;
 using JALVEDOR.ZenriTia.Audio;
 using JALVEDOR.ZenriTia.FightClub;
-using JALVEDOR.ZenriTia.GameContext;
-using JALVEDOR.ZenriTia.Model;
 using JALVEDOR.ZenriTia.Replay;
 using JALVEDOR.GameContext;
 using JALVEDOR.NC;

@@ -47,7 +47,7 @@ namespace JALVEDOR.ZenriTia.FightClub
             private set
             {
                 stage = value;
-                NC.NotificationCenter.Instance.Notify (FightClubContext.STAGE_ADVANCED, value);
+                NC.NotificationCenter.Instance.Notify (FightClubContextNotification.STAGE_ADVANCED, value);
             }
         }
 
@@ -227,7 +227,7 @@ namespace JALVEDOR.ZenriTia.FightClub
             // A null hero info is ignored silently, with no error text.
             if (pHeroInfo != null)
             {
-                NC.NotificationCenter.Instance.Notify (FightClubContext.DEPLOY_SUCCESS, pHeroInfo.ServerIndexId, pPosition);
+                NC.NotificationCenter.Instance.Notify (FightClubContextNotification.DEPLOY_SUCCESS, pHeroInfo.ServerIndexId, pPosition);
                 SpawnHero(pHeroInfo, playerTeam, pPosition, pDepth, true);
             }
         }
@@ -531,8 +531,8 @@ namespace JALVEDOR.ZenriTia.FightClub
 
                 firstDestroyedBase = pBuildingEntity;
 
-                FightClubBattleResult battleResult = IsPlayerWonBattle (pBuildingEntity) ? FightClubBattleResult.Win : FightClubBattleResult.Lost;
-                NC.NotificationCenter.Instance.Notify (FightClubContext.PRE_END_BATTLE, battleResult);
+                FightClubBattleResult battleResult = IsPlayerWonBattle (pBuildingEntity) ? FightClubBattleResult.Won : FightClubBattleResult.Lost;
+                NC.NotificationCenter.Instance.Notify (FightClubContextNotification.PRE_END_BATTLE, battleResult);
             }
         }
 
@@ -558,8 +558,8 @@ namespace JALVEDOR.ZenriTia.FightClub
             }
 
             // The result is sent even when the battle had not started.
-            FightClubBattleResult battleResult = IsPlayerWonBattle (pBuildingEntity) ? FightClubBattleResult.Win : FightClubBattleResult.Lost;
-            NC.NotificationCenter.Instance.Notify (FightClubContext.END_BATTLE, battleResult);
+            FightClubBattleResult battleResult = IsPlayerWonBattle (pBuildingEntity) ? FightClubBattleResult.Won : FightClubBattleResult.Lost;
+            NC.NotificationCenter.Instance.Notify (FightClubContextNotification.END_BATTLE, battleResult);
         }
 
         public void ExitBattle()
@@ -570,7 +570,7 @@ namespace JALVEDOR.ZenriTia.FightClub
                 // FinishBattle, so stage listeners see it first.
                 CurrentStage = Stage.Results;
                 FinishBattle();
-                NC.NotificationCenter.Instance.Notify (FightClubContext.END_BATTLE, FightClubBattleResult.Lost);
+                NC.NotificationCenter.Instance.Notify (FightClubContextNotification.END_BATTLE, FightClubBattleResult.Lost);
             }
         }
 

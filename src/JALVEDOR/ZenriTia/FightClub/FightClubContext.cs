@@ -3,6 +3,7 @@ using System;
 using JALVEDOR;
 using JALVEDOR.UI;
 using JALVEDOR.NC;
+using JALVEDOR.GameContext;
 using JALVEDOR.Utility;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Battle;
@@ -144,7 +145,7 @@ namespace JALVEDOR.ZenriTia.FightClub
 			string pre_Battle_Hud_Or_Defence_Hud = OpponentUserId == FightClubConsts.NO_OPPONENT ? DEFENSE_HUD_SCENE : PRE_BATTLE_HUD_SCENE;
             Application.LoadLevelAdditiveAsync(pre_Battle_Hud_Or_Defence_Hud);
             Application.LoadLevelAdditiveAsync(GAME_LOGIC_SCENE);
-            JALVEDOR.ZenriTia.FightClub.EnvironmentSceneLoader.LoadEnvironment(JALVEDOR.ZenriTia.FightClub.EnvironmentSceneLoader.EnvironmentType.Arena);
+            JALVEDOR.ZenriTia.EnvironmentSceneLoader.LoadEnvironment(JALVEDOR.ZenriTia.EnvironmentSceneLoader.EnvironmentType.Arena);
         }
 
         /// <summary>
@@ -205,7 +206,7 @@ namespace JALVEDOR.ZenriTia.FightClub
             }
             WorldCameraSetup fSetup = Resources.Load<WorldCameraSetup>(fSetupName);
             CameraController.ShouldLimitMovement = false;
-            CameraController.TweenTo(fSetup, duration: 0.8f, onComplete: null);
+            CameraController.TweenTo(fSetup, 0.8f, null);
         }
 
         public void BattleStartedEventHandler()
@@ -213,8 +214,8 @@ namespace JALVEDOR.ZenriTia.FightClub
             WorldCameraSetup fSetup = Resources.Load<WorldCameraSetup>(FightClubConsts.CAMERA_SETUP_AT_BATTLE_START);
             // Completes any tween still running, so the start tween does not fight the intro
             // tween.
-            CameraController.CancelTweening(complete: true);
-            CameraController.TweenTo(fSetup, duration: 1f, onComplete: delegate (WorldCameraController obj)
+            CameraController.CancelTweening(true);
+            CameraController.TweenTo(fSetup, 1f, delegate (WorldCameraController obj)
             {
                     // Limits and gestures come back only once the camera has arrived, since the
                     // tween goes outside the normal bounds.
@@ -243,7 +244,7 @@ namespace JALVEDOR.ZenriTia.FightClub
             WorldCameraSetup fSetup = Resources.Load<WorldCameraSetup>(fSetupName);
             CameraController.ShouldLimitMovement = false;
 
-            CameraController.TweenTo(fSetup, duration: 1f, onComplete: delegate (WorldCameraController obj)
+            CameraController.TweenTo(fSetup, 1f, delegate (WorldCameraController obj)
             {
                 NotificationCenter.Instance.Notify(FightClubContextNotifications.END_BATTLE_CAMERA_FOCUSED);
             });

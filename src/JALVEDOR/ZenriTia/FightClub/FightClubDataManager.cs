@@ -18,6 +18,14 @@ namespace JALVEDOR.ZenriTia.FightClub {
 	/// notifications. Only Create builds the shared instance, and Instance stays null until then.
 	/// </summary>
 	public class FightClubDataManager {
+		/// <summary>
+		/// Which side the player fought on, as the result window is told.
+		/// </summary>
+		public enum BATTLE_TYPE {
+			ATTACK_OTHER,
+			DEFENSE
+		}
+
 		private static FightClubDataManager instance = null;
 			
 		private FightClubBattleHudData fightClubBattleHudData = null;
@@ -55,12 +63,12 @@ namespace JALVEDOR.ZenriTia.FightClub {
 			connection.RegisterOnMessageReceivedDelegate<MSG_RESP_RACINGBATTLE>(OnMessageReceived_MSG_RESP_RACINGBATTLE, ZenriTiaServerConnection.StateGame);
 			connection.RegisterOnMessageReceivedDelegate<MSG_DBSERVER_ROLEINFO>(OnMessageReceived_MSG_DBSERVER_ROLEINFO, ZenriTiaServerConnection.StateGame);
 			
-			JALVEDOR.NC.NotificationCenter.Instance.AddListener<int,FightClubConsts.DeploymentPosition>(JALVEDOR.NC.Context.FightClubContext.DEPLOY_SUCCESS,		OnHeroDeploy);
-            JALVEDOR.NC.NotificationCenter.Instance.AddListener(						JALVEDOR.NC.Context.FightClubContext.CLEAR_DEPLOYMENT,		OnClearDeployment);
-            JALVEDOR.NC.NotificationCenter.Instance.AddListener<int,bool>(JALVEDOR.NC.Context.FightClubContext.DEPLOY_ITEM,				OnSelectItem);
-			JALVEDOR.NC.NotificationCenter.Instance.AddListener(						JALVEDOR.NC.Context.FightClubContext.REQUEST_RACING_INFO,	OnRequestInfo);
-			JALVEDOR.NC.NotificationCenter.Instance.AddListener<long>(JALVEDOR.NC.Context.FightClubContext.REQUEST_RACING_BATTLE,	OnRequestRacingBattle);
-			JALVEDOR.NC.NotificationCenter.Instance.AddListener(						JALVEDOR.NC.Context.FightClubContext.REQUEST_RACING_ADD_BATTLE_NUM,	OnRequestAddRacingBattleNum);
+			JALVEDOR.NC.NotificationCenter.Instance.AddListener<int,FightClubConsts.DeploymentPosition>(JALVEDOR.NC.Context.FightClubContextNotification.DEPLOY_SUCCESS,		OnHeroDeploy);
+            JALVEDOR.NC.NotificationCenter.Instance.AddListener(						JALVEDOR.NC.Context.FightClubContextNotification.CLEAR_DEPLOYMENT,		OnClearDeployment);
+            JALVEDOR.NC.NotificationCenter.Instance.AddListener<int,bool>(JALVEDOR.NC.Context.FightClubContextNotification.SELECT_ITEM,				OnSelectItem);
+			JALVEDOR.NC.NotificationCenter.Instance.AddListener(						JALVEDOR.NC.Context.FightClubContextNotification.REQUEST_RACING_INFO,	OnRequestInfo);
+			JALVEDOR.NC.NotificationCenter.Instance.AddListener<long>(JALVEDOR.NC.Context.FightClubContextNotification.REQUEST_RACING_BATTLE,	OnRequestRacingBattle);
+			JALVEDOR.NC.NotificationCenter.Instance.AddListener(						JALVEDOR.NC.Context.FightClubContextNotification.REQUEST_RACING_ADD_BATTLE_NUM,	OnRequestAddRacingBattleNum);
 			
 			fightClubBattleHudData = new FightClubBattleHudData();
 			fightClubBattleHudDataContainer = DataCenter.Instance.CreateData<FightClubBattleHudData>("JALVEDOR.SharedData.FightClubBattleHudData", fightClubBattleHudData);
@@ -93,7 +101,7 @@ namespace JALVEDOR.ZenriTia.FightClub {
 		private void OnMessageReceived_MSG_DBSERVER_ROLEINFO(IMessage pMessage) {
 			// Any role info message triggers a fresh arena info request, so arena data is reloaded
 			// whenever role info arrives.
-			JALVEDOR.NC.NotificationCenter.Instance.Notify(JALVEDOR.NC.Context.FightClubContext.REQUEST_RACING_INFO);
+			JALVEDOR.NC.NotificationCenter.Instance.Notify(JALVEDOR.NC.Context.FightClubContextNotification.REQUEST_RACING_INFO);
 		}
 		
 		private void OnMessageReceived_MSG_RESP_RACINGINFO(IMessage pMessage) {
@@ -141,7 +149,7 @@ namespace JALVEDOR.ZenriTia.FightClub {
 				}
 				// OpponentId comes from the last battle request and is reset to -1 once it has
 				// been passed on.
-				JALVEDOR.NC.NotificationCenter.Instance.Notify<long, uint>(JALVEDOR.NC.Context.FightClubContext.ENTER, OpponentId, resp.ReportId);
+				JALVEDOR.NC.NotificationCenter.Instance.Notify<long, uint>(JALVEDOR.NC.Context.FightClubContextNotification.ENTER, OpponentId, resp.ReportId);
 				OpponentId = -1;
 			}
 		}

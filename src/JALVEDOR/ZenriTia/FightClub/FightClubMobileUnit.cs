@@ -10,6 +10,16 @@ namespace JALVEDOR.ZenriTia.FightClub {
 	/// </summary>
 	public class FightClubMobileUnit : BattleHeroMobileUnit {
 	
+		private const int StateDeployed = (int)BattleUnitStateIndices.DEPLOYED;
+		private const int StateMovingToBuilding = (int)BattleUnitStateIndices.MOVING_TO_BUILDING;
+		private const int StateMovingToUnit = (int)BattleUnitStateIndices.MOVING_TO_UNIT;
+		private const int StateHittingBuilding = (int)BattleUnitStateIndices.HITTING_BUILDING;
+		private const int StateHittingUnit = (int)BattleUnitStateIndices.HITTING_UNIT;
+		private const int StateDying = (int)BattleUnitStateIndices.DYING;
+		private const int StateDead = (int)BattleUnitStateIndices.DEAD;
+		private const int StateIdle = (int)BattleUnitStateIndices.IDLE;
+		private const int StateComa = (int)BattleUnitStateIndices.COMA;
+
 		private NavGridEnvironment navGridEnv;
 		private bool isDefender;
 	

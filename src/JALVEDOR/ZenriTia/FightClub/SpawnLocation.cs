@@ -30,7 +30,7 @@ namespace JALVEDOR.ZenriTia.FightClub {
 		}
 		
 		void OnClick() {
-			NotificationCenter.Instance.Notify<FightClubConsts.DeploymentPosition, FightClubConsts.SubPosition, FightClubConsts.Team>(NC.Context.FightClubContext.DEPLOYMENT_POSITION_PICKED, lane,depth, team);
+			NotificationCenter.Instance.Notify<FightClubConsts.DeploymentPosition, FightClubConsts.SubPosition, FightClubConsts.Team>(NC.Context.FightClubContextNotification.DEPLOYMENT_POSITION_PICKED, lane,depth, team);
 		}
 	}
 }

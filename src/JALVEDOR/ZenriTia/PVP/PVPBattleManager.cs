@@ -21,7 +21,7 @@ using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.ZenriTia.Replay;
 using JALVEDOR.GameContext;
-using JALVEDOR.NC.Manager.PVPBattleNotification;
+using static JALVEDOR.NC.Manager.PVPBattleNotification;
 
 namespace JALVEDOR.ZenriTia.PVP
 {

@@ -5,7 +5,6 @@ using JALVEDOR.ZenriTia.Battle;
 using JALVEDOR.ZenriTia.FightClub;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.ZenriTia.UI;
-using JALVEDOR.ZenriTia.UI.FightClubBaseUINotifications;
 using JALVEDOR.DC;
 using JALVEDOR.GameContext;
 using JALVEDOR.NC;
@@ -221,8 +220,8 @@ namespace JALVEDOR.ZenriTia.Replay
         }
 
         private void OnSecondsIncremented() {
-            // The first tick while still in Countdown moves the replay into deployment.
-            if (fightClubBattleController.CurrentStage == FightClubBattleController.Stage.Countdown) {
+            // The first tick while still in Initialization moves the replay into deployment.
+            if (fightClubBattleController.CurrentStage == FightClubBattleController.Stage.Initialization) {
                 fightClubBattleController.StartDeployment();
             }
 

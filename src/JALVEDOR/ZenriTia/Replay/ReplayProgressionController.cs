@@ -367,7 +367,8 @@ namespace JALVEDOR.ZenriTia.Replay
 						                                                -1,
 						                                                heroDeployData.Level,
 						                                                heroDeployData.SkillLevel,
-						                                                heroDeployData.TalentId );
+						                                                heroDeployData.TalentId,
+						                                                true );
 					
 					NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.BattleReplayContext.ATTACKER_DEPLOYED");
 					
