@@ -1,20 +1,13 @@
+using JALVEDOR.ZenriTia.Battle;
+
 namespace JALVEDOR.ZenriTia.FightClub
 {
     /// <summary>
-    /// State slots of a fight club hero's state machine. The numbers are those of
-    /// BattleState.AttackerState, since the shared battle states (dying, hitting, moving to a unit)
-    /// change to those slots.
+    /// State ids of a fight club unit's machine; the same ids the battle units use.
     /// </summary>
-    public enum BattleUnitStateIndices
+    public static class BattleUnitStateIndices
     {
-        DEPLOYED = 0,
-        MOVING_TO_BUILDING = 1,
-        MOVING_TO_UNIT = 100,
-        HITTING_BUILDING = 102,
-        HITTING_UNIT = 200,
-        DYING = 300,
-        DEAD = 400,
-        IDLE = 500,
-        COMA = 600
+        public const int MOVING_TO_BUILDING = AbstractBattleMobileUnit.State.MovingToBuilding;
+        public const int DEAD               = AbstractBattleMobileUnit.State.Dead;
     }
 }
