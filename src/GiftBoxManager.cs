@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JALVEDOR.ZenriTia.SharedData;
-using JALVEDOR.Math;
 using JALVEDOR.UI;
 using JALVEDOR.DC;
 using JALVEDOR.ZenriTia.Authentication;
@@ -842,7 +841,7 @@ public class GiftBoxManager
                     tempAchvLeveInfo.RewardAmount = buildingAchvLevelDataList[i].Reward.Amount;
                     // Gold rewards on building levels use the star icon, and every other currency
                     // uses the gold icon. This differs from the value levels below.
-                    if (buildingAchvLevelDataList[i].Reward.Currency == JALVEDOR.ZenriTia.Data.AchievementReward.CurrencyType.Gold)
+                    if (buildingAchvLevelDataList[i].Reward.Currency == JALVEDOR.ZenriTia.Data.AchievementReward.CurrencyType.Cash)
                     {
                         tempAchvLeveInfo.RewardIcon = "icon_star_full";
                     }

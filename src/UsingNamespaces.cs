@@ -79,6 +79,7 @@ namespace JALVEDOR.ZenriTia.JoinWar { }
 namespace JALVEDOR.ZenriTia.Localization { }
 namespace JALVEDOR.ZenriTia.Megacity { }
 namespace JALVEDOR.ZenriTia.Megacity.Data { }
+namespace JALVEDOR.ZenriTia.Model { }
 namespace JALVEDOR.ZenriTia.Narrative { }
 namespace JALVEDOR.ZenriTia.Net { }
 namespace JALVEDOR.ZenriTia.Net.RPCResponseReceivers { }

@@ -378,9 +378,9 @@ namespace JALVEDOR.SOP
         #region GP Res event
         public void ResponseProductsInfo(System.Object obj)
         {
-            StoreManager.Instance.HandleSOPProductsInfo();
+            Instance.HandleSOPProductsInfo();
             DebugLog("StoreManager.ResponseProductsInfo()>>> Got ResponseProductsInfo!");
-            StoreManager.Instance.RequestProductData();
+            Instance.RequestProductData();
         }
 
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using MiniJSON;
+using static MiniJSON;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;

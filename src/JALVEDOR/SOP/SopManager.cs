@@ -431,7 +431,7 @@ namespace JALVEDOR.SOP
 			// The local fallback fills only id, name, points and price; flags, bonuses and labels
 			// stay at their defaults.
 			pShopStashData.Clear ();
-			List<NodeStoreItem> nodeStoreItemList = StoreManager.Instance.GetStoreItemList ();
+			List<NodeStoreItem> nodeStoreItemList = SopBillManager.Instance.GetStoreItemList ();
 			
 			for (int i = 0; i < nodeStoreItemList.Count; i++) {
 				JALVEDOR.ZenriTia.SharedData.ShopPromotionEntity shopPromotionEntity = new JALVEDOR.ZenriTia.SharedData.ShopPromotionEntity ();

@@ -145,6 +145,15 @@ namespace JALVEDOR.ZenriTia.Data
     /// </summary>
     public class CorpsDataItem
     {
+        /// <summary>
+        /// The kinds (List KindID) of the alliance table: the alliance levels and the buffs it sells.
+        /// </summary>
+        public enum GroupID
+        {
+            Corps = 0,
+            Buff = 1,
+        }
+
         public enum Attribute
         {
 			//ID

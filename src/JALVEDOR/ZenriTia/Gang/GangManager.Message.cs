@@ -78,7 +78,7 @@ namespace JALVEDOR.ZenriTia.Gang
                 GangDataBag.GangLevelData dataLevelForCreate = GameData.Instance.GangData.LevelsData.GetLevelDataByLevel(1);
                 gangSharedData.PlayerGangInfo.MaxMemberCount = dataLevelForCreate.LeaguerNum;
                 gangSharedData.PlayerGangInfo.Level = 0;
-                gangSharedData.PlayerGangMemberInfo.Job = (int)SharedData.GangSharedData.GangJob.Founder;
+                gangSharedData.PlayerGangMemberInfo.Job = (int)SharedData.GangSharedData.GangJob.Leader;
 
                 gangSharedDataContainer.NotifyChange();
             }
@@ -251,7 +251,7 @@ namespace JALVEDOR.ZenriTia.Gang
                             //!< 自己公会长变动的话需要清理自己的公会职位信息
                             if (gangSharedData.PlayerGangInfo.LeaderID == AuthManager.Instance.UserID)
                             {
-                                gangSharedData.PlayerGangMemberInfo.Job = (int)GangSharedData.GangJob.None;
+                                gangSharedData.PlayerGangMemberInfo.Job = (int)GangSharedData.GangJob.Member;
                             }
 
                             //!< 设置自己现在的公会职位
