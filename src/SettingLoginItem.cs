@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using JALVEDOR.ZenriTia.NC;
 
 public class SettingLoginItem : MonoBehaviour
 {

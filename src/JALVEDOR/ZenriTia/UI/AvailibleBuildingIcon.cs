@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using JALVEDOR.ZenriTia.SharedData.BuildingManagerData;
+using static JALVEDOR.ZenriTia.SharedData.BuildingManagerData;
 using JALVEDOR.ZenriTia.Tutorial;
 using JALVEDOR.DC;
 using JALVEDOR.ZenriTia.Data;
