@@ -7,8 +7,6 @@ using JALVEDOR.DC;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.Utility;
 using JALVEDOR.UI;
-using JALVEDOR.ZenriTia.UI.Data;
-using JALVEDOR.ZenriTia.Model;
 
 /// <summary>
 /// Menu shown while viewing another player's base: that player's name and attack button, and our

@@ -117,7 +117,7 @@ namespace JALVEDOR.ZenriTia.UI
 		private void BattlePrepareNotificationHandler(int pLevel, int pWave, int pTimeLeftTimeStamp) {
 			// Normal mode shows the tier plus the wave number; other modes show the tier from the
 			// invade data only.
-			if(curMode==HBGMode.NORMAL) {
+			if(curMode==HBGMode.TurfTactics) {
 				int wave = battleData.GetCurrentWaveFromID(pLevel, pWave);
 				WaveLabel.text = TextHelper.GetText(2519) + " " + TextHelper.GetText( battleData.GetTierNameID(pLevel) ) +"-" + wave;
 			}

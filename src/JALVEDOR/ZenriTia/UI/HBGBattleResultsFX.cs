@@ -6,7 +6,6 @@ using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.NC;
 using JALVEDOR.NC.Context;
-using JALVEDOR.NC.Context.HBGContextNotification;
 using JALVEDOR.UI;
 
 namespace JALVEDOR.ZenriTia.UI
@@ -83,7 +82,7 @@ namespace JALVEDOR.ZenriTia.UI
 		/// </summary>
 		System.Action ButtonCallback = null;
 		public void SetData(
-			ResultData pData,
+			HBGContextNotification.ResultData pData,
 			System.Action pCallback)
 		{
 			ButtonCallback = pCallback;
@@ -330,7 +329,7 @@ namespace JALVEDOR.ZenriTia.UI
                 // In normal mode the clear-time label and the record label are shown one at a
                 // time. In other modes the record sprite stays visible only when the boss was
                 // earned.
-                if (pCurMode == HBGMode.NORMAL)
+                if (pCurMode == HBGMode.TurfTactics)
                 {
                     if (pNewRecord == true)
                     {
@@ -566,9 +565,9 @@ namespace JALVEDOR.ZenriTia.UI
 
 		public void Play()
 		{
-			// Only one tween set plays. NORMAL mode uses the TT group, and every other mode, NONE
+			// Only one tween set plays. TurfTactics mode uses the TT group, and every other mode, NONE
 			// included, uses the BBB group.
-			if ( curMode == HBGMode.NORMAL )
+			if ( curMode == HBGMode.TurfTactics )
 			{
 				foreach ( TweenPosition position in TTPositionTweens )
 				{

@@ -116,8 +116,8 @@ namespace JALVEDOR.ZenriTia.UI
             // Remove before Combine so that a second SetupDialog on the same container never
             // leaves OnHBGDataGetChanged subscribed twice; the remove is a no-op when it is not
             // yet present.
-            hbgDataContainer.OnDataChanged = (JALVEDOR.DC.DataContainer<HBGData>.DataChangedDelegate)Delegate.Remove(hbgDataContainer.OnDataChanged, new JALVEDOR.DC.DataContainer<HBGData>.DataChangedDelegate(OnHBGDataGetChanged));
-            hbgDataContainer.OnDataChanged = (JALVEDOR.DC.DataContainer<HBGData>.DataChangedDelegate)Delegate.Combine(hbgDataContainer.OnDataChanged, new JALVEDOR.DC.DataContainer<HBGData>.DataChangedDelegate(OnHBGDataGetChanged));
+            hbgDataContainer.OnDataChanged -= OnHBGDataGetChanged;
+            hbgDataContainer.OnDataChanged += OnHBGDataGetChanged;
             // Runs the handler once against the data already held, so any pending update type is
             // applied and then cleared to NONE before the UI is built.
             OnHBGDataGetChanged(hbgDataContainer.Data);
@@ -236,7 +236,7 @@ namespace JALVEDOR.ZenriTia.UI
             OnUIReferenceDestroy(JALVEDOR.ZenriTia.SharedData.HBGMode.TurfTactics);
             OnUIReferenceDestroy(JALVEDOR.ZenriTia.SharedData.HBGMode.BigBadBosses);
 
-            hbgDataContainer.OnDataChanged = (JALVEDOR.DC.DataContainer<HBGData>.DataChangedDelegate)Delegate.Remove(hbgDataContainer.OnDataChanged, new JALVEDOR.DC.DataContainer<HBGData>.DataChangedDelegate(OnHBGDataGetChanged));
+            hbgDataContainer.OnDataChanged -= OnHBGDataGetChanged;
             if (MainTabController != null) {
                 MainTabController.OnTabClick = (UITabController.IntDelegate)Delegate.Remove(MainTabController.OnTabClick, new UITabController.IntDelegate(OnMainTabPress));
             }

@@ -219,7 +219,7 @@ namespace JALVEDOR.ZenriTia.UI
 		{
 			// The hire mode is written into the shared hero data before opening, so the hire
 			// window reads which currency to use.
-			playerHeroDataContainer.Data.hireModel = Hero.HeroConsts.Hero_Hire_Model.Gold;
+			playerHeroDataContainer.Data.hireModel = HeroConsts.Hero_Hire_Model.Gold;
 			HeroHireSection.OpenWindow( GetHeroGridNumber() );	
 		}
 		
@@ -228,7 +228,7 @@ namespace JALVEDOR.ZenriTia.UI
         /// </summary>
 		public void OnButtonHireWithStreetCredGetClick()
 		{
-            playerHeroDataContainer.Data.hireModel = Hero.HeroConsts.Hero_Hire_Model.Cred;
+            playerHeroDataContainer.Data.hireModel = HeroConsts.Hero_Hire_Model.Cred;
 			HeroHireSection.OpenWindow( GetHeroGridNumber() );
 		}
 		
@@ -237,7 +237,7 @@ namespace JALVEDOR.ZenriTia.UI
         /// </summary>
 		public void OnButtonHireWithCoinsGetClick()
 		{
-            playerHeroDataContainer.Data.hireModel = Hero.HeroConsts.Hero_Hire_Model.Coin;
+            playerHeroDataContainer.Data.hireModel = HeroConsts.Hero_Hire_Model.Coin;
 			HeroHireSection.OpenWindow( GetHeroGridNumber() );
 		}
 

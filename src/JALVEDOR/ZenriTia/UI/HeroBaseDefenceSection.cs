@@ -339,7 +339,7 @@ namespace JALVEDOR.ZenriTia.UI
 		public void OnToHeroBagButtonClick()
 		{
 			// Reads the altar's level from the building table; the key must be present.
-			int heroBagBuildingLevel = DataCenter.Instance.GetData<Dictionary<int, int>>("JALVEDOR.ZenriTia.SharedData.BuildingManagerData.BUILDINGS_LEVEL_TABLE").Data[(int)BuildingPlotType.HeroAltar];
+			int heroBagBuildingLevel = DataCenter.Instance.GetData<Dictionary<int, int>>("JALVEDOR.ZenriTia.SharedData.BuildingManagerData.BUILDINGS_LEVEL_TABLE").Data[(int)BuildingDataBag.BuildingType.HeroAltar];
 			HeroBagSection.OpenWindow(heroBagBuildingLevel);
 		}
         void OnDestroy()

@@ -26,11 +26,11 @@ public class HeroSpawnLocationSelector : MonoBehaviour {
 		// Expects the data manager to have created this container already, or Data will not be
 		// available.
 		fightClubBattleHudDataContainer = DataCenter.Instance.GetData<FightClubBattleHudData>("JALVEDOR.SharedData.FightClubBattleHudData");
-		NotificationCenter.Instance.AddListener<FightClubConsts.DeploymentPosition, FightClubConsts.SubPosition, FightClubConsts.Team>(NC.Context.FightClubContext.DEPLOYMENT_POSITION_PICKED, OnDeploymentPositionClicked);
+		NotificationCenter.Instance.AddListener<FightClubConsts.DeploymentPosition, FightClubConsts.SubPosition, FightClubConsts.Team>(NC.Context.FightClubContextNotification.DEPLOYMENT_POSITION_PICKED, OnDeploymentPositionClicked);
 	}
 	
 	void OnDestroy() {
-		NotificationCenter.Instance.RemoveListener<FightClubConsts.DeploymentPosition, FightClubConsts.SubPosition, FightClubConsts.Team>(NC.Context.FightClubContext.DEPLOYMENT_POSITION_PICKED, OnDeploymentPositionClicked);
+		NotificationCenter.Instance.RemoveListener<FightClubConsts.DeploymentPosition, FightClubConsts.SubPosition, FightClubConsts.Team>(NC.Context.FightClubContextNotification.DEPLOYMENT_POSITION_PICKED, OnDeploymentPositionClicked);
 	}
 	
 	private void OnDeploymentPositionClicked(FightClubConsts.DeploymentPosition pLane, FightClubConsts.SubPosition pDepth, FightClubConsts.Team pTeam) {
@@ -45,7 +45,7 @@ public class HeroSpawnLocationSelector : MonoBehaviour {
 		bool canSpawn = heroIsSelected && positionIsOfCorrectTeam && heroIsNotDeployed;
 		
 		if( canSpawn) {
-			NotificationCenter.Instance.Notify<int, FightClubConsts.DeploymentPosition, FightClubConsts.SubPosition>(NC.Context.FightClubContext.DEPLOY, currentlySelectedHeroServerId, pLane, pDepth);
+			NotificationCenter.Instance.Notify<int, FightClubConsts.DeploymentPosition, FightClubConsts.SubPosition>(NC.Context.FightClubContextNotification.DEPLOY, currentlySelectedHeroServerId, pLane, pDepth);
 			currentlySelectedHeroServerId = INVALID_HERO_ID;
 		}
 	}

@@ -223,7 +223,7 @@ namespace JALVEDOR.ZenriTia.UI
 				{
 					// The callback gets the quality of the current form, read before the upgrade
 					// reply arrives.
-					this.UpgradeConfirmCallback(nextHeroData.Quality);
+					this.UpgradeConfirmCallback((int)nextHeroData.Quality);
 				}
 			}
 		}

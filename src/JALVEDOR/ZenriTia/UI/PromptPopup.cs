@@ -74,7 +74,7 @@ namespace JALVEDOR.ZenriTia.UI
             base.SetupDialog(parameters, onSetupDone);
         }
 
-        public static void OpenWindow(string pTitle, string pContents, string pConfirmTitle, ClickCallback pCallback, ClickCallback pNavCallback = null)
+        public static void OpenWindow(string pTitle, string pContents, string pConfirmTitle, ClickCallback pCallback = null, ClickCallback pNavCallback = null)
         {
             var paraDictionary = new Dictionary<string, object>();
             paraDictionary[PARAM_PROMPT_TITLE] = pTitle;

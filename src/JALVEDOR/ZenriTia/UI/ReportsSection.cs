@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using JALVEDOR.ZenriTia.NC;
 using JALVEDOR.ZenriTia.Replay;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.DC;

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.DC;
+using JALVEDOR.NC;
+using JALVEDOR.UI;
 
 namespace JALVEDOR.ZenriTia.UI
 {

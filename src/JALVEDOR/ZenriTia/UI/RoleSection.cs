@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using JALVEDOR.ZenriTia.NC;
+using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.UI;
 using JALVEDOR.UI;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using JALVEDOR.UI;
-using JALVEDOR.ZenriTia.NC;
+using JALVEDOR.NC;
 
 namespace JALVEDOR.ZenriTia.UI
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.NC.Context;
-using JALVEDOR.NC.Context.HBGContextNotification;
 using JALVEDOR.NC;
 
 namespace JALVEDOR.ZenriTia.UI

@@ -283,7 +283,7 @@ namespace JALVEDOR.ZenriTia.UI
 				// Revive is offered only while the hero's death end time is still in the future;
 				// the change handler then rebuilds the menu so the button goes away once the data
 				// changes.
-				if (heroEntity != null && heroEntity.DeathEndTime > Time.GetCurrentTimeStampSec())
+				if (heroEntity != null && heroEntity.DeathEndTime > JALVEDOR.Time.GetCurrentTimeStampSec())
 				{
 					menuButton = factory.CreateReviveButton(heroEntity.ServerIndexId);
 					this.buttonList.Add(menuButton);

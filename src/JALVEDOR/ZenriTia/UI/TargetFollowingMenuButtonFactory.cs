@@ -302,15 +302,15 @@ namespace JALVEDOR.ZenriTia.UI
 						int costToBuy						= (int)cost.Amount - currentResource;
 						if( !QueueHasRoom() && ( currentResource < (int)cost.Amount ) )
 						{
-							CostPromptPopup.OpenBuildNeedResourcesAndBuilders( uniqueID, costToBuy, cost.Currency, OnRemoveGems, false, PlayerManagerNotification.ProductPurchasedWithGold.ObstacleRemoveCost );
+							CostPromptPopup.OpenBuildNeedResourcesAndBuilders( uniqueID, costToBuy, cost.Currency, OnRemoveGems, false, PlayerManagerNotification.ProductPurchasedWithGold.ObstacleRemoveCost, string.Empty );
 						}
 						else if( !QueueHasRoom() )
 						{
-							CostPromptPopup.OpenBuildNeedBuildersWindow( uniqueID, OnRemoveGems, false, PlayerManagerNotification.ProductPurchasedWithGold.ObstacleRemoveTime );
+							CostPromptPopup.OpenBuildNeedBuildersWindow( uniqueID, OnRemoveGems, false, PlayerManagerNotification.ProductPurchasedWithGold.ObstacleRemoveTime, string.Empty );
 						}
 						else
 						{
-							CostPromptPopup.OpenBuildNeedResourcesWindow( uniqueID, costToBuy, cost.Currency, OnRemoveGems, false, PlayerManagerNotification.ProductPurchasedWithGold.ObstacleRemoveCost );
+							CostPromptPopup.OpenBuildNeedResourcesWindow( uniqueID, costToBuy, cost.Currency, OnRemoveGems, false, PlayerManagerNotification.ProductPurchasedWithGold.ObstacleRemoveCost, string.Empty );
 						}
 					}
 				}
@@ -563,8 +563,8 @@ namespace JALVEDOR.ZenriTia.UI
 		/// </summary>
 		private bool QueueHasRoom()
 		{
-			int workersUsed								= DataCenter.Instance.GetData< PlayerData >( PlayerData.ID ).Data.WorkersUsed;
-			int maxWorkers								= DataCenter.Instance.GetData< PlayerData >( PlayerData.ID ).Data.WorkersMax;
+			int workersUsed								= DataCenter.Instance.GetData< PlayerData >( PlayerData.PLAYER_DATA_ID ).Data.WorkersUsed;
+			int maxWorkers								= DataCenter.Instance.GetData< PlayerData >( PlayerData.PLAYER_DATA_ID ).Data.WorkersMax;
 			
 			return ( workersUsed < maxWorkers );
 		}

@@ -92,7 +92,7 @@ namespace JALVEDOR.ZenriTia.UI
 			case (int)DataManager.BuildingTypes.ManaMine:
 			case (int)DataManager.BuildingTypes.GoldStorage:
 			case (int)DataManager.BuildingTypes.ManaStorage:
-				resourceBuildingDataContainer			= DataCenter.Instance.GetData< ResourcesBuildingSharedData >( ResourcesBuildingSharedData.ID );
+				resourceBuildingDataContainer			= DataCenter.Instance.GetData< ResourcesBuildingSharedData >( ResourcesBuildingSharedData.SHARED_DATA );
 				// The handler is subscribed and then called once right away, so the bar shows the
 				// current amount without waiting for a change. If SetToBuilding is called twice,
 				// the handler is subscribed a second time.

@@ -59,7 +59,7 @@ namespace JALVEDOR.ZenriTia.UI
                         // active at a time.
                         for ( int i = 0 ; i < PageImages.Length ; i++ )
                                 NGUITools.SetActive(PageImages[i], (i == (currentPageID - 1) ) );
-                        progressText.text = currentPageID.GetDividedText(TutorialManager.Instance.GetTotalPagesCount());
+                        progressText.text = TextHelper.GetDividedText(currentPageID, TutorialManager.Instance.GetTotalPagesCount());
                         
                         base.SetupDialog(parameters, onSetupDone);
                 }

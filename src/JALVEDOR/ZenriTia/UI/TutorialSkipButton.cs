@@ -53,6 +53,11 @@ namespace JALVEDOR.ZenriTia.UI
                         NGUITools.SetActive(gameObject, false);
                 }
 
+                private void Hide ()
+                {
+                        Hide(TutorialManager.GameTutorial.NONE);
+                }
+
                 /// <summary>
                 /// Listeners must be removed here because the notification center outlives this
                 /// button.
