@@ -1,4 +1,5 @@
 using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.DC;
 using JALVEDOR.UI;
 
