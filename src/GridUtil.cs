@@ -153,7 +153,7 @@ public static class GridUtil
 	/// <param name="pPlanePoint">World point.</param>
 	/// <param name="pGrid">Grid.</param>
 	/// <param name="pOffset">Offset.</param>
-	public static bool IsWorldPointInsideGrid(Vector3 pPlanePoint, Grid pGrid, Vector3 pOffset)
+	public static bool IsWorldPointInsideGrid(Vector3 pPlanePoint, Grid pGrid, Vector3 pOffset = default(Vector3))
 	{	
 		// Validates X length
 		float xGridMin = pOffset.x - pGrid.Size.x * 0.5f * pGrid.TileSize.x;

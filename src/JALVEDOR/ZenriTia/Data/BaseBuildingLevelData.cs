@@ -16,7 +16,8 @@ namespace JALVEDOR.ZenriTia.Data{
             BC_DEFEND = 1,
             BC_ORNAMENT = 2,
             BC_WEED = 3,
-            BC_TRAP_SNARE = 4
+            BC_TRAP_SNARE = 4,
+            BC_OFFENSIVE = 5
         }
 
         // ---- Constructors -------------------------------------------
