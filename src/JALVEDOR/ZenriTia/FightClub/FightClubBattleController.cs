@@ -135,7 +135,7 @@ namespace JALVEDOR.ZenriTia.FightClub
         {
             // The hero's model is cached ahead of deployment. The info is kept so DeployHero can
             // look it up by server index id.
-            MobileUnitManager.PreCacheAttackingHeros (pHeroInfo.Id, pHeroInfo.Level);
+            MobileUnitManager.PreCacheAttackingHeros (pHeroInfo.Id, pHeroInfo.Level, 1);
             playerHeroInfo.Add (pHeroInfo);
         }
 
@@ -254,7 +254,7 @@ namespace JALVEDOR.ZenriTia.FightClub
 
                             // The hero type is cached again so it can be redeployed after the
                             // clear.
-                            MobileUnitManager.UnitSpawner.PreCacheHeros (hero.HeroTypeId, hero.Level);
+                            MobileUnitManager.UnitSpawner.PreCacheHeros (hero.HeroTypeId, hero.Level, 1);
                         }
 
                         heroUnitsBySpawnLocation[(int)playerTeam, laneInd, depthInd].Clear ();

@@ -89,7 +89,7 @@ namespace JALVEDOR.ZenriTia.HBG
 			this.curMode = pMode;
 			this.levelID = pLevelID;
 
-			if (this.curMode == HBGMode.TIERS_MODE)
+			if (this.curMode == HBGMode.TurfTactics)
 			{
 				ZenriTiaServerConnection.Instance.RegisterOnMessageReceivedDelegate<MSG_RESP_MONSTER_ATTACK_SOLDIER>(OnMessageReceived_MSG_RESP_MONSTER_ATTACK_SOLDIER, ZenriTiaServerConnection.StateGame);
 				ZenriTiaServerConnection.Instance.RegisterOnMessageReceivedDelegate<MSG_RESP_MONSTER_ATTACK_HERO>(OnMessageReceived_MSG_RESP_MONSTER_ATTACK_HERO, ZenriTiaServerConnection.StateGame);
@@ -178,7 +178,7 @@ namespace JALVEDOR.ZenriTia.HBG
 		override public void Dispose()
 		{
 			// Unregisters the same mode-specific handlers the constructor registered.
-			if (this.curMode == HBGMode.TIERS_MODE)
+			if (this.curMode == HBGMode.TurfTactics)
 			{
 				ZenriTiaServerConnection.Instance.UnregisterOnMessageReceivedDelegate<MSG_RESP_MONSTER_ATTACK_SOLDIER>(OnMessageReceived_MSG_RESP_MONSTER_ATTACK_SOLDIER);
 				ZenriTiaServerConnection.Instance.UnregisterOnMessageReceivedDelegate<MSG_RESP_MONSTER_ATTACK_HERO>(OnMessageReceived_MSG_RESP_MONSTER_ATTACK_HERO);
@@ -426,7 +426,7 @@ namespace JALVEDOR.ZenriTia.HBG
 		System.Collections.IEnumerator WaitForInitialized()
 		{
 			// waiting for received the monster attack info
-            if (this.curMode == HBGMode.TIERS_MODE)
+            if (this.curMode == HBGMode.TurfTactics)
             {
                 // Tier mode waits for both soldier and hero responses and boss mode only for
                 // heroes, so a tier wave with no soldiers or no heroes would wait here forever.
@@ -590,7 +590,7 @@ namespace JALVEDOR.ZenriTia.HBG
 		{
 			this.resultData.isWin = this.isWin;
 
-			if (this.curMode == HBGMode.TIERS_MODE)
+			if (this.curMode == HBGMode.TurfTactics)
 			{
 				if (this.isWin)
 				{
@@ -675,7 +675,7 @@ namespace JALVEDOR.ZenriTia.HBG
 
 		private void RequestAttackInfo()
 		{
-			if (this.curMode == HBGMode.TIERS_MODE)
+			if (this.curMode == HBGMode.TurfTactics)
 			{
 				MSG_REQUEST_MONSTER_ATTACK_INFO requestInfoMsg = MsgFactory.Create<MSG_REQUEST_MONSTER_ATTACK_INFO>();
 				requestInfoMsg.MonsterAttackID = (ushort)this.currentAttackID;
@@ -696,7 +696,7 @@ namespace JALVEDOR.ZenriTia.HBG
 
 		private void RequestStartAttack()
 		{
-			if (this.curMode == HBGMode.TIERS_MODE)
+			if (this.curMode == HBGMode.TurfTactics)
 			{
 				MSG_REQUEST_MONSTER_ATTACK_INFO attackMsg = MsgFactory.Create<MSG_REQUEST_MONSTER_ATTACK_INFO>();
 				attackMsg.MonsterAttackID = (ushort)this.currentAttackID;
@@ -857,7 +857,7 @@ namespace JALVEDOR.ZenriTia.HBG
 		public void RequestAttackReward()
 		{
 			// request a wave reward
-			if (this.curMode == HBGMode.TIERS_MODE)
+			if (this.curMode == HBGMode.TurfTactics)
 			{
 				MSG_REQUEST_MONSTER_ATTACK_REWARD requestRewardMsg = MsgFactory.Create<MSG_REQUEST_MONSTER_ATTACK_REWARD>();
 				requestRewardMsg.CardID = 0;

@@ -151,7 +151,7 @@ namespace JALVEDOR.ZenriTia.HBG
             // Ranking requests always ask for the TurfTactics mode, whichever ranking board is
             // chosen.
             request.MonsterAttackType = (byte)HBGMode.TurfTactics;
-            request.RequestType = (byte)HBGRanking.World;
+            request.RequestType = (byte)HBGRanking.GLOBAL;
             ZenriTiaServerConnection.Instance.SendMessage(request);
         }
         /// <summary>
