@@ -580,7 +580,7 @@ namespace JALVEDOR.SOP
                         PurchaseList.RemoveAt(i);
                     }
                 }
-                OverScreenText.Push(failedText, isFailed?OverScreenText.Intention.FAIL:OverScreenText.Intention.NONE);
+                OverScreenText.Push(failedText, isFailed?OverScreenText.Intention.Error:OverScreenText.Intention.Notice);
             }
             else
             {

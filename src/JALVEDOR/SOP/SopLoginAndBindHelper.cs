@@ -366,7 +366,7 @@ namespace JALVEDOR.SOP
                     NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Sop.MSG_ACCOUNT_BIND_RESULT", bSuccessBind);
                     pThirdPartAccountBinded = true;
                 }
-                OverScreenText.Push(ptips, (bSuccessBind == true) ? OverScreenText.Intention.OK : OverScreenText.Intention.Error);
+                OverScreenText.Push(ptips, (bSuccessBind == true) ? OverScreenText.Intention.Success : OverScreenText.Intention.Error);
             }
         }
 
@@ -802,7 +802,7 @@ namespace JALVEDOR.SOP
                 strTips = TextHelper.GetText(34115);
                 NotifyJalvedorIdForReloadingGame();
             }
-            OverScreenText.Push(strTips, (bSuccessLogin == true) ? OverScreenText.Intention.OK : OverScreenText.Intention.Error);
+            OverScreenText.Push(strTips, (bSuccessLogin == true) ? OverScreenText.Intention.Success : OverScreenText.Intention.Error);
         }
 
         /// <summary>
@@ -1076,7 +1076,7 @@ namespace JALVEDOR.SOP
                 strTips = TextHelper.GetText(34115);
                 NotifyJalvedorIdForReloadingGame();
             }
-            OverScreenText.Push(strTips, (bSuccessLogin == true) ? OverScreenText.Intention.OK : OverScreenText.Intention.Error);
+            OverScreenText.Push(strTips, (bSuccessLogin == true) ? OverScreenText.Intention.Success : OverScreenText.Intention.Error);
         }
         public void InitLocalData()
         {
