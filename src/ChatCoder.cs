@@ -9,11 +9,13 @@ public class ChatCoder
 	}
 
 	/// <summary>
-	/// Encodes at most data.Length characters of str into data, starting at 0.
+	/// Encodes the leading characters of str whose UTF-8 bytes fit in data, starting at 0.
 	/// </summary>
 	public void EncodeString(string str,byte[] data)
 	{
-		Encoding.UTF8.GetBytes(str,0,System.Math.Min(data.Length,str.Length),data,0);
+		int count = System.Math.Min(data.Length,str.Length);
+		while (Encoding.UTF8.GetByteCount(str.Substring(0,count)) > data.Length) count--;
+		Encoding.UTF8.GetBytes(str,0,count,data,0);
 	}
 	public string DecodeString(byte[] stringData)
 	{
