@@ -247,6 +247,7 @@ namespace StandInServer
 		/// <summary>1901: the player's achievement tasks.</summary>
 		public MSG_RESP_ACHIEVEMENTINFO BuildAchievementInfo(PlayerSave pSave)
 		{
+			RefreshAchievements(pSave);
 			MSG_RESP_ACHIEVEMENTINFO message = MsgFactory.Create<MSG_RESP_ACHIEVEMENTINFO>();
 			message.UserId = pSave.UserId;
 			int count = Math.Min(pSave.Achievements.Count, message.Data.Length);
@@ -292,10 +293,7 @@ namespace StandInServer
 		/// <summary>2207: the player's guild; ConsortiaId 0 when the player is in none.</summary>
 		public MSG_RESP_CONSORTIAMYSELF BuildGangInfo(PlayerSave pSave)
 		{
-			MSG_RESP_CONSORTIAMYSELF message = MsgFactory.Create<MSG_RESP_CONSORTIAMYSELF>();
-			message.UserId = pSave.UserId;
-			message.ConsortiaId = pSave.GangId;
-			return message;
+			return BuildGangInfoFull(pSave);
 		}
 
 		/// <summary>1118: the goods mails, three per message (at least one message, so an empty box is reported).</summary>
