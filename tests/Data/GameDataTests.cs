@@ -129,6 +129,13 @@ namespace Tests.Data
             Assert.NotNull(data.BuildingBindHeroData.GetTowerBindHeroEffectByLevel(18, 2, 1));
             Assert.Equal(102, data.MagicData.GetMagicDataItem(102).SkillID);
         }
+
+        [Fact]
+        public void ShopKeepsHolidayItemsOutWhileTheSeasonIsUnknown()
+        {
+            Assert.Equal(new[] { 101 }, Data().ShopData.getBuildingCategoryBuildingIDs(3));
+            Assert.Equal(8, Data().ShopData.getBuildingCategoryBuildingIDs(1).Length);
+        }
     }
 
     /// <summary>The attribute reading rules the parsers rest on, and the parsers' error paths.</summary>

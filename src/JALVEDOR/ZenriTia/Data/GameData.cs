@@ -54,6 +54,7 @@ namespace JALVEDOR.ZenriTia.Data
 		public RacingRewardDataBag RacingRewardData { get; private set; }
 		public AchievementDataBag AchievementData { get; private set; }
 		public AttackRatioTable AttackRatio { get; private set; }
+		public ShopDataBag ShopData { get; private set; }
 		public CashRewardDataBag CashRewardData { get; private set; }
 		public DailyLoginDataBag DailyLoginData { get; private set; }
 		public ExchangeChipDataBag ExchangeChipData { get; private set; }
@@ -119,6 +120,8 @@ namespace JALVEDOR.ZenriTia.Data
 				AchievementData.LoadFromXML(ReadText("Achievements"));
 				AttackRatio = new AttackRatioTable();
 				AttackRatio.LoadFromXML(ReadText("AttackRatio"));
+				ShopData = new ShopDataBag();
+				ShopData.LoadFromXML(ReadText("Shop"));
 				CashRewardData = new CashRewardDataBag();
 				CashRewardData.LoadFromXML(ReadText("CashReward"));
 				DailyLoginData = new DailyLoginDataBag();
