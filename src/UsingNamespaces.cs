@@ -51,6 +51,7 @@ namespace JALVEDOR.UIElements { }
 namespace JALVEDOR.UTILS { }
 namespace JALVEDOR.UnityEvents { }
 namespace JALVEDOR.Utilities { }
+namespace JALVEDOR.ZenriTia.BasePlayer.Attack { }
 namespace JALVEDOR.ZenriTia.BasePlayer.ObstacleClearance { }
 namespace JALVEDOR.ZenriTia.Battle.Abilities { }
 namespace JALVEDOR.ZenriTia.Battle.RuntimeAI { }
@@ -65,6 +66,7 @@ namespace JALVEDOR.ZenriTia.Configurations { }
 namespace JALVEDOR.ZenriTia.Data.Control { }
 namespace JALVEDOR.ZenriTia.DataCenterUI { }
 namespace JALVEDOR.ZenriTia.Database { }
+namespace JALVEDOR.ZenriTia.Download { }
 namespace JALVEDOR.ZenriTia.Database.Language { }
 namespace JALVEDOR.ZenriTia.Effect { }
 namespace JALVEDOR.ZenriTia.Effects { }

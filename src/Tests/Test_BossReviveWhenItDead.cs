@@ -4,14 +4,12 @@ using System.Collections;
 using System.IO;
 
 using JALVEDOR.Asset;
-using JALVEDOR.Char;
 using JALVEDOR.ZenriTia.Data;
-using JALVEDOR.ZenriTia.Util;
 using JALVEDOR.ZenriTia.Localization;
 using JALVEDOR.ZenriTia.UI;
 using JALVEDOR.ZenriTia.Battle;
 using JALVEDOR.ZenriTia.Battle.Abilities;
-using JALVEDOR.ZenriTia.Battle.BattleUtils;
+using static JALVEDOR.ZenriTia.Battle.BattleUtils;
 using JALVEDOR.ZenriTia.VFX;
 using JALVEDOR.ZenriTia.BasePlayer.Attack;
 using JALVEDOR.ZenriTia.Sound;
@@ -127,7 +125,7 @@ namespace Tests
             }
             
             AssetManager.LoadDefaultIndex();
-            AssetManager.Instance.LoadCoreBundles();
+            AssetManager.Instance.LoadCoreBundles(null);
             
             BattleSettingsData.Create();
         }

@@ -20,7 +20,7 @@ namespace JALVEDOR.ZenriTia.DebugMenu
     {
       // Create must run before GetData so the DEBUG_LOGGING container exists when it is looked up.
       LoggingSettingsData.Create();
-      settingsDataContainer = DataCenter.Instance.GetData(LoggingSettingsData.DEBUG_LOGGING);
+      settingsDataContainer = DataCenter.Instance.GetData<LoggingSettingsData>(LoggingSettingsData.DEBUG_LOGGING);
       loggingSettingsData = settingsDataContainer.Data;
 
       // Own overlay, hidden until OnEnable. It captures touches while this menu is open.

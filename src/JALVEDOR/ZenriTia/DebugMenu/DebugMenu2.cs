@@ -97,7 +97,7 @@ namespace JALVEDOR.ZenriTia.DebugMenu
 
       if (GUILayout.Button( "Skip Tutorial" ))
       {
-        NotificationCenter.Instance.Notify( Manager.Tutorial.TUTORIAL_SKIP_ALL );
+        NotificationCenter.Instance.Notify( NC.Manager.Tutorial.TUTORIAL_SKIP_ALL );
       }
       
       GUILayout.Space( 10.0f );

@@ -12,6 +12,7 @@ using JALVEDOR.GameConfiguration;
 using JALVEDOR.GameContext;
 using JALVEDOR.NC;
 using JALVEDOR.Singleton;
+using JALVEDOR.UI;
 using JALVEDOR.Util;
 using log4net;
 using log4net.Core;
@@ -37,7 +38,7 @@ namespace JALVEDOR.ZenriTia.DebugMenu
       // This creates LoggingSettingsData, not ReplaySettingsData. The DEBUG_REPLAY container must
       // already exist in DataCenter when this Awake runs.
       LoggingSettingsData.Create();
-      settingsDataContainer = DataCenter.Instance.GetData(ReplaySettingsData.DEBUG_REPLAY);
+      settingsDataContainer = DataCenter.Instance.GetData<ReplaySettingsData>(ReplaySettingsData.DEBUG_REPLAY);
       replaySettingsData = settingsDataContainer.Data;
 
       GameObject overlayPrefab = (GameObject)Resources.Load("Prefabs/Debug/debug_menu_overlay");

@@ -8,10 +8,7 @@ using JALVEDOR.Framework;
 using JALVEDOR.GameContext;
 using JALVEDOR.ZenriTia.Context;
 using JALVEDOR.ZenriTia.Data;
-using JALVEDOR.ZenriTia.Input;
-using JALVEDOR.ZenriTia.Camera;
 using JALVEDOR.ZenriTia.AI;
-using JALVEDOR.ZenriTia.Map;
 using JALVEDOR.ZenriTia.Battle;
 using JALVEDOR.ZenriTia.Chapter;
 using JALVEDOR.ZenriTia.Gameplay;
@@ -91,6 +88,7 @@ namespace JALVEDOR.ZenriTia.Tools.MissionEditor
 
             var groundCollider = GameObject.FindObjectOfType<GroundCollider>();
             BuildingManager.UpdateGroundCollider(groundCollider);
+            pOnSceneLoaded();
         }
 
         private void LoadSoldier()  {
@@ -101,11 +99,11 @@ namespace JALVEDOR.ZenriTia.Tools.MissionEditor
             BuildingManager.AddBuilding(pBuildingData.BuildingId, pBuildingData.Level, pBuildingData.IndexId, pBuildingData.Storage, pBuildingData.PosX, pBuildingData.PosY);
             // Soldiers and heroes are only attached after the building is added, as they spawn on
             // the new building.
-            if(pBuildingData.BuildingId == (int)BuildingDataBag.BuildingType.ARMYCAMP)
+            if(pBuildingData.BuildingId == (int)BuildingDataBag.BuildingType.Barrack)
             {
                 BuildingManager.AddSoldierToNewArmyCampBuilding(pBuildingData, pBuildingData.SoldierDatas);
             }
-            if (pBuildingData.BuildingId == (int)BuildingDataBag.BuildingType.HEROBASE)
+            if (pBuildingData.BuildingId == (int)BuildingDataBag.BuildingType.HeroBase)
             {
                 BuildingManager.AddHeroToNewHeroBaseBuilding(pBuildingData, pBuildingData.HeroData);
             }

@@ -198,6 +198,8 @@ namespace JALVEDOR.ZenriTia.Tools.MissionEditor
             {
                 SaveMissionGroupData(pDungenData.groupDatas[i], i, dungenParent, xmlDoc);
             }
+            xmlDoc.AppendChild(dungenParent);
+            xmlDoc.Save(Path.Combine(Application.dataPath, "Resources/GameData", pDungenXml.name + ".xml"));
 
             
         }

@@ -298,8 +298,8 @@ namespace JALVEDOR.ZenriTia.Tools.MissionEditor
 			int.TryParse( levelInput.value, out level );
 			// CurrentMission is not null-checked; the create button is only shown once a mission
 			// has loaded.
-			BuildingData buildingData = MissionEditor.Instance.CurrentMission.CreateBuildingData( ( int )selectedBuildingType, level );
-			NotificationCenter.Instance.Notify<BuildingData>( "JALVEDOR.NC.Manager.Building.DO_CREATE_BUILDING", buildingData );
+			Datas.BuildingData buildingData = MissionEditor.Instance.CurrentMission.CreateBuildingData( ( int )selectedBuildingType, level );
+			NotificationCenter.Instance.Notify<Datas.BuildingData>( "JALVEDOR.NC.Manager.Building.DO_CREATE_BUILDING", buildingData );
 
 			// Refreshed so the mission summary includes the new building.
 			RefreshMissionInfo();
