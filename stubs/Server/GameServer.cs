@@ -41,6 +41,7 @@ namespace StandInServer
 			RegisterPlayerRequest<MSG_REQUEST_MAGICINFO>(OnMagicInfo);
 			RegisterPlayerRequest<MSG_REQUEST_ACHIEVEMENTINFO>(OnAchievementInfo);
 			RegisterPlayerRequest<MSG_REQUEST_CONSORTIAMYSELF>(OnGangMyself);
+			InitBaseHandlers();
 		}
 
 		protected override string Name
