@@ -37,8 +37,13 @@ namespace StandInServer
 			public readonly Dictionary<int, long> Removals = new Dictionary<int, long>();
 			/// <summary>Hero slots bought with gems.</summary>
 			public int BoughtHeroSlots;
-			/// <summary>Magic id → consumables bought and not yet used.</summary>
-			public readonly Dictionary<int, int> MagicStock = new Dictionary<int, int>();
+			/// <summary>Heroes hired with honor today, and the day (Unix days) the count belongs to.</summary>
+			public int HonorHires;
+			public long HonorHireDay;
+			/// <summary>Hero IndexId → talent offered by a re-roll and not yet confirmed.</summary>
+			public readonly Dictionary<int, int> OfferedTalents = new Dictionary<int, int>();
+			/// <summary>Tower IndexId → garrisoned hero IndexIds.</summary>
+			public readonly Dictionary<int, List<int>> Garrisons = new Dictionary<int, List<int>>();
 		}
 
 		private static readonly ConditionalWeakTable<PlayerSave, BaseExtra> extras = new ConditionalWeakTable<PlayerSave, BaseExtra>();
@@ -48,6 +53,11 @@ namespace StandInServer
 		private static MagicDataBag magicData;
 		private static HeroDataBag heroData;
 		private static XmlDocument shopData;
+		private static HeroLevelsDataBag heroLevels;
+		private static HeroHonorLotteryDataBag honorLottery;
+		private static ExchangeChipDataBag exchangeChips;
+		private static XmlDocument heroSkillLevels;
+		private static XmlDocument talentIndexing;
 		private Timer baseTimer;
 		private static readonly Random random = new Random();
 
@@ -87,6 +97,33 @@ namespace StandInServer
 			get { LoadData(); return heroData; }
 		}
 
+		public static HeroLevelsDataBag HeroLevels
+		{
+			get { LoadData(); return heroLevels; }
+		}
+
+		public static HeroHonorLotteryDataBag HonorLottery
+		{
+			get { LoadData(); return honorLottery; }
+		}
+
+		public static ExchangeChipDataBag ExchangeChips
+		{
+			get { LoadData(); return exchangeChips; }
+		}
+
+		/// <summary>HeroSkillLevels.xml (skill level thresholds and BindExp).</summary>
+		public static XmlDocument HeroSkillLevels
+		{
+			get { LoadData(); return heroSkillLevels; }
+		}
+
+		/// <summary>TalentIndexing.xml: the talent ids the server hands out (Id → the client's talent SkillId).</summary>
+		public static XmlDocument TalentIndexing
+		{
+			get { LoadData(); return talentIndexing; }
+		}
+
 		public static XmlDocument Shop
 		{
 			get { LoadData(); return shopData; }
@@ -110,6 +147,16 @@ namespace StandInServer
 				heroData.LoadFromXML(GameData.ReadText("Heroes"));
 				shopData = new XmlDocument();
 				shopData.LoadXml(GameData.ReadText("Shop"));
+				heroLevels = new HeroLevelsDataBag();
+				heroLevels.LoadFromXML(GameData.ReadText("HeroLevels"));
+				honorLottery = new HeroHonorLotteryDataBag();
+				honorLottery.LoadFromXML(GameData.ReadText("HeroHonorLottery"));
+				exchangeChips = new ExchangeChipDataBag();
+				exchangeChips.LoadFromXML(GameData.ReadText("ExchangeChip"));
+				heroSkillLevels = new XmlDocument();
+				heroSkillLevels.LoadXml(GameData.ReadText("HeroSkillLevels"));
+				talentIndexing = new XmlDocument();
+				talentIndexing.LoadXml(GameData.ReadText("TalentIndexing"));
 				buildingData = buildings;
 			}
 		}
@@ -249,6 +296,10 @@ namespace StandInServer
 				try
 				{
 					CompleteDueBuildings(save, now);
+					foreach (BuildingState building in save.Buildings)
+					{
+						SettleMine(save, building, now);
+					}
 					CompleteDueTraining(save, now);
 					CompleteDueMagic(save, now);
 				}

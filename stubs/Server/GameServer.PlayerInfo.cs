@@ -177,6 +177,8 @@ namespace StandInServer
 			message.BanFlag = (byte)(pSave.Banned ? 1 : 0);
 			message.Guide = pSave.Guide;
 			message.RacingNum = (byte)pSave.RacingNum;
+			message.ChargeHeroNum = (byte)ExtraOf(pSave).BoughtHeroSlots;
+			message.HonorHeroNum = ExtraOf(pSave).HonorHireDay == now / 86400 ? ExtraOf(pSave).HonorHires : 0;
 			message.ServerTime = now;
 			return message;
 		}
