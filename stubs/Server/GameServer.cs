@@ -42,6 +42,7 @@ namespace StandInServer
 			RegisterPlayerRequest<MSG_REQUEST_ACHIEVEMENTINFO>(OnAchievementInfo);
 			RegisterPlayerRequest<MSG_REQUEST_CONSORTIAMYSELF>(OnGangMyself);
 			RegisterSocialAndModes();
+			InitBaseHandlers();
 		}
 
 		protected override string Name
