@@ -77,6 +77,9 @@ namespace StandInServer
 		public int MissionId;
 		public int LootGold;
 		public int LootMana;
+		/// <summary>Loot the client reported per defender building (its running total).</summary>
+		public readonly Dictionary<int, int> GoldByBuilding = new Dictionary<int, int>();
+		public readonly Dictionary<int, int> ManaByBuilding = new Dictionary<int, int>();
 		public readonly List<int> LaidHeroes = new List<int>();
 		public readonly Dictionary<int, int> DefenderSoldiersLost = new Dictionary<int, int>();
 		public readonly Dictionary<int, int> AttackerSoldiersLost = new Dictionary<int, int>();
