@@ -8,7 +8,7 @@ public static class NetMsg
     /// <summary>
     /// pMessage as T, or null when it is another class.
     /// </summary>
-    public static T Cast<T>(IMessage pMessage) where T : class
+    public static T Cast<T>(this IMessage pMessage) where T : class
     {
         return pMessage as T;
     }

@@ -114,7 +114,6 @@ namespace JALVEDOR.ZenriTia.Utils { }
 namespace JALVEDOR.ZenriTia.VFX { }
 namespace JALVEDOR.ZenriTia.ViewModel { }
 namespace JALVEDOR.uFSM { }
-namespace MSG { }
 namespace MiscData { }
 namespace Network { }
 namespace NetworkLayer { }

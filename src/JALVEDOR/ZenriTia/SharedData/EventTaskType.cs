@@ -7,6 +7,10 @@ namespace JALVEDOR.ZenriTia.SharedData
         /// </summary>
         Normal = 0,
         Shop = 1,
-        Web = 2
+        Web = 2,
+        /// <summary>
+        /// An event without a target: the Normal kind.
+        /// </summary>
+        Null = Normal
     }
 }

@@ -17,6 +17,17 @@ namespace JALVEDOR.ZenriTia.SharedData
 	    public const string GANG_SHARED_DATA_ID = "JALVEDOR.SharedData.GangSharedData";
 
         /// <summary>
+        /// Result codes of a join request (the ErrorCode of the join answer).
+        /// </summary>
+        public enum GangManageResult
+        {
+            Success = 0,
+            TargetHaveAlready = 1,
+            NotExist = 2,
+            You2Many = 3,
+        }
+
+        /// <summary>
         /// Values match the Job field of GangMemberInfo.
         /// </summary>
         public enum GangJob

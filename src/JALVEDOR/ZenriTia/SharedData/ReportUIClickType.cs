@@ -27,5 +27,9 @@ namespace JALVEDOR.ZenriTia.SharedData
         ViewBattleVideo,
         ViewBattleResult,
 
+		// A report item's selection toggle: selecting shows its buttons, deselecting hides them.
+		OnClickUp = ShowButton,
+		OnClickDown = UnShowButton,
+
     }
 }

@@ -78,7 +78,7 @@ namespace JALVEDOR.ZenriTia.UI
                 NGUITools.SetActive(Stars[i], i < starLevel);
             }
 
-            if (baseData.Type == AchievementType.Building)
+            if (baseData.Type == BaseAchievementData.AchievementType.BUILDING)
             {
                 BuildingAchievementLevelData data = (BuildingAchievementLevelData)GameData.Instance.AchievementData.GetBuildingAchievementLevelData(baseData, pLevel);
                 InfoLabel.text = GameData.Instance.Textdata.GetTextEntry(data.TextId).Text;

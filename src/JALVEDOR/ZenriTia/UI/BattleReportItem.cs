@@ -54,8 +54,8 @@ namespace JALVEDOR.ZenriTia.UI
             
             // Every row listens to these notifications, so entering a replay from one row disables
             // all of them until REPLAY_ENTER_COMPLETE arrives.
-            NotificationCenter.Instance.AddListener<uint>(BattleReplayContext.TRY_ENTER_REPLAY, OnTryEnterReplay);
-            NotificationCenter.Instance.AddListener<bool, ReplayConstants.BattleType>(BattleReplayContext.REPLAY_ENTER_COMPLETE, OnReplayEntered);
+            NotificationCenter.Instance.AddListener<uint>(BattleReplayContextNotification.TRY_ENTER_REPLAY, OnTryEnterReplay);
+            NotificationCenter.Instance.AddListener<bool, ReplayConstants.BattleType>(BattleReplayContextNotification.REPLAY_ENTER_COMPLETE, OnReplayEntered);
             
             // A download may already be running when this row is created, so the row starts out
             // disabled to match the rows that got the notification.
@@ -221,8 +221,8 @@ namespace JALVEDOR.ZenriTia.UI
         /// </summary>
         private void OnDestroy()
         {
-            NotificationCenter.Instance.RemoveListener<uint>(BattleReplayContext.TRY_ENTER_REPLAY, OnTryEnterReplay);
-            NotificationCenter.Instance.RemoveListener<bool, ReplayConstants.BattleType>(BattleReplayContext.REPLAY_ENTER_COMPLETE, OnReplayEntered);
+            NotificationCenter.Instance.RemoveListener<uint>(BattleReplayContextNotification.TRY_ENTER_REPLAY, OnTryEnterReplay);
+            NotificationCenter.Instance.RemoveListener<bool, ReplayConstants.BattleType>(BattleReplayContextNotification.REPLAY_ENTER_COMPLETE, OnReplayEntered);
             
             IsDisposed = true;
         }

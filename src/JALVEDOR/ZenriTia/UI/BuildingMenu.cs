@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using JALVEDOR.NC;
 using JALVEDOR.NC.Manager;
-using JALVEDOR.NC.Manager.WallRowManagerNotification;
+using static JALVEDOR.NC.Manager.WallRowManagerNotification;
 using JALVEDOR.ZenriTia.Data;
 
 namespace JALVEDOR.ZenriTia.UI

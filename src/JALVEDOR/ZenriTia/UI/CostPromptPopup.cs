@@ -258,7 +258,7 @@ namespace JALVEDOR.ZenriTia.UI
 					
 					NC.NotificationCenter.Instance.Notify<PlayerMNData.GoldSpentData>( PlayerMNData.GOLD_SPENT, goldSpentData );
 				}
-				NC.NotificationCenter.Instance.Notify( NC.Manager.WallRowManager.DO_UPGRADE_WALL_ROW );
+				NC.NotificationCenter.Instance.Notify( NC.Manager.WallRowManagerNotification.DO_UPGRADE_WALL_ROW );
 			}
 			else
 			{
@@ -800,7 +800,7 @@ namespace JALVEDOR.ZenriTia.UI
 
 				NC.NotificationCenter.Instance.Notify<PlayerMNData.GoldSpentData>( PlayerMNData.GOLD_SPENT, goldSpentData );
 
-				NC.NotificationCenter.Instance.Notify<int>( JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_REVIVE_HERO,
+				NC.NotificationCenter.Instance.Notify<int>( JALVEDOR.NC.Manager.HeroManagerNotification.HERO_REQUEST_REVIVE_HERO,
 				                                            (int)dataCache[DATA_HERO_ID] );
 			}
 			else

@@ -10,7 +10,6 @@ using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.ZenriTia.Audio;
-using MSG_BUILDINGBINDHERO = MSG.GCMSG_BUILDINGBINDHERO;
 
 namespace JALVEDOR.ZenriTia.UI
 {
