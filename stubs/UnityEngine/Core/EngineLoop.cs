@@ -343,10 +343,11 @@ namespace UnityEngine
 		{
 			s_Loads.Clear();
 			s_Destroys.Clear();
+			// Objects kept by DontDestroyOnLoad live as long as the process, like the statics that hold them.
 			foreach (GameObject go in s_GameObjects.ToArray())
-				if (!go.m_Destroyed && (object)go.transform.parent == null) DestroyNow(go);
-			s_GameObjects.Clear();
-			s_Behaviours.Clear();
+				if (!go.m_Destroyed && (object)go.transform.parent == null && !go.m_DontDestroyOnLoad) DestroyNow(go);
+			s_GameObjects.RemoveAll(go => go.m_Destroyed);
+			s_Behaviours.RemoveAll(mb => mb.m_Destroyed);
 			Coroutines.Clear();
 			Invokes.Clear();
 			s_Scenes.Clear();
