@@ -72,18 +72,27 @@ namespace GameHost
 				Fill(component, pDepth + 1);
 				return component;
 			}
-			if (pType.IsArray && IsObjectType(pType.GetElementType()))
+			// What Unity's serializer gives every serialized field: empty arrays, lists and strings, new plain objects.
+			if (pType.IsArray)
 			{
 				return Array.CreateInstance(pType.GetElementType(), 0);
 			}
-			if (pType.IsGenericType && pType.GetGenericTypeDefinition() == typeof(List<>) && IsObjectType(pType.GetGenericArguments()[0]))
+			if (pType.IsGenericType && pType.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				return Activator.CreateInstance(pType);
+			}
+			if (pType == typeof(string))
+			{
+				return string.Empty;
+			}
+			if (pType.IsClass && pType.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(pType) && pType.GetConstructor(Type.EmptyTypes) != null)
 			{
 				return Activator.CreateInstance(pType);
 			}
 			return null;
 		}
 
-		private static GameObject Child(GameObject pParent, string pName)
+		public static GameObject Child(GameObject pParent, string pName)
 		{
 			GameObject child = new GameObject(pName);
 			child.transform.parent = pParent.transform;

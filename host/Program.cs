@@ -41,6 +41,10 @@ namespace GameHost
 			}
 			try
 			{
+				if (Environment.GetEnvironmentVariable("GAME_NET_LOG") != null)
+				{
+					typeof(JALVEDOR.Network.NetworkSettings).GetProperty("Logger").SetValue(null, new JALVEDOR.Log.DummyLogger(0xFF, "net", 0));
+				}
 				Boot.Start(standIns, scene);
 				Stopwatch clock = Stopwatch.StartNew();
 				while (clock.Elapsed.TotalSeconds < seconds && !EngineLoop.QuitRequested)

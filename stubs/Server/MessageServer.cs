@@ -151,6 +151,7 @@ namespace StandInServer
 		private void Dispatch(MessageConnection pConnection, IMessage pMessage)
 		{
 			ushort id = (ushort)pMessage.GetTypeId();
+			if (Environment.GetEnvironmentVariable("GAME_NET_LOG") != null) Log("received " + id);
 			Action<MessageConnection, IMessage> handler;
 			if (!handlers.TryGetValue(id, out handler))
 			{

@@ -475,10 +475,11 @@ namespace JALVEDOR.Network
 						{
 							try
 							{
+								// Cleared before BeginRead: a read that completes at once runs its
+								// callback (which sets ReadDone) before BeginRead returns.
+								pState.ReadDone = false;
 								pState.tcpClient.GetStream().BeginRead(pState.connection.readBuffer, 0, pState.connection.readBuffer.Length,
 									new AsyncCallback(OnDataReceived), pState);
-
-								pState.ReadDone = false;
 							}
 							catch (Exception e)
 							{
@@ -558,12 +559,12 @@ namespace JALVEDOR.Network
 						{
 							try
 							{
+								// Cleared before BeginWrite: a write that completes at once runs its
+								// callback (which sets WriteDone) before BeginWrite returns. If it
+								// throws, CleanUp invalidates the state, so the flag no longer matters.
+								pState.WriteDone = false;
 								pState.tcpClient.GetStream().BeginWrite(pState.connection.writeBuffer, 0, bytesDequeued,
 									new AsyncCallback(OnDataWritten), pState);
-								// Set only after BeginWrite succeeds; if it throws, CleanUp has
-								// already invalidated the state, so the flag value no longer
-								// matters.
-								pState.WriteDone = false;
 							}
 							catch (Exception e)
 							{
