@@ -34,6 +34,7 @@ namespace StandInServer
 			}
 			pConnection.Send(BuildSoldierLevels(pSave));
 			pConnection.Send(BuildRoleInfo(pSave));
+			SendModesOnLogin(pConnection, pSave);
 			foreach (MSG_RESP_HEROINFO heroes in BuildHeroInfo(pSave))
 			{
 				pConnection.Send(heroes);
@@ -180,6 +181,7 @@ namespace StandInServer
 			message.ChargeHeroNum = (byte)ExtraOf(pSave).BoughtHeroSlots;
 			message.HonorHeroNum = ExtraOf(pSave).HonorHireDay == now / 86400 ? ExtraOf(pSave).HonorHires : 0;
 			message.ServerTime = now;
+			FillModeRoleInfo(pSave, message);
 			return message;
 		}
 
@@ -357,6 +359,7 @@ namespace StandInServer
 				enemies++;
 			}
 			message.EnemyLen = (byte)enemies;
+			FillRacingInfo(pSave, message);
 			return message;
 		}
 

@@ -321,7 +321,7 @@ namespace StandInServer
 		{
 			SocialState state = SocialOf(pSave.UserId);
 			BattleInProgress battle = state.Battle;
-			if (battle == null)
+			if (battle == null || FinishModeBattle(pConnection, pSave, battle))
 			{
 				return;
 			}

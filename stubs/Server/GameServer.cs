@@ -43,6 +43,7 @@ namespace StandInServer
 			RegisterPlayerRequest<MSG_REQUEST_CONSORTIAMYSELF>(OnGangMyself);
 			RegisterSocialAndModes();
 			InitBaseHandlers();
+			RegisterBattleModes();
 		}
 
 		protected override string Name
