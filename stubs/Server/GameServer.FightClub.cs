@@ -155,7 +155,6 @@ namespace StandInServer
 			RacingRewardData reward = SharedGameData().RacingRewardData.GetRacingRewardDataByType(0);
 			pMessage.RewardValue = reward != null ? reward.GetRacingAwardValue(rank) : 0;
 
-			List<MSG_RacingHeroInfo> defense = DefenseOf(pSave);
 			SocialState state = SocialOf(pSave.UserId);
 			lock (state)
 			{
