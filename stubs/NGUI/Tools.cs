@@ -297,8 +297,9 @@ public static class NGUITools
 	}
 
 	/// <summary>
-	/// Turns an object on or off. Turning on also turns on every object below it, so a screen
-	/// part shown this way is wholly visible.
+	/// Turns an object on or off. Turning on keeps the on/off choice made among its children (a menu
+	/// shows the one part chosen for it); only an object whose children are all off has them turned
+	/// on too, so a screen part shown this way is wholly visible.
 	/// </summary>
 	public static void SetActive(GameObject go, bool state)
 	{
@@ -309,8 +310,9 @@ public static class NGUITools
 
 	static void Activate(Transform t)
 	{
-		for (int i = 0; i < t.childCount; ++i) Activate(t.GetChild(i));
 		t.gameObject.SetActive(true);
+		for (int i = 0; i < t.childCount; ++i) if (t.GetChild(i).gameObject.activeSelf) return;
+		for (int i = 0; i < t.childCount; ++i) Activate(t.GetChild(i));
 	}
 
 	public static void SetActiveSelf(GameObject go, bool state)
