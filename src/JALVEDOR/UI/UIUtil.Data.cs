@@ -71,7 +71,7 @@ namespace JALVEDOR.UI
         private static GeneralBuildingLevelData GetLevelData(int pBuildingID, int pLevel)
         {
             BuildingDataBag bag = GameData.Instance.BuildingData;
-            if (!bag.HasBuildingDataForId(pBuildingID) || pLevel < 1 || pLevel > bag.GetBuildingLevelCount(pBuildingID))
+            if (!bag.HasBuildingDataForId(pBuildingID) || pLevel < 1 || pLevel >= bag.GetBuildingLevelCount(pBuildingID))
             {
                 return null;
             }
