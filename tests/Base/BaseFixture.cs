@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using JALVEDOR.Animation;
+using JALVEDOR.Animation.Model;
 using JALVEDOR.DC;
 using JALVEDOR.Network;
 using JALVEDOR.ZenriTia.Asset;
@@ -34,7 +36,9 @@ namespace Tests.Base
             {
                 GameData.Instance.LoadAsynchronous();
             }
+            JALVEDOR.Asset.AssetManager.LoadDefaultIndex();
             SeedBuildingModels();
+            SeedSoldierModels();
             SignIn(USER);
             Player = new PlayerData();
             DataCenter.Instance.CreateData<PlayerData>(PlayerData.PLAYER_DATA_ID, Player);
@@ -43,7 +47,9 @@ namespace Tests.Base
                 new BuildingBindHeroesData("JALVEDOR.ZenriTia.SharedData.PlayerHeroData.PLAYER_HERO_INFO_LIST"));
             TrainingCenterManager.Create();
             TrainingCenterManager.Instance.Clear();
-            Manager = new PlayerBaseBuildingManager(new Grid(new Point2D(84, 84), new Vector2(0.5f, 0.5f), Vector3.zero), new GameObject("Base"));
+            Grid grid = new Grid(new Point2D(84, 84), new Vector2(0.5f, 0.5f), Vector3.zero);
+            JALVEDOR.ZenriTia.AI.NavGridPathfinderManager.Instance.Init(grid.Size);
+            Manager = new PlayerBaseBuildingManager(grid, new GameObject("Base"));
         }
 
         /// <summary>
@@ -71,6 +77,47 @@ namespace Tests.Base
                     cache[BuildingAssetManager.Instance.GetBuildingPrefabName(id, level, GameAssetContext.Base)] = model;
                 }
             }
+        }
+
+        /// <summary>Each soldier's model: a mesh with an animator, an "Idle" animation group and a material, as the bundles would give them.</summary>
+        private static void SeedSoldierModels()
+        {
+            new GameObject("main thread").AddComponent<JALVEDOR.Util.MonoBehaviourUtility>();
+            var stored = new MeshAnimationGroupSerializable { modelName = "soldier", fps = 10 };
+            stored.uv.AddRange(new float[] { 0, 0, 1, 0, 0, 1 });
+            stored.triangles.AddRange(new[] { 0, 1, 2 });
+            var idle = new MeshAnimationSerializable { name = "Idle" };
+            var frame = new MeshAnimationFrameSerializable();
+            frame.vertices.AddRange(new float[] { 0, 0, 0, 1, 0, 0, 0, 0, 1 });
+            idle.frames.Add(frame);
+            stored.animations.Add(idle);
+            byte[] bytes;
+            using (var stream = new System.IO.MemoryStream())
+            {
+                new MeshAnimationSerializer().Serialize(stream, stored);
+                bytes = stream.ToArray();
+            }
+            SoldierAssetManager soldiers = SoldierAssetManager.Instance;
+            Type cacheOwner = typeof(MobileUnitAssetManager);
+            var prefabs = (Dictionary<string, GameObject>)cacheOwner.GetField("cachedPrefabs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(soldiers);
+            var materials = (Dictionary<string, Material>)cacheOwner.GetField("cachedMaterials", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(soldiers);
+            int loading = 0;
+            foreach (SoldierData soldier in GameData.Instance.SoldierData.SoldierData)
+            {
+                loading++;
+                MeshAnimationLoader.Instance.LoadAnimationGroup(soldier.Id, bytes, pGroup => loading--);
+                GameObject model = new GameObject("soldier");
+                model.AddComponent<MeshFilter>();
+                model.AddComponent<MeshRenderer>();
+                model.AddComponent<MeshAnimator>();
+                GameHost.Placeholders.Add<PathFollower>(model);
+                prefabs[soldiers.GetSoldierPrefabName(soldier.Id, GameAssetContext.Base)] = model;
+                for (int level = 0; level <= soldier.LevelData.Length + 1; level++)
+                {
+                    materials[soldiers.GetSoldierMaterialName(soldier.Id, level, GameAssetContext.Base)] = new Material((Shader)null);
+                }
+            }
+            EngineLoop.RunUntil(() => loading == 0, 50, 0.02f);
         }
 
         /// <summary>The login server's validation is what sets the user id; here it is set as that handler would.</summary>
