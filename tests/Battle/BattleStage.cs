@@ -62,12 +62,9 @@ namespace Tests.Battle
                     names.Add(asset + "_" + level + "_material");
                 }
             }
-            foreach (string name in names)
+            foreach (string name in names.Where(n => !n.EndsWith("_animation")))
             {
-                if (!File.Exists(Path.Combine(bundle, name + "_animation.bytes")) || !name.EndsWith("_animation"))
-                {
-                    File.WriteAllText(Path.Combine(bundle, name + ".prefab"), "");
-                }
+                File.WriteAllText(Path.Combine(bundle, name + (name.EndsWith("_material") ? ".mat" : ".prefab")), "");
             }
             string assets = string.Join(",", names.Select(n => "{\"name\":\"" + n + "\",\"bundle_name\":\"battle\",\"asset_path\":\"" + n + "\"}"));
             File.WriteAllText(Path.Combine(resources, "asset_manager_index.json"),
@@ -100,10 +97,11 @@ namespace Tests.Battle
             typeof(JALVEDOR.ZenriTia.Data.GameData).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         }
 
-        /// <summary>A building's art: its collider.</summary>
+        /// <summary>A building's art: its collider and graphics.</summary>
         private static void BuildingPrefab(GameObject pPrefab)
         {
             pPrefab.AddComponent<BoxCollider>();
+            Parts(pPrefab, typeof(JALVEDOR.ZenriTia.Buildings.BuildingEntityGraphics));
         }
 
         /// <summary>A unit's art: a mesh with its renderer and animator, and the unit parts the battle finds on it.</summary>
@@ -111,8 +109,14 @@ namespace Tests.Battle
         {
             pPrefab.AddComponent<MeshFilter>();
             pPrefab.AddComponent<MeshRenderer>();
-            foreach (Type part in new[] { typeof(SubtargetLocator), typeof(MeshAnimator), typeof(MeshAnimatorEvent), typeof(MeshAnimatorEffectPlayer), typeof(PathFollower),
-                typeof(AttributeChangeEffectPlayer), typeof(MobileUnitDamageEffectPlayer), typeof(MobileUnitSkillEffectPlayer) })
+            Parts(pPrefab, typeof(SubtargetLocator), typeof(MeshAnimator), typeof(MeshAnimatorEvent), typeof(MeshAnimatorEffectPlayer), typeof(PathFollower),
+                typeof(AttributeChangeEffectPlayer), typeof(MobileUnitDamageEffectPlayer), typeof(MobileUnitSkillEffectPlayer));
+        }
+
+        /// <summary>The project's components as a prefab holds them: serialized fields filled, effect definitions empty.</summary>
+        private static void Parts(GameObject pPrefab, params Type[] pParts)
+        {
+            foreach (Type part in pParts)
             {
                 Component component = GameHost.Placeholders.Add(pPrefab, part);
                 foreach (FieldInfo field in part.GetFields(BindingFlags.Instance | BindingFlags.Public))

@@ -2,23 +2,87 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GameHost;
+using JALVEDOR.Asset;
 using JALVEDOR.ZenriTia.Battle;
+using JALVEDOR.ZenriTia.Data;
+using JALVEDOR.ZenriTia.SharedData;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests.Battle
 {
+    /// <summary>L1: the battle engine runs headless on the engine stand-in, from a base layout and deploys to its result.</summary>
     [Collection("Engine")]
     public class BattleTests
     {
-        private readonly ITestOutputHelper output;
-        public BattleTests(ITestOutputHelper pOutput) { output = pOutput; }
+        private const float FRAME = 0.05f;
+
+        /// <summary>The outcome a battle reports through the shared BattleData, and the frame it came at.</summary>
+        private static string Outcome(int pFrame)
+        {
+            BattleData data = JALVEDOR.DC.DataCenter.Instance.GetData<BattleData>("JALVEDOR.SharedData.BattleData").Data;
+            return pFrame + " " + data.DestructionPercent + " " + data.WinFlags;
+        }
+
+        /// <summary>A town hall, an archer tower and a wall row, attacked by five brawlers and a hero; run until the
+        /// base is destroyed or the attackers are dead.</summary>
+        private static string LayoutBattle()
+        {
+            var controller = new BattleController(new GameObject("battle"));
+            controller.ConstructInitialize();
+            controller.BuildingManager.AddBuilding(1, 0, 1, 0, 40, 40, false);
+            controller.BuildingManager.AddBuilding(9, 0, 2, 0, 46, 40, false);
+            for (int i = 0; i < 6; i++)
+            {
+                controller.BuildingManager.AddBuilding(13, 0, 10 + i, 0, (ushort)(38 + i), 36, false);
+            }
+            BattleStage.Run(() => controller.BuildingManager.GetAllBuildings().Count == 8, 100, FRAME);
+            int deployed = 0;
+            for (int i = 0; i < 5; i++)
+            {
+                controller.MobileUnitManager.AddAttackerSoldier(new Point2D(36 + i, 28), 1, 1, 1, true, pUnit => deployed++);
+            }
+            controller.MobileUnitManager.AddAttackerHero(new Point2D(42, 28), 201, 1, 1, 1, 1, true, pHero => deployed++);
+            BattleStage.Run(() => deployed == 6, 100, FRAME);
+            controller.StartBattle();
+            int frame = 0;
+            BattleData data = JALVEDOR.DC.DataCenter.Instance.GetData<BattleData>("JALVEDOR.SharedData.BattleData").Data;
+            while (frame < 6000 && data.DestructionPercent < 1f && controller.MobileUnitManager.GetAttackerSoldiers().GetAllSoldiers().Count + controller.MobileUnitManager.GetAttackerHeroes().GetAllHeros().Count > 0)
+            {
+                EngineLoop.Frame(FRAME);
+                controller.Update();
+                BattleUtils.CoroutineProcessor.Update();
+                frame++;
+            }
+            string outcome = Outcome(frame);
+            controller.FinishBattle();
+            controller.Dispose();
+            return outcome;
+        }
+
+        [Fact]
+        public void ABaseLayoutAndDeploysRunToTheSameResultTwice()
+        {
+            using (new BattleStage())
+            {
+                GameData.Instance.LoadAsynchronous();
+                BattleSettingsData.Create();
+                AssetManager.LoadDefaultIndex();
+                AssetManager.Instance.LoadCoreBundles(null);
+                TrapsManager.Create();
+                Assert.True(BattleStage.Run(() => AssetManager.Instance.IsCoreBundleLoaded, 1000, FRAME));
+
+                string first = LayoutBattle();
+                string second = LayoutBattle();
+
+                Assert.Equal("1", first.Split(' ')[1]);
+                Assert.Equal(first, second);
+            }
+        }
 
         [Fact]
         public void BossReviveTestSceneRunsItsBattleToTheEnd()
         {
-            var log = new System.IO.StringWriter(); Console.SetOut(log);
             // The shipped data stops at town hall level 5 and has no hero 311; the game's test names both.
             using var stage = new BattleStage((pFile, pText) =>
             {
@@ -30,8 +94,7 @@ namespace Tests.Battle
                 if (pFile == "Buildings.xml")
                 {
                     Match top = Regex.Match(pText, "(    <List Lvl=\")5(\" [^\n]*\n)");
-                    string levels = string.Concat(Enumerable.Range(6, 15).Select(l => top.Groups[1].Value + l + top.Groups[2].Value));
-                    return pText.Insert(top.Index + top.Length, levels);
+                    return pText.Insert(top.Index + top.Length, string.Concat(Enumerable.Range(6, 15).Select(l => top.Groups[1].Value + l + top.Groups[2].Value)));
                 }
                 return pText;
             });
@@ -44,17 +107,26 @@ namespace Tests.Battle
                 test = new GameObject("Test_BossReviveWhenItDead").AddComponent<global::Tests.Test_BossReviveWhenItDead>();
             });
             Application.LoadLevel("Test_BossReviveWhenItDead");
-            bool started = BattleStage.Run(() => test != null && test.checkHeroUnit != null, 300, 0.05f);
-            output.WriteLine("out same " + (Console.Out == log) + " " + Console.Out.GetType()); output.WriteLine("started " + started + " loaded " + JALVEDOR.ZenriTia.Data.GameData.Instance.IsLoaded + " core " + JALVEDOR.Asset.AssetManager.Instance.IsCoreBundleLoaded + " t " + Time.time + " ts " + Time.timeScale + " mbu " + (JALVEDOR.Util.MonoBehaviourUtility.Instance == null) + " sa " + Application.streamingAssetsPath + " " + System.IO.Directory.Exists(Application.streamingAssetsPath + "/battle") + " open " + (AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/battle") != null));
-            var ml = JALVEDOR.Animation.MeshAnimationLoader.Instance; var bf = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            output.WriteLine("loading " + ml.GetType().GetField("loadingSoldierID", bf).GetValue(ml) + " cached " + ((System.Collections.ICollection)ml.GetType().GetField("cachedGroups", bf).GetValue(ml)).Count);
-            var ctl = (BattleController)test.GetType().GetField("controller", bf).GetValue(test);
-            output.WriteLine("go " + (test.gameObject != null) + " act " + test.gameObject.activeInHierarchy + " en " + test.enabled + " parent " + test.transform.parent);var cr = (System.Collections.IList)typeof(Time).Assembly.GetType("UnityEngine.Coroutines").GetField("s_Running", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null); foreach (var co in cr) { var ft = co.GetType(); output.WriteLine("co " + ft.GetField("m_Owner", bf).GetValue(co) + " " + ft.GetField("m_Wait", bf).GetValue(co) + " " + ft.GetField("m_ResumeTime", bf).GetValue(co)); }
-            output.WriteLine("ctl " + (ctl != null) + " buildings " + (ctl == null ? -1 : ctl.BuildingManager.GetAllBuildings().Count));
-            var ham = JALVEDOR.ZenriTia.Asset.HeroAssetManager.Instance; var bf2 = bf | System.Reflection.BindingFlags.FlattenHierarchy;
-            for (var t = ham.GetType(); t != null; t = t.BaseType) foreach (var f in t.GetFields(bf)) output.WriteLine(f.Name + " " + (f.GetValue(ham) is System.Collections.ICollection c ? c.Count : -2));
-            output.WriteLine(log.ToString().Substring(0, Math.Min(20000, log.ToString().Length)));
-            Assert.True(started);
+
+            Assert.True(BattleStage.Run(() => test != null && test.checkHeroUnit != null, 1000, FRAME));
+            BattleHeroAttackerMobileUnit hero = test.checkHeroUnit;
+            BattleData data = JALVEDOR.DC.DataCenter.Instance.GetData<BattleData>("JALVEDOR.SharedData.BattleData").Data;
+            Assert.Equal(30f, hero.CurrentHealth);
+            Assert.True(BattleStage.Run(() => data.DestructionPercent >= 1f || !hero.IsAlive, 6000, FRAME));
+            Assert.Equal(3, data.WinFlags);
+        }
+
+        [Theory]
+        [InlineData(AttackType.Destructive, DefenseType.BuildingArmor, 250f)]
+        [InlineData(AttackType.Destructive, DefenseType.Heavy, 50f)]
+        [InlineData(AttackType.Melee, DefenseType.Medium, 150f)]
+        [InlineData(AttackType.Ranged, DefenseType.Thin, 150f)]
+        [InlineData(AttackType.Magic, DefenseType.Heavy, 150f)]
+        [InlineData(AttackType.Hero, DefenseType.Hero, 100f)]
+        public void DamageIsScaledByAttackAgainstArmourType(AttackType pAttack, DefenseType pDefense, float pExpected)
+        {
+            var damage = new Damage(100f, DamageSourceCategory.Soldier, pAttack, DamageType.None, null);
+            Assert.Equal(pExpected, damage.GetAmount(pDefense, 1f), 3);
         }
     }
 }

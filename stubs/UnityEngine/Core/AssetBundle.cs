@@ -93,6 +93,11 @@ namespace UnityEngine
 			{
 				loaded = new TextAsset(entry.Value);
 			}
+			else if (type == typeof(Object) && (ext == ".mat" || ext == ".png"))
+			{
+				// Asked for any object, the bundle gives the asset's own kind, told by its file: a material or a texture.
+				loaded = Resources.Blank(ext == ".mat" ? typeof(Material) : typeof(Texture2D), name);
+			}
 			else if (type == typeof(Object) || typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type))
 			{
 				GameObject go = EngineLoop.BuildPrefab(name) ?? EngineLoop.NewAsset(name);
