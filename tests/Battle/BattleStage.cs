@@ -55,7 +55,7 @@ namespace Tests.Battle
                 foreach (string suffix in new[] { "_base_prefab", "_battle_prefab", "_loading_prefab" })
                 {
                     names.Add(asset + suffix);
-                    EngineLoop.RegisterPrefab(asset + suffix, buildings.Contains(asset) ? BuildingPrefab : UnitPrefab);
+                    EngineLoop.RegisterPrefab(asset + suffix, !buildings.Contains(asset) ? UnitPrefab : asset.StartsWith("wall") ? WallPrefab : BuildingPrefab);
                 }
                 for (int level = 1; level <= 20; level++)
                 {
@@ -102,6 +102,25 @@ namespace Tests.Battle
         {
             pPrefab.AddComponent<BoxCollider>();
             Parts(pPrefab, typeof(JALVEDOR.ZenriTia.Buildings.BuildingEntityGraphics));
+        }
+
+        /// <summary>A wall's art: the post and the south and east segments, each segment a mesh and its shadow.</summary>
+        private static void WallPrefab(GameObject pPrefab)
+        {
+            BuildingPrefab(pPrefab);
+            Func<string, int, GameObject> part = (pName, pRenderers) =>
+            {
+                GameObject segment = GameHost.Placeholders.Child(pPrefab, pName);
+                for (int i = 0; i < pRenderers; i++)
+                {
+                    GameHost.Placeholders.Child(segment, pName + i).AddComponent<MeshRenderer>();
+                }
+                return segment;
+            };
+            WallEntityHelper helper = pPrefab.AddComponent<WallEntityHelper>();
+            helper.southWall = part("south", 2);
+            helper.eastWall = part("east", 2);
+            helper.post = part("post", 1);
         }
 
         /// <summary>A unit's art: a mesh with its renderer and animator, and the unit parts the battle finds on it.</summary>

@@ -17,6 +17,14 @@ namespace Tests.Battle
     {
         private const float FRAME = 0.05f;
 
+        /// <summary>The battle's clock, part of its input as in a replay: it starts at zero and steps one frame at a time.</summary>
+        private sealed class BattleClock : JALVEDOR.ITime
+        {
+            public int CurrentFrame { get; set; }
+            public float DeltaTime { get { return FRAME; } }
+            public float Time { get { return CurrentFrame * FRAME; } }
+        }
+
         /// <summary>The outcome a battle reports through the shared BattleData, and the frame it came at.</summary>
         private static string Outcome(int pFrame)
         {
@@ -28,6 +36,8 @@ namespace Tests.Battle
         /// base is destroyed or the attackers are dead.</summary>
         private static string LayoutBattle()
         {
+            var clock = new BattleClock();
+            BattleUtils.Time = clock;
             var controller = new BattleController(new GameObject("battle"));
             controller.ConstructInitialize();
             controller.BuildingManager.AddBuilding(1, 0, 1, 0, 40, 40, false);
@@ -50,6 +60,7 @@ namespace Tests.Battle
             while (frame < 6000 && data.DestructionPercent < 1f && controller.MobileUnitManager.GetAttackerSoldiers().GetAllSoldiers().Count + controller.MobileUnitManager.GetAttackerHeroes().GetAllHeros().Count > 0)
             {
                 EngineLoop.Frame(FRAME);
+                clock.CurrentFrame++;
                 controller.Update();
                 BattleUtils.CoroutineProcessor.Update();
                 frame++;
@@ -57,6 +68,7 @@ namespace Tests.Battle
             string outcome = Outcome(frame);
             controller.FinishBattle();
             controller.Dispose();
+            BattleUtils.Time = null;
             return outcome;
         }
 

@@ -361,8 +361,8 @@ namespace UnityEngine
 				}
 				return ownMaterial;
 			}
+			// A set material stays shared (another renderer may hold it); the next read hands out this renderer's own copy.
 			set {
-				ownMaterial = value;
 				sharedMaterial = value;
 			}
 		}
