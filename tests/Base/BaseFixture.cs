@@ -176,6 +176,12 @@ namespace Tests.Base
         {
             Manager.Clear();
             Manager.Dispose();
+            // The seeded models live in process-wide caches: later tests load their own.
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            ((System.Collections.IDictionary)typeof(BuildingAssetManager).GetField("cachedPrefabs", flags).GetValue(BuildingAssetManager.Instance)).Clear();
+            ((System.Collections.IDictionary)typeof(MobileUnitAssetManager).GetField("cachedPrefabs", flags).GetValue(SoldierAssetManager.Instance)).Clear();
+            ((System.Collections.IDictionary)typeof(MobileUnitAssetManager).GetField("cachedMaterials", flags).GetValue(SoldierAssetManager.Instance)).Clear();
+            ((System.Collections.IDictionary)typeof(MeshAnimationLoader).GetField("cachedGroups", flags).GetValue(MeshAnimationLoader.Instance)).Clear();
             EngineLoop.Reset();
         }
     }
