@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using JALVEDOR.Singleton;
 using JALVEDOR.UI;
 using JALVEDOR.ZenriTia;
 using JALVEDOR.ZenriTia.Buildings;
+using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.UI;
 using UnityEngine;
 
@@ -24,10 +26,61 @@ namespace GameHost
 		{
 			EngineLoop.RegisterScene("GameLoadingScreen", BuildGameLoadingScreen);
 			EngineLoop.RegisterScene("DefaultGameLogicScene", BuildLogicScene);
-			EngineLoop.RegisterScene("MainHud", () => BuildHud("MainHud", typeof(MainMenu), "JALVEDOR.NC.Context.GameScene.LOGIC_MAINMENU_LOADED"));
-			EngineLoop.RegisterScene("PlayerBaseStage", () => BuildEnvironment("PlayerBaseStage"));
+			EngineLoop.RegisterScene("MainHud", BuildMainHud);
+			// The environment scenes Resources/EnvironmentScenes names (one set for every season: the seasons differ in art only).
+			foreach (string stage in new[] { "PlayerBaseStage", "PlayerViewStage", "PvPStage", "MissionStage", "ArenaStage" })
+			{
+				string name = stage;
+				EngineLoop.RegisterScene(name, () => BuildEnvironment(name));
+			}
 			RegisterWindowScenes();
 			EngineLoop.RegisterPrefab("Prefabs/Audio/MusicSet", pPrefab => Placeholders.Add<JALVEDOR.ZenriTia.Audio.MusicDataSet>(pPrefab));
+			RegisterBuildingPrefabs();
+		}
+
+		/// <summary>
+		/// Every building prefab the asset index lists (bundle entries named "&lt;level AssetName&gt;_base_prefab") gets a
+		/// builder: a blank model with the components the building code looks up on it.
+		/// </summary>
+		private static void RegisterBuildingPrefabs()
+		{
+			TextAsset index = Resources.Load<TextAsset>(JALVEDOR.Asset.AssetManager.RESOURCES_DEFAULT_INDEX_PATH);
+			foreach (object entry in (List<object>)((Dictionary<string, object>)MiniJSON.Json.Deserialize(index.text))["asset_info"])
+			{
+				string name = (string)((Dictionary<string, object>)entry)["asset_path"];
+				if (name.EndsWith("_base_prefab"))
+				{
+					EngineLoop.RegisterPrefab(name, pPrefab => BuildBuilding(pPrefab, name));
+				}
+			}
+		}
+
+		private static void BuildBuilding(GameObject pPrefab, string pName)
+		{
+			BuildingDataBag data = GameData.Instance.BuildingData;
+			int id = data.GetBuildingIds().First(pId => Enumerable.Range(0, data.GetBuildingLevelCount(pId))
+				.Any(pLevel => data.GetBuildingLevelData(pId, pLevel).AssetName + "_base_prefab" == pName));
+			BaseBuildingData building = data.GetBaseBuildingDataById(id);
+			float side = (building.Lattice2 * 2 + building.Lattice1) * 0.5f;
+			pPrefab.AddComponent<BoxCollider>().size = new Vector3(side, 1, side);
+			Placeholders.Add<BuildingEntityGraphics>(pPrefab);
+			Placeholders.Add<BuildingEntityInput>(pPrefab);
+			switch (BuildingDataBag.GetBuildingType(id))
+			{
+				case BuildingDataBag.BuildingType.Wall:
+					// A segment to the south and one to the east (each a model and its shadow), and the post.
+					WallEntityHelper wall = Placeholders.Add<WallEntityHelper>(pPrefab);
+					foreach (GameObject part in new[] { wall.southWall, wall.eastWall, wall.post })
+					{
+						Placeholders.Child(part, "Model").AddComponent<MeshRenderer>();
+						Placeholders.Child(part, "Shadow").AddComponent<MeshRenderer>();
+					}
+					break;
+				case BuildingDataBag.BuildingType.GoldMine:
+				case BuildingDataBag.BuildingType.ManaMine:
+					Placeholders.Add<FactoryReadyToCollectNotificationGraphics>(pPrefab);
+					break;
+			}
 		}
 
 		/// <summary>The boot scene: SingletonHolder and Main.</summary>
@@ -66,11 +119,13 @@ namespace GameHost
 			root.SetActive(true);
 		}
 
-		private static void BuildHud(string pName, Type pMenu, string pLoadedKey)
+		/// <summary>The HUD: the main menu, and the subsection manager that starts the window manager with its overlay.</summary>
+		private static void BuildMainHud()
 		{
-			GameObject root = Placeholders.Root(pName);
-			Placeholders.Add(root, pMenu);
-			Sender(root, pLoadedKey, NotificationSender.Parameter.GameObject);
+			GameObject root = Placeholders.Root("MainHud");
+			Placeholders.Add<MainMenu>(root);
+			Placeholders.Add<SubsectionManager>(Placeholders.Child(root, "SubsectionManager"));
+			Sender(root, "JALVEDOR.NC.Context.GameScene.LOGIC_MAINMENU_LOADED", NotificationSender.Parameter.GameObject);
 			root.SetActive(true);
 		}
 
