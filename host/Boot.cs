@@ -1,4 +1,5 @@
 using System;
+using JALVEDOR.NC;
 using StandInServer;
 using UnityEngine;
 
@@ -10,12 +11,34 @@ namespace GameHost
 	/// </summary>
 	public static class Boot
 	{
+		/// <summary>The notices that mark the way from the loading screen to the player's base; the host logs each.</summary>
+		public static readonly string[] Milestones =
+		{
+			"GAME_LOAD_SCREEN_LOADED",
+			"JALVEDOR.NC.Manager.Building.PLAYER_BASE_FULLY_LOADED",
+			"JALVEDOR.NC.Context.GameLoader.FINISHED",
+			"GAME_LOAD_SCREEN_UNLOADED",
+		};
+
 		public static StandInServers Servers { get; private set; }
 
-		/// <summary>Registers the scene builders and builds the boot scene, or the scene named by pScene.</summary>
+		/// <summary>
+		/// Points the platform's web requests at the stand-in servers (their maintenance answer names their login server),
+		/// registers the scene builders and builds the boot scene, or the scene named by pScene.
+		/// </summary>
 		public static void Start(StandInServers pServers, string pScene)
 		{
 			Servers = pServers;
+			if (pServers != null)
+			{
+				JALVEDOR.SOP.SopUrlHelper.BaseUrl = pServers.HttpBaseUrl;
+			}
+			foreach (string key in Milestones)
+			{
+				string milestone = key;
+				NotificationCenter.Instance.AddListener(milestone, () => Debug.Log("[host] " + milestone));
+			}
+			NotificationCenter.Instance.AddListener<GameObject>("JALVEDOR.NC.Context.GameScene.STARTED", pParent => Debug.Log("[host] JALVEDOR.NC.Context.GameScene.STARTED"));
 			Scenes.RegisterAll();
 			if (pScene != null)
 			{
