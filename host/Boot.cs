@@ -29,6 +29,10 @@ namespace GameHost
 		public static void Start(StandInServers pServers, string pScene)
 		{
 			Servers = pServers;
+			if (Environment.GetEnvironmentVariable("GAME_NET_LOG") != null)
+			{
+				typeof(JALVEDOR.Network.NetworkSettings).GetProperty("Logger").SetValue(null, new JALVEDOR.Log.DummyLogger(0xFF, "net", 0));
+			}
 			if (pServers != null)
 			{
 				JALVEDOR.SOP.SopUrlHelper.BaseUrl = pServers.HttpBaseUrl;

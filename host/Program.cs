@@ -41,24 +41,8 @@ namespace GameHost
 			}
 			try
 			{
-				if (Environment.GetEnvironmentVariable("GAME_NET_LOG") != null)
-				{
-					typeof(JALVEDOR.Network.NetworkSettings).GetProperty("Logger").SetValue(null, new JALVEDOR.Log.DummyLogger(0xFF, "net", 0));
-				}
 				Boot.Start(standIns, scene);
-				Stopwatch clock = Stopwatch.StartNew();
-				while (clock.Elapsed.TotalSeconds < seconds && !EngineLoop.QuitRequested)
-				{
-					EngineLoop.Frame(FRAME_SECONDS);
-					if (!fast)
-					{
-						int wait = (int)(Time.frameCount * FRAME_SECONDS * 1000 - clock.ElapsedMilliseconds);
-						if (wait > 0)
-						{
-							Thread.Sleep(wait);
-						}
-					}
-				}
+				Run(seconds, fast, null);
 			}
 			finally
 			{
@@ -68,6 +52,31 @@ namespace GameHost
 				}
 			}
 			return 0;
+		}
+
+		/// <summary>
+		/// Runs frames of FRAME_SECONDS, at the pace of the wall clock unless pFast, for up to pSeconds of wall time or
+		/// until pUntil holds or the game quits. True when pUntil held.
+		/// </summary>
+		public static bool Run(double pSeconds, bool pFast, Func<bool> pUntil)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			int frames = 0;
+			while (clock.Elapsed.TotalSeconds < pSeconds && !EngineLoop.QuitRequested)
+			{
+				if (pUntil != null && pUntil())
+				{
+					return true;
+				}
+				EngineLoop.Frame(FRAME_SECONDS);
+				frames++;
+				int wait = (int)(frames * FRAME_SECONDS * 1000 - clock.ElapsedMilliseconds);
+				if (!pFast && wait > 0)
+				{
+					Thread.Sleep(wait);
+				}
+			}
+			return pUntil != null && pUntil();
 		}
 	}
 }

@@ -92,9 +92,13 @@ namespace GameHost
 
 		private static void BuildGameLoadingScreen()
 		{
+			// The connection popup is a root of its own: the loader destroys its own object when loading is done, and the
+			// popup serves the whole session.
+			GameObject popup = Placeholders.Root("GameConnectPop");
+			Placeholders.Add<GameConnectPop>(popup);
 			GameObject root = Placeholders.Root("GameLoadingScreen");
-			Placeholders.Add<GameConnectPop>(Placeholders.Child(root, "GameConnectPop"));
 			Placeholders.Add<GameLoaderScreenHandler>(root);
+			popup.SetActive(true);
 			root.SetActive(true);
 		}
 
