@@ -95,6 +95,8 @@ namespace Tests.Battle
         [Fact]
         public void BossReviveTestSceneRunsItsBattleToTheEnd()
         {
+            // The host's scene builders first: the stage's own prefabs then take the place of the host's.
+            Scenes.RegisterAll();
             // The shipped data stops at town hall level 5 and has no hero 311; the game's test names both.
             using var stage = new BattleStage((pFile, pText) =>
             {
@@ -110,7 +112,6 @@ namespace Tests.Battle
                 }
                 return pText;
             });
-            Scenes.RegisterAll();
             // The test's scene as Unity's editor makes it: the default Main Camera and the object holding the test.
             global::Tests.Test_BossReviveWhenItDead test = null;
             EngineLoop.RegisterScene("Test_BossReviveWhenItDead", () =>
