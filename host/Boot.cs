@@ -36,6 +36,11 @@ namespace GameHost
 			if (pServers != null)
 			{
 				JALVEDOR.SOP.SopUrlHelper.BaseUrl = pServers.HttpBaseUrl;
+				// The replay store's addresses are settings: they point at the stand-in HTTP service.
+				JALVEDOR.ZenriTia.SharedData.ReplaySettingsData.Create();
+				var replay = JALVEDOR.DC.DataCenter.Instance.GetData<JALVEDOR.ZenriTia.SharedData.ReplaySettingsData>(JALVEDOR.ZenriTia.SharedData.ReplaySettingsData.DEBUG_REPLAY).Data;
+				replay.ReplayUploadServerUrl = pServers.ReplayUploadUrlTemplate;
+				replay.ReplayDownloadServerUrl = pServers.ReplayDownloadUrlTemplate;
 			}
 			foreach (string key in Milestones)
 			{
