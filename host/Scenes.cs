@@ -35,6 +35,14 @@ namespace GameHost
 			}
 			RegisterWindowScenes();
 			EngineLoop.RegisterPrefab("Prefabs/Audio/MusicSet", pPrefab => Placeholders.Add<JALVEDOR.ZenriTia.Audio.MusicDataSet>(pPrefab));
+			// The over-screen text: a UI camera root and the line it clones for each text.
+			EngineLoop.RegisterPrefab("Prefabs/UIPrefabs/Popups/OverText", pRoot => Placeholders.Child(pRoot, "Camera").AddComponent<UICamera>());
+			EngineLoop.RegisterPrefab("Prefabs/UIPrefabs/Popups/OverTextLine", pLine =>
+			{
+				pLine.AddComponent<UILabel>();
+				pLine.AddComponent<TweenAlpha>();
+				pLine.SetActive(false);
+			});
 			RegisterBuildingPrefabs();
 		}
 
@@ -88,6 +96,8 @@ namespace GameHost
 		{
 			new GameObject("SingletonHolder").AddComponent<SingletonHolder>();
 			new GameObject("Main").AddComponent<Main>();
+			// The scene object that answers a detected cheat (nothing in the code creates it).
+			new GameObject("CheatResponder").AddComponent<JALVEDOR.ZenriTia.Cheat.CheatResponder>();
 		}
 
 		private static void BuildGameLoadingScreen()
