@@ -6,7 +6,6 @@ using Xunit;
 namespace Tests.UI
 {
     /// <summary>P24: the tutorial's steps start, complete and are skipped through their notices.</summary>
-    [Collection("Engine")]
     public class TutorialManagerTests
     {
         private const string START = "JALVEDOR.NC.Manager.Tutorial.TUTORIAL_START_STEP";
@@ -15,9 +14,6 @@ namespace Tests.UI
         [Fact]
         public void StepsAdvanceAndSkipAllFinishesTheTutorial()
         {
-            // The manager's server connection hangs under the permanent parent, as in the game, so later Resets keep it.
-            UnityEngine.EngineLoop.Reset();
-            new UnityEngine.GameObject("SingletonHolder").AddComponent<JALVEDOR.Singleton.SingletonHolder>();
             TutorialManager.Create();
             TutorialManager tutorial = TutorialManager.Instance;
             var checks = new List<string>();

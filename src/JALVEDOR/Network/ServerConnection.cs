@@ -91,16 +91,18 @@ namespace JALVEDOR.Network
         }
 
         /// <summary>
-        /// pState is stored even when Connect fails. The queues are cleared first, as in Reconnect.
+        /// pState is stored even when Connect fails. The queues are cleared only when Connect
+        /// returns true.
         /// </summary>
         public void Connect(string pIpAddress, int pPort, object pState = null)
         {
             ConnectionState = pState;
-            // Mended: the queues were cleared after the connect began, so the first message sent by a
-            // connect that completed at once (on a worker thread) was wiped before it went out.
-            sendBuffer.Clear();
-            receiveBuffer.Clear();
             var res = socketConnection.Connect(pIpAddress, pPort);
+            if (res)
+            {
+                sendBuffer.Clear();
+                receiveBuffer.Clear();
+            }
         }
 
         public void Disconnect()
