@@ -60,16 +60,22 @@ public class UIGrid : UIWidgetContainer
 		}
 	}
 
+	/// <summary>The children of pParent in order, the inactive ones left out when pHideInactive is set.</summary>
+	internal static List<Transform> Children(Transform pParent, bool pHideInactive)
+	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < pParent.childCount; ++i)
+		{
+			Transform t = pParent.GetChild(i);
+			if (!pHideInactive || (t != null && t.gameObject.activeSelf)) list.Add(t);
+		}
+		return list;
+	}
+
 	/// <summary>The children that take cells, in layout order.</summary>
 	public List<Transform> GetChildList()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || (t != null && t.gameObject.activeSelf)) list.Add(t);
-		}
+		List<Transform> list = Children(transform, hideInactive);
 		switch (sorting)
 		{
 			case Sorting.Alphabetic: StableSort(list, (a, b) => string.CompareOrdinal(a.name, b.name)); break;
@@ -192,13 +198,7 @@ public class UITable : UIWidgetContainer
 
 	public List<Transform> GetChildList()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || (t != null && t.gameObject.activeSelf)) list.Add(t);
-		}
+		List<Transform> list = UIGrid.Children(transform, hideInactive);
 		switch (sorting)
 		{
 			case Sorting.Alphabetic: UIGrid.StableSort(list, (a, b) => string.CompareOrdinal(a.name, b.name)); break;

@@ -223,6 +223,16 @@ public abstract class UITweener : MonoBehaviour
 	/// The T tween on <paramref name="go"/> (added when missing), restarted from the beginning
 	/// with the given duration and turned on.
 	/// </summary>
+	/// <summary>A tween begun with no duration jumps to its end at once and stops.</summary>
+	protected void FinishIfInstant(float duration)
+	{
+		if (duration <= 0f)
+		{
+			Sample(1f, true);
+			enabled = false;
+		}
+	}
+
 	public static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
 		T comp = go.GetComponent<T>();
@@ -279,11 +289,7 @@ public class TweenAlpha : UITweener
 		TweenAlpha comp = UITweener.Begin<TweenAlpha>(go, duration);
 		comp.from = comp.value;
 		comp.to = alpha;
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
+		comp.FinishIfInstant(duration);
 		return comp;
 	}
 
@@ -323,11 +329,7 @@ public class TweenPosition : UITweener
 		comp.worldSpace = worldSpace;
 		comp.from = comp.value;
 		comp.to = pos;
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
+		comp.FinishIfInstant(duration);
 		return comp;
 	}
 
@@ -356,11 +358,7 @@ public class TweenScale : UITweener
 		TweenScale comp = UITweener.Begin<TweenScale>(go, duration);
 		comp.from = comp.value;
 		comp.to = scale;
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
+		comp.FinishIfInstant(duration);
 		return comp;
 	}
 
@@ -403,11 +401,7 @@ public class TweenVolume : UITweener
 		TweenVolume comp = UITweener.Begin<TweenVolume>(go, duration);
 		comp.from = comp.value;
 		comp.to = targetVolume;
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
+		comp.FinishIfInstant(duration);
 		return comp;
 	}
 
