@@ -22,51 +22,16 @@ using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
 
-namespace Tests.Login
+namespace Tests.EndToEnd
 {
-    /// <summary>The program started as the host starts it, against stand-in servers on free ports, once for the login tests.</summary>
-    public sealed class StartedGame : IDisposable
-    {
-        public readonly StandInServers Servers = new StandInServers(new StandInServerOptions { LoginPort = 0, GamePort = 0, HttpPort = 0 });
-        public readonly List<string> Milestones = new List<string>();
-
-        public StartedGame()
-        {
-            EngineLoop.Reset();
-            Servers.Start();
-            foreach (string key in Boot.Milestones)
-            {
-                string milestone = key;
-                NotificationCenter.Instance.AddListener(milestone, () => Milestones.Add(milestone));
-            }
-            Boot.Start(Servers, null);
-            Program.Run(60, false, () => Milestones.Contains("GAME_LOAD_SCREEN_UNLOADED"));
-        }
-
-        public long UserId { get { return AuthManager.Instance.UserID; } }
-
-        public void Dispose()
-        {
-            ZenriTiaServerConnection.Instance.StopPingingServer();
-            ZenriTiaServerConnection.Instance.Disconnect();
-            Servers.Stop();
-        }
-    }
-
     /// <summary>
     /// Login from the start to the player's base, the weak reconnect and a refused login, in this order on one started
     /// game (the refused login leaves it without a game connection).
     /// </summary>
-    [Collection("Engine")]
-    [TestCaseOrderer("Tests.Login.DeclarationOrder", "Tests")]
-    public class LoginTests : IClassFixture<StartedGame>
+    [TestCaseOrderer("Tests.EndToEnd.DeclarationOrder", "EndToEndTests")]
+    public class LoginTests
     {
-        private readonly StartedGame game;
-
-        public LoginTests(StartedGame pGame)
-        {
-            game = pGame;
-        }
+        private readonly StartedGame game = StartedGame.Instance;
 
         [Fact]
         public void StartLogsInAndShowsTheServersBase()
@@ -96,11 +61,18 @@ namespace Tests.Login
             ZenriTiaServerConnection.Instance.SendMessage(kept);
 
             Func<MessageConnection> after = () => game.Servers.Game.ConnectionsOf(game.UserId).FirstOrDefault();
-            Assert.True(Program.Run(30, false, () => resent >= 1 && after() != null && after().LastSeqId == kept.seqId));
+            Assert.True(game.RunUntil(() => resent >= 1 && after() != null && after().LastSeqId == kept.seqId));
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.GameConnectManagerNotification.MSG_WEAK_CONNECTION_RECOVERED", onRecovered);
             // Only the weak login (536) takes up the session the first login opened.
             Assert.Same(before.Session, after().Session);
         }
+    }
+
+    /// <summary>A refused login leaves the game without its game connection: it runs after every other end-to-end test.</summary>
+    [Collection(StartedGame.LAST)]
+    public class RefusedLoginTests
+    {
+        private readonly StartedGame game = StartedGame.Instance;
 
         [Fact]
         public void RefusedAuthCodeEndsInConnectionFailed()
@@ -117,7 +89,7 @@ namespace Tests.Login
             NotificationCenter.Instance.AddListener(NetworkManagerNotification.CONNECTION_FAILED, onFailed);
 
             NetworkManager.Instance.InitConnection();
-            bool ended = Program.Run(20, false, () => failed != null && GameConnectPop.IsActive());
+            bool ended = game.RunUntil(() => failed != null && GameConnectPop.IsActive());
             NotificationCenter.Instance.RemoveListener(NetworkManagerNotification.CONNECTION_FAILED, onFailed);
             fakeLogin.Stop();
             SopGameProperty.Instance.LoginServerList.Clear();
