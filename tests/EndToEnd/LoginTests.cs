@@ -97,6 +97,7 @@ namespace Tests.EndToEnd
 
             Assert.True(ended);
             Assert.Equal(NetworkManagerNotification.ConnectionFailedInfo.OnGameServer, failed);
+            Assert.Equal(GameConnectPopType.GameServerLoginFailed, GameConnectPop.GetPopupType());
         }
 
         private void AnswerWithUnknownCode(TcpListener pListener)

@@ -194,7 +194,7 @@ namespace JALVEDOR.ZenriTia.GameConnect
 				// treated as no internet even if DNS resolves.
 				if (IsInternetConnected() && reconnectionCount <= RECONNECTION_CALCULATION_COUNT_MAX)
 				{
-					GameConnectPop.OpenWindow(loginType == 1 ? GameConnectPopType.Reconnect : GameConnectPopType.GameServerLoginFailed, OnPopupOkButtonClick, OnPopupCancelButtonClick);
+					GameConnectPop.OpenWindow(loginType == 1 ? GameConnectPopType.GameServerLoginFailed : GameConnectPopType.Reconnect, OnPopupOkButtonClick, OnPopupCancelButtonClick);
 				}
 				else
 				{
