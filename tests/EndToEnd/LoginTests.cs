@@ -68,8 +68,12 @@ namespace Tests.EndToEnd
         }
     }
 
-    /// <summary>A refused login leaves the game without its game connection: it runs after every other end-to-end test.</summary>
+    /// <summary>
+    /// A refused login leaves the game without its game connection, so these run after every other end-to-end test:
+    /// the refusal's popup, then its reload back to the base.
+    /// </summary>
     [Collection(StartedGame.LAST)]
+    [TestCaseOrderer("Tests.EndToEnd.DeclarationOrder", "EndToEndTests")]
     public class RefusedLoginTests
     {
         private readonly StartedGame game = StartedGame.Instance;
@@ -98,6 +102,20 @@ namespace Tests.EndToEnd
             Assert.True(ended);
             Assert.Equal(NetworkManagerNotification.ConnectionFailedInfo.OnGameServer, failed);
             Assert.Equal(GameConnectPopType.GameServerLoginFailed, GameConnectPop.GetPopupType());
+        }
+
+        [Fact]
+        public void PopupOkReloadsTheGameToTheBase()
+        {
+            bool loaded = false;
+            NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.Building.PLAYER_BASE_ARMY_CAMPS_LOADED", () => loaded = true);
+
+            UnityEngine.Object.FindObjectOfType<GameConnectPop>().OnOkButtonClick();
+
+            Assert.True(game.RunUntil(() => loaded && ZenriTiaServerConnection.Instance.IsConnected() && UnityEngine.Object.FindObjectOfType<LoadingSection>() == null));
+            Assert.False(GameConnectPop.IsActive());
+            GameSceneContext context = GameContextManager.Instance.GetCurrentContext<GameSceneContext>();
+            Assert.Equal(game.Save.Buildings.Count, context.GroundGrid.EntityList.OfType<BuildingEntity>().Count());
         }
 
         private void AnswerWithUnknownCode(TcpListener pListener)

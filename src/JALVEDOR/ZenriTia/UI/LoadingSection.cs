@@ -52,6 +52,11 @@ namespace JALVEDOR.ZenriTia.UI
 			object opened;
 			onOpened = (parameters != null && parameters.TryGetValue(PARAM_ON_OPENED, out opened)) ? opened as Action : null;
 			NotificationCenter.Instance.AddListener(FRESH_LOADING_MANAGER, OnFreshLoadingManager);
+			// Opened with no action (a reload), the loading it shows was started right after the open call.
+			if (onOpened == null && LoadingManager.Instance != null)
+			{
+				OnFreshLoadingManager();
+			}
 			SetProgress(0f);
 			base.SetupDialog(parameters, onSetupDone);
 		}
