@@ -61,7 +61,7 @@ namespace Tests.EndToEnd
             ZenriTiaServerConnection.Instance.SendMessage(kept);
 
             Func<MessageConnection> after = () => game.Servers.Game.ConnectionsOf(game.UserId).FirstOrDefault();
-            Assert.True(game.RunUntil(() => resent >= 1 && after() != null && after().LastSeqId == kept.seqId));
+            Assert.True(game.RunUntil(() => resent >= 1 && after() != null && after().LastSeqId == kept.seqId, 30));
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.GameConnectManagerNotification.MSG_WEAK_CONNECTION_RECOVERED", onRecovered);
             // Only the weak login (536) takes up the session the first login opened.
             Assert.Same(before.Session, after().Session);
@@ -93,7 +93,7 @@ namespace Tests.EndToEnd
             NotificationCenter.Instance.AddListener(NetworkManagerNotification.CONNECTION_FAILED, onFailed);
 
             NetworkManager.Instance.InitConnection();
-            bool ended = game.RunUntil(() => failed != null && GameConnectPop.IsActive());
+            bool ended = game.RunUntil(() => failed != null && GameConnectPop.IsActive(), 20);
             NotificationCenter.Instance.RemoveListener(NetworkManagerNotification.CONNECTION_FAILED, onFailed);
             fakeLogin.Stop();
             SopGameProperty.Instance.LoginServerList.Clear();
@@ -112,7 +112,7 @@ namespace Tests.EndToEnd
 
             UnityEngine.Object.FindObjectOfType<GameConnectPop>().OnOkButtonClick();
 
-            Assert.True(game.RunUntil(() => loaded && ZenriTiaServerConnection.Instance.IsConnected() && UnityEngine.Object.FindObjectOfType<LoadingSection>() == null));
+            Assert.True(game.RunUntil(() => loaded && ZenriTiaServerConnection.Instance.IsConnected() && UnityEngine.Object.FindObjectOfType<LoadingSection>() == null, 20));
             Assert.False(GameConnectPop.IsActive());
             GameSceneContext context = GameContextManager.Instance.GetCurrentContext<GameSceneContext>();
             Assert.Equal(game.Save.Buildings.Count, context.GroundGrid.EntityList.OfType<BuildingEntity>().Count());

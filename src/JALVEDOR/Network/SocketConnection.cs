@@ -132,12 +132,13 @@ namespace JALVEDOR.Network
 						StateData.connection = this;
 						StateData.tcpClient = new TcpClient();
 						StateData.tcpClient.NoDelay = true;
-						StateData.tcpClient.BeginConnect(ServerIp, ServerPort, new AsyncCallback(ConnectCallback), StateData);
-						// State changes to ConnectionStarted only after BeginConnect returns
-						// without throwing, so ConnectCallback and the timeout handler can use it
-						// to tell a pending attempt apart.
+						// Mended: the state changes to ConnectionStarted before BeginConnect, which can
+						// complete and run ConnectCallback on this thread before it returns; a throw
+						// below cleans it up again. ConnectCallback and the timeout handler use it to
+						// tell a pending attempt apart.
 						ConnectionState = State.ConnectionStarted;
 						connectionTimer.Start();
+						StateData.tcpClient.BeginConnect(ServerIp, ServerPort, new AsyncCallback(ConnectCallback), StateData);
 						returnVal = true;
 					}
 					catch (Exception e)
