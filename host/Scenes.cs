@@ -44,6 +44,7 @@ namespace GameHost
 				pLine.SetActive(false);
 			});
 			RegisterBuildingPrefabs();
+			DebugScenes.RegisterAll();
 		}
 
 		/// <summary>
@@ -127,6 +128,8 @@ namespace GameHost
 			GameObject ground = Placeholders.Child(root, "Ground");
 			ground.AddComponent<BoxCollider>().size = new Vector3(84, 0.1f, 84);
 			Placeholders.Add<GroundCollider>(ground);
+			// The developer's debug menu (F1 or four touches), in every context's logic scene.
+			Placeholders.Child(root, "DebugMenu").AddComponent<JALVEDOR.ZenriTia.DebugMenu.DebugMenuController>();
 			Sender(root, LOGIC_SCENE + "LOADED", NotificationSender.Parameter.GameObject);
 			Sender(cameraObject, LOGIC_SCENE + "CAMERA_LOADED", NotificationSender.Parameter.GameObject);
 			Sender(ground, LOGIC_SCENE + "GROUND_COLLIDER_LOADED", NotificationSender.Parameter.GameObject);
