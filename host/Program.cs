@@ -11,6 +11,7 @@ namespace GameHost
 	/// scene the game loads by name, builds the boot scene and runs frames.
 	/// Options: --seconds N (run time, default 60), --scene NAME (boot that scene instead of the game's boot scene),
 	/// --no-servers (use servers that already run), --fast (frames as fast as possible).
+	/// --free-ports: the stand-in servers listen on free ports (for a run beside others).
 	/// </summary>
 	public static class Program
 	{
@@ -22,6 +23,7 @@ namespace GameHost
 			string scene = null;
 			bool servers = true;
 			bool fast = false;
+			StandInServerOptions options = new StandInServerOptions();
 			for (int i = 0; i < pArgs.Length; i++)
 			{
 				switch (pArgs[i])
@@ -30,11 +32,12 @@ namespace GameHost
 					case "--scene": scene = pArgs[++i]; break;
 					case "--no-servers": servers = false; break;
 					case "--fast": fast = true; break;
+					case "--free-ports": options = new StandInServerOptions { LoginPort = 0, GamePort = 0, HttpPort = 0 }; break;
 					default: Console.Error.WriteLine("unknown option " + pArgs[i]); return 2;
 				}
 			}
 
-			StandInServers standIns = servers ? new StandInServers() : null;
+			StandInServers standIns = servers ? new StandInServers(options) : null;
 			if (standIns != null)
 			{
 				standIns.Start();
