@@ -35,9 +35,7 @@ namespace JALVEDOR.ZenriTia.DebugMenu
 
     private void Awake()
     {
-      // This creates LoggingSettingsData, not ReplaySettingsData. The DEBUG_REPLAY container must
-      // already exist in DataCenter when this Awake runs.
-      LoggingSettingsData.Create();
+      ReplaySettingsData.Create();
       settingsDataContainer = DataCenter.Instance.GetData<ReplaySettingsData>(ReplaySettingsData.DEBUG_REPLAY);
       replaySettingsData = settingsDataContainer.Data;
 
