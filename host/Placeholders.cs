@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -42,21 +43,50 @@ namespace GameHost
 			{
 				return;
 			}
-			for (Type type = pComponent.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+			FillFields(pComponent, pComponent.gameObject, pDepth);
+		}
+
+		/// <summary>Fills the serialized fields of pTarget (a component or a serialized plain object held under pObject).</summary>
+		private static void FillFields(object pTarget, GameObject pObject, int pDepth)
+		{
+			for (Type type = pTarget.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.IsInitOnly || field.GetValue(pComponent) != null)
+					if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.IsInitOnly || field.GetValue(pTarget) != null)
 					{
 						continue;
 					}
-					object value = Make(pComponent.gameObject, field.Name, field.FieldType, pDepth);
-					if (value != null)
+					object value = Make(pObject, field.Name, field.FieldType, pDepth);
+					if (value == null)
 					{
-						field.SetValue(pComponent, value);
+						continue;
+					}
+					field.SetValue(pTarget, value);
+					// An item prefab carries the item component the code takes from each copy (the list it fills names it).
+					Type item = field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? PrefabItemType(pTarget.GetType(), field.Name) : null;
+					if (item != null && pDepth + 1 < MAX_DEPTH)
+					{
+						Fill(((GameObject)value).AddComponent(item), pDepth + 1);
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// The component an item prefab field's copies carry: the element type of the owner's item list whose name the
+		/// field holds, else the game component named as the field without "Prefab", else the owner's only item list's.
+		/// </summary>
+		private static Type PrefabItemType(Type pOwner, string pField)
+		{
+			List<Type> lists = pOwner.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.Select(f => f.FieldType)
+				.Where(t => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && typeof(Component).IsAssignableFrom(t.GetGenericArguments()[0]) && IsGameType(t.GetGenericArguments()[0]))
+				.Select(t => t.GetGenericArguments()[0]).Distinct().ToList();
+			string stem = pField.Replace("Prefab", "", StringComparison.OrdinalIgnoreCase);
+			return lists.FirstOrDefault(t => pField.IndexOf(t.Name, StringComparison.OrdinalIgnoreCase) >= 0)
+				?? pOwner.Assembly.GetTypes().FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && string.Equals(t.Name, stem, StringComparison.OrdinalIgnoreCase))
+				?? (lists.Count == 1 ? lists[0] : null);
 		}
 
 		private static object Make(GameObject pParent, string pName, Type pType, int pDepth)
@@ -87,7 +117,12 @@ namespace GameHost
 			}
 			if (pType.IsClass && pType.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(pType) && pType.GetConstructor(Type.EmptyTypes) != null)
 			{
-				return Activator.CreateInstance(pType);
+				object plain = Activator.CreateInstance(pType);
+				if (pDepth + 1 < MAX_DEPTH)
+				{
+					FillFields(plain, Child(pParent, pName), pDepth + 1);
+				}
+				return plain;
 			}
 			return null;
 		}

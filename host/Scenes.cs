@@ -181,6 +181,12 @@ namespace GameHost
 			{
 				Placeholders.Add(root, pType);
 			}
+			MissionSection missions = root.GetComponent<MissionSection>();
+			if (missions != null)
+			{
+				// The mission screen has one chapter button per chapter of the mission data.
+				missions.MissionSelectArray = GameData.Instance.DungenData.GetDungeonIds().Select(pId => Placeholders.Add<MissionSelectItem>(Placeholders.Child(root, "Mission" + pId))).ToArray();
+			}
 			root.SetActive(true);
 		}
 
