@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using JALVEDOR.UI;
+using JALVEDOR.ZenriTia.Data;
+using JALVEDOR.ZenriTia.UI;
+using StandInServer;
+using Xunit;
+
+namespace Tests.EndToEnd.UI
+{
+    /// <summary>Every window the code opens by name opens through WindowManager in the running game and its close button closes it.</summary>
+    public class WindowTests
+    {
+        private readonly StartedGame game = StartedGame.Instance;
+
+        /// <summary>Scene name → the OpenWindow call the screens make (arguments from the player's save).</summary>
+        private static readonly Dictionary<string, Action<PlayerSave>> Openers = new Dictionary<string, Action<PlayerSave>>
+        {
+            { "Mission", s => MissionSection.OpenWindow() },
+            { "SelectLanguage", s => SelectLanguageSection.OpenWindow(false) },
+            { "Shop", s => ShopSection.OpenWindow() },
+            { "HereBeGangsters", s => HBGSection.OpenWindow() },
+            { "FreeGold", s => FreeGoldPopup.OpenWindow() },
+            { "Setting", s => SettingSection.OpenWindow() },
+            { "InfoPopup", s => InfoPopup.OpenStreetCredWindow() },
+            { "PromptPopup", s => PromptPopup.OpenNeedFightersWindow() },
+            { "HeroBag", s => HeroBagSection.OpenWindow(1) },
+            { "GangManagement", s => GangManagementSection.OpenWindow() },
+            { "ReputationRanking", s => ReputationRankingSection.OpenWindow() },
+            { "FightClub", s => FightClubSection.OpenWindow() },
+            { "BattleReport", s => ReportsSection.OpenWindow() },
+            { "BuildingInfo", s => Open(s, BuildingDataBag.BuildingType.TownHall, BuildingInfoSection.OpenWindowInfo) },
+            { "GameConnect", s => GameConnect.OpenWindow() },
+            { "UnitInfo", s => UnitInfoSection.OpenInfoWindow(1, 1) },
+            { "Ranking", s => RankingSection.OpenWindow() },
+            { "GangFlags", s => GangFlagsSection.OpenWindow() },
+            { "Promotion", s => PromotionSection.OpenWindow("text", "title", null, "http://127.0.0.1/") },
+            { "BossRecruit", s => HeroHireSection.OpenWindow(1) },
+            { "GangSearch", s => GangSearchSection.OpenWindow() },
+            { "TowerSwap", s => Open(s, BuildingDataBag.BuildingType.WatchTower, TowerTypeSwapSection.OpenWindow) },
+            { "GiftBox", s => GiftBoxSection.OpenWindow() },
+            { "Achievements", s => AchievementSection.OpenWindow() },
+            { "WebView", s => WebViewSection.OpenWindow("http://127.0.0.1/", "title") },
+            { "MascotGreeting", s => MascotGreeting.OpenWindow("text") },
+            { "TowerGarrison", s => Open(s, BuildingDataBag.BuildingType.WatchTower, GarrisonSection.OpenWindow) },
+            { "CostPromptPopup", s => CostPromptPopup.OpenSpeedUnitUpgradeWindow(1) },
+            { "Role", s => RoleSection.OpenWindow() },
+            { "GangJoin", s => GangJoinSection.OpenWindow() },
+        };
+
+        public static IEnumerable<object[]> Windows => Openers.Keys.Select(k => new object[] { k });
+
+        [Theory]
+        [MemberData(nameof(Windows))]
+        public void WindowOpensAndItsCloseButtonClosesIt(string pScene)
+        {
+            Func<DialogInfo> top = () => WindowManager.Instance.GetDialogAtDepth(0);
+            Openers[pScene](game.Save);
+            Assert.True(game.RunUntil(() => top() != null && top().name == pScene && top().state == DialogInfo.DialogState.ShowAnimationFinished, 5), pScene + " did not open");
+            var window = (WindowSceneController)top().dialogSceneController;
+            Close(window);
+            Assert.True(game.RunUntil(() => window == null && WindowManager.Instance.GetLoadedDialogsCount() == 0, 5), pScene + " did not close");
+        }
+
+        /// <summary>The close button the window's frame carries: the popup frame's, the section frame's close, else the window's own.</summary>
+        private static void Close(WindowSceneController pWindow)
+        {
+            PromptBackWindow frame = pWindow.GetComponentInChildren<PromptBackWindow>(true);
+            SubsectionWindow section = pWindow.GetComponentInChildren<SubsectionWindow>(true);
+            if (frame != null)
+            {
+                frame.OnCloseButton();
+            }
+            else if (section != null)
+            {
+                section.SendMessage("OnClick");
+            }
+            else
+            {
+                foreach (string method in new[] { "OnClose", "GreetingClicked" })
+                {
+                    pWindow.SendMessage(method, UnityEngine.SendMessageOptions.DontRequireReceiver);
+                }
+            }
+        }
+
+        private static BuildingState Find(PlayerSave pSave, BuildingDataBag.BuildingType pType)
+        {
+            return pSave.Buildings.First(b => BuildingDataBag.GetBuildingType(b.BuildingId) == pType);
+        }
+
+        private static void Open(PlayerSave pSave, BuildingDataBag.BuildingType pType, Action<int, int, int> pOpen)
+        {
+            BuildingState building = Find(pSave, pType);
+            pOpen(building.IndexId, building.BuildingId, building.Level);
+        }
+    }
+}
