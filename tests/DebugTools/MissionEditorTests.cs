@@ -31,7 +31,7 @@ namespace Tests.DebugTools
         {
             DungenData data = ShippedDungeons();
             Assert.Equal("Missions", data.Name);
-            MissionData third = data.GetMissionGroupDataById(1).missionDatas.Single(m => m.ID == 3);
+            MissionData third = data.GetMissionGroupDataById(0).missionDatas.Single(m => m.ID == 3);
             Assert.Equal(0.5f, third.ProbabilityChip);
             Assert.Equal("1,1,5;2,1,3", third.buildingDatas.Single(b => b.BuildingId == 3).GetSoldierDataString());
             Assert.Equal(101, third.buildingDatas.Single(b => b.BuildingId == 15).HeroData.Id);
@@ -77,7 +77,7 @@ namespace Tests.DebugTools
             clash.PosY = first.buildingDatas[0].PosY;
             checker.CheckMissions(data);
             string[] report = File.ReadAllLines(ReportPath());
-            Assert.Equal("Group ID 1 Name Chapter 1 Mission ID 1 Name Mission 1", report[0]);
+            Assert.Equal("Group ID 0 Name Chapter 1 Mission ID 1 Name Mission 1", report[0]);
             Assert.StartsWith("   Can't Place Building ArcherTower at position", report[1]);
             Assert.Equal(2, report.Length);
 
