@@ -461,7 +461,7 @@ public class GiftBoxManager
 
                 this.giftBoxData.UpdateExtendTaskSharedData(tempData);
 
-                DebugLog("enable:" + tempData.IsEnable + "id:" + tempData.Id + "completeflag:" + tempData.CompleteFlag + "GainFlag:" + tempData.GainFlag + " : levelid:" + msg.Data[i].LevelId + " max num:" + (emtInfo != null ? emtInfo.MaxNum : 0) + "levelid:" + tempData.LevelId + "might" + playerDataContainer.Data.Might);
+                DebugLog("enable:" + tempData.IsEnable + "id:" + tempData.Id + "completeflag:" + tempData.CompleteFlag + "GainFlag:" + tempData.GainFlag + " : levelid:" + msg.Data[i].LevelId + " max num:" + emtInfo.MaxNum + "levelid:" + tempData.LevelId + "might" + playerDataContainer.Data.Might);
                 this.giftBoxData.UpdateExtendTaskSharedData(tempData);
             }
         }

@@ -1,5 +1,5 @@
 // Stand-in for the game's game server: goods mail claims (1107 → 1108 + 1006), achievements (progress computed
-// from the player's state, 1900 → 1901, 1902 → 1904 + 1006) and the daily login reward (1912 → 1913 + 1006),
+// from the player's state, 1900 → 1901, 1902 → 1904 + 1006) and the daily login reward (1913 on login, 1912 → 1913 + 1006),
 // with rewards from the client's data tables (Achievements.xml, DailyLogin.xml).
 using System;
 using System.Collections.Generic;
@@ -184,6 +184,22 @@ namespace StandInServer
 			answer.Data.CompleteFlag = (byte)task.CompleteFlag;
 			answer.Data.GainFlag = (byte)task.GainFlag;
 			pConnection.Send(answer);
+		}
+
+		/// <summary>
+		/// 1913 on login: the days claimed in a row before today (0 when the streak broke or the table ran out) and
+		/// LoginGainAward 0 while today's reward waits, else today's streak and 1.
+		/// </summary>
+		public MSG_RESP_GAINDAILYAWARD BuildDailyLogin(PlayerSave pSave)
+		{
+			SocialState state = SocialOf(pSave.UserId);
+			long today = Now() / 86400;
+			MSG_RESP_GAINDAILYAWARD message = MsgFactory.Create<MSG_RESP_GAINDAILYAWARD>();
+			bool taken = state.LastLoginClaimDay == today;
+			bool going = state.LastLoginClaimDay == today - 1 && state.LoginDays < SharedGameData().DailyLoginData.GetDataList().Count;
+			message.ContinueLoginDay = (byte)(taken || going ? state.LoginDays : 0);
+			message.LoginGainAward = (byte)(taken ? 1 : 0);
+			return message;
 		}
 
 		/// <summary>

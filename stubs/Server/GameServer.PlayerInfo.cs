@@ -16,7 +16,7 @@ namespace StandInServer
 		/// <summary>
 		/// The pushes the client waits for after 1005, in the order its handlers need: buildings first (the army
 		/// camps must exist before their soldiers), camps, training queues, soldier levels (which lets the base
-		/// finish loading), role info, then heroes, magic, achievements, friends and guild.
+		/// finish loading), role info, then heroes, magic, achievements, the daily login streak, friends and guild.
 		/// </summary>
 		public void SendBase(MessageConnection pConnection, PlayerSave pSave)
 		{
@@ -41,6 +41,7 @@ namespace StandInServer
 			}
 			pConnection.Send(BuildMagicInfo(pSave));
 			pConnection.Send(BuildAchievementInfo(pSave));
+			pConnection.Send(BuildDailyLogin(pSave));
 			pConnection.Send(BuildFriendList(pSave));
 			pConnection.Send(BuildGangInfo(pSave));
 		}

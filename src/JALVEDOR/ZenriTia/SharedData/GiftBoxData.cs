@@ -179,7 +179,7 @@ public class TaskLevelInfo
 }
 
 /// <summary>
-/// LevelId is the index into LevelInfo of the task's current level.
+/// LevelId is the task's current level, counted from 1 as the server and the achievement data count it.
 /// </summary>
 public class ExtendTaskSharedData : GiftBoxBaseData
 {
@@ -217,19 +217,18 @@ public class ExtendTaskSharedData : GiftBoxBaseData
     /// </summary>
     public void UpdateCurrentLevelInfo(TaskLevelInfo pData)
     {
-        if(LevelId < LevelInfo.Count)
+        if(LevelId >= 1 && LevelId <= LevelInfo.Count)
         {
-            LevelInfo[LevelId] = pData;
+            LevelInfo[LevelId - 1] = pData;
         }
     }
 
     public TaskLevelInfo GetCurrentLevelInfo()
     {
         TaskLevelInfo levelInfo = null;
-        // LevelId is a byte, so the index is never negative; at or past the list end the result is
-        // null.
-        int levelId = LevelId;
-        if(levelId < LevelInfo.Count)
+        // Level 0 or one past the list end gives null.
+        int levelId = LevelId - 1;
+        if(levelId >= 0 && levelId < LevelInfo.Count)
         {
             levelInfo = LevelInfo[levelId];
         }
