@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using JALVEDOR.ZenriTia.Authentication;
+using Xunit;
+
+namespace Tests.EndToEnd.Platform
+{
+    /// <summary>P42: the platform service's version check (maintenance/update prompt), asked again from the running game.</summary>
+    public class AccountTests
+    {
+        private readonly StartedGame game = StartedGame.Instance;
+
+        [Fact]
+        public void AServiceRequiringANewerVersionForcesTheUpdateToTheStore()
+        {
+            string version = game.Servers.Options.ClientVersion;
+            List<SopLoginServerData> logins = new List<SopLoginServerData>(SopGameProperty.Instance.LoginServerList);
+            game.Servers.Options.ClientVersion = "9.9";
+            SopGameMaintanceManager.Instance.Init();
+            bool offered = game.RunUntil(() => GameConnectPop.IsActive());
+            game.Servers.Options.ClientVersion = version;
+            GameConnectPopType shown = GameConnectPop.GetPopupType();
+            UnityEngine.Object.FindObjectOfType<GameConnectPop>().OnOkButtonClick();
+            int storeVisits = IGGSDKPlugin.Calls.FindAll(c => c.StartsWith("UpdateAppInStore")).Count;
+
+            // The same check against the current version passes without a popup.
+            SopGameMaintanceManager.Instance.Init();
+            bool passed = game.RunUntil(() => SopGameMaintanceManager.IsMaintenanceCheckDone);
+            GameConnectPop.CloseWindow();
+            SopGameProperty.Instance.LoginServerList.Clear();
+            SopGameProperty.Instance.LoginServerList.AddRange(logins);
+
+            Assert.True(offered && passed);
+            Assert.Equal(GameConnectPopType.ForceUpdate, shown);
+            Assert.Equal(1, storeVisits);
+        }
+    }
+}
