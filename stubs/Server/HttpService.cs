@@ -1,5 +1,5 @@
 // Stand-in for the game's HTTP services: the platform maintenance/config request, the platform sign-in
-// (anonymous login and access-key check) and the replay store, on 127.0.0.1 only.
+// (anonymous login and access-key check), the event list and the replay store, on 127.0.0.1 only.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -21,6 +21,7 @@ namespace StandInServer
 	/// <item><c>/sop/login/anonymous?guest=…&amp;m_key=…&amp;m_data=…</c>: anonymous sign-in; m_data, when given, must be
 	/// md5hex(guest + login key + m_key).</item>
 	/// <item><c>/sop/login/check?access_key=…</c>: access-key check.</item>
+	/// <item><c>/sop/event</c> (any query): the event list JSON built from <see cref="EventsOpen"/> and <see cref="Events"/>.</item>
 	/// <item><c>/replay/push?video=NAME</c> (POST/PUT; a multipart file part or the raw body) and <c>/replay/pull?video=NAME</c>
 	/// (GET/POST; the bytes, or the body "error" when unknown); also <c>/replay/NAME</c> with PUT/POST to store and GET to read.</item>
 	/// </list>
@@ -38,6 +39,11 @@ namespace StandInServer
 		private readonly Func<int> loginPort;
 		private readonly ConcurrentDictionary<string, byte[]> replays = new ConcurrentDictionary<string, byte[]>();
 		private HttpListener listener;
+
+		/// <summary>Whether the event centre is open ("isOpen" of /sop/event).</summary>
+		public volatile bool EventsOpen;
+		/// <summary>The running events, each an "ActivityReport" record (Name, Comment, Time, TaskID, Url, StartTime ...: strings).</summary>
+		public readonly List<Dictionary<string, string>> Events = new List<Dictionary<string, string>>();
 
 		public HttpService(StandInServerOptions pOptions, AccountRegistry pAccounts, Func<int> pLoginPort)
 		{
@@ -158,6 +164,15 @@ namespace StandInServer
 				else if (path == "/sop/login/anonymous")
 				{
 					Reply(pContext, 200, "application/json", Encoding.UTF8.GetBytes(AnonymousLogin(query["guest"], query["m_key"], query["m_data"])));
+				}
+				else if (path == "/sop/event")
+				{
+					string events;
+					lock (Events)
+					{
+						events = JsonSerializer.Serialize(new Dictionary<string, object> { { "isOpen", EventsOpen ? "1" : "0" }, { "ActivityReport", Events } });
+					}
+					Reply(pContext, 200, "application/json", Encoding.UTF8.GetBytes(events));
 				}
 				else if (path == "/sop/login/check")
 				{
