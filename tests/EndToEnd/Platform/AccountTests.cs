@@ -4,7 +4,10 @@ using Xunit;
 
 namespace Tests.EndToEnd.Platform
 {
-    /// <summary>P42: the platform service's version check (maintenance/update prompt), asked again from the running game.</summary>
+    /// <summary>
+    /// P42: the platform service's version check (maintenance/update prompt), asked again from the running game;
+    /// P47: the push sign-up the platform login makes (the code schedules no local notifications of its own).
+    /// </summary>
     public class AccountTests
     {
         private readonly StartedGame game = StartedGame.Instance;
@@ -32,6 +35,13 @@ namespace Tests.EndToEnd.Platform
             Assert.True(offered && passed);
             Assert.Equal(GameConnectPopType.ForceUpdate, shown);
             Assert.Equal(1, storeVisits);
+        }
+
+        [Fact]
+        public void ThePlatformLoginOpensPushNotificationsOnce()
+        {
+            Assert.True(IGGSDKPlugin.IsPushNotificationOpen);
+            Assert.Single(IGGSDKPlugin.Calls, "OpenPushNotification");
         }
     }
 }
