@@ -1,11 +1,14 @@
 using System.Collections.Generic;
+using JALVEDOR.NC;
+using JALVEDOR.SOP;
 using JALVEDOR.ZenriTia.Authentication;
+using JALVEDOR.ZenriTia.UI;
 using Xunit;
 
 namespace Tests.EndToEnd.Platform
 {
     /// <summary>
-    /// P42: the platform service's version check (maintenance/update prompt), asked again from the running game;
+    /// P42: binding a platform account, and the platform service's version check (maintenance/update prompt), asked again from the running game;
     /// P47: the push sign-up the platform login makes (the code schedules no local notifications of its own).
     /// </summary>
     public class AccountTests
@@ -35,6 +38,23 @@ namespace Tests.EndToEnd.Platform
             Assert.True(offered && passed);
             Assert.Equal(GameConnectPopType.ForceUpdate, shown);
             Assert.Equal(1, storeVisits);
+        }
+
+        [Fact]
+        public void BindingAnAccountTheDeviceLacksIsRefusedAndLeavesTheAccountUnbound()
+        {
+            bool? linked = null;
+            NotifyDelegate<bool> onLinked = pLinked => linked = pLinked;
+            NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.Sop.MSG_ACCOUNT_LINKED", onLinked);
+
+            SopManager.Instance.BindThirdPartAccountWithName("player@example.org");
+            bool answered = game.RunUntil(() => linked != null);
+            NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.Sop.MSG_ACCOUNT_LINKED", onLinked);
+
+            Assert.True(answered);
+            Assert.False(linked.Value);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<OverScreenTextLine>(), l => l.GetComponent<UILabel>().text == TextHelper.GetText(34102));
+            Assert.False(SopGameProperty.Instance.IsBind);
         }
 
         [Fact]
