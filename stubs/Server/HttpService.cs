@@ -1,5 +1,5 @@
 // Stand-in for the game's HTTP services: the platform maintenance/config request, the platform sign-in
-// (anonymous login and access-key check), the event list and the replay store, on 127.0.0.1 only.
+// (anonymous login and access-key check), the event list, the app promotion and the replay store, on 127.0.0.1 only.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -22,6 +22,7 @@ namespace StandInServer
 	/// md5hex(guest + login key + m_key).</item>
 	/// <item><c>/sop/login/check?access_key=…</c>: access-key check.</item>
 	/// <item><c>/sop/event</c> (any query): the event list JSON built from <see cref="EventsOpen"/> and <see cref="Events"/>.</item>
+	/// <item><c>/sop/app/promotion</c> (any query): <see cref="Promotion"/> as "result" with error "0", or error "1" when there is none.</item>
 	/// <item><c>/replay/push?video=NAME</c> (POST/PUT; a multipart file part or the raw body) and <c>/replay/pull?video=NAME</c>
 	/// (GET/POST; the bytes, or the body "error" when unknown); also <c>/replay/NAME</c> with PUT/POST to store and GET to read.</item>
 	/// </list>
@@ -44,6 +45,8 @@ namespace StandInServer
 		public volatile bool EventsOpen;
 		/// <summary>The running events, each an "ActivityReport" record (Name, Comment, Time, TaskID, Url, StartTime ...: strings).</summary>
 		public readonly List<Dictionary<string, string>> Events = new List<Dictionary<string, string>>();
+		/// <summary>The promoted app (id, title, content, img, points, points_name, target_app_sign, click_url: strings), or null.</summary>
+		public volatile Dictionary<string, string> Promotion;
 
 		public HttpService(StandInServerOptions pOptions, AccountRegistry pAccounts, Func<int> pLoginPort)
 		{
@@ -173,6 +176,14 @@ namespace StandInServer
 						events = JsonSerializer.Serialize(new Dictionary<string, object> { { "isOpen", EventsOpen ? "1" : "0" }, { "ActivityReport", Events } });
 					}
 					Reply(pContext, 200, "application/json", Encoding.UTF8.GetBytes(events));
+				}
+				else if (path == "/sop/app/promotion")
+				{
+					Dictionary<string, string> promotion = Promotion;
+					object answer = promotion == null
+						? new Dictionary<string, object> { { "error", "1" }, { "msg", "no promotion" } }
+						: new Dictionary<string, object> { { "error", "0" }, { "result", promotion } };
+					Reply(pContext, 200, "application/json", Encoding.UTF8.GetBytes(JsonSerializer.Serialize(answer)));
 				}
 				else if (path == "/sop/login/check")
 				{

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.EndToEnd.Platform
 {
-    /// <summary>P43: the event list the platform service publishes, loaded by SopEventCarnivalManager into the gift box's events.</summary>
+    /// <summary>P43: the event list and the app promotion the platform service publishes, loaded by SopEventCarnivalManager and SopAppPromotionManager.</summary>
     public class EventTests
     {
         private readonly StartedGame game = StartedGame.Instance;
@@ -40,6 +40,27 @@ namespace Tests.EndToEnd.Platform
             EventCarnivalItemData item = events.GetList()[0];
             Assert.Equal(("Gold rush", EventTaskType.Web, TextHelper.GetText(1879)), (item.Name, item.Type, item.ButtonComment));
             Assert.Equal(game.Servers.Http.BaseUrl + "/rush?key=" + SopGameProperty.Instance.SignedKey, item.Url);
+        }
+
+        [Fact]
+        public void ThePromotedAppIsLoadedWithItsImageAndLink()
+        {
+            game.Servers.Http.Promotion = new Dictionary<string, string>
+            {
+                { "id", "7" }, { "title", "Try our racer" }, { "content", "Install and get 50 gems" }, { "img", game.Servers.Http.BaseUrl + "/promo.png" },
+                { "points", "50" }, { "points_name", "gems" }, { "target_app_sign", "example.racer" }, { "click_url", game.Servers.Http.BaseUrl + "/racer" },
+            };
+
+            DataContainer<PromotionData> shared = DataCenter.Instance.GetData<PromotionData>(PromotionData.PROMOTION_DATA_ID);
+            PromotionData before = shared.Data;
+            new SopAppPromotionManager().InitData(MonoBehaviourUtility.Instance);
+            bool loaded = game.RunUntil(() => shared.Data != null && shared.Data != before);
+            game.Servers.Http.Promotion = null;
+
+            Assert.True(loaded);
+            PromotionData promotion = shared.Data;
+            Assert.Equal(("7", "example.racer", "Try our racer", game.Servers.Http.BaseUrl + "/racer"), (promotion.PromotionId, promotion.PromotedAppId, promotion.Title, promotion.ClickUrl));
+            Assert.NotNull(promotion.BackgroundImage);
         }
     }
 }
