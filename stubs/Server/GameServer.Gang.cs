@@ -18,6 +18,7 @@ namespace StandInServer
 		public long LeaderId;
 		public int HeadId;
 		public int LimitBattlePower;
+		/// <summary>Level of Gang.xml (from 1); the messages carry Level - 1, as the client adds 1 back (GangFlagInfoSection).</summary>
 		public int Level = 1;
 		public int Wealth;
 		/// <summary>Member id → job (0 member, 1 leader, 2 vice leader, 3 soldier, 4 elite).</summary>
@@ -155,7 +156,7 @@ namespace StandInServer
 				message.Data[count].Wealth = (uint)gang.Wealth;
 				message.Data[count].BattlePower = (int)GangPower(gang);
 				message.Data[count].LimitBattlePower = gang.LimitBattlePower;
-				message.Data[count].Level = (byte)gang.Level;
+				message.Data[count].Level = (byte)(gang.Level - 1);
 				message.Data[count].Member = (byte)gang.Members.Count;
 				message.Data[count].MaxMember = (byte)MaxMembers(gang);
 				message.Data[count].HeadId = (byte)gang.HeadId;
@@ -337,7 +338,7 @@ namespace StandInServer
 				message.LimitBattlePower = (uint)pGang.LimitBattlePower;
 				message.Type = pType;
 				message.HeadId = (byte)pGang.HeadId;
-				message.Level = (byte)pGang.Level;
+				message.Level = (byte)(pGang.Level - 1);
 				message.BufferId = (short)(pGang.FlagLevels.Count > 0 ? pGang.FlagLevels[pGang.FlagLevels.Count - 1] : 0);
 				message.Job = (byte)job;
 				SendToUser(member, message);
@@ -369,7 +370,7 @@ namespace StandInServer
 				message.MemberCount = (short)gang.Members.Count;
 				message.MaxMemberCount = (short)MaxMembers(gang);
 				message.HeadId = (byte)gang.HeadId;
-				message.Level = (byte)gang.Level;
+				message.Level = (byte)(gang.Level - 1);
 				int job;
 				gang.Members.TryGetValue(pSave.UserId, out job);
 				message.Job = (byte)job;
@@ -639,8 +640,9 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// 2230 Type 0 raises the gang's level (UpgradeMoney of the next level from the gang's wealth, 2257 Type 5);
-		/// Type 1 studies a flag: BufferId is the flag to reach, paid with its UpgradeMoney (2257 Type 6).
+		/// 2230 Type 0 raises the gang's level (UpgradeMoney of the current level from the gang's wealth, 2257 Type 5);
+		/// Type 1 studies a flag: BufferId is the flag's current level (GangFlagInfoSection), paid with its
+		/// UpgradeMoney; the next level's FrontID is the gang level it needs (2257 Type 6).
 		/// </summary>
 		private void OnGangUpgrade(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_CONSORTIAUPGRADE pRequest)
 		{
@@ -651,14 +653,15 @@ namespace StandInServer
 			}
 			if (pRequest.Type == 0)
 			{
+				GangDataBag.GangLevelData current = GangTables().LevelsData.GetLevelDataByLevel(gang.Level);
 				GangDataBag.GangLevelData next = GangTables().LevelsData.GetLevelDataByLevel(gang.Level + 1);
 				lock (socialLock)
 				{
-					if (next == null || gang.Wealth < next.UpgradeMoney)
+					if (next == null || gang.Wealth < current.UpgradeMoney)
 					{
 						return;
 					}
-					gang.Wealth -= next.UpgradeMoney;
+					gang.Wealth -= current.UpgradeMoney;
 					gang.Level++;
 				}
 				Broadcast(gang, BroLevelUp, pSave.UserId, 0);
@@ -666,19 +669,33 @@ namespace StandInServer
 			else
 			{
 				GangDataBag.GangFlagLevelData flag = GangTables().FlagsData.GetFlagDataByID(pRequest.BufferId);
+				GangDataBag.GangFlagLevelData next = flag != null ? GangTables().FlagsData.GetFlagDataByMagicIDandLevel(flag.MagicID, flag.Level + 1) : null;
 				lock (socialLock)
 				{
-					if (flag == null || gang.Wealth < flag.UpgradeMoney || gang.FlagLevels.Contains(flag.ID)
-						|| (flag.FrontID > 0 && !gang.FlagLevels.Contains(flag.FrontID)))
+					if (next == null || gang.Wealth < flag.UpgradeMoney || gang.Level < next.FrontID || CurrentFlagId(gang, flag.MagicID) != flag.ID)
 					{
 						return;
 					}
 					gang.Wealth -= flag.UpgradeMoney;
-					gang.FlagLevels.Remove(flag.FrontID);
-					gang.FlagLevels.Add(flag.ID);
+					gang.FlagLevels.Remove(flag.ID);
+					gang.FlagLevels.Add(next.ID);
 				}
 				Broadcast(gang, BroFlagUp, pSave.UserId, 0);
 			}
+		}
+
+		/// <summary>The row id of the flag's level the gang has reached (level 1 until studied).</summary>
+		private int CurrentFlagId(Gang pGang, int pMagicId)
+		{
+			foreach (int id in pGang.FlagLevels)
+			{
+				if (GangTables().FlagsData.GetFlagDataByID(id).MagicID == pMagicId)
+				{
+					return id;
+				}
+			}
+			GangDataBag.GangFlagLevelData first = GangTables().FlagsData.GetFlagDataByMagicIDandLevel(pMagicId, 1);
+			return first != null ? first.ID : 0;
 		}
 	}
 }

@@ -276,7 +276,7 @@ namespace JALVEDOR.ZenriTia.Gang
                             gangSharedData.PlayerGangInfo.Wealth = (uint)pResponseMessage.Wealth;
 
                             //!< 更新公会的成员数
-                            GangDataBag.GangLevelData dataLevel = GameData.Instance.GangData.LevelsData.GetLevelDataByLevel(gangSharedData.PlayerGangInfo.Level);
+                            GangDataBag.GangLevelData dataLevel = GameData.Instance.GangData.LevelsData.GetLevelDataByLevel(gangSharedData.PlayerGangInfo.Level + 1);
                             gangSharedData.PlayerGangInfo.MaxMemberCount = dataLevel.LeaguerNum;
                             break;
                         }
