@@ -20,7 +20,8 @@ namespace Tests.EndToEnd.Modes
 
 			FightClubSection.OpenWindow();
 			Assert.True(game.RunUntil(() => arena.hasBeenSet && arena.RankingId == rank && UnityEngine.Object.FindObjectOfType<FightClubSection>() != null));
-			WindowManager.Instance.PopAllDialogs();
+			WindowManager.Instance.PopDialog();
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<FightClubSection>() == null));
 
 			Assert.Equal(game.Save.RacingNum, arena.BattleChances);
 			// Opponents are arena players ranked near the player, never the player.

@@ -32,6 +32,9 @@ namespace Tests.EndToEnd.Modes
 			GameServer.HbgProgress progress = game.Servers.Game.HbgOf(game.UserId);
 			var best = tiers.SelectMany(t => Enumerable.Range(t.BeginID, t.EndID - t.BeginID + 1).Select(w => progress.BestTimes.TryGetValue(t.Level * 1000 + w, out uint b) ? b : 0u));
 			Assert.Equal(best, Enumerable.Range(0, waves).Select(i => hbg.GetWaveRecord(i)));
+			// Tiers below the highest one the server's top wave opens show as completed.
+			int open = GameData.Instance.DefensiveBattleData.GetTopEnterTierLevel((ushort)progress.TopWave);
+			Assert.Equal(tiers.Select(t => t.Level < open), hbg.GetClearanceInfo().Select(c => c.IsCompleted));
 		}
 	}
 }

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using JALVEDOR.DC;
+using JALVEDOR.GameContext;
+using JALVEDOR.NC;
+using JALVEDOR.ZenriTia.Battle;
+using JALVEDOR.ZenriTia.Context;
+using JALVEDOR.ZenriTia.Datas;
+using JALVEDOR.ZenriTia.Mission;
+using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.UI;
+using StandInServer;
+using Xunit;
+
+namespace Tests.EndToEnd.Modes
+{
+	/// <summary>A campaign mission from the attack button to its result and back home, then extra tries bought with gems.</summary>
+	public class MissionTests
+	{
+		private readonly StartedGame game = StartedGame.Instance;
+
+		[Fact(Skip = "The host registers no BattleHud scene and the shipped assets hold no unit art (soldier animation/material/prefab): the battle never leaves loading")]
+		public void MissionRunsToItsResultAndExtraTriesAreBought()
+		{
+			MissionSharedData missions = DataCenter.Instance.GetData<MissionSharedData>(MissionSharedData.SHARED_DATA).Data;
+			int missionId = GameServer.MissionLayouts.groupDatas.SelectMany(g => g.missionDatas)
+				.First(m => GameServer.IsMissionOpen(m, new Dictionary<int, int>())).ID;
+			int triesBefore = game.Servers.Game.MissionTriesLeft(game.UserId);
+			Assert.True(triesBefore > 0 && missions.MissionCount == triesBefore);
+
+			// What MissionRewardDisplay.OnAttackButtonPress does once the loading window opened.
+			MissionBattleGameContext battle = null;
+			LoadingSection.OpenWindow(() => GameContextManager.Instance.PushContext(battle = new MissionBattleGameContext(missionId)), null);
+			Assert.True(game.RunUntil(() => battle != null && battle.BattleManager != null && battle.BattleManager.GetState() == MissionBattleManager.InternalState.Preparing, 20));
+			Assert.Equal(triesBefore - 1, game.Servers.Game.MissionTriesLeft(game.UserId));
+			Assert.Equal(triesBefore - 1, missions.MissionCount);
+
+			BattleResultData result = null;
+			NotifyDelegate<BattleResultData> onFinished = pResult => result = pResult;
+			NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
+			BattleMenu menu = UnityEngine.Object.FindObjectOfType<BattleMenu>();
+			menu.OnEndBattleButtonPress();
+			bool finished = game.RunUntil(() => result != null, 15);
+			NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
+			Assert.True(finished);
+			Assert.Equal(0, result.StarsEarned);
+			menu.OnExitBattle();
+			Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<GameSceneContext>() != null && GameSceneContext.IsStarted, 20));
+
+			// Extra tries: the prompt's confirm spends Dungeons.xml's Cash gems and gives the used tries back.
+			int gems = game.Save.Gems;
+			CostPromptPopup.OpenBuyMissionTryWindow();
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CostPromptPopup>() != null));
+			UnityEngine.Object.FindObjectOfType<CostPromptPopup>().OnConfirmButton();
+			Assert.True(game.RunUntil(() => missions.MissionCount == GameServer.MissionLayouts.DungenNum));
+			Assert.Equal(gems - GameServer.MissionLayouts.Cash, game.Save.Gems);
+			Assert.Equal(GameServer.MissionLayouts.DungenNum, game.Servers.Game.MissionTriesLeft(game.UserId));
+		}
+	}
+}
