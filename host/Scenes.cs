@@ -73,6 +73,7 @@ namespace GameHost
 			pPrefab.AddComponent<BoxCollider>().size = new Vector3(side, 1, side);
 			Placeholders.Add<BuildingEntityGraphics>(pPrefab);
 			Placeholders.Add<BuildingEntityInput>(pPrefab);
+			Placeholders.Add<SelectableBuildingGraphics>(pPrefab);
 			switch (BuildingDataBag.GetBuildingType(id))
 			{
 				case BuildingDataBag.BuildingType.Wall:
@@ -124,6 +125,7 @@ namespace GameHost
 			GameObject cameraObject = Placeholders.Child(rig, "WorldCamera");
 			cameraObject.AddComponent<Camera>().tag = "MainCamera";
 			Placeholders.Add<WorldCameraController>(cameraObject);
+			Placeholders.Add<SceneProxy>(cameraObject);
 			GameObject ground = Placeholders.Child(root, "Ground");
 			ground.AddComponent<BoxCollider>().size = new Vector3(84, 0.1f, 84);
 			Placeholders.Add<GroundCollider>(ground);

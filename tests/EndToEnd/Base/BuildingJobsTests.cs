@@ -1,0 +1,300 @@
+using System;
+using System.Linq;
+using JALVEDOR.DC;
+using JALVEDOR.GameContext;
+using JALVEDOR.NC;
+using JALVEDOR.NC.Manager;
+using JALVEDOR.Network;
+using JALVEDOR.ZenriTia.Buildings;
+using JALVEDOR.ZenriTia.Context;
+using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.UI;
+using StandInServer;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.EndToEnd.Base
+{
+	/// <summary>
+	/// The base's building jobs from the started game: the notification each screen sends goes through
+	/// PlayerBaseBuildingManager to the stand-in server, which changes the save, and the answer shows on the grid.
+	/// </summary>
+	[TestCaseOrderer("Tests.EndToEnd.DeclarationOrder", "EndToEndTests")]
+	public class BuildingJobsTests
+	{
+		private const int GoldMine = 4;
+		private const int ManaMine = 5;
+		private const int Wall = 13;
+		private const int Stump = 201;
+
+		private readonly StartedGame game = StartedGame.Instance;
+
+		private static GameSceneContext Context { get { return GameContextManager.Instance.GetCurrentContext<GameSceneContext>(); } }
+		private static PlayerBaseBuildingManager Manager { get { return Context.BuildingManager; } }
+		private static PlayerData Player { get { return DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data; } }
+		private static PlayerBuildingData Shared { get { return DataCenter.Instance.GetData<PlayerBuildingData>(PlayerBuildingData.BUILDING_DATA).Data; } }
+
+		private BuildingState Saved(int pIndexId)
+		{
+			lock (game.Save)
+			{
+				return game.Save.FindBuilding(pIndexId);
+			}
+		}
+
+		private PlayerBuildingEntity OnGrid(int pIndexId)
+		{
+			return Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().FirstOrDefault(b => b.IndexId == pIndexId);
+		}
+
+		[Fact]
+		public void PlacedGhostBecomesTheServersBuilding()
+		{
+			int mana = Player.Mana;
+			int index = Place(GoldMine);
+
+			BuildingState saved = Saved(index);
+			PlayerBuildingEntity placed = OnGrid(index);
+			Assert.Equal((GoldMine, 0), (saved.BuildingId, saved.Level));
+			Assert.Equal((saved.PosX, saved.PosY), (placed.TopLeftCoords.x, placed.TopLeftCoords.y));
+			Assert.Equal(GoldMine, Shared.TryGetBuilding(index).BuildingType);
+			Assert.Equal(game.Save.Mana, Player.Mana);
+			Assert.True(Player.Mana < mana);
+		}
+
+		[Fact]
+		public void CancelledUpgradeRefundsItsCost()
+		{
+			int index = IdleLevelZeroMine();
+			BuyWithGems(600, false);
+			int mana = Player.Mana;
+
+			Notify(BuildingManagerNotification.DO_UPGRADE_BUILDING, new BuildingManagerNotification.TransactionInfo { buildingId = index });
+			Assert.True(game.RunUntil(() => Manager.GetRegisteredBuildingEntity(index) is PlayerBuildingEntity e && e.RemainingUpgradeTime > 0));
+			Assert.True(Saved(index).UpgradeEndTime > 0);
+			NotificationCenter.Instance.Notify<int>(BuildingManagerNotification.DO_CANCEL_BUILDING, index);
+
+			Assert.True(game.RunUntil(() => ((PlayerBuildingEntity)Manager.GetRegisteredBuildingEntity(index)).RemainingUpgradeTime == 0 && Player.Mana == mana));
+			Assert.Equal((0, 0L, mana), (Saved(index).Level, Saved(index).UpgradeEndTime, game.Save.Mana));
+		}
+
+		[Fact]
+		public void SpedUpUpgradeCompletesAtOnce()
+		{
+			int index = IdleLevelZeroMine();
+			BuyWithGems(600, false);
+			Notify(BuildingManagerNotification.DO_UPGRADE_BUILDING, new BuildingManagerNotification.TransactionInfo { buildingId = index });
+			Assert.True(game.RunUntil(() => ((PlayerBuildingEntity)Manager.GetRegisteredBuildingEntity(index)).RemainingUpgradeTime > 0));
+			int gems = Player.Gems;
+
+			NotificationCenter.Instance.Notify<int>(BuildingManagerNotification.DO_SPEED_BUILDING, index);
+
+			Assert.True(game.RunUntil(() => Manager.GetRegisteredBuildingEntity(index).Level == 1));
+			Assert.Equal((1, 0L), (Saved(index).Level, Saved(index).UpgradeEndTime));
+			Assert.Equal(1, Shared.TryGetCompletedBuilding(index).Level);
+			Assert.True(Player.Gems < gems);
+			Assert.Equal(game.Save.Gems, Player.Gems);
+		}
+
+		[Fact]
+		public void MovedBuildingIsKeptWhereItWasDropped()
+		{
+			PlayerBuildingEntity vault = Context.GroundGrid.EntityList.OfType<PlayerResourceVaultBuildingEntity>().First();
+			Grid grid = Context.GroundGrid;
+			grid.RemoveGridEntity(vault, true);
+			vault.TopLeftCoords = GridUtil.GetPlaceablePoint(grid, vault.TopLeftCoords + new Point2D(4, 0), vault.Size, 2);
+			grid.AddGridEntity(vault, true);
+
+			Manager.BuildingMoved(vault);
+
+			int x = vault.TopLeftCoords.x + vault.EntityData.Lattice2;
+			Assert.True(game.RunUntil(() => Shared.TryGetBuilding(vault.IndexId).PosX == x));
+			Assert.Equal((x, vault.TopLeftCoords.y + vault.EntityData.Lattice2), (Saved(vault.IndexId).PosX, Saved(vault.IndexId).PosY));
+		}
+
+		[Fact]
+		public void SoldBuildingLeavesSaveAndGrid()
+		{
+			int index = Place(ManaMine);
+
+			Notify(BuildingManagerNotification.DO_SELL_BUILDING, new BuildingManagerNotification.TransactionInfo { buildingId = index });
+
+			Assert.True(game.RunUntil(() => Manager.GetRegisteredBuildingEntity(index) == null));
+			Assert.Null(Saved(index));
+			Assert.Null(OnGrid(index));
+			Assert.Null(Shared.TryGetBuilding(index));
+		}
+
+		[Fact]
+		public void RemovedObstacleIsGone()
+		{
+			int index = SpawnObstacle(Stump);
+			int gold = Player.Gold;
+
+			Notify(BuildingManagerNotification.DO_DELETE_BUILDING, new BuildingManagerNotification.TransactionInfo { buildingId = index });
+
+			Assert.True(game.RunUntil(() => Manager.GetRegisteredBuildingEntity(index) == null && Player.Gold < gold));
+			Assert.Null(Saved(index));
+			Assert.Null(OnGrid(index));
+			Assert.Equal(game.Save.Gold, Player.Gold);
+		}
+
+		[Fact]
+		public void SwappedTowerTakesTheNewType()
+		{
+			int[] towers = { 8, 9, 10, 18 };
+			PlayerBuildingEntity tower = Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => towers.Contains(b.EntityData.ID) && b.Level >= 0);
+			int index = tower.IndexId;
+			int wanted = towers.First(t => t != tower.EntityData.ID);
+			BuyWithGems(4000, true);
+
+			Notify(BuildingManagerNotification.DO_TOWER_SWAP, new BuildingManagerNotification.TowerSwapInfo { BuildingInstanceId = index, DesiredTowerType = (TowerTypeSwapSection.TowerType)wanted });
+
+			Assert.True(game.RunUntil(() => Manager.GetRegisteredBuildingEntity(index)?.EntityData.ID == wanted));
+			Assert.Equal(wanted, Saved(index).BuildingId);
+			Assert.Equal(wanted, Shared.TryGetBuilding(index).BuildingType);
+			Assert.Equal(game.Save.Gold, Player.Gold);
+		}
+
+		[Fact]
+		public void WallRowBuiltFromAPositionIsUpgradedTogether()
+		{
+			BuyWithGems(900, true);
+			Point2D start = GridUtil.GetPlaceablePoint(Context.GroundGrid, new Point2D(70, 10), new Point2D(4, 3), 2);
+			int before = game.Save.NextBuildingIndexId;
+			GhostThenConfirm(() => NotificationCenter.Instance.Notify<int, Point2D>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING_WITH_POSITION, Wall, start + new Point2D(1, 1)));
+			// The placed wall chains the next wall's ghost beside it.
+			GhostThenConfirm(null);
+			NotificationCenter.Instance.Notify(BuildingManagerNotification.DO_CANCEL_GHOST_BUILDING);
+			int[] row = { before, before + 1 };
+			Assert.All(row, i => Assert.Equal((Wall, 0), (Saved(i).BuildingId, Saved(i).Level)));
+
+			Manager.SetSelectedBuilding((PlayerBuildingEntity)Manager.GetRegisteredBuildingEntity(before));
+			NotificationCenter.Instance.Notify(WallRowManagerNotification.DO_SELECT_WALL_ROW);
+			NotificationCenter.Instance.Notify(WallRowManagerNotification.DO_UPGRADE_WALL_ROW);
+
+			Assert.True(game.RunUntil(() => row.All(i => Manager.GetRegisteredBuildingEntity(i).Level == 1)));
+			Assert.All(row, i => Assert.Equal(1, Saved(i).Level));
+			Assert.Equal(game.Save.Gold, Player.Gold);
+			Manager.DeselectBuilding();
+		}
+
+		[Fact]
+		public void CollectedGoldGoesIntoTheVaults()
+		{
+			PlayerBuildingEntity mine = Context.GroundGrid.EntityList.OfType<PlayerResourceFactoryBuildingEntity>().First(b => b.EntityData.ID == GoldMine && b.Level >= 1);
+			lock (game.Save)
+			{
+				// An hour of production on the server's mine clock.
+				GameServer.ExtraOf(game.Save).MineTime[mine.IndexId] -= 3600;
+			}
+			int gold = Player.Gold;
+
+			NotificationCenter.Instance.Notify<int>(PlayerManagerNotification.FACTORY_RESOURCES_COLLECTION_REQUEST, mine.IndexId);
+
+			Assert.True(game.RunUntil(() => Player.Gold > gold));
+			Assert.Equal(game.Save.Gold, Player.Gold);
+			var vaults = Context.GroundGrid.EntityList.OfType<PlayerResourceVaultBuildingEntity>().Where(v => v.IsGoldVault).ToList();
+			Assert.Equal(Math.Min(Player.Gold, vaults.Sum(v => v.StorageAmount)), vaults.Sum(v => v.StoredAmount));
+		}
+
+		[Fact]
+		public void GemsBuyGoldABuilderAndAShield()
+		{
+			Grant(700);
+			int gold = Player.Gold;
+			int workers = game.Save.Workers;
+			int protect = Player.ProtectTimeStamp;
+
+			NotificationCenter.Instance.Notify<int>(JALVEDOR.NC.Manager.Player.DO_BUY_GOLD_WITH_GEMS, 100);
+			NotificationCenter.Instance.Notify(PlayerManagerNotification.DO_INCREASE_WORKERS);
+			NotificationCenter.Instance.Notify<int>(JALVEDOR.NC.Manager.Player.DO_BUY_PROTECTION, 1);
+
+			Assert.True(game.RunUntil(() => Player.Gold == gold + 100 && Player.WorkersMax == workers + 1 && Player.ProtectTimeStamp > protect + 86000));
+			Assert.Equal((gold + 100, workers + 1), (game.Save.Gold, game.Save.Workers));
+			Assert.Equal(game.Save.Gems, Player.Gems);
+		}
+
+		/// <summary>The screen's ghost then its confirm button; the index the server gave the building.</summary>
+		private int Place(int pBuildingId)
+		{
+			int index = GhostThenConfirm(() => NotificationCenter.Instance.Notify<int>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING, pBuildingId));
+			Manager.DeselectBuilding();
+			return index;
+		}
+
+		private int GhostThenConfirm(Action pCreateGhost)
+		{
+			int index = game.Save.NextBuildingIndexId;
+			bool ghost = false;
+			NotifyDelegate<BuildingManagerNotification.GhostBuildingInfo> onGhost = pInfo => ghost = pInfo.isValidPosition;
+			NotificationCenter.Instance.AddListener(BuildingManagerNotification.GHOST_BUILDING_INSTANTIATED, onGhost);
+			pCreateGhost?.Invoke();
+			bool shown = pCreateGhost == null || game.RunUntil(() => ghost);
+			NotificationCenter.Instance.RemoveListener(BuildingManagerNotification.GHOST_BUILDING_INSTANTIATED, onGhost);
+			Assert.True(shown);
+			NotificationCenter.Instance.Notify<bool>(BuildingManagerNotification.DO_CONFIRM_GHOST_BUILDING, false);
+			Assert.True(game.RunUntil(() => OnGrid(index) != null && Saved(index) != null));
+			return index;
+		}
+
+		private int IdleLevelZeroMine()
+		{
+			PlayerBuildingEntity mine = Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>()
+				.FirstOrDefault(b => b.EntityData.ID == GoldMine && b.Level == 0 && b.RemainingUpgradeTime == 0);
+			return mine != null ? mine.IndexId : Place(GoldMine);
+		}
+
+		/// <summary>Tops gold (or mana) up to pAmount through the stash's gems-for-resources job.</summary>
+		private void BuyWithGems(int pAmount, bool pGold)
+		{
+			int have = pGold ? Player.Gold : Player.Mana;
+			if (have >= pAmount)
+			{
+				return;
+			}
+			NotificationCenter.Instance.Notify<int>(pGold ? JALVEDOR.NC.Manager.Player.DO_BUY_GOLD_WITH_GEMS : JALVEDOR.NC.Manager.Player.DO_BUY_MANA_WITH_GEMS, pAmount - have);
+			Assert.True(game.RunUntil(() => (pGold ? Player.Gold : Player.Mana) >= pAmount));
+		}
+
+		/// <summary>Gems given by the server (as a gift), announced with 1006.</summary>
+		private void Grant(int pGems)
+		{
+			lock (game.Save)
+			{
+				game.Save.Gems += pGems;
+				foreach (MessageConnection connection in game.Servers.Game.ConnectionsOf(game.UserId))
+				{
+					GameServer.SendMoney(connection, game.Save, GameServer.MoneyType.Gems);
+				}
+			}
+			Assert.True(game.RunUntil(() => Player.Gems == game.Save.Gems));
+		}
+
+		/// <summary>An obstacle the server grows in the base: added to the save and pushed in a 1303 of its own.</summary>
+		private int SpawnObstacle(int pBuildingId)
+		{
+			Point2D at = GridUtil.GetPlaceablePoint(Context.GroundGrid, new Point2D(10, 70), new Point2D(2, 2), 2);
+			MSG_RESP_BUILDINFO message = MsgFactory.Create<MSG_RESP_BUILDINFO>();
+			lock (game.Save)
+			{
+				BuildingState obstacle = game.Save.AddBuilding(pBuildingId, 0, at.x, at.y);
+				message.UserId = game.UserId;
+				message.DataLen = 1;
+				message.EndFlag = 1;
+				message.Data[0].BuildingId = obstacle.BuildingId;
+				message.Data[0].IndexId = obstacle.IndexId;
+				message.Data[0].PosX = (ushort)at.x;
+				message.Data[0].PosY = (ushort)at.y;
+			}
+			game.Servers.Game.SendToUser(game.UserId, message);
+			Assert.True(game.RunUntil(() => OnGrid(message.Data[0].IndexId) != null));
+			return message.Data[0].IndexId;
+		}
+
+		private static void Notify<T>(string pKey, T pInfo)
+		{
+			NotificationCenter.Instance.Notify<T>(pKey, pInfo);
+		}
+	}
+}
