@@ -1,0 +1,66 @@
+using System.Linq;
+using JALVEDOR.DC;
+using JALVEDOR.NC;
+using JALVEDOR.ZenriTia.Data;
+using JALVEDOR.ZenriTia.SharedData;
+using StandInServer;
+using Xunit;
+
+namespace Tests.EndToEnd
+{
+	/// <summary>P12 training soldiers in an army camp, P13 upgrading a soldier type, P14 re-arming traps.</summary>
+	public class ArmyJobsTests
+	{
+		private readonly StartedGame game = StartedGame.Instance;
+
+		[Fact]
+		public void TrainedSoldierJoinsTheCampQueue()
+		{
+			BuildingState camp = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.Barrack);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Mana, 500);
+			ArmyCampSharedData shown = DataCenter.Instance.GetData<ArmyCampSharedData>(ArmyCampSharedData.GetCreatingSoldierSharedDataId(camp.IndexId)).Data;
+			int queued = game.Save.CampTraining[camp.IndexId].Where(e => e.SoldierId == 1).Sum(e => e.Num);
+
+			NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_CREATE_SOLDIER", camp.IndexId, 1);
+			Assert.True(game.RunUntil(() => shown.GetCreatingSoldiers().Any(s => s.SoldierId == 1 && s.Quantity == queued + 1)));
+			Assert.Equal(queued + 1, game.Save.CampTraining[camp.IndexId].Single(e => e.SoldierId == 1).Num);
+		}
+
+		[Fact]
+		public void SoldierUpgradeAtTheTrainingCenterEndsOneLevelUpWithTheSpeedUp()
+		{
+			ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.TrainingCenter);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, 200000);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 500);
+			TrainingCenterSharedData shown = DataCenter.Instance.GetData<TrainingCenterSharedData>(DataNames.TrainingCenterData).Data;
+			int level = shown.GetLevelForSoldier(1);
+			int saved = game.Save.SoldierLevels[1];
+
+			NotificationCenter.Instance.Notify<int>("JALVEDOR.NC.Manager.TrainingCenter.TRAINING_CENTER_UPGRADE_SOLDIER", 1);
+			Assert.True(game.RunUntil(() => shown.SoldierBeingUpgraded == 1));
+			Assert.Equal(1, game.Save.UpgradingSoldierId);
+			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.TrainingCenter.TRAINING_CENTER_SPEED_UPGRADE_SOLDIER");
+			Assert.True(game.RunUntil(() => shown.GetLevelForSoldier(1) == level + 1 && shown.SoldierBeingUpgraded == -1));
+			Assert.Equal(saved + 1, game.Save.SoldierLevels[1]);
+		}
+
+		[Fact]
+		public void RearmAllTrapsRearmsATriggeredTrap()
+		{
+			BuildingState trap = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.BombTrap);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, 1000);
+			// A lost defence triggered it (the server's save and the battle report 2001 on the client).
+			lock (game.Save)
+			{
+				trap.Storage = 0;
+			}
+			TrapsManager.Instance.SetPlayerTrapTriggeredInBattle(trap.IndexId);
+			TrapsManager.Instance.SetTriggeredTraps();
+
+			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.TrapManager.REARM_ALL_TRAPS");
+			PlayerBuildingData buildings = DataCenter.Instance.GetData<PlayerBuildingData>("JALVEDOR.ZenriTia.SharedData.PlayerBuildingData.Data").Data;
+			Assert.True(game.RunUntil(() => buildings.TryGetBuilding(trap.IndexId).Storage == 1));
+			Assert.Equal(1, trap.Storage);
+		}
+	}
+}

@@ -1,0 +1,108 @@
+using System.Linq;
+using JALVEDOR.DC;
+using JALVEDOR.NC;
+using JALVEDOR.ZenriTia.Data;
+using JALVEDOR.ZenriTia.Hero;
+using JALVEDOR.ZenriTia.SharedData;
+using StandInServer;
+using Xunit;
+
+namespace Tests.EndToEnd
+{
+	/// <summary>P15–P20: hiring, the hero bag, consuming and re-rolling, hero base, garrison and revive.</summary>
+	public class HeroJobsTests
+	{
+		private readonly StartedGame game = StartedGame.Instance;
+
+		[Fact]
+		public void HireWithGemsAndShardExchangeAddHeroes()
+		{
+			HeroState hired = ArmyJobSetup.HireHero(game);
+			Assert.Equal(hired.HeroId, ArmyJobSetup.Heroes.GetHeroInfoByID(hired.IndexId).HeroID);
+
+			ExchangeChipData exchange = GameData.Instance.ExchangeChipData.GetExchangeChipDataByID(hired.HeroId);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Shards, exchange.HeroChipNum);
+			int next = game.Save.NextHeroIndexId;
+			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Coin, 1, hired.HeroId);
+			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(next) != null));
+			Assert.Equal(hired.HeroId, game.Save.Heroes.Single(h => h.IndexId == next).HeroId);
+			Assert.Equal(0, ArmyJobSetup.Player.Shards);
+		}
+
+		[Fact]
+		public void LockedHeroAndBoughtSlotShowInTheBag()
+		{
+			HeroState hero = ArmyJobSetup.HireHero(game);
+			NotificationCenter.Instance.Notify<int, bool>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_ISLOCK_HERO", hero.IndexId, true);
+			Assert.True(ArmyJobSetup.Heroes.CheckHeroLocked(hero.IndexId));
+
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 50);
+			int slots = ArmyJobSetup.Heroes.GetCurrentUsableHeroSlotCount();
+			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_ADD_NEW_HERO_GRID");
+			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetCurrentUsableHeroSlotCount() == slots + 1));
+			Assert.Equal(ArmyJobSetup.Player.ChargeHeroNumber, GameServer.ExtraOf(game.Save).BoughtHeroSlots);
+		}
+
+		[Fact]
+		public void ConsumedHeroFeedsTheOtherAndATalentReRollIsConfirmed()
+		{
+			HeroState main = ArmyJobSetup.HireHero(game);
+			HeroState meal = ArmyJobSetup.HireHero(game);
+			int skillExp = main.SkillExp;
+			JALVEDOR.NC.Manager.HeroManagerNotification.HeroMeal request = new JALVEDOR.NC.Manager.HeroManagerNotification.HeroMeal();
+			request.consumingHeroIndexId = main.IndexId;
+			request.consumedHeroIndexId = new[] { meal.IndexId, 0, 0, 0, 0 };
+			request.consumedHeroCount = 1;
+			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_CONSUME_HERO", request);
+			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(meal.IndexId) == null));
+			Assert.DoesNotContain(meal, game.Save.Heroes);
+			Assert.True(main.SkillExp > skillExp);
+			Assert.Equal(main.SkillExp, ArmyJobSetup.Heroes.GetHeroInfoByID(main.IndexId).SkillExp);
+
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 300);
+			NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_REROLL_TALENT", main.IndexId, 0);
+			Assert.True(game.RunUntil(() => GameServer.ExtraOf(game.Save).OfferedTalents.ContainsKey(main.IndexId)));
+			int offered = GameServer.ExtraOf(game.Save).OfferedTalents[main.IndexId];
+			NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_CONFIRM_REROLL_TALENT", main.IndexId, 1);
+			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(main.IndexId).TalentId == offered));
+			Assert.Equal(offered, main.TalentId);
+		}
+
+		[Fact]
+		public void HeroSetToDefendTheHeroBase()
+		{
+			BuildingState heroBase = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.HeroBase);
+			HeroState hero = ArmyJobSetup.HireHero(game);
+			NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_SET_BASE", heroBase.IndexId, hero.IndexId);
+			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(hero.IndexId).HeroSiteID == heroBase.IndexId));
+			Assert.Equal(hero.IndexId, heroBase.Storage);
+		}
+
+		[Fact]
+		public void GarrisonedHeroIsBoundToTheTower()
+		{
+			BuildingState tower = game.Save.BuildingsOfType((int)BuildingDataBag.BuildingType.WatchTower).First();
+			HeroState hero = ArmyJobSetup.HireHero(game);
+			BuildingBindHeroesData shown = DataCenter.Instance.GetData<BuildingBindHeroesData>("JALVEDOR.ZenriTia.SharedData.BuildingBindHerosData.Player.BUILDING_BIND_HERO").Data;
+			NotificationCenter.Instance.Notify<int, int[], int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_BUILDING_BIND_HERO", tower.IndexId, new[] { hero.IndexId }, 1);
+			Assert.True(game.RunUntil(() => shown.GetBuildingBindHeroInfoByID(tower.IndexId).HeroIndexId.Take(1).Contains((byte)hero.IndexId)));
+			Assert.Equal(new[] { hero.IndexId }, GameServer.ExtraOf(game.Save).Garrisons[tower.IndexId]);
+		}
+
+		[Fact]
+		public void DeadHeroIsRevivedForGems()
+		{
+			HeroState hero = ArmyJobSetup.HireHero(game);
+			// It fell in a battle: dead for an hour on the server and on the client.
+			lock (game.Save)
+			{
+				hero.DeathEndTime = GameServer.Now() + 3600;
+			}
+			ArmyJobSetup.Heroes.GetHeroInfoByID(hero.IndexId).DeathEndTime = 3600;
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 10);
+			NotificationCenter.Instance.Notify<int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_REVIVE_HERO", hero.IndexId);
+			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(hero.IndexId).DeathEndTime <= 0));
+			Assert.Equal(0, hero.DeathEndTime);
+		}
+	}
+}
