@@ -14,6 +14,9 @@ namespace Tests.EndToEnd
 	/// <summary>What the army, hero and magic jobs need first: currency the server grants, and buildings placed through the build job.</summary>
 	internal static class ArmyJobSetup
 	{
+		/// <summary>Why the jobs needing a second new building wait: after the first ghost building, the next one never comes.</summary>
+		public const string BLOCKED = "A second ghost building is never instantiated (host building prefabs lack SelectableBuildingGraphics; no SceneProxy)";
+
 		public static PlayerData Player
 		{
 			get { return DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data; }
