@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using JALVEDOR.GameContext;
+using JALVEDOR.NC;
+using JALVEDOR.Network;
+using JALVEDOR.UI;
+using JALVEDOR.ZenriTia.Battle;
+using JALVEDOR.ZenriTia.Buildings;
+using JALVEDOR.ZenriTia.Context;
+using JALVEDOR.ZenriTia.Network;
+using JALVEDOR.ZenriTia.PVP;
+using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.UI;
+using StandInServer;
+using UnityEngine;
+using Xunit;
+using static JALVEDOR.NC.Manager.PVPBattleNotification;
+
+namespace Tests.EndToEnd.Modes
+{
+    /// <summary>P22 PvP attack, P25 reports, P26 replay, P27 visit: each from the base screen back to the base.</summary>
+    public class PvpTests
+    {
+        private readonly StartedGame game = StartedGame.Instance;
+
+        [Fact(Skip = "The host builds no battle scenes or battle art yet (BattleHud, BattleResultsFX, Replay HUD, battle/destroyed building and unit assets)")]
+        public void AttackRandomPlayer_ShowsTheOpponentsBaseFinishesAndReturnsToBase()
+        {
+            Opponent();
+            int goldBefore = game.Save.Gold;
+            BattleResultData result = Attack(out PvpBattleHasOpenedParams opened, out BattleInProgress battle);
+
+            BattleReport report = game.Servers.Game.SocialOf(game.UserId).Reports.Last();
+            Assert.True(battle.Begun);
+            Assert.Equal((opened.opponentId, result.StarsEarned, result.EarnedMoney, result.EarnedHonorPoints), (report.DefenderId, report.Stars, report.Gold, report.Honor));
+            Assert.Equal(goldBefore + result.EarnedMoney, game.Save.Gold);
+            Assert.Equal(0, game.Save.ProtectEndTime);
+        }
+
+        [Fact]
+        public void VisitAnotherPlayer_ShowsThatBaseAndReturnsHome()
+        {
+            PlayerSave other = Opponent();
+            ModeScenes.Register();
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.PlayerViewContext.PLAYERVIEW_CONTEXT_REQUEST_VIEW_PLAYER_BASE", other.UserId, (byte)0);
+            Func<PlayerViewGameSceneContext> view = () => GameContextManager.Instance.GetCurrentContext<PlayerViewGameSceneContext>();
+            Assert.True(game.RunUntil(() => view() != null && view().ViewedManager != null
+                && view().ViewedManager.BuildingManager.GetAllBuildings().Count == other.Buildings.Count, 20));
+
+            Assert.Equal(other.Buildings.Select(b => (b.IndexId, b.BuildingId)).OrderBy(b => b),
+                view().ViewedManager.BuildingManager.GetAllBuildings().Values.Select(b => (b.IndexId, b.EntityData.ID)).OrderBy(b => b));
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.PlayerViewContext.PLAYERVIEW_CONTEXT_REQUEST_RETURN_HOME");
+            BackToBase();
+        }
+
+        [Fact(Skip = "The host builds no battle scenes or battle art yet (BattleHud, BattleResultsFX, Replay HUD, battle/destroyed building and unit assets)")]
+        public void BattleReports_ListAndReadTheServersReport()
+        {
+            BattleReport report = LastAttackReport();
+            BattleReportData reports = JALVEDOR.DC.DataCenter.Instance.GetData<BattleReportData>(BattleReportData.BATTLEREPORT_DATA_ID).Data;
+            MSG_RESP_READEMAIL read = null;
+            NotifyDelegate<MSG_RESP_READEMAIL> onRead = r => read = r;
+            NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.BattleReport.BATTLE_REPORT_RESPONSE_READEMAIL", onRead);
+
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.BattleReport.BATTLE_REPORT_REQUEST_EMAILINFO", 0);
+            Assert.True(game.RunUntil(() => reports.GetCurrentPageEmailInfoMap().ContainsKey(report.AutoId)));
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.BattleReport.BATTLE_REPORT_REQUEST_READEMAIL", report.AutoId);
+            Assert.True(game.RunUntil(() => read != null));
+            NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.BattleReport.BATTLE_REPORT_RESPONSE_READEMAIL", onRead);
+
+            var item = reports.GetEmailInfoByEmailId(report.AutoId);
+            Assert.Equal((report.DefenderId, report.ReportId, report.Gold), (item.SrcUserId, item.ReportId, item.Money));
+            Assert.Equal(report.AutoId, read.AutoId);
+            Assert.True(report.Read);
+        }
+
+        [Fact(Skip = "The host builds no battle scenes or battle art yet (BattleHud, BattleResultsFX, Replay HUD, battle/destroyed building and unit assets)")]
+        public void Replay_UploadedAfterTheBattle_PlaysTheOpponentsBaseBack()
+        {
+            BattleReport report = LastAttackReport();
+            Assert.True(game.RunUntil(() => game.Servers.Http.FindReplay("replay_" + report.ReportId + ".gz") != null));
+            UIUtil.EnterBattleReplay(report.ReportId, true);
+            Func<BattleReplayContext> replay = () => GameContextManager.Instance.GetCurrentContext<BattleReplayContext>();
+            PlayerSave defender = game.Servers.Players.Find(report.DefenderId);
+            Assert.True(game.RunUntil(() => replay() != null && replay().BattleManager != null
+                && replay().BattleManager.GetBattleController().BuildingManager.GetAllBuildings().Count == defender.Buildings.Count, 20));
+
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.BattleReplayContext.REQUEST_EXIT");
+            BackToBase();
+        }
+
+        /// <summary>A second player of the stand-in server, signed in through its own account registry, without shield.</summary>
+        private PlayerSave Opponent()
+        {
+            PlayerSave opponent = game.Servers.Players.GetOrCreate(game.Servers.Accounts.SignInGuest("pvp-opponent").JalvedorId);
+            opponent.ProtectEndTime = 0;
+            return opponent;
+        }
+
+        /// <summary>The server's report of this player's last attack; one attack is made first when there is none.</summary>
+        private BattleReport LastAttackReport()
+        {
+            Func<BattleReport> last = () => game.Servers.Game.SocialOf(game.UserId).Reports.LastOrDefault(r => r.AttackerId == game.UserId);
+            if (last() == null)
+            {
+                Opponent();
+                Attack(out _, out _);
+            }
+            return last();
+        }
+
+        /// <summary>
+        /// The main menu's fight button past its prompts (StartPVPBattle: loading screen, then a PVPBattleContext for a random
+        /// opponent), a tap on the ground that starts the fight, the end button, and the results screen's exit.
+        /// </summary>
+        private BattleResultData Attack(out PvpBattleHasOpenedParams pOpened, out BattleInProgress pBattle)
+        {
+            PvpBattleHasOpenedParams? opened = null;
+            BattleResultData result = null;
+            NotifyDelegate<PvpBattleHasOpenedParams> onOpened = p => opened = p;
+            NotifyDelegate<BattleResultData> onFinished = r => result = r;
+            NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.PVPBattle.PVP_BATTLE_HAS_OPENED", onOpened);
+            NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.PVPBattle.PVP_BATTLE_HAS_FINISHED", onFinished);
+
+            LoadingSection.OpenWindow(() => GameContextManager.Instance.PushContext(new PVPBattleContext(PVPBattleManager.RANDOM_OPPONENT_ID)), null);
+            Assert.True(game.RunUntil(() => opened != null, 20));
+            pBattle = game.Servers.Game.SocialOf(game.UserId).Battle;
+            GameObject ground = UnityEngine.Object.FindObjectOfType<GroundCollider>().gameObject;
+            UICamera.lastHit.point = new Vector3(1.5f, 0f, 1.5f);
+            ground.SendMessage("OnPress", true);
+            ground.SendMessage("OnPress", false);
+            BattleInProgress battle = pBattle;
+            Assert.True(game.RunUntil(() => battle.Begun));
+            UnityEngine.Object.FindObjectOfType<BattleMenu>().OnEndBattleButtonPress();
+            Assert.True(game.RunUntil(() => result != null, 10));
+            NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.PVPBattle.PVP_BATTLE_HAS_OPENED", onOpened);
+            NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.PVPBattle.PVP_BATTLE_HAS_FINISHED", onFinished);
+            UnityEngine.Object.FindObjectOfType<BattleMenu>().OnExitButtonPress();
+            BackToBase();
+            pOpened = opened.Value;
+            return result;
+        }
+
+        /// <summary>The base is shown again and the connection kept.</summary>
+        private void BackToBase()
+        {
+            Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<GameSceneContext>() != null && GameSceneContext.IsStarted, 15));
+            Assert.True(ZenriTiaServerConnection.Instance.IsConnected());
+        }
+    }
+}
