@@ -22,16 +22,24 @@ namespace Tests.EndToEnd.Modes
     public class PvpTests
     {
         private readonly StartedGame game = StartedGame.Instance;
+        /// <summary>Attacking soldiers on the field after the last attack's taps.</summary>
+        private int deployed;
 
-        [Fact(Skip = "The host builds no battle scenes or battle art yet (BattleHud, BattleResultsFX, Replay HUD, battle/destroyed building and unit assets)")]
+        [Fact(Skip = "The running program's asset index lists no battle art (battle and destroyed building prefabs, unit animations, materials and prefabs): the battle cannot be built")]
         public void AttackRandomPlayer_ShowsTheOpponentsBaseFinishesAndReturnsToBase()
         {
             Opponent();
+            int camp = game.Save.BuildingsOfType(StartingBase.ArmyCamp).First().IndexId;
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_CREATE_MULTIPLE_SOLDIERS_WITH_GEMS", camp, 1, 2);
+            Assert.True(game.RunUntil(() => game.Save.CampTraining[camp].Count > 0));
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_SPEED_SOLDIERS", camp);
+            Assert.True(game.RunUntil(() => UIUtil.DoesPlayerHaveFighters() && game.Save.CampTraining[camp].Count == 0));
             int goldBefore = game.Save.Gold;
             BattleResultData result = Attack(out PvpBattleHasOpenedParams opened, out BattleInProgress battle);
 
             BattleReport report = game.Servers.Game.SocialOf(game.UserId).Reports.Last();
             Assert.True(battle.Begun);
+            Assert.Equal(2, deployed);
             Assert.Equal((opened.opponentId, result.StarsEarned, result.EarnedMoney, result.EarnedHonorPoints), (report.DefenderId, report.Stars, report.Gold, report.Honor));
             Assert.Equal(goldBefore + result.EarnedMoney, game.Save.Gold);
             Assert.Equal(0, game.Save.ProtectEndTime);
@@ -53,7 +61,7 @@ namespace Tests.EndToEnd.Modes
             BackToBase();
         }
 
-        [Fact(Skip = "The host builds no battle scenes or battle art yet (BattleHud, BattleResultsFX, Replay HUD, battle/destroyed building and unit assets)")]
+        [Fact(Skip = "The running program's asset index lists no battle art (battle and destroyed building prefabs, unit animations, materials and prefabs): the battle cannot be built")]
         public void BattleReports_ListAndReadTheServersReport()
         {
             BattleReport report = LastAttackReport();
@@ -74,17 +82,23 @@ namespace Tests.EndToEnd.Modes
             Assert.True(report.Read);
         }
 
-        [Fact(Skip = "The host builds no battle scenes or battle art yet (BattleHud, BattleResultsFX, Replay HUD, battle/destroyed building and unit assets)")]
-        public void Replay_UploadedAfterTheBattle_PlaysTheOpponentsBaseBack()
+        [Fact(Skip = "The running program's asset index lists no battle art (battle and destroyed building prefabs, unit animations, materials and prefabs): the battle cannot be built")]
+        public void Replay_UploadedAfterTheBattle_PlaysBackToTheRecordedResult()
         {
             BattleReport report = LastAttackReport();
+            ModeScenes.Register();
+            BattleResultData played = null;
+            NotifyDelegate<BattleResultData> onEnd = r => played = r;
+            NotificationCenter.Instance.AddListener("JALVEDOR.NC.Context.BattleReplayContext.REPLAY_END_BATTLE", onEnd);
             Assert.True(game.RunUntil(() => game.Servers.Http.FindReplay("replay_" + report.ReportId + ".gz") != null));
-            UIUtil.EnterBattleReplay(report.ReportId, true);
-            Func<BattleReplayContext> replay = () => GameContextManager.Instance.GetCurrentContext<BattleReplayContext>();
-            PlayerSave defender = game.Servers.Players.Find(report.DefenderId);
-            Assert.True(game.RunUntil(() => replay() != null && replay().BattleManager != null
-                && replay().BattleManager.GetBattleController().BuildingManager.GetAllBuildings().Count == defender.Buildings.Count, 20));
 
+            UIUtil.EnterBattleReplay(report.ReportId, true);
+            Assert.True(game.RunUntil(() => played != null, 30));
+            NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Context.BattleReplayContext.REPLAY_END_BATTLE", onEnd);
+            BattleReplayContext replay = GameContextManager.Instance.GetCurrentContext<BattleReplayContext>();
+            PlayerSave defender = game.Servers.Players.Find(report.DefenderId);
+            Assert.Equal(defender.Buildings.Count, replay.BattleManager.GetBattleController().BuildingManager.GetAllBuildings().Count);
+            Assert.Equal((report.Stars, report.Gold), (played.StarsEarned, played.EarnedMoney));
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.BattleReplayContext.REQUEST_EXIT");
             BackToBase();
         }
@@ -111,10 +125,12 @@ namespace Tests.EndToEnd.Modes
 
         /// <summary>
         /// The main menu's fight button past its prompts (StartPVPBattle: loading screen, then a PVPBattleContext for a random
-        /// opponent), a tap on the ground that starts the fight, the end button, and the results screen's exit.
+        /// opponent), taps on the ground west of the base (the first starts the fight, each deploys the selected soldier while
+        /// any is left), the end button, and the results screen's exit.
         /// </summary>
         private BattleResultData Attack(out PvpBattleHasOpenedParams pOpened, out BattleInProgress pBattle)
         {
+            ModeScenes.Register();
             PvpBattleHasOpenedParams? opened = null;
             BattleResultData result = null;
             NotifyDelegate<PvpBattleHasOpenedParams> onOpened = p => opened = p;
@@ -126,11 +142,17 @@ namespace Tests.EndToEnd.Modes
             Assert.True(game.RunUntil(() => opened != null, 20));
             pBattle = game.Servers.Game.SocialOf(game.UserId).Battle;
             GameObject ground = UnityEngine.Object.FindObjectOfType<GroundCollider>().gameObject;
-            UICamera.lastHit.point = new Vector3(1.5f, 0f, 1.5f);
-            ground.SendMessage("OnPress", true);
-            ground.SendMessage("OnPress", false);
+            UICamera.lastHit.point = new Vector3(10f, 0f, 21f);
+            for (int i = 0; i < 3; i++)
+            {
+                ground.SendMessage("OnPress", true);
+                ground.SendMessage("OnPress", false);
+                game.RunUntil(() => false, 0.2);
+            }
             BattleInProgress battle = pBattle;
             Assert.True(game.RunUntil(() => battle.Begun));
+            deployed = GameContextManager.Instance.GetCurrentContext<PVPBattleContext>().BattleManager.GetBattleController().MobileUnitManager.GetAttackerSoldiers().GetAllSoldiers().Count;
+            game.RunUntil(() => false, 2);
             UnityEngine.Object.FindObjectOfType<BattleMenu>().OnEndBattleButtonPress();
             Assert.True(game.RunUntil(() => result != null, 10));
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.PVPBattle.PVP_BATTLE_HAS_OPENED", onOpened);
