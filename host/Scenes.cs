@@ -90,6 +90,14 @@ namespace GameHost
 				case BuildingDataBag.BuildingType.ManaMine:
 					Placeholders.Add<FactoryReadyToCollectNotificationGraphics>(pPrefab);
 					break;
+				case BuildingDataBag.BuildingType.BombTrap:
+				case BuildingDataBag.BuildingType.HeroTrap:
+				case BuildingDataBag.BuildingType.AirTrap:
+					// The trap's animations, played by an animator (there is no baked mesh art).
+					TrapAnimationPlayer trap = Placeholders.Add<TrapAnimationPlayer>(pPrefab);
+					typeof(JALVEDOR.Animation.AdaptableAnimationPlayer).GetField("animationFormat", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(trap, JALVEDOR.Animation.AdaptableAnimationPlayer.AnimationFormat.Animator);
+					((JALVEDOR.Animation.AdaptableAnimationPlayer.BuildingAnimationSourceData)typeof(JALVEDOR.Animation.AdaptableAnimationPlayer).GetField("animationSource", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(trap)).animatorComponent = pPrefab.AddComponent<Animator>();
+					break;
 			}
 		}
 

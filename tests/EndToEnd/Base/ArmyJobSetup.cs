@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using JALVEDOR.DC;
 using JALVEDOR.NC;
 using JALVEDOR.NC.Manager;
@@ -82,13 +81,6 @@ namespace Tests.EndToEnd
 			{
 				return found;
 			}
-			if (UnityEngine.Object.FindObjectOfType<SceneProxy>() == null)
-			{
-				// The logic scene's SceneProxy (selected buildings size their colliders by its camera) is not built by the
-				// host yet, and its camera listener is empty: without it the ghost building throws on selection.
-				SceneProxy proxy = UnityEngine.Camera.main.gameObject.AddComponent<SceneProxy>();
-				typeof(SceneProxy).GetField("sceneCamera", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(proxy, UnityEngine.Camera.main);
-			}
 			BuildingUpgradeCost cost = GameData.Instance.BuildingData.GetBuildingLevelData((int)pType, 0).UpgradeCost;
 			Grant(pGame, GameServer.MoneyOf(cost.Currency), (int)cost.Amount);
 			bool ghost = false;
@@ -98,14 +90,7 @@ namespace Tests.EndToEnd
 			NotificationCenter.Instance.Notify<int, Point2D>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING_WITH_POSITION, (int)pType, new Point2D(4 + (int)pType % 16 * 5, 74));
 			Assert.True(pGame.RunUntil(() => ghost));
 			NotificationCenter.Instance.RemoveListener(BuildingManagerNotification.GHOST_BUILDING_INSTANTIATED, onGhost);
-			try
-			{
-				NotificationCenter.Instance.Notify<bool>(BuildingManagerNotification.DO_CONFIRM_GHOST_BUILDING, false);
-			}
-			catch (System.NullReferenceException)
-			{
-				// The host's building prefabs lack SelectableBuildingGraphics: the confirm throws after it sent 1300.
-			}
+			NotificationCenter.Instance.Notify<bool>(BuildingManagerNotification.DO_CONFIRM_GHOST_BUILDING, false);
 			Assert.True(pGame.RunUntil(() => pGame.Save.Buildings.Any(b => b.BuildingId == (int)pType)
 				&& DataCenter.Instance.GetData<PlayerBuildingData>("JALVEDOR.ZenriTia.SharedData.PlayerBuildingData.Data").Data.TryGetBuilding(pGame.Save.Buildings.Last(c => c.BuildingId == (int)pType).IndexId) != null));
 			found = pGame.Save.Buildings.Last(b => b.BuildingId == (int)pType);

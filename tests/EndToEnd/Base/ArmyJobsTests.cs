@@ -44,7 +44,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(saved + 1, game.Save.SoldierLevels[1]);
 		}
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void RearmAllTrapsRearmsATriggeredTrap()
 		{
 			BuildingState trap = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.BombTrap);

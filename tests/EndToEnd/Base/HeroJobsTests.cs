@@ -14,7 +14,7 @@ namespace Tests.EndToEnd
 	{
 		private readonly StartedGame game = StartedGame.Instance;
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void HireWithGemsAndShardExchangeAddHeroes()
 		{
 			HeroState hired = ArmyJobSetup.HireHero(game);
@@ -29,7 +29,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(0, ArmyJobSetup.Player.Shards);
 		}
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void LockedHeroAndBoughtSlotShowInTheBag()
 		{
 			HeroState hero = ArmyJobSetup.HireHero(game);
@@ -43,7 +43,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(ArmyJobSetup.Player.ChargeHeroNumber, GameServer.ExtraOf(game.Save).BoughtHeroSlots);
 		}
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void ConsumedHeroFeedsTheOtherAndATalentReRollIsConfirmed()
 		{
 			HeroState main = ArmyJobSetup.HireHero(game);
@@ -68,7 +68,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(offered, main.TalentId);
 		}
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void HeroSetToDefendTheHeroBase()
 		{
 			BuildingState heroBase = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.HeroBase);
@@ -78,7 +78,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(hero.IndexId, heroBase.Storage);
 		}
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void GarrisonedHeroIsBoundToTheTower()
 		{
 			BuildingState tower = game.Save.BuildingsOfType((int)BuildingDataBag.BuildingType.WatchTower).First();
@@ -89,7 +89,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(new[] { hero.IndexId }, GameServer.ExtraOf(game.Save).Garrisons[tower.IndexId]);
 		}
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void DeadHeroIsRevivedForGems()
 		{
 			HeroState hero = ArmyJobSetup.HireHero(game);

@@ -12,7 +12,7 @@ namespace Tests.EndToEnd
 	{
 		private readonly StartedGame game = StartedGame.Instance;
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void BoughtSpellFillsASlotAndItsUpgradeEndsOneLevelUp()
 		{
 			ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.RelicHall);
