@@ -218,7 +218,7 @@ namespace StandInServer
 			return messages;
 		}
 
-		/// <summary>1604: magic levels, slots and the running upgrade (id -1 when none).</summary>
+		/// <summary>1604: the levels of the spells open to the player, slots and the running upgrade (id -1 when none).</summary>
 		public MSG_RESP_MAGICINFO BuildMagicInfo(PlayerSave pSave)
 		{
 			long now = Now();
@@ -235,14 +235,16 @@ namespace StandInServer
 			}
 			message.CompleteMagicLen = slots;
 			int count = 0;
-			foreach (KeyValuePair<int, int> magic in pSave.MagicLevels)
+			// Every spell the player has: upgraded ones, and those the Relic Hall opened at level 0.
+			foreach (int magicId in Magic.GetAvaliableList(int.MaxValue))
 			{
-				if (count >= message.Data.Length)
+				int level = MagicLevel(pSave, Magic.GetMagicData(magicId));
+				if (level < 0 || count >= message.Data.Length)
 				{
-					break;
+					continue;
 				}
-				message.Data[count].MagicId = magic.Key;
-				message.Data[count].LevelId = magic.Value;
+				message.Data[count].MagicId = magicId;
+				message.Data[count].LevelId = level;
 				count++;
 			}
 			message.DataLen = count;

@@ -13,9 +13,6 @@ namespace Tests.EndToEnd
 	/// <summary>What the army, hero and magic jobs need first: currency the server grants, and buildings placed through the build job.</summary>
 	internal static class ArmyJobSetup
 	{
-		/// <summary>Why the jobs needing a second new building wait: after the first ghost building, the next one never comes.</summary>
-		public const string BLOCKED = "A second ghost building is never instantiated (host building prefabs lack SelectableBuildingGraphics; no SceneProxy)";
-
 		public static PlayerData Player
 		{
 			get { return DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data; }
@@ -61,16 +58,22 @@ namespace Tests.EndToEnd
 		{
 			Building(pGame, BuildingDataBag.BuildingType.HeroAltar);
 			Grant(pGame, GameServer.MoneyType.Gems, 200);
+			MakeRoom(pGame);
+			int next = pGame.Save.NextHeroIndexId;
+			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Gold, 1, 0);
+			Assert.True(pGame.RunUntil(() => Heroes.GetHeroInfoByID(next) != null));
+			return pGame.Save.Heroes.Single(h => h.IndexId == next);
+		}
+
+		/// <summary>A hero slot bought with gems (the bag's add-slot button) when the bag is full.</summary>
+		public static void MakeRoom(StartedGame pGame)
+		{
 			if (Heroes.GetHeroCount() >= Heroes.GetCurrentUsableHeroSlotCount())
 			{
 				int bought = Player.ChargeHeroNumber;
 				NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_ADD_NEW_HERO_GRID");
 				Assert.True(pGame.RunUntil(() => Player.ChargeHeroNumber > bought));
 			}
-			int next = pGame.Save.NextHeroIndexId;
-			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Gold, 1, 0);
-			Assert.True(pGame.RunUntil(() => Heroes.GetHeroInfoByID(next) != null));
-			return pGame.Save.Heroes.Single(h => h.IndexId == next);
 		}
 
 		/// <summary>A finished building of the type, placed first through the ghost building and its confirm button when there is none.</summary>

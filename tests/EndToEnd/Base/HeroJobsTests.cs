@@ -21,6 +21,8 @@ namespace Tests.EndToEnd
 			Assert.Equal(hired.HeroId, ArmyJobSetup.Heroes.GetHeroInfoByID(hired.IndexId).HeroID);
 
 			ExchangeChipData exchange = GameData.Instance.ExchangeChipData.GetExchangeChipDataByID(hired.HeroId);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 50);
+			ArmyJobSetup.MakeRoom(game);
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Shards, exchange.HeroChipNum);
 			int next = game.Save.NextHeroIndexId;
 			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Coin, 1, hired.HeroId);

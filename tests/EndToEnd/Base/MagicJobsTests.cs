@@ -19,6 +19,12 @@ namespace Tests.EndToEnd
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, 100000);
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 1000);
 			MagicSharedData shown = DataCenter.Instance.GetData<MagicSharedData>(MagicSharedData.SHARED_DATA).Data;
+			// The spells the hall opened reach the client in the server's magic info (1604), as at login.
+			lock (game.Save)
+			{
+				game.Servers.Game.SendToUser(game.UserId, game.Servers.Game.BuildMagicInfo(game.Save));
+			}
+			Assert.True(game.RunUntil(() => shown.GetMagicLevel(1) > 0));
 			int owned = game.Save.MagicSlots.Count;
 
 			NotificationCenter.Instance.Notify<int>("JALVEDOR.NC.Manager.Magic.MAGIC_BUY_MAGIC", 1);
@@ -30,7 +36,8 @@ namespace Tests.EndToEnd
 			Assert.True(game.RunUntil(() => shown.MagicBeingUpgraded == 1));
 			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Magic.MAGIC_SPEED_UPGRADE_MAGIC");
 			Assert.True(game.RunUntil(() => shown.GetMagicLevel(1) == level + 1));
-			Assert.Equal(level + 1, game.Save.MagicLevels[1]);
+			// The server counts levels from 0, the client from 1.
+			Assert.Equal(level, game.Save.MagicLevels[1]);
 		}
 	}
 }
