@@ -27,6 +27,18 @@ namespace GameHost
 			EngineLoop.RegisterScene("GameLoadingScreen", BuildGameLoadingScreen);
 			EngineLoop.RegisterScene("DefaultGameLogicScene", BuildLogicScene);
 			EngineLoop.RegisterScene("MainHud", BuildMainHud);
+			// The HUDs of the player view, battle and replay contexts: the menu on the scene's root, the root as the HUD the
+			// menu destroys on exit, and the notice the scene sends when started; and the battle's results screen.
+			Hud<PlayerViewMenu>("PlayerViewHud", "JALVEDOR.NC.Context.PlayerViewContext.MENU_LOADED", (pMenu, pRoot) => { });
+			Hud<BattleMenu>("BattleHud", "JALVEDOR.NC.Context.BattleContext.LOGIC_BATTLEMENU_LOADED", (pMenu, pRoot) => { pMenu.HUDRoot = pRoot; Placeholders.Add<DeployUnitItem>(pMenu.DeployUnitPrefab); });
+			Hud<ReplayMenu>("Replay", "JALVEDOR.NC.Context.BattleReplayContext.MENU_LOADED",
+				(pMenu, pRoot) => typeof(ReplayMenu).GetField("hudRoot", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pMenu, pRoot));
+			EngineLoop.RegisterScene("BattleResultsFX", () =>
+			{
+				GameObject root = Placeholders.Root("BattleResultsFX");
+				Placeholders.Add<BattleResutlsFX>(root);
+				root.SetActive(true);
+			});
 			// The environment scenes Resources/EnvironmentScenes names (one set for every season: the seasons differ in art only).
 			foreach (string stage in new[] { "PlayerBaseStage", "PlayerViewStage", "PvPStage", "MissionStage", "ArenaStage" })
 			{
@@ -48,8 +60,8 @@ namespace GameHost
 		}
 
 		/// <summary>
-		/// Every building prefab the asset index lists (bundle entries named "&lt;level AssetName&gt;_base_prefab") gets a
-		/// builder: a blank model with the components the building code looks up on it.
+		/// Every prefab the asset index lists gets a builder: a building's (bundle entries named "&lt;level AssetName&gt;_&lt;context&gt;_prefab")
+		/// a blank model with the components the building code looks up on it, a unit's (bundle "units") its blank mesh and parts.
 		/// </summary>
 		private static void RegisterBuildingPrefabs()
 		{
@@ -57,18 +69,47 @@ namespace GameHost
 			foreach (object entry in (List<object>)((Dictionary<string, object>)MiniJSON.Json.Deserialize(index.text))["asset_info"])
 			{
 				string name = (string)((Dictionary<string, object>)entry)["asset_path"];
-				if (name.EndsWith("_base_prefab"))
+				if (name.EndsWith("_prefab") && (string)((Dictionary<string, object>)entry)["bundle_name"] == "units")
 				{
-					EngineLoop.RegisterPrefab(name, pPrefab => BuildBuilding(pPrefab, name));
+					EngineLoop.RegisterPrefab(name, BuildUnit);
+				}
+				else if (name.EndsWith("_prefab"))
+				{
+					EngineLoop.RegisterPrefab(name, pPrefab => BuildBuilding(pPrefab, name.Substring(0, name.LastIndexOf('_', name.Length - "_prefab".Length - 1))));
+				}
+			}
+			EngineLoop.RegisterPrefab("Prefabs/FXs/soldier_dispatching_fx", pPrefab => pPrefab.AddComponent<ParticleSystem>());
+		}
+
+		/// <summary>A unit's art (soldier or hero): a mesh with its renderer and animator, and the unit parts the battle finds on it.</summary>
+		private static void BuildUnit(GameObject pPrefab)
+		{
+			pPrefab.AddComponent<MeshFilter>();
+			pPrefab.AddComponent<MeshRenderer>();
+			foreach (Type part in new[] { typeof(SubtargetLocator), typeof(MeshAnimator), typeof(MeshAnimatorEvent), typeof(MeshAnimatorEffectPlayer), typeof(PathFollower),
+				typeof(AttributeChangeEffectPlayer), typeof(MobileUnitDamageEffectPlayer), typeof(MobileUnitSkillEffectPlayer) })
+			{
+				Component component = Placeholders.Add(pPrefab, part);
+				// Effect definitions as an empty serialized asset loads: lists empty, then OnEnable.
+				foreach (FieldInfo field in part.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => typeof(ScriptableObject).IsAssignableFrom(f.FieldType) && f.GetValue(component) == null))
+				{
+					ScriptableObject definition = (ScriptableObject)Activator.CreateInstance(field.FieldType, true);
+					foreach (FieldInfo list in field.FieldType.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+					{
+						list.SetValue(definition, Activator.CreateInstance(list.FieldType));
+					}
+					field.FieldType.GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(definition, null);
+					field.SetValue(component, definition);
 				}
 			}
 		}
 
-		private static void BuildBuilding(GameObject pPrefab, string pName)
+		/// <summary>A building's prefab (base, battle or loading) for the level asset pAsset.</summary>
+		private static void BuildBuilding(GameObject pPrefab, string pAsset)
 		{
 			BuildingDataBag data = GameData.Instance.BuildingData;
 			int id = data.GetBuildingIds().First(pId => Enumerable.Range(0, data.GetBuildingLevelCount(pId))
-				.Any(pLevel => data.GetBuildingLevelData(pId, pLevel).AssetName + "_base_prefab" == pName));
+				.Any(pLevel => data.GetBuildingLevelData(pId, pLevel).AssetName == pAsset));
 			BaseBuildingData building = data.GetBaseBuildingDataById(id);
 			float side = (building.Lattice2 * 2 + building.Lattice1) * 0.5f;
 			pPrefab.AddComponent<BoxCollider>().size = new Vector3(side, 1, side);
@@ -82,8 +123,8 @@ namespace GameHost
 					WallEntityHelper wall = Placeholders.Add<WallEntityHelper>(pPrefab);
 					foreach (GameObject part in new[] { wall.southWall, wall.eastWall, wall.post })
 					{
-						Placeholders.Child(part, "Model").AddComponent<MeshRenderer>();
-						Placeholders.Child(part, "Shadow").AddComponent<MeshRenderer>();
+						Placeholders.Child(part, "Model").AddComponent<MeshRenderer>().gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+						Placeholders.Child(part, "Shadow").AddComponent<MeshRenderer>().gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
 					}
 					break;
 				case BuildingDataBag.BuildingType.GoldMine:
@@ -193,6 +234,17 @@ namespace GameHost
 				missions.MissionSelectArray = GameData.Instance.DungenData.GetDungeonIds().Select(pId => Placeholders.Add<MissionSelectItem>(Placeholders.Child(root, "Mission" + pId))).ToArray();
 			}
 			root.SetActive(true);
+		}
+
+		private static void Hud<T>(string pScene, string pLoadedKey, Action<T, GameObject> pWire) where T : Component
+		{
+			EngineLoop.RegisterScene(pScene, () =>
+			{
+				GameObject root = Placeholders.Root(pScene);
+				pWire(Placeholders.Add<T>(root), root);
+				Sender(root, pLoadedKey, NotificationSender.Parameter.GameObject);
+				root.SetActive(true);
+			});
 		}
 
 		private static void Sender(GameObject pObject, string pKey, NotificationSender.Parameter pParameter)

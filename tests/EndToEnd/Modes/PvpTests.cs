@@ -49,7 +49,6 @@ namespace Tests.EndToEnd.Modes
         public void VisitAnotherPlayer_ShowsThatBaseAndReturnsHome()
         {
             PlayerSave other = Opponent();
-            ModeScenes.Register();
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.PlayerViewContext.PLAYERVIEW_CONTEXT_REQUEST_VIEW_PLAYER_BASE", other.UserId, (byte)0);
             Func<PlayerViewGameSceneContext> view = () => GameContextManager.Instance.GetCurrentContext<PlayerViewGameSceneContext>();
             Assert.True(game.RunUntil(() => view() != null && view().ViewedManager != null
@@ -86,7 +85,6 @@ namespace Tests.EndToEnd.Modes
         public void Replay_UploadedAfterTheBattle_PlaysBackToTheRecordedResult()
         {
             BattleReport report = LastAttackReport();
-            ModeScenes.Register();
             BattleResultData played = null;
             NotifyDelegate<BattleResultData> onEnd = r => played = r;
             NotificationCenter.Instance.AddListener("JALVEDOR.NC.Context.BattleReplayContext.REPLAY_END_BATTLE", onEnd);
@@ -130,7 +128,6 @@ namespace Tests.EndToEnd.Modes
         /// </summary>
         private BattleResultData Attack(out PvpBattleHasOpenedParams pOpened, out BattleInProgress pBattle)
         {
-            ModeScenes.Register();
             PvpBattleHasOpenedParams? opened = null;
             BattleResultData result = null;
             NotifyDelegate<PvpBattleHasOpenedParams> onOpened = p => opened = p;
