@@ -87,7 +87,7 @@ namespace GameHost
 			pPrefab.AddComponent<MeshFilter>();
 			pPrefab.AddComponent<MeshRenderer>();
 			foreach (Type part in new[] { typeof(SubtargetLocator), typeof(MeshAnimator), typeof(MeshAnimatorEvent), typeof(MeshAnimatorEffectPlayer), typeof(PathFollower),
-				typeof(AttributeChangeEffectPlayer), typeof(MobileUnitDamageEffectPlayer), typeof(MobileUnitSkillEffectPlayer) })
+				typeof(AttributeChangeEffectPlayer), typeof(MobileUnitDamageEffectPlayer), typeof(MobileUnitSkillEffectPlayer), typeof(MeshAnimatorSoundFXPlayer) })
 			{
 				Component component = Placeholders.Add(pPrefab, part);
 				// Effect definitions as an empty serialized asset loads: lists empty, then OnEnable.
