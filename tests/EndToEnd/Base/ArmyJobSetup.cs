@@ -18,7 +18,8 @@ namespace Tests.EndToEnd
 			get { return DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data; }
 		}
 
-		/// <summary>The server adds pAmount of pType to the save and sends 1006, as a reward would; runs until the client holds it.</summary>
+		/// <summary>The server adds pAmount of pType to the save and sends 1006, as a reward would; runs until the client holds it.
+		/// Grant only what the job spends: gold beyond the vaults' room leaves none for collecting or buying.</summary>
 		public static void Grant(StartedGame pGame, GameServer.MoneyType pType, int pAmount)
 		{
 			PlayerSave save = pGame.Save;

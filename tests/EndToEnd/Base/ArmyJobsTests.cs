@@ -30,11 +30,11 @@ namespace Tests.EndToEnd
 		public void SoldierUpgradeAtTheTrainingCenterEndsOneLevelUpWithTheSpeedUp()
 		{
 			ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.TrainingCenter);
-			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, 200000);
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 500);
 			TrainingCenterSharedData shown = DataCenter.Instance.GetData<TrainingCenterSharedData>(DataNames.TrainingCenterData).Data;
 			int level = shown.GetLevelForSoldier(1);
 			int saved = game.Save.SoldierLevels[1];
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, GameData.Instance.SoldierData.GetSoldierData(1).LevelData[saved + 1].UpgradeMoney);
 
 			NotificationCenter.Instance.Notify<int>("JALVEDOR.NC.Manager.TrainingCenter.TRAINING_CENTER_UPGRADE_SOLDIER", 1);
 			Assert.True(game.RunUntil(() => shown.SoldierBeingUpgraded == 1));
@@ -48,7 +48,8 @@ namespace Tests.EndToEnd
 		public void RearmAllTrapsRearmsATriggeredTrap()
 		{
 			BuildingState trap = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.BombTrap);
-			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, 1000);
+			// Re-arming costs the trap's second level entry (what the screen shows).
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, (int)GameData.Instance.BuildingData.GetBuildingLevelData(trap.BuildingId, 1).UpgradeCost.Amount);
 			// A lost defence triggered it (the server's save and the battle report 2001 on the client).
 			lock (game.Save)
 			{

@@ -24,11 +24,12 @@ namespace Tests.EndToEnd
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 50);
 			ArmyJobSetup.MakeRoom(game);
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Shards, exchange.HeroChipNum);
+			int shards = ArmyJobSetup.Player.Shards;
 			int next = game.Save.NextHeroIndexId;
 			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Coin, 1, hired.HeroId);
 			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(next) != null));
 			Assert.Equal(hired.HeroId, game.Save.Heroes.Single(h => h.IndexId == next).HeroId);
-			Assert.Equal(0, ArmyJobSetup.Player.Shards);
+			Assert.Equal(shards - exchange.HeroChipNum, ArmyJobSetup.Player.Shards);
 		}
 
 		[Fact]

@@ -16,7 +16,7 @@ namespace Tests.EndToEnd
 		public void BoughtSpellFillsASlotAndItsUpgradeEndsOneLevelUp()
 		{
 			ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.RelicHall);
-			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, 100000);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, 21000);
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 1000);
 			MagicSharedData shown = DataCenter.Instance.GetData<MagicSharedData>(MagicSharedData.SHARED_DATA).Data;
 			// The spells the hall opened reach the client in the server's magic info (1604), as at login.
