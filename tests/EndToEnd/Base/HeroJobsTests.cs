@@ -20,15 +20,16 @@ namespace Tests.EndToEnd
 			HeroState hired = ArmyJobSetup.HireHero(game);
 			Assert.Equal(hired.HeroId, ArmyJobSetup.Heroes.GetHeroInfoByID(hired.IndexId).HeroID);
 
-			ExchangeChipData exchange = GameData.Instance.ExchangeChipData.GetExchangeChipDataByID(hired.HeroId);
+			// The shard exchange's first offer (the hire above is random: its hero may have none).
+			ExchangeChipData exchange = GameData.Instance.ExchangeChipData.GetExchangeChipDataByKind(0)[0];
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 50);
 			ArmyJobSetup.MakeRoom(game);
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Shards, exchange.HeroChipNum);
 			int shards = ArmyJobSetup.Player.Shards;
 			int next = game.Save.NextHeroIndexId;
-			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Coin, 1, hired.HeroId);
+			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Coin, 1, exchange.ID);
 			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(next) != null));
-			Assert.Equal(hired.HeroId, game.Save.Heroes.Single(h => h.IndexId == next).HeroId);
+			Assert.Equal(exchange.ID, game.Save.Heroes.Single(h => h.IndexId == next).HeroId);
 			Assert.Equal(shards - exchange.HeroChipNum, ArmyJobSetup.Player.Shards);
 		}
 
