@@ -10,9 +10,18 @@ using Xunit;
 namespace Tests.EndToEnd.Platform
 {
     /// <summary>Gangs through GangManager: search, join, create, management, flags and studies, gang chat.</summary>
-    public class GangTests
+    public class GangTests : System.IDisposable
     {
         private readonly StartedGame game = StartedGame.Instance;
+
+        /// <summary>Gangs are entered from the guild hall, which this player lacks: leave the gang for the tests after.</summary>
+        public void Dispose()
+        {
+            LeaveGang();
+            // The server's gang info after the leave, as the next login brings it: the client forgets the gang's flag.
+            game.Servers.Game.ConnectionsOf(game.UserId).Single().Send(game.Servers.Game.BuildGangInfoFull(game.Save));
+            Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.ActivatedFlagID <= 0));
+        }
 
         private GangSharedData Gangs
         {

@@ -174,6 +174,7 @@ namespace Tests.EndToEnd.Platform
             save.Gold += GameServer.SharedGameData().GangData.CreateMoney;
             MSG_REQUEST_CREATECONSORTIA create = MsgFactory.Create<MSG_REQUEST_CREATECONSORTIA>();
             WireText.Write(create.Name, Name + "Gang");
+            create.HeadId = 1;
             MSG_RESP_CREATECONSORTIA created = Ask<MSG_RESP_CREATECONSORTIA>(create);
             Assert.Equal(0, created.ErrorCode);
             return created.ConsortiaId;

@@ -10,9 +10,20 @@ using Xunit;
 namespace Tests.EndToEnd.UI
 {
     /// <summary>Every window the code opens by name opens through WindowManager in the running game and its close button closes it.</summary>
-    public class WindowTests
+    public class WindowTests : IDisposable
     {
         private readonly StartedGame game = StartedGame.Instance;
+
+        /// <summary>A window that failed stays on WindowManager's stack and blocks the next: pop it, each case starts on an empty stack.</summary>
+        public void Dispose()
+        {
+            DialogInfo left = WindowManager.Instance.GetDialogAtDepth(0);
+            if (left != null && left.dialogSceneController != null)
+            {
+                WindowManager.Instance.PopDialog();
+                game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 2);
+            }
+        }
 
         /// <summary>Scene name → the OpenWindow call the screens make (arguments from the player's save).</summary>
         private static readonly Dictionary<string, Action<PlayerSave>> Openers = new Dictionary<string, Action<PlayerSave>>
