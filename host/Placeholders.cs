@@ -16,6 +16,18 @@ namespace GameHost
 	{
 		private const int MAX_DEPTH = 3;
 
+		/// <summary>The component a field's object carries where neither its name nor an item list of its owner tells it.</summary>
+		private static readonly Dictionary<string, Type> FieldComponents = new Dictionary<string, Type>
+		{
+			{ "ChatSection.gangChatPrefab", typeof(JALVEDOR.ZenriTia.UI.GangChatTab) },
+			{ "ChatSection.worldChatPrefab", typeof(JALVEDOR.ZenriTia.UI.WorldChatTab) },
+			{ "ChatSection.privateChatPrefab", typeof(JALVEDOR.ZenriTia.UI.PrivateChatTab) },
+			{ "ChatSection.friendsListPrefab", typeof(JALVEDOR.ZenriTia.UI.FriendsTab) },
+			{ "HireQueueStatusDisplay.ActiveButton", typeof(UISprite) },
+			{ "ShopSection.PurchaseItemPrefab", typeof(JALVEDOR.ZenriTia.UI.ShopPurchaseItem) },
+			{ "ShopSection.BuildingItemPrefab", typeof(JALVEDOR.ZenriTia.UI.AvailableBuildingItem) },
+		};
+
 		/// <summary>An inactive root object; activate it when its components are filled.</summary>
 		public static GameObject Root(string pName)
 		{
@@ -64,7 +76,11 @@ namespace GameHost
 					}
 					field.SetValue(pTarget, value);
 					// An item prefab carries the item component the code takes from each copy (the list it fills names it).
-					Type item = field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? PrefabItemType(pTarget.GetType(), field.Name) : null;
+					Type item;
+					if (!FieldComponents.TryGetValue(type.Name + "." + field.Name, out item))
+					{
+						item = field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? PrefabItemType(pTarget.GetType(), field.Name) : null;
+					}
 					if (item != null && pDepth + 1 < MAX_DEPTH)
 					{
 						Fill(((GameObject)value).AddComponent(item), pDepth + 1);

@@ -30,7 +30,7 @@ namespace Tests.EndToEnd.UI
         {
             { "Mission", s => MissionSection.OpenWindow() },
             { "SelectLanguage", s => SelectLanguageSection.OpenWindow(false) },
-            { "Shop", s => ShopSection.OpenWindow() },
+            { "Shop", s => ShopSection.OpenWindowToCatagory(ShopSection.ShopCatagoryType.Stash) },
             { "HereBeGangsters", s => HBGSection.OpenWindow() },
             { "FreeGold", s => FreeGoldPopup.OpenWindow() },
             { "Setting", s => SettingSection.OpenWindow() },
@@ -58,6 +58,9 @@ namespace Tests.EndToEnd.UI
             { "CostPromptPopup", s => CostPromptPopup.OpenSpeedUnitUpgradeWindow(1) },
             { "Role", s => RoleSection.OpenWindow() },
             { "GangJoin", s => GangJoinSection.OpenWindow() },
+            { "Chat", s => ChatSection.OpenWindow() },
+            { "HireUnit", s => Open(s, BuildingDataBag.BuildingType.Barrack, (i, b, l) => HireUnitSection.OpenWindow(i, l)) },
+            { "GangFlagInfo", s => GangFlagInfoSection.OpenWindowInfo(10) },
         };
 
         public static IEnumerable<object[]> Windows => Openers.Keys.Select(k => new object[] { k });
