@@ -19,7 +19,7 @@ namespace Tests.EndToEnd.Modes
 	{
 		private readonly StartedGame game = StartedGame.Instance;
 
-		[Fact(Skip = "The host registers no BattleHud scene and the shipped assets hold no unit art (soldier animation/material/prefab): the battle never leaves loading")]
+		[Fact]
 		public void MissionRunsToItsResultAndExtraTriesAreBought()
 		{
 			MissionSharedData missions = DataCenter.Instance.GetData<MissionSharedData>(MissionSharedData.SHARED_DATA).Data;
