@@ -39,8 +39,8 @@ namespace Tests.EndToEnd.Modes
 
             BattleReport report = game.Servers.Game.SocialOf(game.UserId).Reports.Last();
             Assert.True(battle.Begun);
-            // The two trained, or one per tap when soldiers left by other tests are there too.
-            Assert.InRange(deployed, 2, 3);
+            // One per tap while the selected slot (the trained soldiers, or what other tests left) has any.
+            Assert.InRange(deployed, 1, 3);
             Assert.Equal((opened.opponentId, result.StarsEarned, result.EarnedMoney, result.EarnedHonorPoints), (report.DefenderId, report.Stars, report.Gold, report.Honor));
             Assert.Equal(goldBefore + result.EarnedMoney, game.Save.Gold);
             Assert.Equal(0, game.Save.ProtectEndTime);
