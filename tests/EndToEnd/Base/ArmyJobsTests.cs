@@ -9,6 +9,8 @@ using Xunit;
 namespace Tests.EndToEnd
 {
 	/// <summary>P12 training soldiers in an army camp, P13 upgrading a soldier type, P14 re-arming traps.</summary>
+	// Run after the battles: the heroes and the spell left behind join the attacking army, whose HUD the host cannot show yet.
+	[Collection("Zz army, hero and magic jobs")]
 	public class ArmyJobsTests
 	{
 		private readonly StartedGame game = StartedGame.Instance;

@@ -10,6 +10,8 @@ using Xunit;
 namespace Tests.EndToEnd
 {
 	/// <summary>P15–P20: hiring, the hero bag, consuming and re-rolling, hero base, garrison and revive.</summary>
+	// Run after the battles: the heroes and the spell left behind join the attacking army, whose HUD the host cannot show yet.
+	[Collection("Zz army, hero and magic jobs")]
 	public class HeroJobsTests
 	{
 		private readonly StartedGame game = StartedGame.Instance;
