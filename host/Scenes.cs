@@ -34,6 +34,7 @@ namespace GameHost
 				EngineLoop.RegisterScene(name, () => BuildEnvironment(name));
 			}
 			RegisterWindowScenes();
+			RegisterModeScenes();
 			EngineLoop.RegisterPrefab("Prefabs/Audio/MusicSet", pPrefab => Placeholders.Add<JALVEDOR.ZenriTia.Audio.MusicDataSet>(pPrefab));
 			// The over-screen text: a UI camera root and the line it clones for each text.
 			EngineLoop.RegisterPrefab("Prefabs/UIPrefabs/Popups/OverText", pRoot => Placeholders.Child(pRoot, "Camera").AddComponent<UICamera>());
@@ -151,7 +152,11 @@ namespace GameHost
 		private static void BuildEnvironment(string pName)
 		{
 			GameObject root = Placeholders.Root(pName);
-			Sender(root, ENVIRONMENT_LOADED, NotificationSender.Parameter.GameObject);
+			if (pName == "ArenaStage")
+			{
+				BuildArena(root);
+			}
+			Sender(root, pName == "ArenaStage" ? FIGHT_CLUB + "ENVIRONMENT_LOADED" : ENVIRONMENT_LOADED, NotificationSender.Parameter.GameObject);
 			root.SetActive(true);
 		}
 
@@ -193,6 +198,87 @@ namespace GameHost
 				missions.MissionSelectArray = GameData.Instance.DungenData.GetDungeonIds().Select(pId => Placeholders.Add<MissionSelectItem>(Placeholders.Child(root, "Mission" + pId))).ToArray();
 			}
 			root.SetActive(true);
+		}
+
+		private const string FIGHT_CLUB = "JALVEDOR.NC.Context.FightClubContext.";
+
+		/// <summary>
+		/// The HBG battle's HUD and results screens, the fight club's logic page and HUDs, and the arena replay's HUD:
+		/// each scene's own controller (the HUD root it destroys on exit is the scene root) and the notices it sends.
+		/// </summary>
+		private static void RegisterModeScenes()
+		{
+			EngineLoop.RegisterScene("HereBeGangstersHud", () => Hud<HBGBattleMenu>("HereBeGangstersHud", null, (pMenu, pRoot) => pMenu.HUDRoot = pRoot));
+			EngineLoop.RegisterScene("HereBeGangstersResultsFX", () => Hud<HBGBattleResultsFX>("HereBeGangstersResultsFX", null, (pFx, pRoot) => { }));
+			EngineLoop.RegisterScene("FightClubPreBattleHud", () => Hud<FightClubBattleHud>("FightClubPreBattleHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => { }));
+			EngineLoop.RegisterScene("FightClubDefenseHud", () => Hud<FightClubDefenseHud>("FightClubDefenseHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => { }));
+			EngineLoop.RegisterScene("ReplayArena", () => Hud<ReplayMenu>("ReplayArena", "JALVEDOR.NC.Context.BattleReplayContext.MENU_LOADED", (pMenu, pRoot) =>
+			{
+				typeof(ReplayMenu).GetField("hudRoot", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pMenu, pRoot);
+				FieldInfo type = typeof(ReplayMenu).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic);
+				type.SetValue(pMenu, Enum.Parse(type.FieldType, "ARENAREPLAY"));
+			}));
+			EngineLoop.RegisterScene("FightClubLogicPage", () =>
+			{
+				GameObject root = Placeholders.Root("FightClubLogicPage");
+				GameObject cameraObject = Placeholders.Child(root, "WorldCamera");
+				cameraObject.AddComponent<Camera>().tag = "MainCamera";
+				Placeholders.Add<WorldCameraController>(cameraObject);
+				GameObject ground = Placeholders.Child(root, "Ground");
+				ground.AddComponent<BoxCollider>().size = new Vector3(84, 0.1f, 84);
+				Placeholders.Add<GroundCollider>(ground);
+				Sender(root, FIGHT_CLUB + "LOGIC_SCENE_LOADED", NotificationSender.Parameter.GameObject);
+				Sender(cameraObject, FIGHT_CLUB + "LOGIC_SCENE_CAMERA_LOADED", NotificationSender.Parameter.Camera);
+				Sender(ground, FIGHT_CLUB + "LOGIC_SCENE_GROUND_COLLIDER_LOADED", NotificationSender.Parameter.GameObject);
+				root.SetActive(true);
+			});
+		}
+
+		private static void Hud<T>(string pScene, string pLoadedKey, Action<T, GameObject> pWire) where T : Component
+		{
+			GameObject root = Placeholders.Root(pScene);
+			pWire(Placeholders.Add<T>(root), root);
+			if (pLoadedKey != null)
+			{
+				Sender(root, pLoadedKey, NotificationSender.Parameter.GameObject);
+			}
+			root.SetActive(true);
+		}
+
+		/// <summary>
+		/// The arena's marks: each team's base at its end of the field, three lanes (each with its waypoint in the middle)
+		/// and three spawn spots per lane, front to back away from the middle.
+		/// </summary>
+		private static void BuildArena(GameObject pRoot)
+		{
+			foreach (JALVEDOR.ZenriTia.FightClub.FightClubConsts.Team team in Enum.GetValues(typeof(JALVEDOR.ZenriTia.FightClub.FightClubConsts.Team)))
+			{
+				float side = team == JALVEDOR.ZenriTia.FightClub.FightClubConsts.Team.Attacker ? -1 : 1;
+				Mark<JALVEDOR.ZenriTia.FightClub.BaseLocation>(pRoot, "Base" + team, new Vector3(side * 16, 0, 0), ("team", team));
+				for (int lane = 0; lane < JALVEDOR.ZenriTia.FightClub.FightClubConsts.DEPLOYMENT_POSITION_COUNT; lane++)
+				{
+					for (int depth = 0; depth < JALVEDOR.ZenriTia.FightClub.FightClubConsts.SUB_POSITION_COUNT; depth++)
+					{
+						Mark<JALVEDOR.ZenriTia.FightClub.SpawnLocation>(pRoot, "Spawn" + team + lane + depth, new Vector3(side * (4 + depth * 2), 0, (1 - lane) * 6),
+							("team", team), ("lane", (JALVEDOR.ZenriTia.FightClub.FightClubConsts.DeploymentPosition)lane), ("depth", (JALVEDOR.ZenriTia.FightClub.FightClubConsts.SubPosition)depth));
+					}
+				}
+			}
+			for (int lane = 0; lane < JALVEDOR.ZenriTia.FightClub.FightClubConsts.DEPLOYMENT_POSITION_COUNT; lane++)
+			{
+				Mark<JALVEDOR.ZenriTia.FightClub.WaypointLocation>(pRoot, "Waypoint" + lane, new Vector3(0, 0, (1 - lane) * 6), ("lane", (JALVEDOR.ZenriTia.FightClub.FightClubConsts.DeploymentPosition)lane));
+			}
+		}
+
+		private static void Mark<T>(GameObject pRoot, string pName, Vector3 pPosition, params (string Field, object Value)[] pFields) where T : Component
+		{
+			GameObject mark = Placeholders.Child(pRoot, pName);
+			mark.transform.position = pPosition;
+			T component = mark.AddComponent<T>();
+			foreach ((string Field, object Value) field in pFields)
+			{
+				typeof(T).GetField(field.Field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, field.Value);
+			}
 		}
 
 		private static void Sender(GameObject pObject, string pKey, NotificationSender.Parameter pParameter)

@@ -1,6 +1,12 @@
 using System.Linq;
 using JALVEDOR.DC;
+using JALVEDOR.GameContext;
 using JALVEDOR.NC;
+using JALVEDOR.NC.Context;
+using JALVEDOR.ZenriTia.Context;
+using JALVEDOR.ZenriTia.HBG;
+using JALVEDOR.ZenriTia.Network;
+using JALVEDOR.ZenriTia.UI;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
 using StandInServer;
@@ -35,6 +41,39 @@ namespace Tests.EndToEnd.Modes
 			// Tiers below the highest one the server's top wave opens show as completed.
 			int open = GameData.Instance.DefensiveBattleData.GetTopEnterTierLevel((ushort)progress.TopWave);
 			Assert.Equal(tiers.Select(t => t.Level < open), hbg.GetClearanceInfo().Select(c => c.IsCompleted));
+		}
+
+		/// <summary>
+		/// P40: a turf tactics run of the lowest tier (1830-1836: waves asked for and started, the end button's finish), then
+		/// a boss fight (1850-1855), each from HBGSection's challenge to the results screen's button and back to the base.
+		/// </summary>
+		[Fact]
+		public void WavesAndTheBossRunToTheirResultsAndBackToTheBase()
+		{
+			GameServer.HbgProgress progress = game.Servers.Game.HbgOf(game.UserId);
+			int turf = progress.TurfTries.Used, boss = progress.BossTries.Used;
+			Battle(HBGMode.TurfTactics, GameData.Instance.DefensiveBattleData.GetTierDatas().First().Level);
+			Assert.Equal(turf + 1, progress.TurfTries.Used);
+			Battle(HBGMode.BigBadBosses, progress.BossLevel + 1);
+			Assert.Equal(boss + 1, progress.BossTries.Used);
+		}
+
+		private void Battle(HBGMode pMode, int pLevel)
+		{
+			HBGContextNotification.ResultData? result = null;
+			NotifyDelegate<HBGContextNotification.ResultData> onResult = r => result = r;
+			NotificationCenter.Instance.AddListener("JALVEDOR.NC.Context.HBGContex.SHOW_RESULT", onResult);
+			// What HBGSection.OnChallenge does for the selected mode and tier.
+			LoadingSection.OpenWindow(() => GameContextManager.Instance.PushContext(new HBGBattleContext(pMode, pLevel)));
+			Assert.True(game.RunUntil(() => game.Servers.Game.HbgOf(game.UserId).Run?.WaveStart > 0, 30));
+			UnityEngine.Object.FindObjectOfType<HBGBattleMenu>().OnEndBattleButtonPress();
+			bool shown = game.RunUntil(() => result != null, 20);
+			NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Context.HBGContex.SHOW_RESULT", onResult);
+			Assert.True(shown);
+			Assert.Null(game.Servers.Game.HbgOf(game.UserId).Run);
+			UnityEngine.Object.FindObjectOfType<HBGBattleResultsFX>().ButtonClicked();
+			Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<GameSceneContext>() != null && GameSceneContext.IsStarted, 20));
+			Assert.True(ZenriTiaServerConnection.Instance.IsConnected());
 		}
 	}
 }
