@@ -20,7 +20,6 @@ namespace Tests.EndToEnd.Modes
 		public void NewSavesGreetingLeadsThroughTheTutorialBattleAndStoresTheStep()
 		{
 			Assert.False(TutorialManager.Instance.IsStepCompleted(TutorialManager.GameTutorial.TROOPS));
-			ModeScenes.Register();
 			// What MainMenu does whenever the server's guide flags arrive.
 			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Tutorial.TUTORIAL_PLAYER_DATA_RECEIVED");
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MascotGreeting>() != null));
