@@ -88,7 +88,7 @@ namespace GameHost
 			pPrefab.AddComponent<MeshFilter>();
 			pPrefab.AddComponent<MeshRenderer>();
 			foreach (Type part in new[] { typeof(SubtargetLocator), typeof(MeshAnimator), typeof(MeshAnimatorEvent), typeof(MeshAnimatorEffectPlayer), typeof(PathFollower),
-				typeof(AttributeChangeEffectPlayer), typeof(MobileUnitDamageEffectPlayer), typeof(MobileUnitSkillEffectPlayer) })
+				typeof(AttributeChangeEffectPlayer), typeof(MobileUnitDamageEffectPlayer), typeof(MobileUnitSkillEffectPlayer), typeof(MeshAnimatorSoundFXPlayer) })
 			{
 				Component component = Placeholders.Add(pPrefab, part);
 				// Effect definitions as an empty serialized asset loads: lists empty, then OnEnable.
@@ -131,6 +131,14 @@ namespace GameHost
 				case BuildingDataBag.BuildingType.GoldMine:
 				case BuildingDataBag.BuildingType.ManaMine:
 					Placeholders.Add<FactoryReadyToCollectNotificationGraphics>(pPrefab);
+					break;
+				case BuildingDataBag.BuildingType.BombTrap:
+				case BuildingDataBag.BuildingType.HeroTrap:
+				case BuildingDataBag.BuildingType.AirTrap:
+					// The trap's animations, played by an animator (there is no baked mesh art).
+					TrapAnimationPlayer trap = Placeholders.Add<TrapAnimationPlayer>(pPrefab);
+					typeof(JALVEDOR.Animation.AdaptableAnimationPlayer).GetField("animationFormat", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(trap, JALVEDOR.Animation.AdaptableAnimationPlayer.AnimationFormat.Animator);
+					((JALVEDOR.Animation.AdaptableAnimationPlayer.BuildingAnimationSourceData)typeof(JALVEDOR.Animation.AdaptableAnimationPlayer).GetField("animationSource", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(trap)).animatorComponent = pPrefab.AddComponent<Animator>();
 					break;
 			}
 		}

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using JALVEDOR.DC;
 using JALVEDOR.NC;
 using JALVEDOR.NC.Manager;
@@ -14,9 +13,6 @@ namespace Tests.EndToEnd
 	/// <summary>What the army, hero and magic jobs need first: currency the server grants, and buildings placed through the build job.</summary>
 	internal static class ArmyJobSetup
 	{
-		/// <summary>Why the jobs needing a second new building wait: after the first ghost building, the next one never comes.</summary>
-		public const string BLOCKED = "A second ghost building is never instantiated (host building prefabs lack SelectableBuildingGraphics; no SceneProxy)";
-
 		public static PlayerData Player
 		{
 			get { return DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data; }
@@ -62,16 +58,22 @@ namespace Tests.EndToEnd
 		{
 			Building(pGame, BuildingDataBag.BuildingType.HeroAltar);
 			Grant(pGame, GameServer.MoneyType.Gems, 200);
+			MakeRoom(pGame);
+			int next = pGame.Save.NextHeroIndexId;
+			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Gold, 1, 0);
+			Assert.True(pGame.RunUntil(() => Heroes.GetHeroInfoByID(next) != null));
+			return pGame.Save.Heroes.Single(h => h.IndexId == next);
+		}
+
+		/// <summary>A hero slot bought with gems (the bag's add-slot button) when the bag is full.</summary>
+		public static void MakeRoom(StartedGame pGame)
+		{
 			if (Heroes.GetHeroCount() >= Heroes.GetCurrentUsableHeroSlotCount())
 			{
 				int bought = Player.ChargeHeroNumber;
 				NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_ADD_NEW_HERO_GRID");
 				Assert.True(pGame.RunUntil(() => Player.ChargeHeroNumber > bought));
 			}
-			int next = pGame.Save.NextHeroIndexId;
-			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Gold, 1, 0);
-			Assert.True(pGame.RunUntil(() => Heroes.GetHeroInfoByID(next) != null));
-			return pGame.Save.Heroes.Single(h => h.IndexId == next);
 		}
 
 		/// <summary>A finished building of the type, placed first through the ghost building and its confirm button when there is none.</summary>
@@ -82,13 +84,6 @@ namespace Tests.EndToEnd
 			{
 				return found;
 			}
-			if (UnityEngine.Object.FindObjectOfType<SceneProxy>() == null)
-			{
-				// The logic scene's SceneProxy (selected buildings size their colliders by its camera) is not built by the
-				// host yet, and its camera listener is empty: without it the ghost building throws on selection.
-				SceneProxy proxy = UnityEngine.Camera.main.gameObject.AddComponent<SceneProxy>();
-				typeof(SceneProxy).GetField("sceneCamera", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(proxy, UnityEngine.Camera.main);
-			}
 			BuildingUpgradeCost cost = GameData.Instance.BuildingData.GetBuildingLevelData((int)pType, 0).UpgradeCost;
 			Grant(pGame, GameServer.MoneyOf(cost.Currency), (int)cost.Amount);
 			bool ghost = false;
@@ -98,14 +93,7 @@ namespace Tests.EndToEnd
 			NotificationCenter.Instance.Notify<int, Point2D>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING_WITH_POSITION, (int)pType, new Point2D(4 + (int)pType % 16 * 5, 74));
 			Assert.True(pGame.RunUntil(() => ghost));
 			NotificationCenter.Instance.RemoveListener(BuildingManagerNotification.GHOST_BUILDING_INSTANTIATED, onGhost);
-			try
-			{
-				NotificationCenter.Instance.Notify<bool>(BuildingManagerNotification.DO_CONFIRM_GHOST_BUILDING, false);
-			}
-			catch (System.NullReferenceException)
-			{
-				// The host's building prefabs lack SelectableBuildingGraphics: the confirm throws after it sent 1300.
-			}
+			NotificationCenter.Instance.Notify<bool>(BuildingManagerNotification.DO_CONFIRM_GHOST_BUILDING, false);
 			Assert.True(pGame.RunUntil(() => pGame.Save.Buildings.Any(b => b.BuildingId == (int)pType)
 				&& DataCenter.Instance.GetData<PlayerBuildingData>("JALVEDOR.ZenriTia.SharedData.PlayerBuildingData.Data").Data.TryGetBuilding(pGame.Save.Buildings.Last(c => c.BuildingId == (int)pType).IndexId) != null));
 			found = pGame.Save.Buildings.Last(b => b.BuildingId == (int)pType);

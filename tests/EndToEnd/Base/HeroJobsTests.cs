@@ -14,13 +14,15 @@ namespace Tests.EndToEnd
 	{
 		private readonly StartedGame game = StartedGame.Instance;
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void HireWithGemsAndShardExchangeAddHeroes()
 		{
 			HeroState hired = ArmyJobSetup.HireHero(game);
 			Assert.Equal(hired.HeroId, ArmyJobSetup.Heroes.GetHeroInfoByID(hired.IndexId).HeroID);
 
 			ExchangeChipData exchange = GameData.Instance.ExchangeChipData.GetExchangeChipDataByID(hired.HeroId);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 50);
+			ArmyJobSetup.MakeRoom(game);
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Shards, exchange.HeroChipNum);
 			int next = game.Save.NextHeroIndexId;
 			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Coin, 1, hired.HeroId);
@@ -29,7 +31,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(0, ArmyJobSetup.Player.Shards);
 		}
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void LockedHeroAndBoughtSlotShowInTheBag()
 		{
 			HeroState hero = ArmyJobSetup.HireHero(game);
@@ -43,7 +45,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(ArmyJobSetup.Player.ChargeHeroNumber, GameServer.ExtraOf(game.Save).BoughtHeroSlots);
 		}
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void ConsumedHeroFeedsTheOtherAndATalentReRollIsConfirmed()
 		{
 			HeroState main = ArmyJobSetup.HireHero(game);
@@ -68,7 +70,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(offered, main.TalentId);
 		}
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void HeroSetToDefendTheHeroBase()
 		{
 			BuildingState heroBase = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.HeroBase);
@@ -78,7 +80,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(hero.IndexId, heroBase.Storage);
 		}
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void GarrisonedHeroIsBoundToTheTower()
 		{
 			BuildingState tower = game.Save.BuildingsOfType((int)BuildingDataBag.BuildingType.WatchTower).First();
@@ -89,7 +91,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(new[] { hero.IndexId }, GameServer.ExtraOf(game.Save).Garrisons[tower.IndexId]);
 		}
 
-		[Fact(Skip = ArmyJobSetup.BLOCKED)]
+		[Fact]
 		public void DeadHeroIsRevivedForGems()
 		{
 			HeroState hero = ArmyJobSetup.HireHero(game);
