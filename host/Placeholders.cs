@@ -127,6 +127,18 @@ namespace GameHost
 			return null;
 		}
 
+		/// <summary>Sets pOwner's array field pField to pCount placeholder elements (a scene's fixed row of widgets).</summary>
+		public static void Items(Component pOwner, string pField, int pCount)
+		{
+			FieldInfo field = pOwner.GetType().GetField(pField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			Array items = Array.CreateInstance(field.FieldType.GetElementType(), pCount);
+			for (int i = 0; i < pCount; i++)
+			{
+				items.SetValue(Make(pOwner.gameObject, pField + i, field.FieldType.GetElementType(), 0), i);
+			}
+			field.SetValue(pOwner, items);
+		}
+
 		public static GameObject Child(GameObject pParent, string pName)
 		{
 			GameObject child = new GameObject(pName);

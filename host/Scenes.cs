@@ -167,15 +167,7 @@ namespace GameHost
 		private static void BuildLogicScene()
 		{
 			GameObject root = Placeholders.Root("DefaultGameLogicScene");
-			// The camera rig the controller climbs: movement, perspective offset, rotation, zoom, camera.
-			GameObject rig = root;
-			foreach (string part in new[] { "Movement", "PerspectiveOffset", "Rotation", "Zoom" })
-			{
-				rig = Placeholders.Child(rig, part);
-			}
-			GameObject cameraObject = Placeholders.Child(rig, "WorldCamera");
-			cameraObject.AddComponent<Camera>().tag = "MainCamera";
-			Placeholders.Add<WorldCameraController>(cameraObject);
+			GameObject cameraObject = WorldCamera(root);
 			Placeholders.Add<SceneProxy>(cameraObject);
 			GameObject ground = Placeholders.Child(root, "Ground");
 			ground.AddComponent<BoxCollider>().size = new Vector3(84, 0.1f, 84);
@@ -186,6 +178,20 @@ namespace GameHost
 			Sender(cameraObject, LOGIC_SCENE + "CAMERA_LOADED", NotificationSender.Parameter.GameObject);
 			Sender(ground, LOGIC_SCENE + "GROUND_COLLIDER_LOADED", NotificationSender.Parameter.GameObject);
 			root.SetActive(true);
+		}
+
+		/// <summary>The camera rig the controller climbs: movement, perspective offset, rotation, zoom, camera.</summary>
+		private static GameObject WorldCamera(GameObject pRoot)
+		{
+			GameObject rig = pRoot;
+			foreach (string part in new[] { "Movement", "PerspectiveOffset", "Rotation", "Zoom" })
+			{
+				rig = Placeholders.Child(rig, part);
+			}
+			GameObject cameraObject = Placeholders.Child(rig, "WorldCamera");
+			cameraObject.AddComponent<Camera>().tag = "MainCamera";
+			Placeholders.Add<WorldCameraController>(cameraObject);
+			return cameraObject;
 		}
 
 		/// <summary>The HUD: the main menu, and the subsection manager that starts the window manager with its overlay.</summary>
@@ -266,13 +272,13 @@ namespace GameHost
 				typeof(ReplayMenu).GetField("hudRoot", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pMenu, pRoot);
 				FieldInfo type = typeof(ReplayMenu).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic);
 				type.SetValue(pMenu, Enum.Parse(type.FieldType, "ARENAREPLAY"));
+				// The two fighters' name and health bars: the player's, then the opponent's.
+				Placeholders.Items(pMenu, "ArenaFightersUI", 2);
 			});
 			EngineLoop.RegisterScene("FightClubLogicPage", () =>
 			{
 				GameObject root = Placeholders.Root("FightClubLogicPage");
-				GameObject cameraObject = Placeholders.Child(root, "WorldCamera");
-				cameraObject.AddComponent<Camera>().tag = "MainCamera";
-				Placeholders.Add<WorldCameraController>(cameraObject);
+				GameObject cameraObject = WorldCamera(root);
 				GameObject ground = Placeholders.Child(root, "Ground");
 				ground.AddComponent<BoxCollider>().size = new Vector3(84, 0.1f, 84);
 				Placeholders.Add<GroundCollider>(ground);

@@ -23,22 +23,32 @@ namespace Tests.EndToEnd.Modes
 		[Fact]
 		public void ChallengeRunsToItsResultAndReplayThenTriesAreBought()
 		{
-			if (game.Save.Heroes.Count == 0)
+			// The arena takes a living fighting hero set at a hero base.
+			Func<HeroState, bool> fights = h => JALVEDOR.ZenriTia.Data.GameData.Instance.HeroData.GetHeroData(h.HeroId).UnFight != 1;
+			if (!UIUtil.DoesPlayerHaveHeroes(true, true) || !game.Save.Heroes.Any(fights))
 			{
-				ArmyJobSetup.HireHero(game);
+				BuildingState heroBase = ArmyJobSetup.Building(game, JALVEDOR.ZenriTia.Data.BuildingDataBag.BuildingType.HeroBase);
+				HeroState hero = game.Save.Heroes.FirstOrDefault(fights);
+				for (int i = 0; i < 8 && hero == null; i++)
+				{
+					hero = ArmyJobSetup.HireHero(game);
+					hero = fights(hero) ? hero : null;
+				}
+				NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_SET_BASE", heroBase.IndexId, hero.IndexId);
+				Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(hero.IndexId).HeroSiteID == heroBase.IndexId));
 			}
 			Opponent();
 			FightClubData arena = DataCenter.Instance.GetData<FightClubData>(FightClubData.FIGHT_CLUB_DATA_ID).Data;
 			FightClubBattleHudData hud = DataCenter.Instance.GetData<FightClubBattleHudData>(FightClubBattleHudData.FIGHT_CLUB_BATTLE_HUD_DATA_ID).Data;
 			NotificationCenter.Instance.Notify(CONTEXT + "REQUEST_RACING_INFO");
-			Assert.True(game.RunUntil(() => hud.GetHeroCount() > 0 && arena.GetRacingEnemyList().Any(e => e.HeroLen > 0)), "DBG " + hud.GetHeroCount() + " " + string.Join(",", arena.GetRacingEnemyList().Select(e => e.UserId + ":" + e.HeroLen)) + " heroes " + game.Save.Heroes.Count);
+			Assert.True(game.RunUntil(() => hud.GetHeroCount() > 0 && arena.GetRacingEnemyList().Any(e => e.HeroLen > 0)));
 			RacingEnemyEntity enemy = arena.GetRacingEnemyList().First(e => e.HeroLen > 0);
 			int tries = game.Save.RacingNum;
 
 			// The opponent's challenge button; the HUD's hero pick on a lane spot, its start and its exit (a loss).
 			NotificationCenter.Instance.Notify<long>(CONTEXT + "REQUEST_RACING_BATTLE", enemy.UserId);
 			Func<FightClubContext> fight = () => GameContextManager.Instance.GetCurrentContext<FightClubContext>();
-			Assert.True(game.RunUntil(() => fight()?.BattleManager.GetBattleController() is FightClubBattleController c && c.CurrentStage == FightClubBattleController.Stage.Deployment, 30), "DBG " + GameContextManager.Instance.GetCurrentContentName() + " " + (fight()?.BattleManager.GetBattleController() as FightClubBattleController)?.CurrentStage + " " + string.Join(",", UnityEngine.Object.FindObjectsOfType<JALVEDOR.UI.WindowSceneController>().Select(w => w.GetType().Name)));
+			Assert.True(game.RunUntil(() => fight()?.BattleManager.GetBattleController() is FightClubBattleController c && c.CurrentStage == FightClubBattleController.Stage.Deployment, 30));
 			Assert.Equal(tries - 1, game.Save.RacingNum);
 			NotificationCenter.Instance.Notify(CONTEXT + "DEPLOY", hud.GetHeroEntityMap().Values.First().Id, FightClubConsts.DeploymentPosition.Center, FightClubConsts.SubPosition.Front);
 			NotificationCenter.Instance.Notify(CONTEXT + "START_BATTLE");
