@@ -158,19 +158,25 @@ namespace StandInServer
 		private void OnMissionStageInfo(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_MISSIONSTAGE_INFO pRequest)
 		{
 			SocialState state = SocialOf(pSave.UserId);
-			MissionData mission = FindMission(pRequest.MissionStageId);
+			// Mission 0 is the tutorial battle (Dungeons.xml lists none): fought against the first mission's base, free,
+			// and it counts for no mission (FinishMission finds none: no stars, no pay).
+			bool tutorial = pRequest.MissionStageId == 0;
+			MissionData mission = tutorial ? MissionLayouts.groupDatas[0].missionDatas[0] : FindMission(pRequest.MissionStageId);
 			ModeTries tries = MissionTriesOf(pSave.UserId);
-			if (mission == null || !IsMissionOpen(mission, state.MissionStars) || MissionTriesLeft(pSave.UserId) <= 0)
+			if (mission == null || !tutorial && (!IsMissionOpen(mission, state.MissionStars) || MissionTriesLeft(pSave.UserId) <= 0))
 			{
 				Refuse(pSave, "mission " + pRequest.MissionStageId);
 				pConnection.Send(BuildMissionTries(pSave.UserId));
 				return;
 			}
-			tries.Use(Now());
+			if (!tutorial)
+			{
+				tries.Use(Now());
+			}
 
 			BattleInProgress battle = new BattleInProgress();
 			battle.Mode = BattleInProgress.ModeMission;
-			battle.MissionId = mission.ID;
+			battle.MissionId = pRequest.MissionStageId;
 			state.Battle = battle;
 
 			MSG_RESP_MISSIONSTAGE_BUILDING buildings = (MSG_RESP_MISSIONSTAGE_BUILDING)Activator.CreateInstance(typeof(MSG_RESP_MISSIONSTAGE_BUILDING), true);
@@ -225,7 +231,7 @@ namespace StandInServer
 			pConnection.Send(heroes);
 			pConnection.Send(BuildMissionTries(pSave.UserId));
 			MSG_RESP_MISSIONSTAGE_INFO info = MsgFactory.Create<MSG_RESP_MISSIONSTAGE_INFO>();
-			info.MissionStageId = mission.ID;
+			info.MissionStageId = pRequest.MissionStageId;
 			pConnection.Send(info);
 		}
 
