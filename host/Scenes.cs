@@ -264,7 +264,7 @@ namespace GameHost
 		private static void RegisterModeScenes()
 		{
 			Hud<HBGBattleMenu>("HereBeGangstersHud", null, (pMenu, pRoot) => pMenu.HUDRoot = pRoot);
-			Hud<HBGBattleResultsFX>("HereBeGangstersResultsFX", null, (pFx, pRoot) => { });
+			Hud<HBGBattleResultsFX>("HereBeGangstersResultsFX", null, (pFx, pRoot) => pFx.UIRoot = pRoot);
 			Hud<FightClubBattleHud>("FightClubPreBattleHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => { });
 			Hud<FightClubDefenseHud>("FightClubDefenseHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => { });
 			Hud<ReplayMenu>("ReplayArena", "JALVEDOR.NC.Context.BattleReplayContext.MENU_LOADED", (pMenu, pRoot) =>

@@ -6,6 +6,7 @@ using JALVEDOR.NC.Context;
 using JALVEDOR.ZenriTia.Context;
 using JALVEDOR.ZenriTia.HBG;
 using JALVEDOR.ZenriTia.Network;
+using JALVEDOR.ZenriTia.Tutorial;
 using JALVEDOR.ZenriTia.UI;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
@@ -64,16 +65,23 @@ namespace Tests.EndToEnd.Modes
 			NotifyDelegate<HBGContextNotification.ResultData> onResult = r => result = r;
 			NotificationCenter.Instance.AddListener("JALVEDOR.NC.Context.HBGContex.SHOW_RESULT", onResult);
 			// What HBGSection.OnChallenge does for the selected mode and tier.
+			JALVEDOR.UI.WindowManager.Instance.PopAllDialogs();
 			LoadingSection.OpenWindow(() => GameContextManager.Instance.PushContext(new HBGBattleContext(pMode, pLevel)));
-			Assert.True(game.RunUntil(() => game.Servers.Game.HbgOf(game.UserId).Run?.WaveStart > 0, 30));
+			Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<HBGBattleContext>()?.BattleManager.State == HBGBattleManager.InternalState.Battling
+				&& game.Servers.Game.SocialOf(game.UserId).Battle != null, 30));
 			UnityEngine.Object.FindObjectOfType<HBGBattleMenu>().OnEndBattleButtonPress();
 			bool shown = game.RunUntil(() => result != null, 20);
 			NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Context.HBGContex.SHOW_RESULT", onResult);
 			Assert.True(shown);
-			Assert.Null(game.Servers.Game.HbgOf(game.UserId).Run);
+			// The end button gives up the wave: the server finished the battle (1019) and answered it lost.
+			Assert.Null(game.Servers.Game.SocialOf(game.UserId).Battle);
+			Assert.False(result.Value.isWin);
 			UnityEngine.Object.FindObjectOfType<HBGBattleResultsFX>().ButtonClicked();
 			Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<GameSceneContext>() != null && GameSceneContext.IsStarted, 20));
 			Assert.True(ZenriTiaServerConnection.Instance.IsConnected());
+			// Back at the base, a save still in the tutorial is greeted again (the next challenge closes it).
+			Assert.True(TutorialManager.Instance.IsStepCompleted(TutorialManager.GameTutorial.TROOPS)
+				|| game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MascotGreeting>() != null));
 		}
 	}
 }

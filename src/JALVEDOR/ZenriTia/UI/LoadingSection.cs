@@ -5,6 +5,7 @@ using JALVEDOR.UI;
 using JALVEDOR.DC;
 using JALVEDOR.NC;
 using JALVEDOR.GameContext;
+using JALVEDOR.Utility;
 using JALVEDOR.ZenriTia.SharedData;
 
 namespace JALVEDOR.ZenriTia.UI
@@ -12,7 +13,8 @@ namespace JALVEDOR.ZenriTia.UI
 	/// <summary>
 	/// The loading screen shown between contexts. When it covers the view it runs the opener's action
 	/// (which usually pushes a context); it then follows the LoadingManager that context creates,
-	/// fills its bar from LoadingSharedData and closes itself once that loading is done.
+	/// fills its bar from LoadingSharedData and closes itself once that loading is done, telling when it starts to
+	/// hide and when it is hidden.
 	/// </summary>
 	public class LoadingSection : PopupWindowSceneController
 	{
@@ -105,8 +107,15 @@ namespace JALVEDOR.ZenriTia.UI
 			{
 				isClosing = true;
 				SetProgress(1f);
+				NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.UI.LOADING_SCREEN_WILL_BE_HIDDEN");
 				WindowManager.Instance.PopDialog();
 			}
+		}
+
+		protected override void HideAnimationFinished()
+		{
+			base.HideAnimationFinished();
+			NotificationCenter.Instance.Notify(UIManagerNotificationName.LOADING_SCREEN_IS_HIDDEN);
 		}
 
 		private void SetProgress(float pValue)
