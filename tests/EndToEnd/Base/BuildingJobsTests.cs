@@ -189,6 +189,7 @@ namespace Tests.EndToEnd.Base
 				// An hour of production on the server's mine clock.
 				GameServer.ExtraOf(game.Save).MineTime[mine.IndexId] -= 3600;
 			}
+			RoomForGold(1000);
 			int gold = Player.Gold;
 
 			NotificationCenter.Instance.Notify<int>(PlayerManagerNotification.FACTORY_RESOURCES_COLLECTION_REQUEST, mine.IndexId);
@@ -202,7 +203,8 @@ namespace Tests.EndToEnd.Base
 		[Fact]
 		public void GemsBuyGoldABuilderAndAShield()
 		{
-			Grant(700);
+			ServerSets(GameServer.MoneyType.Gems, s => s.Gems += 700);
+			RoomForGold(100);
 			int gold = Player.Gold;
 			int workers = game.Save.Workers;
 			int protect = Player.ProtectTimeStamp;
@@ -258,18 +260,25 @@ namespace Tests.EndToEnd.Base
 			Assert.True(game.RunUntil(() => (pGold ? Player.Gold : Player.Mana) >= pAmount));
 		}
 
-		/// <summary>Gems given by the server (as a gift), announced with 1006.</summary>
-		private void Grant(int pGems)
+		/// <summary>The server changes the save's money (a gift, a loss), announced with 1006.</summary>
+		private void ServerSets(GameServer.MoneyType pType, Action<PlayerSave> pChange)
 		{
 			lock (game.Save)
 			{
-				game.Save.Gems += pGems;
+				pChange(game.Save);
 				foreach (MessageConnection connection in game.Servers.Game.ConnectionsOf(game.UserId))
 				{
-					GameServer.SendMoney(connection, game.Save, GameServer.MoneyType.Gems);
+					GameServer.SendMoney(connection, game.Save, pType);
 				}
 			}
-			Assert.True(game.RunUntil(() => Player.Gems == game.Save.Gems));
+			Assert.True(game.RunUntil(() => Player.Gems == game.Save.Gems && Player.Gold == game.Save.Gold));
+		}
+
+		/// <summary>Gold the vaults can still take: other tests' grants may have filled them.</summary>
+		private void RoomForGold(int pRoom)
+		{
+			int capacity = Context.GroundGrid.EntityList.OfType<PlayerResourceVaultBuildingEntity>().Where(v => v.IsGoldVault).Sum(v => v.StorageAmount);
+			ServerSets(GameServer.MoneyType.Gold, s => s.Gold = Math.Max(0, Math.Min(s.Gold, capacity - pRoom)));
 		}
 
 		/// <summary>An obstacle the server grows in the base: added to the save and pushed in a 1303 of its own.</summary>
