@@ -20,7 +20,6 @@ namespace Tests.EndToEnd.Base
 	/// PlayerBaseBuildingManager to the stand-in server, which changes the save, and the answer shows on the grid.
 	/// </summary>
 	[TestCaseOrderer("Tests.EndToEnd.DeclarationOrder", "EndToEndTests")]
-	[Collection("Zz base building jobs")]
 	public class BuildingJobsTests
 	{
 		private const int GoldMine = 4;
