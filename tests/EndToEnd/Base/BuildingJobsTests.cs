@@ -145,15 +145,23 @@ namespace Tests.EndToEnd.Base
 			int[] towers = { 8, 9, 10, 18 };
 			PlayerBuildingEntity tower = Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => towers.Contains(b.EntityData.ID) && b.Level >= 0);
 			int index = tower.IndexId;
-			int wanted = towers.First(t => t != tower.EntityData.ID);
-			BuyWithGems(4000, true);
+			int original = tower.EntityData.ID;
+			int wanted = towers.First(t => t != original);
 
-			Notify(BuildingManagerNotification.DO_TOWER_SWAP, new BuildingManagerNotification.TowerSwapInfo { BuildingInstanceId = index, DesiredTowerType = (TowerTypeSwapSection.TowerType)wanted });
+			Swap(index, wanted);
 
-			Assert.True(game.RunUntil(() => Manager.GetRegisteredBuildingEntity(index)?.EntityData.ID == wanted));
 			Assert.Equal(wanted, Saved(index).BuildingId);
 			Assert.Equal(wanted, Shared.TryGetBuilding(index).BuildingType);
 			Assert.Equal(game.Save.Gold, Player.Gold);
+			// Back to the base's own type: other tests look for it.
+			Swap(index, original);
+		}
+
+		private void Swap(int pIndexId, int pTowerType)
+		{
+			BuyWithGems(4000, true);
+			Notify(BuildingManagerNotification.DO_TOWER_SWAP, new BuildingManagerNotification.TowerSwapInfo { BuildingInstanceId = pIndexId, DesiredTowerType = (TowerTypeSwapSection.TowerType)pTowerType });
+			Assert.True(game.RunUntil(() => Manager.GetRegisteredBuildingEntity(pIndexId)?.EntityData.ID == pTowerType));
 		}
 
 		[Fact]
