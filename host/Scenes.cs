@@ -36,7 +36,8 @@ namespace GameHost
 			EngineLoop.RegisterScene("BattleResultsFX", () =>
 			{
 				GameObject root = Placeholders.Root("BattleResultsFX");
-				Placeholders.Add<BattleResutlsFX>(root);
+				// Its exit destroys UIRoot: the scene's root, so the screen goes as a whole.
+				Placeholders.Add<BattleResutlsFX>(root).UIRoot = root;
 				root.SetActive(true);
 			});
 			// The environment scenes Resources/EnvironmentScenes names (one set for every season: the seasons differ in art only).
@@ -62,7 +63,8 @@ namespace GameHost
 
 		/// <summary>
 		/// Every prefab the asset index lists gets a builder: a building's (bundle entries named "&lt;level AssetName&gt;_&lt;context&gt;_prefab")
-		/// a blank model with the components the building code looks up on it, a unit's (bundle "units") its blank mesh and parts.
+		/// a blank model with the components the building code looks up on it, a unit's (bundle "units") its blank mesh and parts,
+		/// a hero skill's effect ("uifx_" and the skill's icon) a particle system.
 		/// </summary>
 		private static void RegisterBuildingPrefabs()
 		{
@@ -73,6 +75,10 @@ namespace GameHost
 				if (name.EndsWith("_prefab") && (string)((Dictionary<string, object>)entry)["bundle_name"] == "units")
 				{
 					EngineLoop.RegisterPrefab(name, BuildUnit);
+				}
+				else if (name.StartsWith("uifx_"))
+				{
+					EngineLoop.RegisterPrefab(name, pPrefab => pPrefab.AddComponent<ParticleSystem>());
 				}
 				else if (name.EndsWith("_prefab"))
 				{

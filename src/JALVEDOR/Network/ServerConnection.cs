@@ -91,18 +91,16 @@ namespace JALVEDOR.Network
         }
 
         /// <summary>
-        /// pState is stored even when Connect fails. The queues are cleared only when Connect
-        /// returns true.
+        /// pState is stored even when Connect fails. The queues are cleared first, as in Reconnect.
         /// </summary>
         public void Connect(string pIpAddress, int pPort, object pState = null)
         {
             ConnectionState = pState;
-            var res = socketConnection.Connect(pIpAddress, pPort);
-            if (res)
-            {
-                sendBuffer.Clear();
-                receiveBuffer.Clear();
-            }
+            // Mended: the queues were cleared after the connect began, so the first message of a
+            // connect that completed at once (its callback sends on this thread) was wiped.
+            sendBuffer.Clear();
+            receiveBuffer.Clear();
+            socketConnection.Connect(pIpAddress, pPort);
         }
 
         public void Disconnect()

@@ -39,7 +39,7 @@ namespace Tests.EndToEnd.Modes
 
             BattleReport report = game.Servers.Game.SocialOf(game.UserId).Reports.Last();
             Assert.True(battle.Begun);
-            // One per tap while the selected slot (the trained soldiers, or what other tests left) has any.
+            // One per tap while the selected slot (the trained soldiers, or the heroes or soldiers other tests left) has any.
             Assert.InRange(deployed, 1, 3);
             Assert.Equal((opened.opponentId, result.StarsEarned, result.EarnedMoney, result.EarnedHonorPoints), (report.DefenderId, report.Stars, report.Gold, report.Honor));
             Assert.Equal(goldBefore + result.EarnedMoney, game.Save.Gold);
@@ -149,7 +149,8 @@ namespace Tests.EndToEnd.Modes
             }
             BattleInProgress battle = pBattle;
             Assert.True(game.RunUntil(() => battle.Begun));
-            deployed = GameContextManager.Instance.GetCurrentContext<PVPBattleContext>().BattleManager.GetBattleController().MobileUnitManager.GetAttackerSoldiers().GetAllSoldiers().Count;
+            BattleMobileUnitManager units = GameContextManager.Instance.GetCurrentContext<PVPBattleContext>().BattleManager.GetBattleController().MobileUnitManager;
+            deployed = units.GetAttackerSoldiers().GetAllSoldiers().Count + units.GetAttackerHeroes().GetAllHeros().Count;
             game.RunUntil(() => false, 2);
             UnityEngine.Object.FindObjectOfType<BattleMenu>().OnEndBattleButtonPress();
             Assert.True(game.RunUntil(() => result != null, 10));
