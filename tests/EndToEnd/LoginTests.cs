@@ -42,7 +42,7 @@ namespace Tests.EndToEnd
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<MainMenu>());
 
             PlayerSave save = game.Servers.Players.Find(game.UserId);
-            Assert.Equal(save.Gold, DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data.Gold);
+            Assert.Equal(save.Gold, StartedGame.Player.Gold);
             var onGrid = context.GroundGrid.EntityList.OfType<BuildingEntity>()
                 .Select(b => (b.IndexId, b.EntityData.ID, b.TopLeftCoords.x + b.EntityData.Lattice2, b.TopLeftCoords.y + b.EntityData.Lattice2));
             Assert.Equal(save.Buildings.Select(b => (b.IndexId, b.BuildingId, b.PosX, b.PosY)).OrderBy(b => b.IndexId), onGrid.OrderBy(b => b.IndexId));

@@ -2,8 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameHost;
+using JALVEDOR.DC;
+using JALVEDOR.GameContext;
 using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.Authentication;
+using JALVEDOR.ZenriTia.Context;
+using JALVEDOR.ZenriTia.Network;
+using JALVEDOR.ZenriTia.SharedData;
 using StandInServer;
 using UnityEngine;
 using Xunit;
@@ -50,10 +55,55 @@ namespace Tests.EndToEnd
         /// <summary>The player's save on the stand-in game server.</summary>
         public PlayerSave Save { get { return Servers.Players.Find(UserId); } }
 
+        /// <summary>The player's data as the client holds it.</summary>
+        public static PlayerData Player
+        {
+            get { return DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data; }
+        }
+
         /// <summary>Runs the program's frames, at the wall clock's pace, until pCondition holds (true) or pSeconds pass (false).</summary>
         public bool RunUntil(Func<bool> pCondition, double pSeconds = 10)
         {
             return Program.Run(pSeconds, false, pCondition);
+        }
+
+        /// <summary>
+        /// The server changes the save's money of pType (a gift, a reward, a loss) and announces it with 1006; runs until
+        /// the client holds the save's amount.
+        /// </summary>
+        public void ServerSetsMoney(GameServer.MoneyType pType, Action<PlayerSave> pChange)
+        {
+            long total;
+            lock (Save)
+            {
+                pChange(Save);
+                total = GameServer.Money(Save, pType);
+                foreach (MessageConnection connection in Servers.Game.ConnectionsOf(UserId))
+                {
+                    GameServer.SendMoney(connection, Save, pType);
+                }
+            }
+            Assert.True(RunUntil(() => ClientMoney(pType) == total));
+        }
+
+        private static long ClientMoney(GameServer.MoneyType pType)
+        {
+            switch (pType)
+            {
+                case GameServer.MoneyType.Gold: return Player.Gold;
+                case GameServer.MoneyType.Mana: return Player.Mana;
+                case GameServer.MoneyType.Honor: return Player.Honor;
+                case GameServer.MoneyType.Gems: return Player.Gems;
+                case GameServer.MoneyType.Shards: return Player.Shards;
+                default: return -1;
+            }
+        }
+
+        /// <summary>Runs until the base is shown again (GameSceneContext started), then checks the connection was kept.</summary>
+        public void BackAtBase(double pSeconds = 20)
+        {
+            Assert.True(RunUntil(() => GameContextManager.Instance.GetCurrentContext<GameSceneContext>() != null && GameSceneContext.IsStarted, pSeconds));
+            Assert.True(ZenriTiaServerConnection.Instance.IsConnected());
         }
     }
 

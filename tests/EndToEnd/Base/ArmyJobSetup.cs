@@ -1,7 +1,11 @@
+using System;
 using System.Linq;
 using JALVEDOR.DC;
+using JALVEDOR.GameContext;
 using JALVEDOR.NC;
 using JALVEDOR.NC.Manager;
+using JALVEDOR.ZenriTia.Buildings;
+using JALVEDOR.ZenriTia.Context;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Hero;
 using JALVEDOR.ZenriTia.SharedData;
@@ -13,40 +17,11 @@ namespace Tests.EndToEnd
 	/// <summary>What the army, hero and magic jobs need first: currency the server grants, and buildings placed through the build job.</summary>
 	internal static class ArmyJobSetup
 	{
-		public static PlayerData Player
-		{
-			get { return DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data; }
-		}
-
 		/// <summary>The server adds pAmount of pType to the save and sends 1006, as a reward would; runs until the client holds it.
 		/// Grant only what the job spends: gold beyond the vaults' room leaves none for collecting or buying.</summary>
 		public static void Grant(StartedGame pGame, GameServer.MoneyType pType, int pAmount)
 		{
-			PlayerSave save = pGame.Save;
-			long total;
-			lock (save)
-			{
-				GameServer.AddMoney(save, pType, pAmount);
-				total = GameServer.Money(save, pType);
-				foreach (MessageConnection connection in pGame.Servers.Game.ConnectionsOf(pGame.UserId))
-				{
-					GameServer.SendMoney(connection, save, pType);
-				}
-			}
-			Assert.True(pGame.RunUntil(() => ClientMoney(pType) == total));
-		}
-
-		private static long ClientMoney(GameServer.MoneyType pType)
-		{
-			switch (pType)
-			{
-				case GameServer.MoneyType.Gold: return Player.Gold;
-				case GameServer.MoneyType.Mana: return Player.Mana;
-				case GameServer.MoneyType.Honor: return Player.Honor;
-				case GameServer.MoneyType.Gems: return Player.Gems;
-				case GameServer.MoneyType.Shards: return Player.Shards;
-				default: return -1;
-			}
+			pGame.ServerSetsMoney(pType, pSave => GameServer.AddMoney(pSave, pType, pAmount));
 		}
 
 		public static PlayerHeroData Heroes
@@ -71,9 +46,9 @@ namespace Tests.EndToEnd
 		{
 			if (Heroes.GetHeroCount() >= Heroes.GetCurrentUsableHeroSlotCount())
 			{
-				int bought = Player.ChargeHeroNumber;
+				int bought = StartedGame.Player.ChargeHeroNumber;
 				NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_ADD_NEW_HERO_GRID");
-				Assert.True(pGame.RunUntil(() => Player.ChargeHeroNumber > bought));
+				Assert.True(pGame.RunUntil(() => StartedGame.Player.ChargeHeroNumber > bought));
 			}
 		}
 
@@ -87,19 +62,45 @@ namespace Tests.EndToEnd
 			}
 			BuildingUpgradeCost cost = GameData.Instance.BuildingData.GetBuildingLevelData((int)pType, 0).UpgradeCost;
 			Grant(pGame, GameServer.MoneyOf(cost.Currency), (int)cost.Amount);
-			bool ghost = false;
-			NotifyDelegate<BuildingManagerNotification.GhostBuildingInfo> onGhost = pInfo => ghost = true;
-			NotificationCenter.Instance.AddListener(BuildingManagerNotification.GHOST_BUILDING_INSTANTIATED, onGhost);
 			// A free strip along the south edge of the grid, a place per building type.
-			NotificationCenter.Instance.Notify<int, Point2D>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING_WITH_POSITION, (int)pType, new Point2D(4 + (int)pType % 16 * 5, 74));
-			Assert.True(pGame.RunUntil(() => ghost));
-			NotificationCenter.Instance.RemoveListener(BuildingManagerNotification.GHOST_BUILDING_INSTANTIATED, onGhost);
-			NotificationCenter.Instance.Notify<bool>(BuildingManagerNotification.DO_CONFIRM_GHOST_BUILDING, false);
-			Assert.True(pGame.RunUntil(() => pGame.Save.Buildings.Any(b => b.BuildingId == (int)pType)
-				&& DataCenter.Instance.GetData<PlayerBuildingData>("JALVEDOR.ZenriTia.SharedData.PlayerBuildingData.Data").Data.TryGetBuilding(pGame.Save.Buildings.Last(c => c.BuildingId == (int)pType).IndexId) != null));
-			found = pGame.Save.Buildings.Last(b => b.BuildingId == (int)pType);
+			int index = GhostThenConfirm(pGame, () => NotificationCenter.Instance.Notify<int, Point2D>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING_WITH_POSITION, (int)pType, new Point2D(4 + (int)pType % 16 * 5, 74)));
+			found = pGame.Save.FindBuilding(index);
 			pGame.RunUntil(() => false, 0.5);
 			return found;
+		}
+
+		/// <summary>
+		/// The screen's ghost (pCreateGhost; null when the placement before chained the next ghost) then its confirm button;
+		/// runs until the building is on the grid and in the save, and gives the index the server gave it.
+		/// </summary>
+		public static int GhostThenConfirm(StartedGame pGame, Action pCreateGhost)
+		{
+			int index = pGame.Save.NextBuildingIndexId;
+			bool ghost = false;
+			NotifyDelegate<BuildingManagerNotification.GhostBuildingInfo> onGhost = pInfo => ghost = pInfo.isValidPosition;
+			NotificationCenter.Instance.AddListener(BuildingManagerNotification.GHOST_BUILDING_INSTANTIATED, onGhost);
+			pCreateGhost?.Invoke();
+			bool shown = pCreateGhost == null || pGame.RunUntil(() => ghost);
+			NotificationCenter.Instance.RemoveListener(BuildingManagerNotification.GHOST_BUILDING_INSTANTIATED, onGhost);
+			Assert.True(shown);
+			NotificationCenter.Instance.Notify<bool>(BuildingManagerNotification.DO_CONFIRM_GHOST_BUILDING, false);
+			Assert.True(pGame.RunUntil(() => OnGrid(index) != null && Saved(pGame, index) != null));
+			return index;
+		}
+
+		/// <summary>The building of the index in the save, or null.</summary>
+		public static BuildingState Saved(StartedGame pGame, int pIndexId)
+		{
+			lock (pGame.Save)
+			{
+				return pGame.Save.FindBuilding(pIndexId);
+			}
+		}
+
+		/// <summary>The building of the index on the base's grid, or null.</summary>
+		public static PlayerBuildingEntity OnGrid(int pIndexId)
+		{
+			return GameContextManager.Instance.GetCurrentContext<GameSceneContext>().GroundGrid.EntityList.OfType<PlayerBuildingEntity>().FirstOrDefault(b => b.IndexId == pIndexId);
 		}
 	}
 }

@@ -31,20 +31,17 @@ namespace Tests.EndToEnd.Base
 
 		private static GameSceneContext Context { get { return GameContextManager.Instance.GetCurrentContext<GameSceneContext>(); } }
 		private static PlayerBaseBuildingManager Manager { get { return Context.BuildingManager; } }
-		private static PlayerData Player { get { return DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data; } }
+		private static PlayerData Player { get { return StartedGame.Player; } }
 		private static PlayerBuildingData Shared { get { return DataCenter.Instance.GetData<PlayerBuildingData>(PlayerBuildingData.BUILDING_DATA).Data; } }
 
 		private BuildingState Saved(int pIndexId)
 		{
-			lock (game.Save)
-			{
-				return game.Save.FindBuilding(pIndexId);
-			}
+			return ArmyJobSetup.Saved(game, pIndexId);
 		}
 
-		private PlayerBuildingEntity OnGrid(int pIndexId)
+		private static PlayerBuildingEntity OnGrid(int pIndexId)
 		{
-			return Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().FirstOrDefault(b => b.IndexId == pIndexId);
+			return ArmyJobSetup.OnGrid(pIndexId);
 		}
 
 		[Fact]
@@ -170,9 +167,9 @@ namespace Tests.EndToEnd.Base
 			BuyWithGems(900, true);
 			Point2D start = GridUtil.GetPlaceablePoint(Context.GroundGrid, new Point2D(70, 10), new Point2D(4, 3), 2);
 			int before = game.Save.NextBuildingIndexId;
-			GhostThenConfirm(() => NotificationCenter.Instance.Notify<int, Point2D>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING_WITH_POSITION, Wall, start + new Point2D(1, 1)));
+			ArmyJobSetup.GhostThenConfirm(game, () => NotificationCenter.Instance.Notify<int, Point2D>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING_WITH_POSITION, Wall, start + new Point2D(1, 1)));
 			// The placed wall chains the next wall's ghost beside it.
-			GhostThenConfirm(null);
+			ArmyJobSetup.GhostThenConfirm(game, null);
 			NotificationCenter.Instance.Notify(BuildingManagerNotification.DO_CANCEL_GHOST_BUILDING);
 			int[] row = { before, before + 1 };
 			Assert.All(row, i => Assert.Equal((Wall, 0), (Saved(i).BuildingId, Saved(i).Level)));
@@ -210,7 +207,7 @@ namespace Tests.EndToEnd.Base
 		[Fact]
 		public void GemsBuyGoldABuilderAndAShield()
 		{
-			ServerSets(GameServer.MoneyType.Gems, s => s.Gems += 700);
+			game.ServerSetsMoney(GameServer.MoneyType.Gems, s => s.Gems += 700);
 			RoomForGold(100);
 			int gold = Player.Gold;
 			int workers = game.Save.Workers;
@@ -228,23 +225,8 @@ namespace Tests.EndToEnd.Base
 		/// <summary>The screen's ghost then its confirm button; the index the server gave the building.</summary>
 		private int Place(int pBuildingId)
 		{
-			int index = GhostThenConfirm(() => NotificationCenter.Instance.Notify<int>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING, pBuildingId));
+			int index = ArmyJobSetup.GhostThenConfirm(game, () => NotificationCenter.Instance.Notify<int>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING, pBuildingId));
 			Manager.DeselectBuilding();
-			return index;
-		}
-
-		private int GhostThenConfirm(Action pCreateGhost)
-		{
-			int index = game.Save.NextBuildingIndexId;
-			bool ghost = false;
-			NotifyDelegate<BuildingManagerNotification.GhostBuildingInfo> onGhost = pInfo => ghost = pInfo.isValidPosition;
-			NotificationCenter.Instance.AddListener(BuildingManagerNotification.GHOST_BUILDING_INSTANTIATED, onGhost);
-			pCreateGhost?.Invoke();
-			bool shown = pCreateGhost == null || game.RunUntil(() => ghost);
-			NotificationCenter.Instance.RemoveListener(BuildingManagerNotification.GHOST_BUILDING_INSTANTIATED, onGhost);
-			Assert.True(shown);
-			NotificationCenter.Instance.Notify<bool>(BuildingManagerNotification.DO_CONFIRM_GHOST_BUILDING, false);
-			Assert.True(game.RunUntil(() => OnGrid(index) != null && Saved(index) != null));
 			return index;
 		}
 
@@ -267,25 +249,11 @@ namespace Tests.EndToEnd.Base
 			Assert.True(game.RunUntil(() => (pGold ? Player.Gold : Player.Mana) >= pAmount));
 		}
 
-		/// <summary>The server changes the save's money (a gift, a loss), announced with 1006.</summary>
-		private void ServerSets(GameServer.MoneyType pType, Action<PlayerSave> pChange)
-		{
-			lock (game.Save)
-			{
-				pChange(game.Save);
-				foreach (MessageConnection connection in game.Servers.Game.ConnectionsOf(game.UserId))
-				{
-					GameServer.SendMoney(connection, game.Save, pType);
-				}
-			}
-			Assert.True(game.RunUntil(() => Player.Gems == game.Save.Gems && Player.Gold == game.Save.Gold));
-		}
-
 		/// <summary>Gold the vaults can still take: other tests' grants may have filled them.</summary>
 		private void RoomForGold(int pRoom)
 		{
 			int capacity = Context.GroundGrid.EntityList.OfType<PlayerResourceVaultBuildingEntity>().Where(v => v.IsGoldVault).Sum(v => v.StorageAmount);
-			ServerSets(GameServer.MoneyType.Gold, s => s.Gold = Math.Max(0, Math.Min(s.Gold, capacity - pRoom)));
+			game.ServerSetsMoney(GameServer.MoneyType.Gold, s => s.Gold = Math.Max(0, Math.Min(s.Gold, capacity - pRoom)));
 		}
 
 		/// <summary>An obstacle the server grows in the base: added to the save and pushed in a 1303 of its own.</summary>

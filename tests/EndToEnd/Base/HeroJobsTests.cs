@@ -27,12 +27,12 @@ namespace Tests.EndToEnd
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 50);
 			ArmyJobSetup.MakeRoom(game);
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Shards, exchange.HeroChipNum);
-			int shards = ArmyJobSetup.Player.Shards;
+			int shards = StartedGame.Player.Shards;
 			int next = game.Save.NextHeroIndexId;
 			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Coin, 1, exchange.ID);
 			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(next) != null));
 			Assert.Equal(exchange.ID, game.Save.Heroes.Single(h => h.IndexId == next).HeroId);
-			Assert.Equal(shards - exchange.HeroChipNum, ArmyJobSetup.Player.Shards);
+			Assert.Equal(shards - exchange.HeroChipNum, StartedGame.Player.Shards);
 		}
 
 		[Fact]
@@ -46,7 +46,7 @@ namespace Tests.EndToEnd
 			int slots = ArmyJobSetup.Heroes.GetCurrentUsableHeroSlotCount();
 			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_ADD_NEW_HERO_GRID");
 			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetCurrentUsableHeroSlotCount() == slots + 1));
-			Assert.Equal(ArmyJobSetup.Player.ChargeHeroNumber, GameServer.ExtraOf(game.Save).BoughtHeroSlots);
+			Assert.Equal(StartedGame.Player.ChargeHeroNumber, GameServer.ExtraOf(game.Save).BoughtHeroSlots);
 		}
 
 		[Fact]

@@ -80,7 +80,7 @@ namespace Tests.EndToEnd.Modes
 			Assert.True(game.RunUntil(() => report() != null && UnityEngine.Object.FindObjectOfType<JALVEDOR.ZenriTia.UI.FightClubBattleResult>() != null, 15));
 			Assert.Equal((enemy.UserId, 1), (report().DefenderId, report().Type));
 			UnityEngine.Object.FindObjectOfType<JALVEDOR.ZenriTia.UI.FightClubBattleResult>().ButtonExitGetClick();
-			BackToBase();
+			game.BackAtBase();
 
 			// The replay the battle uploaded plays back to the recorded loss.
 			Assert.True(game.RunUntil(() => game.Servers.Http.FindReplay("replay_" + reportId + ".gz") != null));
@@ -93,7 +93,7 @@ namespace Tests.EndToEnd.Modes
 			Assert.True(ended);
 			Assert.False(played.IsAttackerVictorious);
 			NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.BattleReplayContext.REQUEST_EXIT");
-			BackToBase();
+			game.BackAtBase();
 
 			// Extra tries: FightClubSection's buy button; the server takes the fee in gems and gives the day's tries back.
 			int gems = game.Save.Gems;
@@ -112,12 +112,6 @@ namespace Tests.EndToEnd.Modes
 				int heroId = JALVEDOR.ZenriTia.Data.GameData.Instance.HeroData.GetHeroData().First(h => h.Star == 1 && h.UnFight != 1).Id;
 				opponent.Heroes.Add(new HeroState { IndexId = opponent.NextHeroIndexId++, HeroId = heroId });
 			}
-		}
-
-		private void BackToBase()
-		{
-			Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<GameSceneContext>() != null && GameSceneContext.IsStarted, 20));
-			Assert.True(ZenriTiaServerConnection.Instance.IsConnected());
 		}
 	}
 }

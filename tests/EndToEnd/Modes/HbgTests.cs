@@ -77,8 +77,7 @@ namespace Tests.EndToEnd.Modes
 			Assert.Null(game.Servers.Game.SocialOf(game.UserId).Battle);
 			Assert.False(result.Value.isWin);
 			UnityEngine.Object.FindObjectOfType<HBGBattleResultsFX>().ButtonClicked();
-			Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<GameSceneContext>() != null && GameSceneContext.IsStarted, 20));
-			Assert.True(ZenriTiaServerConnection.Instance.IsConnected());
+			game.BackAtBase();
 			// Back at the base, a save still in the tutorial is greeted again (the next challenge closes it).
 			Assert.True(TutorialManager.Instance.IsStepCompleted(TutorialManager.GameTutorial.TROOPS)
 				|| game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MascotGreeting>() != null));

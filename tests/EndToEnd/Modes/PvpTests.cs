@@ -58,7 +58,7 @@ namespace Tests.EndToEnd.Modes
             Assert.Equal(other.Buildings.Select(b => (b.IndexId, b.BuildingId)).OrderBy(b => b),
                 view().ViewedManager.BuildingManager.GetAllBuildings().Values.Select(b => (b.IndexId, b.EntityData.ID)).OrderBy(b => b));
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.PlayerViewContext.PLAYERVIEW_CONTEXT_REQUEST_RETURN_HOME");
-            BackToBase();
+            game.BackAtBase(15);
         }
 
         [Fact]
@@ -99,7 +99,7 @@ namespace Tests.EndToEnd.Modes
             Assert.Equal(defender.Buildings.Count, replay.BattleManager.GetBattleController().BuildingManager.GetAllBuildings().Count);
             Assert.Equal((report.Stars, report.Gold), (played.StarsEarned, played.EarnedMoney));
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.BattleReplayContext.REQUEST_EXIT");
-            BackToBase();
+            game.BackAtBase(15);
         }
 
         /// <summary>A second player of the stand-in server, signed in through its own account registry, without shield.</summary>
@@ -157,16 +157,9 @@ namespace Tests.EndToEnd.Modes
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.PVPBattle.PVP_BATTLE_HAS_OPENED", onOpened);
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.PVPBattle.PVP_BATTLE_HAS_FINISHED", onFinished);
             UnityEngine.Object.FindObjectOfType<BattleMenu>().OnExitButtonPress();
-            BackToBase();
+            game.BackAtBase(15);
             pOpened = opened.Value;
             return result;
-        }
-
-        /// <summary>The base is shown again and the connection kept.</summary>
-        private void BackToBase()
-        {
-            Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<GameSceneContext>() != null && GameSceneContext.IsStarted, 15));
-            Assert.True(ZenriTiaServerConnection.Instance.IsConnected());
         }
     }
 }

@@ -43,8 +43,7 @@ namespace Tests.EndToEnd.Modes
 			NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
 			Assert.True(finished);
 			UnityEngine.Object.FindObjectOfType<BattleMenu>().OnExitBattle();
-			Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<GameSceneContext>() != null && GameSceneContext.IsStarted, 20));
-			Assert.True(ZenriTiaServerConnection.Instance.IsConnected());
+			game.BackAtBase();
 
 			// The step is stored on the server (1021) as its bit of the guide flags.
 			Assert.True(TutorialManager.Instance.IsStepCompleted(TutorialManager.GameTutorial.TROOPS));

@@ -64,7 +64,7 @@ namespace Tests.EndToEnd.Platform
             Assert.Equal(game.UserId, gang.LeaderId);
             Assert.Equal(gang.Name, Gangs.PlayerGangInfo.Name);
             Assert.Equal((int)GangSharedData.GangJob.Leader, Gangs.PlayerGangMemberInfo.Job);
-            Assert.True(game.RunUntil(() => DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data.Gold == game.Save.Gold));
+            Assert.True(game.RunUntil(() => StartedGame.Player.Gold == game.Save.Gold));
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace Tests.EndToEnd.Platform
 
         private static PlayerData Player
         {
-            get { return DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data; }
+            get { return StartedGame.Player; }
         }
 
         [Fact]

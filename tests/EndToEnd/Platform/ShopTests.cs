@@ -26,7 +26,7 @@ namespace Tests.EndToEnd.Platform
 
             Assert.True(failed);
             Assert.Equal(gems, game.Save.Gems);
-            Assert.Equal(gems, DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data.Gems);
+            Assert.Equal(gems, StartedGame.Player.Gems);
         }
     }
 }

@@ -100,7 +100,7 @@ namespace Tests.EndToEnd.Platform
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Reputation.REQUEST_GET_REWARD");
             Assert.True(game.RunUntil(() => !title.HasNewReward()));
             Assert.Equal(gems + next.Cash, game.Save.Gems);
-            Assert.True(game.RunUntil(() => DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data.Gems == game.Save.Gems));
+            Assert.True(game.RunUntil(() => StartedGame.Player.Gems == game.Save.Gems));
         }
 
         internal static string[] Lines(string pKey)
