@@ -56,17 +56,7 @@ namespace GameHost
 				// The scene names no custom prefab to spawn at once (the field is the designer's option).
 				pComponent.GetField("_spawnInPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(root.GetComponent(pComponent), null);
 			}
-			root.AddComponent<GuiPass>();
 			return root;
-		}
-	}
-
-	/// <summary>The engine's GUI pass for the object it sits on (the stand-in engine runs none): OnGUI once a frame.</summary>
-	public sealed class GuiPass : MonoBehaviour
-	{
-		private void LateUpdate()
-		{
-			SendMessage("OnGUI", SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

@@ -7,8 +7,8 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// Drives the engine: the host registers scene builders and prefab builders and calls Frame; each frame runs Start
-	/// for new behaviours, FixedUpdate, Update, due Invokes, coroutines, LateUpdate, then end-of-frame coroutines,
-	/// destroys and level loads.
+	/// for new behaviours, FixedUpdate, Update, due Invokes, coroutines, LateUpdate, the GUI pass (OnGUI), then
+	/// end-of-frame coroutines, destroys and level loads.
 	/// </summary>
 	public static class EngineLoop
 	{
@@ -301,6 +301,7 @@ namespace UnityEngine
 			Invokes.RunFrame();
 			Coroutines.RunFrame();
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (Runs(mb) && mb.m_Started) Messaging.CallLifecycle(mb, "LateUpdate");
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (Runs(mb) && mb.m_Started) Messaging.CallLifecycle(mb, "OnGUI");
 
 			Coroutines.RunEndOfFrame();
 			ProcessDestroys();

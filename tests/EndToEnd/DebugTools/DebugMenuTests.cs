@@ -21,12 +21,10 @@ namespace Tests.EndToEnd.DebugTools
             try
             {
                 Assert.True(shown);
-                // The engine's GUI pass, with the developer's clicks.
+                // The developer's clicks, taken by the engine's GUI pass.
                 GUI.Click("Debug Menu 2");
-                menu.SendMessage("OnGUI");
-                DebugMenu2 panel = Object.FindObjectOfType<DebugMenu2>();
+                Assert.True(game.RunUntil(() => Object.FindObjectOfType<DebugMenu2>() != null));
                 GUI.Click("Reset Tutorial");
-                panel.SendMessage("OnGUI");
                 Assert.True(game.RunUntil(() => game.Save.Guide == 0));
             }
             finally
