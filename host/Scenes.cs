@@ -27,19 +27,6 @@ namespace GameHost
 			EngineLoop.RegisterScene("GameLoadingScreen", BuildGameLoadingScreen);
 			EngineLoop.RegisterScene("DefaultGameLogicScene", BuildLogicScene);
 			EngineLoop.RegisterScene("MainHud", BuildMainHud);
-			// The HUDs of the player view, battle and replay contexts: the menu on the scene's root, the root as the HUD the
-			// menu destroys on exit, and the notice the scene sends when started; and the battle's results screen.
-			Hud<PlayerViewMenu>("PlayerViewHud", "JALVEDOR.NC.Context.PlayerViewContext.MENU_LOADED", (pMenu, pRoot) => { });
-			Hud<BattleMenu>("BattleHud", "JALVEDOR.NC.Context.BattleContext.LOGIC_BATTLEMENU_LOADED", (pMenu, pRoot) => { pMenu.HUDRoot = pRoot; Placeholders.Add<DeployUnitItem>(pMenu.DeployUnitPrefab); });
-			Hud<ReplayMenu>("Replay", "JALVEDOR.NC.Context.BattleReplayContext.MENU_LOADED",
-				(pMenu, pRoot) => typeof(ReplayMenu).GetField("hudRoot", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pMenu, pRoot));
-			EngineLoop.RegisterScene("BattleResultsFX", () =>
-			{
-				GameObject root = Placeholders.Root("BattleResultsFX");
-				// Its exit destroys UIRoot: the scene's root, so the screen goes as a whole.
-				Placeholders.Add<BattleResutlsFX>(root).UIRoot = root;
-				root.SetActive(true);
-			});
 			// The environment scenes Resources/EnvironmentScenes names (one set for every season: the seasons differ in art only).
 			foreach (string stage in new[] { "PlayerBaseStage", "PlayerViewStage", "PvPStage", "MissionStage", "ArenaStage" })
 			{
@@ -175,15 +162,22 @@ namespace GameHost
 			GameObject root = Placeholders.Root("DefaultGameLogicScene");
 			GameObject cameraObject = WorldCamera(root);
 			Placeholders.Add<SceneProxy>(cameraObject);
-			GameObject ground = Placeholders.Child(root, "Ground");
-			ground.AddComponent<BoxCollider>().size = new Vector3(84, 0.1f, 84);
-			Placeholders.Add<GroundCollider>(ground);
+			GameObject ground = Ground(root);
 			// The developer's debug menu (F1 or four touches), in every context's logic scene.
 			Placeholders.Child(root, "DebugMenu").AddComponent<JALVEDOR.ZenriTia.DebugMenu.DebugMenuController>();
 			Sender(root, LOGIC_SCENE + "LOADED", NotificationSender.Parameter.GameObject);
 			Sender(cameraObject, LOGIC_SCENE + "CAMERA_LOADED", NotificationSender.Parameter.GameObject);
 			Sender(ground, LOGIC_SCENE + "GROUND_COLLIDER_LOADED", NotificationSender.Parameter.GameObject);
 			root.SetActive(true);
+		}
+
+		/// <summary>The ground the taps hit: a collider over the 84×84 grid.</summary>
+		private static GameObject Ground(GameObject pRoot)
+		{
+			GameObject ground = Placeholders.Child(pRoot, "Ground");
+			ground.AddComponent<BoxCollider>().size = new Vector3(84, 0.1f, 84);
+			Placeholders.Add<GroundCollider>(ground);
+			return ground;
 		}
 
 		/// <summary>The camera rig the controller climbs: movement, perspective offset, rotation, zoom, camera.</summary>
@@ -213,11 +207,13 @@ namespace GameHost
 		private static void BuildEnvironment(string pName)
 		{
 			GameObject root = Placeholders.Root(pName);
+			string loaded = ENVIRONMENT_LOADED;
 			if (pName == "ArenaStage")
 			{
 				BuildArena(root);
+				loaded = FIGHT_CLUB + "ENVIRONMENT_LOADED";
 			}
-			Sender(root, pName == "ArenaStage" ? FIGHT_CLUB + "ENVIRONMENT_LOADED" : ENVIRONMENT_LOADED, NotificationSender.Parameter.GameObject);
+			Sender(root, loaded, NotificationSender.Parameter.GameObject);
 			root.SetActive(true);
 		}
 
@@ -264,18 +260,23 @@ namespace GameHost
 		private const string FIGHT_CLUB = "JALVEDOR.NC.Context.FightClubContext.";
 
 		/// <summary>
-		/// The HBG battle's HUD and results screens, the fight club's logic page and HUDs, and the arena replay's HUD:
-		/// each scene's own controller (the HUD root it destroys on exit is the scene root) and the notices it sends.
+		/// The HUDs of the player view, battle, replay, HBG and fight club contexts, the battles' results screens and the
+		/// fight club's logic page: each scene's own controller (the HUD root it destroys on exit is the scene root) and
+		/// the notices it sends.
 		/// </summary>
 		private static void RegisterModeScenes()
 		{
+			Hud<PlayerViewMenu>("PlayerViewHud", "JALVEDOR.NC.Context.PlayerViewContext.MENU_LOADED", (pMenu, pRoot) => { });
+			Hud<BattleMenu>("BattleHud", "JALVEDOR.NC.Context.BattleContext.LOGIC_BATTLEMENU_LOADED", (pMenu, pRoot) => { pMenu.HUDRoot = pRoot; Placeholders.Add<DeployUnitItem>(pMenu.DeployUnitPrefab); });
+			Hud<BattleResutlsFX>("BattleResultsFX", null, (pFx, pRoot) => pFx.UIRoot = pRoot);
+			Hud<ReplayMenu>("Replay", REPLAY_MENU_LOADED, ReplayHudRoot);
 			Hud<HBGBattleMenu>("HereBeGangstersHud", null, (pMenu, pRoot) => pMenu.HUDRoot = pRoot);
 			Hud<HBGBattleResultsFX>("HereBeGangstersResultsFX", null, (pFx, pRoot) => pFx.UIRoot = pRoot);
 			Hud<FightClubBattleHud>("FightClubPreBattleHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => { });
 			Hud<FightClubDefenseHud>("FightClubDefenseHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => { });
-			Hud<ReplayMenu>("ReplayArena", "JALVEDOR.NC.Context.BattleReplayContext.MENU_LOADED", (pMenu, pRoot) =>
+			Hud<ReplayMenu>("ReplayArena", REPLAY_MENU_LOADED, (pMenu, pRoot) =>
 			{
-				typeof(ReplayMenu).GetField("hudRoot", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pMenu, pRoot);
+				ReplayHudRoot(pMenu, pRoot);
 				FieldInfo type = typeof(ReplayMenu).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic);
 				type.SetValue(pMenu, Enum.Parse(type.FieldType, "ARENAREPLAY"));
 				// The two fighters' name and health bars: the player's, then the opponent's.
@@ -285,14 +286,20 @@ namespace GameHost
 			{
 				GameObject root = Placeholders.Root("FightClubLogicPage");
 				GameObject cameraObject = WorldCamera(root);
-				GameObject ground = Placeholders.Child(root, "Ground");
-				ground.AddComponent<BoxCollider>().size = new Vector3(84, 0.1f, 84);
-				Placeholders.Add<GroundCollider>(ground);
+				GameObject ground = Ground(root);
 				Sender(root, FIGHT_CLUB + "LOGIC_SCENE_LOADED", NotificationSender.Parameter.GameObject);
 				Sender(cameraObject, FIGHT_CLUB + "LOGIC_SCENE_CAMERA_LOADED", NotificationSender.Parameter.Camera);
 				Sender(ground, FIGHT_CLUB + "LOGIC_SCENE_GROUND_COLLIDER_LOADED", NotificationSender.Parameter.GameObject);
 				root.SetActive(true);
 			});
+		}
+
+		private const string REPLAY_MENU_LOADED = "JALVEDOR.NC.Context.BattleReplayContext.MENU_LOADED";
+
+		/// <summary>The replay menu destroys its HUD root on exit: the scene's root.</summary>
+		private static void ReplayHudRoot(ReplayMenu pMenu, GameObject pRoot)
+		{
+			typeof(ReplayMenu).GetField("hudRoot", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pMenu, pRoot);
 		}
 
 		private static void Hud<T>(string pScene, string pLoadedKey, Action<T, GameObject> pWire) where T : Component
