@@ -26,6 +26,7 @@ namespace GameHost
 			{ "HireQueueStatusDisplay.ActiveButton", typeof(UISprite) },
 			{ "ShopSection.PurchaseItemPrefab", typeof(JALVEDOR.ZenriTia.UI.ShopPurchaseItem) },
 			{ "ShopSection.BuildingItemPrefab", typeof(JALVEDOR.ZenriTia.UI.AvailableBuildingItem) },
+			{ "UnitUpgradeSection.upgradePrefab", typeof(JALVEDOR.ZenriTia.UI.UpgradeUnitItem) },
 		};
 
 		/// <summary>An inactive root object; activate it when its components are filled.</summary>

@@ -82,7 +82,7 @@ namespace Tests.Data
             SoldierData bomber = bag.GetSoldierData(3);
             Assert.Equal(2, bomber.SoldierDependency.SoldierId);
             Assert.Equal(UnitType.Ground, bomber.Move_Type);
-            Assert.Equal(5, bag.SoldierData.Length);
+            Assert.Equal(12, bag.SoldierData.Length);
         }
 
         [Fact]

@@ -61,6 +61,8 @@ namespace Tests.EndToEnd.UI
             { "Chat", s => ChatSection.OpenWindow() },
             { "HireUnit", s => Open(s, BuildingDataBag.BuildingType.Barrack, (i, b, l) => HireUnitSection.OpenWindow(i, l)) },
             { "GangFlagInfo", s => GangFlagInfoSection.OpenWindowInfo(10) },
+            { "UnitUpgrade", s => UnitUpgradeSection.OpenWindow() },
+            { "Magic", s => MagicSection.OpenWindow(0) },
         };
 
         public static IEnumerable<object[]> Windows => Openers.Keys.Select(k => new object[] { k });
