@@ -61,6 +61,7 @@ namespace Tests.EndToEnd.UI
             { "Chat", s => ChatSection.OpenWindow() },
             { "HireUnit", s => Open(s, BuildingDataBag.BuildingType.Barrack, (i, b, l) => HireUnitSection.OpenWindow(i, l)) },
             { "GangFlagInfo", s => GangFlagInfoSection.OpenWindowInfo(10) },
+            { "TutorialInfoWindow", s => TutorialInfoWindow.OpenWindow(JALVEDOR.ZenriTia.Tutorial.TutorialManager.GameTutorial.BASE, null) },
         };
 
         public static IEnumerable<object[]> Windows => Openers.Keys.Select(k => new object[] { k });
@@ -69,11 +70,15 @@ namespace Tests.EndToEnd.UI
         [MemberData(nameof(Windows))]
         public void WindowOpensAndItsCloseButtonClosesIt(string pScene)
         {
-            Func<DialogInfo> top = () => WindowManager.Instance.GetDialogAtDepth(0);
             Openers[pScene](game.Save);
-            Assert.True(game.RunUntil(() => top() != null && top().name == pScene && top().state == DialogInfo.DialogState.ShowAnimationFinished, 5), pScene + " did not open");
-            var window = (WindowSceneController)top().dialogSceneController;
-            Close(window);
+            Assert.True(game.RunUntil(() => Shown(pScene) != null, 5), pScene + " did not open");
+            WindowSceneController window = Shown(pScene);
+            // A paged window (the tutorial's) shows its next page over the last: its button is pressed on every page.
+            for (WindowSceneController page = window, pressed = null; page != pressed; )
+            {
+                Close(pressed = page);
+                game.RunUntil(() => (page = Shown(pScene) ?? pressed) != pressed || WindowManager.Instance.GetLoadedDialogsCount() == 0, 5);
+            }
             Assert.True(game.RunUntil(() => window == null && WindowManager.Instance.GetLoadedDialogsCount() == 0, 5), pScene + " did not close");
         }
 
@@ -92,11 +97,17 @@ namespace Tests.EndToEnd.UI
             }
             else
             {
-                foreach (string method in new[] { "OnClose", "GreetingClicked" })
+                foreach (string method in new[] { "OnClose", "GreetingClicked", "OnNextButtonPress" })
                 {
                     pWindow.SendMessage(method, UnityEngine.SendMessageOptions.DontRequireReceiver);
                 }
             }
+        }
+
+        private static WindowSceneController Shown(string pScene)
+        {
+            DialogInfo top = WindowManager.Instance.GetDialogAtDepth(0);
+            return top != null && top.name == pScene && top.state == DialogInfo.DialogState.ShowAnimationFinished ? (WindowSceneController)top.dialogSceneController : null;
         }
 
         private static BuildingState Find(PlayerSave pSave, BuildingDataBag.BuildingType pType)
