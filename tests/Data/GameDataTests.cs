@@ -122,8 +122,8 @@ namespace Tests.Data
             Assert.Equal(-1, new HereBeGangstersDataBag().GetStoryID(1));
             Assert.Equal((int)MissionType.BOSS, data.DungenData.GetDungeonBattle(3).GetAttribute<int>(EctypeItemData.EctypeItemAttribute.Type));
             Assert.Empty(data.DungenData.GetDungeonBattle(1).GetAttribute<int[]>(EctypeItemData.EctypeItemAttribute.LimitID));
-            Assert.Equal(2, data.GangData.FlagsData.GetFlagDataByMagicIDandLevel(10, 2).ID);
-            Assert.Equal(3, data.GangData.FlagsData.GetFlagLevelCount(10));
+            Assert.Equal(2, data.GangData.FlagsData.GetFlagDataByMagicIDandLevel(101, 2).ID);
+            Assert.Equal(3, data.GangData.FlagsData.GetFlagLevelCount(101));
             Assert.Equal(20, data.GangData.LevelsData.GetLevelDataByLevel(2).LeaguerNum);
             Assert.Equal(2, data.BuildingBindHeroData.GetEffectLevelFromEXP(600));
             Assert.NotNull(data.BuildingBindHeroData.GetTowerBindHeroEffectByLevel(18, 2, 1));

@@ -112,10 +112,10 @@ namespace Tests.EndToEnd.Platform
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.Level + 1 == gang.Level && gang.Level == 2));
             Assert.Equal(GameServer.SharedGameData().GangData.LevelsData.GetLevelDataByLevel(2).LeaguerNum, Gangs.PlayerGangInfo.MaxMemberCount);
 
-            GangDataBag.GangFlagLevelData flag = Gangs.GetFlagLevelDataFromMagicID(10);
+            GangDataBag.GangFlagLevelData flag = Gangs.GetFlagLevelDataFromMagicID(101);
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_UPGRADE", 1, flag.ID);
-            Assert.True(game.RunUntil(() => Gangs.GetFlagLevelDataFromMagicID(10).Level == flag.Level + 1));
-            int studied = Gangs.GetFlagLevelDataFromMagicID(10).ID;
+            Assert.True(game.RunUntil(() => Gangs.GetFlagLevelDataFromMagicID(101).Level == flag.Level + 1));
+            int studied = Gangs.GetFlagLevelDataFromMagicID(101).ID;
 
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_BUY_FLAG", 0, studied, 1);
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.ActivatedFlagID == studied && Gangs.PlayerGangInfo.ActivatedFlagNum == 1));
