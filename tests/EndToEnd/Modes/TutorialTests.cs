@@ -16,8 +16,7 @@ namespace Tests.EndToEnd.Modes
 	{
 		private readonly StartedGame game = StartedGame.Instance;
 
-		// Passes alone; in the whole suite the tutorial battle's menu is gone when its exit is pressed (cause not found yet).
-		[Fact(Skip = "the tutorial battle's menu is gone at its exit when the whole suite runs before it")]
+		[Fact]
 		public void NewSavesGreetingLeadsThroughTheTutorialBattleAndStoresTheStep()
 		{
 			Assert.False(TutorialManager.Instance.IsStepCompleted(TutorialManager.GameTutorial.TROOPS));
@@ -42,7 +41,7 @@ namespace Tests.EndToEnd.Modes
 			bool finished = game.RunUntil(() => result != null, 15);
 			NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
 			Assert.True(finished);
-			UnityEngine.Object.FindObjectOfType<BattleMenu>().OnExitBattle();
+			// Ended while still preparing, the battle's menu leaves it itself (no results screen).
 			game.BackAtBase();
 
 			// The step is stored on the server (1021) as its bit of the guide flags.
