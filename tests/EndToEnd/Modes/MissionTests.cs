@@ -38,13 +38,12 @@ namespace Tests.EndToEnd.Modes
 			BattleResultData result = null;
 			NotifyDelegate<BattleResultData> onFinished = pResult => result = pResult;
 			NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
-			BattleMenu menu = UnityEngine.Object.FindObjectOfType<BattleMenu>();
-			menu.OnEndBattleButtonPress();
+			UnityEngine.Object.FindObjectOfType<BattleMenu>().OnEndBattleButtonPress();
 			bool finished = game.RunUntil(() => result != null, 15);
 			NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
 			Assert.True(finished);
 			Assert.Equal(0, result.StarsEarned);
-			menu.OnExitBattle();
+			// Ended while still preparing, the battle's menu leaves it itself (no results screen).
 			Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<GameSceneContext>() != null && GameSceneContext.IsStarted, 20));
 
 			// Extra tries: the prompt's confirm spends Dungeons.xml's Cash gems and gives the used tries back.
