@@ -28,6 +28,26 @@ namespace GameHost
 			{ "ShopSection.BuildingItemPrefab", typeof(JALVEDOR.ZenriTia.UI.AvailableBuildingItem) },
 		};
 
+		/// <summary>
+		/// Prefab fields whose copies are live pieces (they listen to notifications): their placeholder is a template
+		/// outside the scene, as a prefab asset is, carrying these components; only the copies wake.
+		/// </summary>
+		private static readonly Dictionary<string, Type[]> Templates = new Dictionary<string, Type[]>
+		{
+			{ "TargetFollowingUIManager.BuildingMenuPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingMenu) } },
+			{ "TargetFollowingUIManager.BuildButtonsPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingBuildButtons) } },
+			{ "TargetFollowingUIManager.ResourcesCollectionAnimPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.HudResourcesCollectionAnim) } },
+			{ "TargetFollowingUIManager.TimerBarPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingTimer) } },
+			{ "TargetFollowingUIManager.MeterPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingMeter) } },
+			{ "TargetFollowingMenu.MenuButtonPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingMenuButton), typeof(ButtonPressScale) } },
+		};
+
+		/// <summary>The template Templates gives a field its placeholder from (Resources.Load of this path).</summary>
+		public static string TemplatePath(Type pOwner, string pField)
+		{
+			return "Placeholders/" + pOwner.Name + "." + pField;
+		}
+
 		/// <summary>An inactive root object; activate it when its components are filled.</summary>
 		public static GameObject Root(string pName)
 		{
@@ -67,6 +87,14 @@ namespace GameHost
 				{
 					if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.IsInitOnly || field.GetValue(pTarget) != null)
 					{
+						continue;
+					}
+					Type[] parts;
+					if (Templates.TryGetValue(type.Name + "." + field.Name, out parts))
+					{
+						int depth = pDepth;
+						EngineLoop.RegisterPrefab(TemplatePath(type, field.Name), pPrefab => Array.ForEach(parts, pPart => Fill(pPrefab.AddComponent(pPart), depth + 1)));
+						field.SetValue(pTarget, Resources.Load<GameObject>(TemplatePath(type, field.Name)));
 						continue;
 					}
 					object value = Make(pObject, field.Name, field.FieldType, pDepth);

@@ -144,6 +144,12 @@ namespace GameHost
 			GameObject root = Placeholders.Root("MainHud");
 			Placeholders.Add<MainMenu>(root);
 			Placeholders.Add<SubsectionManager>(Placeholders.Child(root, "SubsectionManager"));
+			// The menus, timers and meters over the base's buildings; a collection's burst has one unit per collected resource.
+			Placeholders.Add<TargetFollowingUIManager>(Placeholders.Child(root, "TargetFollowingUIManager"));
+			HudResourcesCollectionAnim burst = Resources.Load<GameObject>(Placeholders.TemplatePath(typeof(TargetFollowingUIManager), "ResourcesCollectionAnimPrefab")).GetComponent<HudResourcesCollectionAnim>();
+			burst.animUnits = new[] { BuildingDataBag.BuildingType.GoldMine, BuildingDataBag.BuildingType.ManaMine, BuildingDataBag.BuildingType.Debris }
+				.Select(pType => new CollectionAnimUnit { BuildingType = pType, AnimPrefab = Placeholders.Child(burst.gameObject, pType.ToString()), CollectionStartSFX_ID = "", CollectionPopSFX_ID = "" }).ToList();
+			burst.animUnits.ForEach(pUnit => { pUnit.AnimPrefab.SetActive(false); pUnit.AnimPrefab.AddComponent<HudResourcesCollectionAnimItem>(); });
 			Sender(root, "JALVEDOR.NC.Context.GameScene.LOGIC_MAINMENU_LOADED", NotificationSender.Parameter.GameObject);
 			root.SetActive(true);
 		}

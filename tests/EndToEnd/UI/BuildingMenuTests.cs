@@ -1,0 +1,40 @@
+using System.Linq;
+using JALVEDOR.GameContext;
+using JALVEDOR.NC;
+using JALVEDOR.NC.Manager;
+using JALVEDOR.ZenriTia.Buildings;
+using JALVEDOR.ZenriTia.Context;
+using JALVEDOR.ZenriTia.Data;
+using JALVEDOR.ZenriTia.UI;
+using Xunit;
+
+namespace Tests.EndToEnd.UI
+{
+    /// <summary>Selecting a building of the base opens the menu over it with the buttons its level data names; deselecting closes it.</summary>
+    public class BuildingMenuTests
+    {
+        private readonly StartedGame game = StartedGame.Instance;
+
+        [Fact]
+        public void SelectedBuildingShowsItsMenuUntilDeselected()
+        {
+            GameSceneContext context = GameContextManager.Instance.GetCurrentContext<GameSceneContext>();
+            int[] special = { 2, 3, 11, 12, 13, 14, 15, 20, 21, 22, 23 };
+            PlayerBuildingEntity building = context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => b.Level >= 0 && b.RemainingUpgradeTime == 0
+                && !special.Contains(b.EntityData.ID) && new[] { 1, 2 }.All(GameData.Instance.BuildingData.GetBuildingLevelData(b.EntityData.ID, b.Level).ButtonType.Contains));
+
+            // What a tap on the building does (BuildingEntityInput → the entity's selection handler).
+            context.BuildingManager.SetSelectedBuilding(building);
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 1, 2));
+            TargetFollowingMenu menu = UnityEngine.Object.FindObjectOfType<TargetFollowingMenu>();
+            Assert.StartsWith(GameData.Instance.Textdata.GetTextEntry(building.EntityData.NameId).Text, menu.MenuTitle.text);
+            string[] icons = menu.GetComponentsInChildren<TargetFollowingMenuButton>().Where(b => b.gameObject.activeSelf)
+                .SelectMany(b => b.GetComponentsInChildren<UISprite>()).Select(s => s.spriteName).ToArray();
+            Assert.Contains("button_menu_info", icons);
+            Assert.Contains("button_menu_levelup", icons);
+
+            NotificationCenter.Instance.Notify(BuildingManagerNotification.DO_DESELECT);
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 0, 2));
+        }
+    }
+}
