@@ -198,7 +198,7 @@ namespace GameHost
 		private static void BuildMainHud()
 		{
 			GameObject root = Placeholders.Root("MainHud");
-			Placeholders.Add<MainMenu>(root);
+			HudResourcesDisplay counters = Placeholders.Add<MainMenu>(root).ResourcesMenu;
 			Placeholders.Add<SubsectionManager>(Placeholders.Child(root, "SubsectionManager"));
 			// The menus, timers and meters over the base's buildings; a collection's burst has one unit per collected resource.
 			Placeholders.Add<TargetFollowingUIManager>(Placeholders.Child(root, "TargetFollowingUIManager"));
@@ -206,6 +206,8 @@ namespace GameHost
 			burst.animUnits = new[] { BuildingDataBag.BuildingType.GoldMine, BuildingDataBag.BuildingType.ManaMine, BuildingDataBag.BuildingType.Debris }
 				.Select(pType => new CollectionAnimUnit { BuildingType = pType, AnimPrefab = Placeholders.Child(burst.gameObject, pType.ToString()), CollectionStartSFX_ID = "", CollectionPopSFX_ID = "" }).ToList();
 			burst.animUnits.ForEach(pUnit => { pUnit.AnimPrefab.SetActive(false); pUnit.AnimPrefab.AddComponent<HudResourcesCollectionAnimItem>(); });
+			// The counter icon a collected unit flies to plays its "Pop" on arrival.
+			Array.ForEach(new[] { counters.MoneyIcon, counters.BoozeIcon, counters.GoldIcon }, pIcon => pIcon.AddComponent<Animator>());
 			Sender(root, "JALVEDOR.NC.Context.GameScene.LOGIC_MAINMENU_LOADED", NotificationSender.Parameter.GameObject);
 			root.SetActive(true);
 		}

@@ -83,7 +83,7 @@ namespace Tests.EndToEnd
 			bool shown = pCreateGhost == null || pGame.RunUntil(() => ghost);
 			NotificationCenter.Instance.RemoveListener(BuildingManagerNotification.GHOST_BUILDING_INSTANTIATED, onGhost);
 			Assert.True(shown);
-			NotificationCenter.Instance.Notify<bool>(BuildingManagerNotification.DO_CONFIRM_GHOST_BUILDING, false);
+			UnityEngine.Object.FindObjectOfType<JALVEDOR.ZenriTia.UI.TargetFollowingBuildButtons>().OnConfirm();
 			Assert.True(pGame.RunUntil(() => OnGrid(index) != null && Saved(pGame, index) != null));
 			return index;
 		}

@@ -170,7 +170,8 @@ namespace Tests.EndToEnd.Base
 			ArmyJobSetup.GhostThenConfirm(game, () => NotificationCenter.Instance.Notify<int, Point2D>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING_WITH_POSITION, Wall, start + new Point2D(1, 1)));
 			// The placed wall chains the next wall's ghost beside it.
 			ArmyJobSetup.GhostThenConfirm(game, null);
-			NotificationCenter.Instance.Notify(BuildingManagerNotification.DO_CANCEL_GHOST_BUILDING);
+			UnityEngine.Object.FindObjectOfType<TargetFollowingBuildButtons>().OnCancel();
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<TargetFollowingBuildButtons>() == null));
 			int[] row = { before, before + 1 };
 			Assert.All(row, i => Assert.Equal((Wall, 0), (Saved(i).BuildingId, Saved(i).Level)));
 

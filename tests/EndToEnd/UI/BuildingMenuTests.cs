@@ -15,7 +15,7 @@ namespace Tests.EndToEnd.UI
     {
         private readonly StartedGame game = StartedGame.Instance;
 
-        [Fact(Skip = "Passes alone; in the full e2e run no single fresh menu shows within 2 s after earlier classes (cause not yet found)")]
+        [Fact]
         public void SelectedBuildingShowsItsMenuUntilDeselected()
         {
             GameSceneContext context = GameContextManager.Instance.GetCurrentContext<GameSceneContext>();
@@ -24,11 +24,12 @@ namespace Tests.EndToEnd.UI
                 && !special.Contains(b.EntityData.ID) && new[] { 1, 2 }.All(GameData.Instance.BuildingData.GetBuildingLevelData(b.EntityData.ID, b.Level).ButtonType.Contains));
 
             // What a tap on the building does (BuildingEntityInput → the entity's selection handler).
-            // A menu left open by an earlier selection closes when another building is selected.
+            // A menu left open by an earlier selection goes at the end of the frame in which another building is selected.
             context.BuildingManager.SetSelectedBuilding(building);
             string name = GameData.Instance.Textdata.GetTextEntry(building.EntityData.NameId).Text;
-            TargetFollowingMenu menu = null;
-            Assert.True(game.RunUntil(() => (menu = UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().SingleOrDefault()) != null && menu.MenuTitle.text.StartsWith(name), 2));
+            TargetFollowingMenu[] menus = null;
+            Assert.True(game.RunUntil(() => (menus = UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>()).Length == 1 && menus[0].MenuTitle.text.StartsWith(name), 2));
+            TargetFollowingMenu menu = menus[0];
             string[] icons = menu.GetComponentsInChildren<TargetFollowingMenuButton>().Where(b => b.gameObject.activeSelf)
                 .SelectMany(b => b.GetComponentsInChildren<UISprite>()).Select(s => s.spriteName).ToArray();
             Assert.Contains("button_menu_info", icons);
