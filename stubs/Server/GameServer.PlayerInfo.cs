@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using JALVEDOR.Network;
+using JALVEDOR.ZenriTia.Data;
 
 namespace StandInServer
 {
@@ -64,7 +65,7 @@ namespace StandInServer
 					message.Data[i].LevelId = building.Level;
 					message.Data[i].IndexId = building.IndexId;
 					message.Data[i].SpareTime = PlayerSave.SecondsLeft(building.UpgradeEndTime, now);
-					message.Data[i].Storage = building.Storage;
+					message.Data[i].Storage = IsVault(building) ? VaultStored(pSave, building) : building.Storage;
 					message.Data[i].PosX = (ushort)building.PosX;
 					message.Data[i].PosY = (ushort)building.PosY;
 				}
@@ -75,6 +76,20 @@ namespace StandInServer
 			}
 			while (index < pSave.Buildings.Count);
 			return messages;
+		}
+
+		private static bool IsVault(BuildingState pBuilding)
+		{
+			return pBuilding.BuildingId == StartingBase.GoldVault || pBuilding.BuildingId == StartingBase.ManaVault;
+		}
+
+		/// <summary>A vault's Storage: its share of the player's gold or mana, in proportion to its Resources_Stored.</summary>
+		private static int VaultStored(PlayerSave pSave, BuildingState pVault)
+		{
+			StorageBuildingLevelData levelData = pVault.Level < 0 ? null : Buildings.GetBuildingLevelData(pVault.BuildingId, pVault.Level) as StorageBuildingLevelData;
+			int capacity = VaultCapacity(pSave, pVault.BuildingId);
+			long money = Money(pSave, pVault.BuildingId == StartingBase.GoldVault ? MoneyType.Gold : MoneyType.Mana);
+			return levelData == null || capacity == 0 ? 0 : (int)(Math.Min(money, capacity) * levelData.StorageAmount / capacity);
 		}
 
 		/// <summary>1401 (Type 0): the finished soldiers of one army camp.</summary>

@@ -172,7 +172,7 @@ namespace StandInServer
 			}
 		}
 
-		/// <summary>2008: loot per building as the client counts it (its running total per building).</summary>
+		/// <summary>2008: loot per building as the client counts it (what each building gave since its last 2008).</summary>
 		private void OnBattleResource(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_GETBATTLERESOURCE pRequest)
 		{
 			BattleInProgress battle = SocialOf(pSave.UserId).Battle;
@@ -193,7 +193,7 @@ namespace StandInServer
 				Dictionary<int, int> taken = mana ? battle.ManaByBuilding : battle.GoldByBuilding;
 				int before;
 				taken.TryGetValue(building.IndexId, out before);
-				int now = Math.Max(before, pRequest.Data[i].Value);
+				int now = before + pRequest.Data[i].Value;
 				taken[building.IndexId] = now;
 				if (mana) battle.LootMana += now - before;
 				else battle.LootGold += now - before;

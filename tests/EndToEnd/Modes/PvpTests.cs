@@ -24,25 +24,34 @@ namespace Tests.EndToEnd.Modes
         private readonly StartedGame game = StartedGame.Instance;
         /// <summary>Attacking soldiers on the field after the last attack's taps.</summary>
         private int deployed;
+        /// <summary>The client's share of the base destroyed when the last attack ended.</summary>
+        private float destruction;
+        /// <summary>Taps of an attack, each deploying one soldier: ten brawlers bring a vault down in about ten seconds.</summary>
+        private const int Taps = 10;
 
         [Fact]
         public void AttackRandomPlayer_ShowsTheOpponentsBaseFinishesAndReturnsToBase()
         {
             Opponent();
             int camp = game.Save.BuildingsOfType(StartingBase.ArmyCamp).First().IndexId;
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_CREATE_MULTIPLE_SOLDIERS_WITH_GEMS", camp, 1, 2);
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_CREATE_MULTIPLE_SOLDIERS_WITH_GEMS", camp, 1, Taps);
             Assert.True(game.RunUntil(() => game.Save.CampTraining[camp].Count > 0));
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_SPEED_SOLDIERS", camp);
             Assert.True(game.RunUntil(() => UIUtil.DoesPlayerHaveFighters() && game.Save.CampTraining[camp].Count == 0));
-            int goldBefore = game.Save.Gold;
+            int goldBefore = game.Save.Gold, manaBefore = game.Save.Mana;
             BattleResultData result = Attack(out PvpBattleHasOpenedParams opened, out BattleInProgress battle);
 
             BattleReport report = game.Servers.Game.SocialOf(game.UserId).Reports.Last();
             Assert.True(battle.Begun);
             // One per tap while the selected slot (the trained soldiers, or the heroes or soldiers other tests left) has any.
-            Assert.InRange(deployed, 1, 3);
-            Assert.Equal((opened.opponentId, result.StarsEarned, result.EarnedMoney, result.EarnedHonorPoints), (report.DefenderId, report.Stars, report.Gold, report.Honor));
-            Assert.Equal(goldBefore + result.EarnedMoney, game.Save.Gold);
+            Assert.InRange(deployed, 1, Taps);
+            // The soldiers walked to the nearest building, the mana vault, and brought it down: its mana is loot; one of
+            // the seven buildings (walls aside) is under half of them and of their health, so no star, and a lost fight gives no honor.
+            Assert.InRange(destruction, 0.01f, 0.49f);
+            Assert.Contains(game.Servers.Players.Find(opened.opponentId).BuildingsOfType(StartingBase.ManaVault).First().IndexId, battle.BuildingsDestroyed);
+            Assert.True(result.EarnedCrystal > 0 && result.EarnedHonorPoints <= 0);
+            Assert.Equal((opened.opponentId, 0, result.EarnedMoney, result.EarnedCrystal, result.EarnedHonorPoints), (report.DefenderId, report.Stars, report.Gold, report.Mana, report.Honor));
+            Assert.Equal((goldBefore + result.EarnedMoney, manaBefore + result.EarnedCrystal), (game.Save.Gold, game.Save.Mana));
             Assert.Equal(0, game.Save.ProtectEndTime);
         }
 
@@ -102,11 +111,12 @@ namespace Tests.EndToEnd.Modes
             game.BackAtBase(15);
         }
 
-        /// <summary>A second player of the stand-in server, signed in through its own account registry, without shield.</summary>
+        /// <summary>A second player of the stand-in server, signed in through its own account registry, without shield, with mana to loot.</summary>
         private PlayerSave Opponent()
         {
             PlayerSave opponent = game.Servers.Players.GetOrCreate(game.Servers.Accounts.SignInGuest("pvp-opponent").JalvedorId);
             opponent.ProtectEndTime = 0;
+            opponent.Mana = Math.Max(opponent.Mana, 1000);
             return opponent;
         }
 
@@ -124,8 +134,8 @@ namespace Tests.EndToEnd.Modes
 
         /// <summary>
         /// The main menu's fight button past its prompts (StartPVPBattle: loading screen, then a PVPBattleContext for a random
-        /// opponent), taps on the ground west of the base (the first starts the fight, each deploys the selected soldier while
-        /// any is left), the end button, and the results screen's exit.
+        /// opponent), taps on the ground east of the mana vault (the first starts the fight, each deploys the selected soldier while
+        /// any is left), frames until a building fell, the end button, and the results screen's exit.
         /// </summary>
         private BattleResultData Attack(out PvpBattleHasOpenedParams pOpened, out BattleInProgress pBattle)
         {
@@ -140,8 +150,8 @@ namespace Tests.EndToEnd.Modes
             Assert.True(game.RunUntil(() => opened != null, 20));
             pBattle = game.Servers.Game.SocialOf(game.UserId).Battle;
             GameObject ground = UnityEngine.Object.FindObjectOfType<GroundCollider>().gameObject;
-            UICamera.lastHit.point = new Vector3(10f, 0f, 21f);
-            for (int i = 0; i < 3; i++)
+            UICamera.lastHit.point = new Vector3(10f, 0f, 4f);
+            for (int i = 0; i < Taps; i++)
             {
                 ground.SendMessage("OnPress", true);
                 ground.SendMessage("OnPress", false);
@@ -151,7 +161,8 @@ namespace Tests.EndToEnd.Modes
             Assert.True(game.RunUntil(() => battle.Begun));
             BattleMobileUnitManager units = GameContextManager.Instance.GetCurrentContext<PVPBattleContext>().BattleManager.GetBattleController().MobileUnitManager;
             deployed = units.GetAttackerSoldiers().GetAllSoldiers().Count + units.GetAttackerHeroes().GetAllHeros().Count;
-            game.RunUntil(() => false, 2);
+            game.RunUntil(() => battle.BuildingsDestroyed.Count > 0, 20);
+            destruction = JALVEDOR.DC.DataCenter.Instance.GetData<BattleData>("JALVEDOR.SharedData.BattleData").Data.DestructionPercent;
             UnityEngine.Object.FindObjectOfType<BattleMenu>().OnEndBattleButtonPress();
             Assert.True(game.RunUntil(() => result != null, 10));
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.PVPBattle.PVP_BATTLE_HAS_OPENED", onOpened);
