@@ -131,6 +131,10 @@ namespace GameHost
 			{
 				return string.Empty;
 			}
+			if (pType == typeof(Material))
+			{
+				return new Material((Shader)null);
+			}
 			if (pType.IsClass && pType.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(pType) && pType.GetConstructor(Type.EmptyTypes) != null)
 			{
 				object plain = Activator.CreateInstance(pType);

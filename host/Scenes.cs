@@ -107,6 +107,8 @@ namespace GameHost
 			BaseBuildingData building = data.GetBaseBuildingDataById(id);
 			float side = (building.Lattice2 * 2 + building.Lattice1) * 0.5f;
 			pPrefab.AddComponent<BoxCollider>().size = new Vector3(side, 1, side);
+			// The ground plane under the model and its mesh, batched in battle.
+			Placeholders.Add<GroundPlaneGraphic>(pPrefab).GroundPlaneRenderer.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
 			Placeholders.Add<BuildingEntityGraphics>(pPrefab);
 			Placeholders.Add<BuildingEntityInput>(pPrefab);
 			Placeholders.Add<SelectableBuildingGraphics>(pPrefab);

@@ -880,8 +880,8 @@ public class BattleBuildingManager : BuildingManager
     private void UpdateBatchedGroundPlaneObject(BuildingEntity pBuildingEntity)
     {
         // The batched ground plane is refreshed only after batching has produced an object and the
-        // building has a ground plane (batched as in BatchGroundPlanes).
-        if (GroundPlaneBatchedObject != null && pBuildingEntity.SceneObject != null && pBuildingEntity.Graphics.GroundPlane != null && pBuildingEntity.Graphics.GroundPlane.GroundPlaneRenderer != null)
+        // building has graphics.
+        if (GroundPlaneBatchedObject != null && pBuildingEntity.SceneObject != null)
         {
             BatchingManager.UpdateObject(pBuildingEntity.Graphics.GroundPlane.GroundPlaneRenderer.gameObject);
         }
