@@ -4,6 +4,7 @@
 // call for missions, fight club and HBG.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using JALVEDOR.Network;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Datas;
@@ -281,29 +282,10 @@ namespace StandInServer
 			return message;
 		}
 
-		/// <summary>Stars over a mission base: half the buildings (walls aside), the town hall, all of them.</summary>
+		/// <summary>Stars over a mission base, by the rule of a player's base (Stars).</summary>
 		public static int MissionStars(MissionData pMission, ICollection<int> pDestroyed)
 		{
-			int total = 0, down = 0;
-			bool townHall = false;
-			foreach (BuildingData building in pMission.buildingDatas)
-			{
-				if (building.BuildingId == StartingBase.Wall)
-				{
-					continue;
-				}
-				total++;
-				if (pDestroyed.Contains(MissionIndexId(building)))
-				{
-					down++;
-					townHall |= building.BuildingId == StartingBase.TownHall;
-				}
-			}
-			int stars = 0;
-			if (total > 0 && down * 2 >= total) stars++;
-			if (townHall) stars++;
-			if (total > 0 && down == total) stars++;
-			return stars;
+			return Stars(pMission.buildingDatas.Select(b => new KeyValuePair<int, int>(b.BuildingId, MissionIndexId(b))), pDestroyed);
 		}
 
 		/// <summary>

@@ -4,6 +4,7 @@
 // 1112 new-report notice).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using JALVEDOR.Network;
@@ -260,19 +261,25 @@ namespace StandInServer
 		/// <summary>Stars: one for half the buildings (walls aside), one for the town hall, one for all of them.</summary>
 		public static int Stars(PlayerSave pDefender, ICollection<int> pDestroyed)
 		{
+			return Stars(pDefender.Buildings.Select(b => new KeyValuePair<int, int>(b.BuildingId, b.IndexId)), pDestroyed);
+		}
+
+		/// <summary>Stars over buildings given as (building id, index id).</summary>
+		private static int Stars(IEnumerable<KeyValuePair<int, int>> pBuildings, ICollection<int> pDestroyed)
+		{
 			int total = 0, down = 0;
 			bool townHall = false;
-			foreach (BuildingState building in pDefender.Buildings)
+			foreach (KeyValuePair<int, int> building in pBuildings)
 			{
-				if (building.BuildingId == StartingBase.Wall)
+				if (building.Key == StartingBase.Wall)
 				{
 					continue;
 				}
 				total++;
-				if (pDestroyed.Contains(building.IndexId))
+				if (pDestroyed.Contains(building.Value))
 				{
 					down++;
-					townHall |= building.BuildingId == StartingBase.TownHall;
+					townHall |= building.Key == StartingBase.TownHall;
 				}
 			}
 			int stars = 0;
