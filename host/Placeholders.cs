@@ -19,10 +19,6 @@ namespace GameHost
 		/// <summary>The component a field's object carries where neither its name nor an item list of its owner tells it.</summary>
 		private static readonly Dictionary<string, Type> FieldComponents = new Dictionary<string, Type>
 		{
-			{ "ChatSection.gangChatPrefab", typeof(JALVEDOR.ZenriTia.UI.GangChatTab) },
-			{ "ChatSection.worldChatPrefab", typeof(JALVEDOR.ZenriTia.UI.WorldChatTab) },
-			{ "ChatSection.privateChatPrefab", typeof(JALVEDOR.ZenriTia.UI.PrivateChatTab) },
-			{ "ChatSection.friendsListPrefab", typeof(JALVEDOR.ZenriTia.UI.FriendsTab) },
 			{ "HireQueueStatusDisplay.ActiveButton", typeof(UISprite) },
 			{ "ShopSection.PurchaseItemPrefab", typeof(JALVEDOR.ZenriTia.UI.ShopPurchaseItem) },
 			{ "ShopSection.BuildingItemPrefab", typeof(JALVEDOR.ZenriTia.UI.AvailableBuildingItem) },
@@ -30,8 +26,8 @@ namespace GameHost
 		};
 
 		/// <summary>
-		/// Prefab fields whose copies are live pieces (they listen to notifications): their placeholder is a template
-		/// outside the scene, as a prefab asset is, carrying these components; only the copies wake.
+		/// Prefab fields whose copies are live pieces (they listen to notifications or data, or their OnDestroy needs their
+		/// Start): their placeholder is a template outside the scene, as a prefab asset is, carrying these components; only the copies wake.
 		/// </summary>
 		private static readonly Dictionary<string, Type[]> Templates = new Dictionary<string, Type[]>
 		{
@@ -41,6 +37,15 @@ namespace GameHost
 			{ "TargetFollowingUIManager.TimerBarPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingTimer) } },
 			{ "TargetFollowingUIManager.MeterPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingMeter) } },
 			{ "TargetFollowingMenu.MenuButtonPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingMenuButton), typeof(ButtonPressScale) } },
+			{ "ChatSection.gangChatPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.GangChatTab) } },
+			{ "ChatSection.worldChatPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.WorldChatTab) } },
+			{ "ChatSection.privateChatPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.PrivateChatTab) } },
+			{ "ChatSection.friendsListPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.FriendsTab) } },
+			{ "FriendsTab.removeConfirmPrefab", new[] { typeof(RemoveFriendConfirm) } },
+			{ "FriendsTab.friendItem", new[] { typeof(JALVEDOR.ZenriTia.UI.FriendItem) } },
+			{ "GangChatTab.chatInfoBoxPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ChatUserInfo) } },
+			{ "WorldChatTab.chatInfoBoxPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ChatUserInfo) } },
+			{ "HBGSection.WaveItemPrefab", new[] { typeof(HBGTierItem) } },
 		};
 
 		/// <summary>The template Templates gives a field its placeholder from (Resources.Load of this path).</summary>
@@ -95,7 +100,8 @@ namespace GameHost
 					{
 						int depth = pDepth;
 						EngineLoop.RegisterPrefab(TemplatePath(type, field.Name), pPrefab => Array.ForEach(parts, pPart => Fill(pPrefab.AddComponent(pPart), depth + 1)));
-						field.SetValue(pTarget, Resources.Load<GameObject>(TemplatePath(type, field.Name)));
+						GameObject template = Resources.Load<GameObject>(TemplatePath(type, field.Name));
+						field.SetValue(pTarget, field.FieldType == typeof(GameObject) ? (object)template : template.GetComponent(field.FieldType));
 						continue;
 					}
 					object value = Make(pObject, field.Name, field.FieldType, pDepth);
