@@ -46,6 +46,10 @@ namespace GameHost
 			{ "GangChatTab.chatInfoBoxPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ChatUserInfo) } },
 			{ "WorldChatTab.chatInfoBoxPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ChatUserInfo) } },
 			{ "HBGSection.WaveItemPrefab", new[] { typeof(HBGTierItem) } },
+			{ "TombstoneManager.SoldierTombstonePrefab", new Type[0] },
+			{ "TombstoneManager.GreenTombstonePrefab", new Type[0] },
+			{ "TombstoneManager.BlueTombstonePrefab", new Type[0] },
+			{ "TombstoneManager.PurpleTombstonePrefab", new Type[0] },
 		};
 
 		/// <summary>The template Templates gives a field its placeholder from (Resources.Load of this path).</summary>

@@ -44,6 +44,11 @@ namespace GameHost
 				pLine.AddComponent<TweenAlpha>();
 				pLine.SetActive(false);
 			});
+			// The battle's tombstone managers, with blank soldier and hero tombstones.
+			foreach (string side in new[] { "Attacker", "Defender" })
+			{
+				EngineLoop.RegisterPrefab("Prefabs/Graphics/" + side + "TombstoneManager", pPrefab => Placeholders.Add<TombstoneManager>(pPrefab));
+			}
 			RegisterBuildingPrefabs();
 			DebugScenes.RegisterAll();
 		}
