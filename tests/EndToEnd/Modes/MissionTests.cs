@@ -35,16 +35,7 @@ namespace Tests.EndToEnd.Modes
 			Assert.Equal(triesBefore - 1, game.Servers.Game.MissionTriesLeft(game.UserId));
 			Assert.Equal(triesBefore - 1, missions.MissionCount);
 
-			BattleResultData result = null;
-			NotifyDelegate<BattleResultData> onFinished = pResult => result = pResult;
-			NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
-			UnityEngine.Object.FindObjectOfType<BattleMenu>().OnEndBattleButtonPress();
-			bool finished = game.RunUntil(() => result != null, 15);
-			NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
-			Assert.True(finished);
-			Assert.Equal(0, result.StarsEarned);
-			// Ended while still preparing, the battle's menu leaves it itself (no results screen).
-			Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<GameSceneContext>() != null && GameSceneContext.IsStarted, 20));
+			Assert.Equal(0, EndWhilePreparing(game).StarsEarned);
 
 			// Extra tries: the prompt's confirm spends Dungeons.xml's Cash gems and gives the used tries back.
 			int gems = game.Save.Gems;
@@ -54,6 +45,23 @@ namespace Tests.EndToEnd.Modes
 			Assert.True(game.RunUntil(() => missions.MissionCount == GameServer.MissionLayouts.DungenNum));
 			Assert.Equal(gems - GameServer.MissionLayouts.Cash, game.Save.Gems);
 			Assert.Equal(GameServer.MissionLayouts.DungenNum, game.Servers.Game.MissionTriesLeft(game.UserId));
+		}
+
+		/// <summary>
+		/// The battle menu's end button pressed while a mission battle is still preparing: its result, then the base. Ended
+		/// while preparing, the battle's menu leaves it itself (no results screen).
+		/// </summary>
+		internal static BattleResultData EndWhilePreparing(StartedGame game)
+		{
+			BattleResultData result = null;
+			NotifyDelegate<BattleResultData> onFinished = pResult => result = pResult;
+			NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
+			UnityEngine.Object.FindObjectOfType<BattleMenu>().OnEndBattleButtonPress();
+			bool finished = game.RunUntil(() => result != null, 15);
+			NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
+			Assert.True(finished);
+			game.BackAtBase();
+			return result;
 		}
 	}
 }

@@ -1,10 +1,7 @@
 using JALVEDOR.GameContext;
 using JALVEDOR.NC;
-using JALVEDOR.ZenriTia.Battle;
 using JALVEDOR.ZenriTia.Context;
 using JALVEDOR.ZenriTia.Mission;
-using JALVEDOR.ZenriTia.Network;
-using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.ZenriTia.Tutorial;
 using JALVEDOR.ZenriTia.UI;
 using Xunit;
@@ -34,15 +31,7 @@ namespace Tests.EndToEnd.Modes
 			Assert.True(game.RunUntil(() => battle() != null && battle().BattleManager is TutorialBattleManager
 				&& battle().BattleManager.GetState() == MissionBattleManager.InternalState.Preparing, 20));
 
-			BattleResultData result = null;
-			NotifyDelegate<BattleResultData> onFinished = pResult => result = pResult;
-			NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
-			UnityEngine.Object.FindObjectOfType<BattleMenu>().OnEndBattleButtonPress();
-			bool finished = game.RunUntil(() => result != null, 15);
-			NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_HAS_FINISHED", onFinished);
-			Assert.True(finished);
-			// Ended while still preparing, the battle's menu leaves it itself (no results screen).
-			game.BackAtBase();
+			MissionTests.EndWhilePreparing(game);
 
 			// The step is stored on the server (1021) as its bit of the guide flags.
 			Assert.True(TutorialManager.Instance.IsStepCompleted(TutorialManager.GameTutorial.TROOPS));
