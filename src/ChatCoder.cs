@@ -19,7 +19,8 @@ public class ChatCoder
 	}
 	public string DecodeString(byte[] stringData)
 	{
-		// Decodes only the first GetCStringSize bytes.
-		return Encoding.UTF8.GetString(stringData,0,JALVEDOR.Text.GetCStringSize(stringData));
+		// Decodes up to the first 0 byte, or the whole buffer when it holds none.
+		int size = JALVEDOR.Text.GetCStringSize(stringData);
+		return Encoding.UTF8.GetString(stringData,0,size < 0 ? stringData.Length : size);
 	}
 }

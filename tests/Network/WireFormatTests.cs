@@ -49,6 +49,7 @@ namespace Tests.Network
             int recordSize = 8 + 8 + 8 + 1 + 1;
             Assert.Equal(4 + 4 + 1 + 1 + 2 + 2 + 4 + 4 + 8 + 8 + 4 + 8 + 1 + 1 + 3 + 3 * recordSize, length);
             Assert.Equal(recordSize, Serializer.GetSize(typeof(EveryFieldRecord)));
+            Assert.Equal(length, Serializer.GetSize(typeof(EveryFieldMsg)));
             Assert.Equal(length, back.size);
             Assert.Equal((9, (byte)200, (sbyte)-100, (short)-30000, (ushort)60000, -7, 4_000_000_000u), (back.seqId, back.U8, back.I8, back.I16, back.U16, back.I32, back.U32));
             Assert.Equal((long.MinValue + 1, ulong.MaxValue, 1.25f, Math.PI, true, 'q'), (back.I64, back.U64, back.F, back.D, back.B, back.C));

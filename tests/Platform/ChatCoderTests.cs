@@ -27,5 +27,14 @@ namespace Tests.Platform
 
             Assert.Equal("hi", new ChatCoder().DecodeString(buffer));
         }
+
+        [Fact]
+        public void DecodeReadsAFullBufferWithNoZeroByte()
+        {
+            byte[] buffer = new byte[8];
+            new ChatCoder().EncodeString("abcdefghij", buffer);
+
+            Assert.Equal("abcdefgh", new ChatCoder().DecodeString(buffer));
+        }
     }
 }

@@ -244,7 +244,9 @@ namespace JALVEDOR.ZenriTia.Network
                 if (objAttrArr != null && objAttrArr.Length > 0)
                 {
                     int nLength = objAttrArr[0].SizeConst;
-                    int nEleSize = GetSize(type.GetElementType());// 数组元素类型
+                    Type eleType = type.GetElementType();// 数组元素类型
+                    // Mended: a primitive element has no fields of its own; it takes the bytes it is written as.
+                    int nEleSize = eleType.IsPrimitive ? (eleType == typeof(bool) || eleType == typeof(char) ? 1 : Marshal.SizeOf(eleType)) : GetSize(eleType);
                     size = nLength * nEleSize;
                 }
                 else
