@@ -1,5 +1,6 @@
 // Stand-in for the platform SDK plugin (IGGSDKPlugin): sign-in answers with a local account kept in
-// PlayerPrefs, purchases answer unpaid (only a test's own call to SetPurchasesPaidForTest changes that),
+// PlayerPrefs, the device's one Google account (its user) can be bound to it and a switch to a bound
+// account logs in as the account it is bound to; purchases answer unpaid (only a test's own call to SetPurchasesPaidForTest changes that),
 // and the SDK's pages, offer walls, ads and push sign-up are only recorded in Calls.
 using System;
 using System.Collections.Generic;
@@ -7,7 +8,8 @@ using UnityEngine;
 
 /// <summary>
 /// The native SDK answers by sending a message to the "JALVEDORGameSDK" object, as the device
-/// plugin would; a login answer is "id;key;device;bind" with bind "0" (no linked account).
+/// plugin would; a login answer is "id;key;device;bind" with bind "1" when a Google account of this device is
+/// bound to the account, else "0".
 /// </summary>
 public static class IGGSDKPlugin
 {
@@ -15,6 +17,8 @@ public static class IGGSDKPlugin
 	private const string AccountIdKey = "IGGSDKPlugin.LocalAccountId";
 	private const string AccountKeyKey = "IGGSDKPlugin.LocalAccountKey";
 	private const string DeviceKey = "IGGSDKPlugin.LocalDevice";
+	/// <summary>Followed by a Google account's name: "id;key" of the account bound to it on this device.</summary>
+	private const string BindingKey = "IGGSDKPlugin.Binding.";
 
 	private static bool purchasesPaidForTest;
 	private static int orderCount;
@@ -41,21 +45,40 @@ public static class IGGSDKPlugin
 		Answer("GuestLoginSuccessfulCallBack", LocalAccountAnswer());
 	}
 
-	/// <summary>This device has no Google accounts (see GetGoogleEmailAcount), so the login fails.</summary>
+	/// <summary>Logs in as the account bound to pAccountName on this device; an account bound to none fails.</summary>
 	public static void GoogleAccountLogin(string pAccountName)
 	{
-		Answer("SwitchingGoogleAccountFailedCallBack", "no such account: " + pAccountName);
+		string bound = PlayerPrefs.GetString(BindingKey + pAccountName, string.Empty);
+		if (bound.Length == 0)
+		{
+			Answer("SwitchingGoogleAccountFailedCallBack", "no such account: " + pAccountName);
+			return;
+		}
+		string[] account = bound.Split(';');
+		PlayerPrefs.SetString(AccountIdKey, account[0]);
+		PlayerPrefs.SetString(AccountKeyKey, account[1]);
+		PlayerPrefs.Save();
+		Answer("SwitchingGoogleAccountSuccessfulCallBack", LocalAccountAnswer());
 	}
 
-	/// <summary>No Google account to link on this device, so linking fails.</summary>
+	/// <summary>Binds the signed-in account to a Google account of this device that no other account is bound to.</summary>
 	public static void LinkingGoogleAccount(string pAccountName)
 	{
-		Answer("BindingGoogleFailedCallBack", "no such account: " + pAccountName);
+		string current = LocalAccount();
+		if (!GetGoogleEmailAcount().Contains(pAccountName) || PlayerPrefs.GetString(BindingKey + pAccountName, current) != current)
+		{
+			Answer("BindingGoogleFailedCallBack", "not a free account of this device: " + pAccountName);
+			return;
+		}
+		PlayerPrefs.SetString(BindingKey + pAccountName, current);
+		PlayerPrefs.Save();
+		Answer("BindingGoogleSuccessfulCallBack", pAccountName);
 	}
 
+	/// <summary>The device's Google accounts: one, named after the device's user.</summary>
 	public static List<string> GetGoogleEmailAcount()
 	{
-		return new List<string>();
+		return new List<string> { Environment.UserName + "@" + Environment.MachineName };
 	}
 
 	public static bool IsPaymentReady()
@@ -115,8 +138,8 @@ public static class IGGSDKPlugin
 	public static void UpdateAppInStore(string pUrl) { Record("UpdateAppInStore", pUrl); }
 	public static void VisitForum() { Record("VisitForum", null); }
 
-	/// <summary>The device's account, made on first use and kept in PlayerPrefs.</summary>
-	private static string LocalAccountAnswer()
+	/// <summary>The signed-in account, "id;key": the device's own, made on first use, until a switch; kept in PlayerPrefs.</summary>
+	private static string LocalAccount()
 	{
 		string id = PlayerPrefs.GetString(AccountIdKey, string.Empty);
 		if (string.IsNullOrEmpty(id))
@@ -128,7 +151,14 @@ public static class IGGSDKPlugin
 			PlayerPrefs.SetString(DeviceKey, Guid.NewGuid().ToString("N").Substring(0, 12));
 			PlayerPrefs.Save();
 		}
-		return id + ";" + PlayerPrefs.GetString(AccountKeyKey, string.Empty) + ";" + PlayerPrefs.GetString(DeviceKey, string.Empty) + ";0";
+		return id + ";" + PlayerPrefs.GetString(AccountKeyKey, string.Empty);
+	}
+
+	private static string LocalAccountAnswer()
+	{
+		string account = LocalAccount();
+		bool bound = GetGoogleEmailAcount().Exists(pName => PlayerPrefs.GetString(BindingKey + pName, string.Empty) == account);
+		return account + ";" + PlayerPrefs.GetString(DeviceKey, string.Empty) + (bound ? ";1" : ";0");
 	}
 
 	private static void Record(string pName, string pArgument)

@@ -1,11 +1,18 @@
+using System.Collections.Generic;
+using JALVEDOR.NC;
 using JALVEDOR.UI;
+using JALVEDOR.ZenriTia.Data;
+using JALVEDOR.ZenriTia.Language;
 using JALVEDOR.ZenriTia.UI;
 using UnityEngine;
 using Xunit;
 
 namespace Tests.EndToEnd.Platform
 {
-    /// <summary>P44: the settings window's music switch turns the music off and on, shows it and keeps the choice in PlayerPrefs.</summary>
+    /// <summary>
+    /// P44: the settings window's music switch turns the music off and on, shows it and keeps the choice in PlayerPrefs;
+    /// its language button opens the language window, whose choice of a language with texts reloads them.
+    /// </summary>
     public class SettingsTests
     {
         private readonly StartedGame game = StartedGame.Instance;
@@ -27,6 +34,48 @@ namespace Tests.EndToEnd.Platform
 
             Assert.Equal(wasOn ? ("Off", "button_off") : ("On", "button_on"), (saved, shown));
             Assert.Equal(wasOn ? ("On", "button_on") : ("Off", "button_off"), (PlayerPrefs.GetString(SettingServices.PREF_KEY_MUSIC), reshown));
+        }
+
+        [Fact]
+        public void ALanguageWithoutTextsKeepsTheCurrentOneAndEnglishReloadsItsTexts()
+        {
+            List<string> thrown = new List<string>();
+            Application.LogCallback caught = (pText, pStack, pType) => { if (pType == LogType.Exception) thrown.Add(pText + pStack); };
+            Application.logMessageReceived += caught;
+            string reloaded = null;
+            NotifyDelegate<string> onReloaded = pLanguage => reloaded = pLanguage;
+            NotificationCenter.Instance.AddListener(LanguageSystem.LANGUAGE_RELOADED, onReloaded);
+            Object.FindObjectOfType<MainMenu>().OnSettingButtonPress();
+            Assert.True(game.RunUntil(() => Shown("Setting")));
+            SettingSection section = Object.FindObjectOfType<SettingSection>();
+
+            section.OnLanguageButtonPress();
+            Assert.True(game.RunUntil(() => Shown("SelectLanguage")));
+            SelectLanguageSection languages = Object.FindObjectOfType<SelectLanguageSection>();
+            languages.OnSelectGerman();
+            game.RunUntil(() => reloaded != null, 1);
+            (string, bool) afterGerman = (reloaded ?? LanguageSystem.Instance.Language, Shown("SelectLanguage"));
+            TextDataBag texts = GameData.Instance.Textdata;
+            languages.OnSelectEnglish();
+            bool closed = game.RunUntil(() => reloaded != null && Shown("Setting"));
+            NotificationCenter.Instance.RemoveListener(LanguageSystem.LANGUAGE_RELOADED, onReloaded);
+            string flag = section.LanguageFlag.spriteName;
+            WindowManager.Instance.PopAllDialogs();
+            Application.logMessageReceived -= caught;
+
+            Assert.Equal(("en", true), afterGerman);
+            Assert.True(closed);
+            Assert.Equal("en", reloaded);
+            Assert.NotSame(texts, GameData.Instance.Textdata);
+            Assert.Equal("flag_en", flag);
+            Assert.Empty(thrown);
+        }
+
+        /// <summary>The window on top of WindowManager's stack is pScene, shown.</summary>
+        internal static bool Shown(string pScene)
+        {
+            DialogInfo top = WindowManager.Instance.GetDialogAtDepth(0);
+            return top != null && top.name == pScene && top.state == DialogInfo.DialogState.ShowAnimationFinished;
         }
     }
 }

@@ -7,7 +7,8 @@ namespace JALVEDOR.ZenriTia.Language
 {
 	/// <summary>
 	/// The language of the game's texts. Reloading loads that language's text table into
-	/// GameData.Textdata and then posts "LANGUAGE_RELOADED" with the language code.
+	/// GameData.Textdata and then posts "LANGUAGE_RELOADED" with the language code. The language window's choice
+	/// (SelectLanguageSection.ONSELECT_LANGUAGE) is taken and reloaded at once.
 	/// </summary>
 	public class LanguageSystem
 	{
@@ -26,6 +27,11 @@ namespace JALVEDOR.ZenriTia.Language
 				}
 				return instance;
 			}
+		}
+
+		private LanguageSystem()
+		{
+			NotificationCenter.Instance.AddListener<string>(UI.SelectLanguageSection.ONSELECT_LANGUAGE, OnSelectLanguage);
 		}
 
 		/// <summary>
@@ -68,6 +74,21 @@ namespace JALVEDOR.ZenriTia.Language
 			GameData.Instance.LoadText(Language);
 			yield return null;
 			NotificationCenter.Instance.Notify<string>(LANGUAGE_RELOADED, Language);
+		}
+
+		/// <summary>
+		/// A language name from the language window: a language with a text table becomes the language and its texts
+		/// are loaded; any other keeps the current one (UsableLanguage).
+		/// </summary>
+		private void OnSelectLanguage(string pLanguageName)
+		{
+			string language = UsableLanguage.Instance.FindLanguage(pLanguageName);
+			if (language != null)
+			{
+				Language = language;
+				GameData.Instance.LoadText(Language);
+				NotificationCenter.Instance.Notify<string>(LANGUAGE_RELOADED, Language);
+			}
 		}
 	}
 }
