@@ -20,8 +20,6 @@ namespace GameHost
 		private static readonly Dictionary<string, Type> FieldComponents = new Dictionary<string, Type>
 		{
 			{ "HireQueueStatusDisplay.ActiveButton", typeof(UISprite) },
-			{ "ShopSection.PurchaseItemPrefab", typeof(JALVEDOR.ZenriTia.UI.ShopPurchaseItem) },
-			{ "ShopSection.BuildingItemPrefab", typeof(JALVEDOR.ZenriTia.UI.AvailableBuildingItem) },
 			{ "UnitUpgradeSection.upgradePrefab", typeof(JALVEDOR.ZenriTia.UI.UpgradeUnitItem) },
 		};
 
@@ -46,6 +44,8 @@ namespace GameHost
 			{ "GangChatTab.chatInfoBoxPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ChatUserInfo) } },
 			{ "WorldChatTab.chatInfoBoxPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ChatUserInfo) } },
 			{ "HBGSection.WaveItemPrefab", new[] { typeof(HBGTierItem) } },
+			{ "ShopSection.PurchaseItemPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ShopPurchaseItem) } },
+			{ "ShopSection.BuildingItemPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.AvailableBuildingItem) } },
 			{ "TombstoneManager.SoldierTombstonePrefab", new Type[0] },
 			{ "TombstoneManager.GreenTombstonePrefab", new Type[0] },
 			{ "TombstoneManager.BlueTombstonePrefab", new Type[0] },

@@ -269,6 +269,17 @@ namespace GameHost
 				// The mission screen has one chapter button per chapter of the mission data.
 				missions.MissionSelectArray = GameData.Instance.DungenData.GetDungeonIds().Select(pId => Placeholders.Add<MissionSelectItem>(Placeholders.Child(root, "Mission" + pId))).ToArray();
 			}
+			ShopSection shop = root.GetComponentInChildren<ShopSection>(true);
+			if (shop != null)
+			{
+				// The shop's choice page has a button per category.
+				shop.ChoiceButtons = Enum.GetValues(typeof(ShopSection.ShopCatagoryType)).Cast<ShopSection.ShopCatagoryType>().Select(pType =>
+				{
+					ShopChoiceButton button = Placeholders.Add<ShopChoiceButton>(Placeholders.Child(shop.ChoiceRoot, pType.ToString()));
+					button.ButtonType = pType;
+					return button;
+				}).ToArray();
+			}
 			root.SetActive(true);
 		}
 

@@ -32,6 +32,9 @@ namespace Tests.EndToEnd
         public readonly StandInServers Servers = new StandInServers(new StandInServerOptions { LoginPort = 0, GamePort = 0, HttpPort = 0 });
         public readonly List<string> Milestones = new List<string>();
 
+        /// <summary>Every exception the program has logged, in order.</summary>
+        public readonly List<string> Exceptions = new List<string>();
+
         public static StartedGame Instance
         {
             get { return instance ?? (instance = new StartedGame()); }
@@ -48,6 +51,8 @@ namespace Tests.EndToEnd
             }
             Boot.Start(Servers, null);
             Program.Run(60, false, () => Milestones.Contains("GAME_LOAD_SCREEN_UNLOADED"));
+            // After the start: the game's own log handler (GameConnectManager) replaces the ones before it.
+            Application.logMessageReceived += (pText, pStack, pType) => { if (pType == LogType.Exception) Exceptions.Add(pText + pStack); };
         }
 
         public long UserId { get { return AuthManager.Instance.UserID; } }
@@ -97,6 +102,13 @@ namespace Tests.EndToEnd
                 case GameServer.MoneyType.Shards: return Player.Shards;
                 default: return -1;
             }
+        }
+
+        /// <summary>The window on top of WindowManager's stack, once shown, when it is or holds a T; else null.</summary>
+        public static T Shown<T>() where T : Component
+        {
+            JALVEDOR.UI.DialogInfo top = JALVEDOR.UI.WindowManager.Instance.GetDialogAtDepth(0);
+            return top != null && top.state == JALVEDOR.UI.DialogInfo.DialogState.ShowAnimationFinished ? ((Component)top.dialogSceneController).GetComponentInChildren<T>() : null;
         }
 
         /// <summary>Runs until the base is shown again (GameSceneContext started), then checks the connection was kept.</summary>

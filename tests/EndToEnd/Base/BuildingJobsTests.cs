@@ -59,6 +59,29 @@ namespace Tests.EndToEnd.Base
 			Assert.True(Player.Mana < mana);
 		}
 
+		/// <summary>A gold mine with too little mana: the shop's cost prompt buys the rest with gems, the ghost is confirmed with them.</summary>
+		[Fact]
+		public void ShopBuildingShortOfManaIsPaidWithGems()
+		{
+			game.ServerSetsMoney(GameServer.MoneyType.Mana, s => s.Mana = 20);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 100);
+			int gems = Player.Gems;
+			int thrown = game.Exceptions.Count;
+
+			int index = ArmyJobSetup.GhostThenConfirm(game, () =>
+			{
+				PressInShop(GoldMine);
+				Assert.True(game.RunUntil(() => StartedGame.Shown<CostPromptPopup>() != null));
+				StartedGame.Shown<CostPromptPopup>().OnConfirmButton();
+			});
+			Manager.DeselectBuilding();
+
+			Assert.Equal((GoldMine, 0), (Saved(index).BuildingId, Saved(index).Level));
+			Assert.True(game.RunUntil(() => Player.Gems < gems && Player.Mana == 0));
+			Assert.Equal((game.Save.Gems, 0), (Player.Gems, game.Save.Mana));
+			Assert.Empty(game.Exceptions.Skip(thrown));
+		}
+
 		[Fact]
 		public void CancelledUpgradeRefundsItsCost()
 		{
@@ -223,12 +246,24 @@ namespace Tests.EndToEnd.Base
 			Assert.Equal(game.Save.Gems, Player.Gems);
 		}
 
-		/// <summary>The screen's ghost then its confirm button; the index the server gave the building.</summary>
+		/// <summary>The building chosen in the shop, then its ghost's confirm button; the index the server gave the building.</summary>
 		private int Place(int pBuildingId)
 		{
-			int index = ArmyJobSetup.GhostThenConfirm(game, () => NotificationCenter.Instance.Notify<int>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING, pBuildingId));
+			int thrown = game.Exceptions.Count;
+			int index = ArmyJobSetup.GhostThenConfirm(game, () => PressInShop(pBuildingId));
 			Manager.DeselectBuilding();
+			Assert.Empty(game.Exceptions.Skip(thrown));
 			return index;
+		}
+
+		/// <summary>The main menu's shop button, the category button that lists the building, then the building's item.</summary>
+		private void PressInShop(int pBuildingId)
+		{
+			UnityEngine.Object.FindObjectOfType<MainMenu>().OnShopButtonPress();
+			Assert.True(game.RunUntil(() => StartedGame.Shown<ShopSection>() != null));
+			ShopSection shop = StartedGame.Shown<ShopSection>();
+			shop.ChoiceButtons.Single(b => b.ButtonType <= ShopSection.ShopCatagoryType.Offence && JALVEDOR.ZenriTia.Data.GameData.Instance.ShopData.getBuildingCategoryBuildingIDs((int)b.ButtonType).Contains(pBuildingId)).SendMessage("OnClick");
+			shop.ItemRoot.GetComponentsInChildren<AvailableBuildingItem>().Single(i => i.name == "item_" + pBuildingId.ToString("D5")).SendMessage("OnClick");
 		}
 
 		private int IdleLevelZeroMine()

@@ -4,6 +4,7 @@ using UnityEngine;
 using JALVEDOR.UI;
 using JALVEDOR.DC;
 using JALVEDOR.NC;
+using JALVEDOR.NC.Manager;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
 
@@ -11,8 +12,9 @@ namespace JALVEDOR.ZenriTia.UI
 {
 	/// <summary>
 	/// The shop: one page per category. Building categories list the Shop data's buildings of that
-	/// Type with how many more may be built (AvailableBuildingItem; choosing one sends
-	/// DO_CREATE_GHOST_BUILDING and closes the shop); Stash lists the gem and resource packs and
+	/// Type with how many more may be built (AvailableBuildingItem; pressing one sends
+	/// DO_CREATE_GHOST_BUILDING and closes the shop, or first offers the missing gold or mana for
+	/// gems, CostPromptPopup); Stash lists the gem and resource packs and
 	/// Shield the shields (ShopPurchaseItem, whose button sends the purchase notices).
 	/// </summary>
 	public class ShopSection : Subsection
@@ -111,7 +113,10 @@ namespace JALVEDOR.ZenriTia.UI
 					{
 						count = info.buildingMax - info.builtCount;
 					}
-					UIUtil.GetItem(buildingItems, i, ItemRoot, BuildingItemPrefab).SetData(buildingIDs[i], count);
+					AvailableBuildingItem item = UIUtil.GetItem(buildingItems, i, ItemRoot, BuildingItemPrefab);
+					item.SetData(buildingIDs[i], count);
+					int index = i;
+					UIEventListener.Get(item.gameObject).onClick = pObject => OnBuildingItemPress(index);
 					shownBuildingIDs.Add(buildingIDs[i]);
 				}
 			}
@@ -123,7 +128,9 @@ namespace JALVEDOR.ZenriTia.UI
 		}
 
 		/// <summary>
-		/// Chooses the building at pIndex of the list: its ghost is placed and the shop closes.
+		/// Chooses the building at pIndex of the list: its ghost is placed and the shop closes. When
+		/// the player has too little of the building's gold or mana, the cost prompt offers the rest
+		/// for gems first, and the ghost placed then is confirmed with gems.
 		/// </summary>
 		public void OnBuildingItemPress(int pIndex)
 		{
@@ -131,8 +138,29 @@ namespace JALVEDOR.ZenriTia.UI
 			{
 				return;
 			}
+			int buildingID = shownBuildingIDs[pIndex];
+			BuildingUpgradeCost cost = GameData.Instance.BuildingData.GetBuildingLevelData(buildingID, 0).UpgradeCost;
+			int missing = (int)cost.Amount - (cost.Currency == BuildingUpgradeCost.CurrencyType.Gold ? UIUtil.getPlayerGold() : UIUtil.getPlayerMana());
+			if ((cost.Currency == BuildingUpgradeCost.CurrencyType.Gold || cost.Currency == BuildingUpgradeCost.CurrencyType.Crystal) && missing > 0)
+			{
+				CostPromptPopup.OpenBuildNeedResourcesWindow(buildingID, missing, cost.Currency, OnBuildWithGems, true,
+					PlayerManagerNotification.ProductPurchasedWithGold.BuildingUpgradeCost, UIUtil.GetBuildingUpgradeContextString(buildingID, 0));
+				return;
+			}
 			WindowManager.Instance.PopAllDialogs();
-			NotificationCenter.Instance.Notify<int>(DO_CREATE_GHOST_BUILDING, shownBuildingIDs[pIndex]);
+			CreateGhost(buildingID, false);
+		}
+
+		private static void OnBuildWithGems(int pBuildingID)
+		{
+			CreateGhost(pBuildingID, true);
+		}
+
+		/// <summary>The ghost's build buttons confirm with TargetFollowingBuildButtons.useGems, set before the ghost comes.</summary>
+		private static void CreateGhost(int pBuildingID, bool pUseGems)
+		{
+			TargetFollowingBuildButtons.useGems = pUseGems;
+			NotificationCenter.Instance.Notify<int>(DO_CREATE_GHOST_BUILDING, pBuildingID);
 		}
 
 		public void OnBackButtonPress()
