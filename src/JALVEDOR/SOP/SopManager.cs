@@ -212,6 +212,7 @@ namespace JALVEDOR.SOP
 			{
 				NotificationCenter.Instance.AddListener ("JALVEDOR.NC.ZenriTia.ServerTimeNotification.SERVER_TIME_UPDATED", OnUpdateServertime);
 				NotificationCenter.Instance.AddListener<string> ("JALVEDOR.NC.Manager.Sop.MSG_REQUEST_BUY_POINTS", OnRequestBuyPoints);
+				NotificationCenter.Instance.AddListener ("JALVEDOR.NC.Manager.GiftBox.GIFTBOX_REQUEST_REWARD_FREE_GOLD", LaunchFreeGoldOfferWall);
 
 				// The stash container must exist before any shop callback arrives, since the
 				// handlers write into it and notify through it.
@@ -268,6 +269,7 @@ namespace JALVEDOR.SOP
 			if (_IsEnable) 
 			{
 				NotificationCenter.Instance.RemoveListener<string> ("JALVEDOR.NC.Manager.Sop.MSG_REQUEST_BUY_POINTS", OnRequestBuyPoints);
+				NotificationCenter.Instance.RemoveListener ("JALVEDOR.NC.Manager.GiftBox.GIFTBOX_REQUEST_REWARD_FREE_GOLD", LaunchFreeGoldOfferWall);
 				if(IsSdkEnable){
 					JALVEDORGameSDK.Instance.AutoLoginSuccessful -= OnAutoLoginSuccessful;
 					JALVEDORGameSDK.Instance.AutoLoginFailed -= OnAutoLoginFailed;

@@ -43,7 +43,7 @@ namespace Tests.EndToEnd.Platform
         [Fact]
         public void AGiftBoxTaskShowsItsCurrentLevelAndIsClaimedOnce()
         {
-            const int collector = 3;
+            const int collector = 9;
             GiftBoxData gifts = DataCenter.Instance.GetData<GiftBoxData>(GiftBoxData.GIFT_BOX_DATA_ID).Data;
             ExtendTaskSharedData task = gifts.GetExtendTaskSharedDataById(collector);
             ValueAchievementLevelData level = GameData.Instance.AchievementData.GetValueAchievementLevelData(GameData.Instance.AchievementData.GetAchievementData(collector), task.LevelId);

@@ -1,6 +1,7 @@
 using System.Linq;
-using JALVEDOR.DC;
 using JALVEDOR.NC;
+using JALVEDOR.NC.Manager;
+using JALVEDOR.UI;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.ZenriTia.UI;
@@ -8,7 +9,7 @@ using Xunit;
 
 namespace Tests.EndToEnd.Platform
 {
-    /// <summary>P41: a confirmed gem pack ends unpaid at the billing stand-in: no gems on either side.</summary>
+    /// <summary>P41: a gem pack bought from the shop ends unpaid at the billing stand-in; P43: free gold opens the offer wall.</summary>
     public class ShopTests
     {
         private readonly StartedGame game = StartedGame.Instance;
@@ -17,16 +18,39 @@ namespace Tests.EndToEnd.Platform
         public void AConfirmedGemPackEndsUnpaidWithoutGems()
         {
             int gems = game.Save.Gems;
+            int thrown = game.Exceptions.Count;
             PurchaseShopDataItem pack = GameData.Instance.ShopData.getPurchaseGemAndResourcesShopData().ShopItems.First(r => r.buyType == PurchaseShopDataItem.BuyType.Gems);
 
-            // What the shop item's confirm prompt sends (the shop screen's items need widgets the host's window lacks).
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Sop.MSG_REQUEST_BUY_POINTS", pack.PC_ID.ToString());
+            UnityEngine.Object.FindObjectOfType<MainMenu>().OnGemsButtonPress();
+            Assert.True(game.RunUntil(() => StartedGame.Shown<ShopSection>() != null));
+            StartedGame.Shown<ShopSection>().ItemRoot.GetComponentsInChildren<ShopPurchaseItem>().Single(i => i.name.StartsWith(pack.Id.ToString("D2") + "_")).OnButtonClick();
+            Assert.True(game.RunUntil(() => StartedGame.Shown<PromptPopup>() != null));
+            StartedGame.Shown<PromptPopup>().OnConfirmButton();
             bool failed = game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<OverScreenTextLine>().Any(l => l.GetComponent<UILabel>().text == TextHelper.GetText(1873)));
             game.RunUntil(() => false, 0.5);
+            WindowManager.Instance.PopAllDialogs();
+            game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 5);
 
             Assert.True(failed);
             Assert.Equal(gems, game.Save.Gems);
             Assert.Equal(gems, StartedGame.Player.Gems);
+            Assert.Empty(game.Exceptions.Skip(thrown));
+        }
+
+        [Fact]
+        public void FreeGoldRewardOpensTheOfferWall()
+        {
+            int thrown = game.Exceptions.Count;
+            int calls = IGGSDKPlugin.Calls.Count;
+
+            // What the gift box's claim on its free-gold reward (id 3) sends.
+            NotificationCenter.Instance.Notify<int>(GiftBoxManagerNotification.GIFTBOX_REQUEST_REWARD, 3);
+            Assert.True(game.RunUntil(() => StartedGame.Shown<FreeGoldPopup>() != null));
+            StartedGame.Shown<FreeGoldPopup>().OnButtonTapjoy();
+
+            Assert.True(game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 5));
+            Assert.Equal(new[] { "TapjoyOfferWall" }, IGGSDKPlugin.Calls.Skip(calls));
+            Assert.Empty(game.Exceptions.Skip(thrown));
         }
     }
 }
