@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Language;
@@ -44,6 +46,30 @@ namespace Tests.Data
             while (reload.MoveNext()) { }
             Assert.Equal("en", LanguageSystem.Instance.Language);
             Assert.Equal("OK", data.Textdata.GetTextEntry(1).Text);
+        }
+
+        /// <summary>
+        /// Every text id the code names with a literal (a text call's first argument, a text id constant, the enums that
+        /// are text ids) has an entry: a missing one shows as "#id" on its screen.
+        /// </summary>
+        [Fact]
+        public void EveryTextIdTheCodeNamesHasAnEntry()
+        {
+            TextDataBag texts = Data().Textdata;
+            var literal = new Regex(@"(?:GetText\w*|GetFormattedText|GetPluralText|SetTitleToTextEntry|SetErrorMessage|SetAttributeUI)\s*\(\s*(\d+)"
+                + @"|(?:int\s+(?!\w*BASE\b)\w*(?:TEXT|TID|MESSAGE_INDEX)\w*|\w*(?:TextID|TitleId))\s*=\s*(\d+)\s*;");
+            DirectoryInfo root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(root.FullName, "src", "JALVEDOR")))
+            {
+                root = root.Parent;
+            }
+            var named = Directory.GetFiles(Path.Combine(root.FullName, "src"), "*.cs", SearchOption.AllDirectories)
+                .SelectMany(f => literal.Matches(File.ReadAllText(f)).Select(m => int.Parse(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value)))
+                .Concat(new[] { typeof(TextId), typeof(TextEvents.EVENT_ZENRITIA_TARGETMENUSECTION), typeof(JALVEDOR.ZenriTia.SharedData.DailyLoginItemState), typeof(MagicDataItem.MagicAttribute) }
+                    .SelectMany(t => Enum.GetValues(t).Cast<object>().Select(Convert.ToInt32)).Where(i => i >= 1000))
+                .Distinct().ToList();
+            Assert.True(named.Count > 250);
+            Assert.Empty(named.Where(i => texts.GetTextEntry(i).Text == "#" + i));
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace Tests.UI
             InfoPopup.OpenReputationWindow();
             Assert.True(EngineLoop.RunUntil(() => popup != null && popup.gameObject.activeInHierarchy, 20, 0.02f));
             Assert.Equal("Might", popup.PopupFrame.TitleLabel.text);
-            Assert.Equal("A shield keeps attackers away from your base.", popup.ContentsLabel.text);
+            Assert.Equal("Might is the fighting power of your base and army.", popup.ContentsLabel.text);
             Assert.Equal(1, WindowManager.Instance.GetLoadedDialogsCount());
 
             popup.PopupFrame.OnCloseButton();
