@@ -4,6 +4,7 @@ using JALVEDOR.DC;
 using JALVEDOR.GameContext;
 using JALVEDOR.NC;
 using JALVEDOR.NC.Manager;
+using JALVEDOR.Network;
 using JALVEDOR.ZenriTia.Buildings;
 using JALVEDOR.ZenriTia.Context;
 using JALVEDOR.ZenriTia.Data;
@@ -86,6 +87,27 @@ namespace Tests.EndToEnd
 			UnityEngine.Object.FindObjectOfType<JALVEDOR.ZenriTia.UI.TargetFollowingBuildButtons>().OnConfirm();
 			Assert.True(pGame.RunUntil(() => OnGrid(index) != null && Saved(pGame, index) != null));
 			return index;
+		}
+
+		/// <summary>A building the server grows in the base (an obstacle, a gift): added to the save and pushed in a 1303 of its own; runs until it is shown.</summary>
+		public static int Spawn(StartedGame pGame, int pBuildingId)
+		{
+			Point2D at = GridUtil.GetPlaceablePoint(GameContextManager.Instance.GetCurrentContext<GameSceneContext>().GroundGrid, new Point2D(10, 70), new Point2D(2, 2), 2);
+			MSG_RESP_BUILDINFO message = MsgFactory.Create<MSG_RESP_BUILDINFO>();
+			lock (pGame.Save)
+			{
+				BuildingState spawned = pGame.Save.AddBuilding(pBuildingId, 0, at.x, at.y);
+				message.UserId = pGame.UserId;
+				message.DataLen = 1;
+				message.EndFlag = 1;
+				message.Data[0].BuildingId = spawned.BuildingId;
+				message.Data[0].IndexId = spawned.IndexId;
+				message.Data[0].PosX = (ushort)at.x;
+				message.Data[0].PosY = (ushort)at.y;
+			}
+			pGame.Servers.Game.SendToUser(pGame.UserId, message);
+			Assert.True(pGame.RunUntil(() => OnGrid(message.Data[0].IndexId)?.Graphics != null));
+			return message.Data[0].IndexId;
 		}
 
 		/// <summary>The building of the index in the save, or null.</summary>

@@ -125,7 +125,7 @@ namespace Tests.EndToEnd.Base
 		[Fact]
 		public void RemovedObstacleIsGone()
 		{
-			int index = SpawnObstacle(Stump);
+			int index = ArmyJobSetup.Spawn(game, Stump);
 			int gold = Player.Gold;
 
 			Notify(BuildingManagerNotification.DO_DELETE_BUILDING, new BuildingManagerNotification.TransactionInfo { buildingId = index });
@@ -255,27 +255,6 @@ namespace Tests.EndToEnd.Base
 		{
 			int capacity = Context.GroundGrid.EntityList.OfType<PlayerResourceVaultBuildingEntity>().Where(v => v.IsGoldVault).Sum(v => v.StorageAmount);
 			game.ServerSetsMoney(GameServer.MoneyType.Gold, s => s.Gold = Math.Max(0, Math.Min(s.Gold, capacity - pRoom)));
-		}
-
-		/// <summary>An obstacle the server grows in the base: added to the save and pushed in a 1303 of its own.</summary>
-		private int SpawnObstacle(int pBuildingId)
-		{
-			Point2D at = GridUtil.GetPlaceablePoint(Context.GroundGrid, new Point2D(10, 70), new Point2D(2, 2), 2);
-			MSG_RESP_BUILDINFO message = MsgFactory.Create<MSG_RESP_BUILDINFO>();
-			lock (game.Save)
-			{
-				BuildingState obstacle = game.Save.AddBuilding(pBuildingId, 0, at.x, at.y);
-				message.UserId = game.UserId;
-				message.DataLen = 1;
-				message.EndFlag = 1;
-				message.Data[0].BuildingId = obstacle.BuildingId;
-				message.Data[0].IndexId = obstacle.IndexId;
-				message.Data[0].PosX = (ushort)at.x;
-				message.Data[0].PosY = (ushort)at.y;
-			}
-			game.Servers.Game.SendToUser(game.UserId, message);
-			Assert.True(game.RunUntil(() => OnGrid(message.Data[0].IndexId) != null));
-			return message.Data[0].IndexId;
 		}
 
 		private static void Notify<T>(string pKey, T pInfo)

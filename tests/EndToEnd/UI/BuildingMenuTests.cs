@@ -1,42 +1,142 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using JALVEDOR.GameContext;
 using JALVEDOR.NC;
 using JALVEDOR.NC.Manager;
+using JALVEDOR.UI;
 using JALVEDOR.ZenriTia.Buildings;
 using JALVEDOR.ZenriTia.Context;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.UI;
+using StandInServer;
 using Xunit;
 
 namespace Tests.EndToEnd.UI
 {
-    /// <summary>Selecting a building of the base opens the menu over it with the buttons its level data names; deselecting closes it.</summary>
+    /// <summary>
+    /// Selecting a building of the base opens the menu over it with the buttons its kind's jobs use (its level data names
+    /// them); each button does its job from there; deselecting closes it.
+    /// </summary>
     public class BuildingMenuTests
     {
         private readonly StartedGame game = StartedGame.Instance;
 
-        [Fact]
-        public void SelectedBuildingShowsItsMenuUntilDeselected()
-        {
-            GameSceneContext context = GameContextManager.Instance.GetCurrentContext<GameSceneContext>();
-            int[] special = { 2, 3, 11, 12, 13, 14, 15, 20, 21, 22, 23 };
-            PlayerBuildingEntity building = context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => b.Level >= 0 && b.RemainingUpgradeTime == 0
-                && !special.Contains(b.EntityData.ID) && new[] { 1, 2 }.All(GameData.Instance.BuildingData.GetBuildingLevelData(b.EntityData.ID, b.Level).ButtonType.Contains));
+        private static GameSceneContext Context { get { return GameContextManager.Instance.GetCurrentContext<GameSceneContext>(); } }
 
-            // What a tap on the building does (BuildingEntityInput → the entity's selection handler).
-            // A menu left open by an earlier selection goes at the end of the frame in which another building is selected.
-            context.BuildingManager.SetSelectedBuilding(building);
-            string name = GameData.Instance.Textdata.GetTextEntry(building.EntityData.NameId).Text;
+        /// <summary>The window a menu button opens; cash and booze (collect, remove) go to the server without one.</summary>
+        private static readonly Dictionary<string, string> Opens = new Dictionary<string, string>
+        {
+            { "button_menu_info", "BuildingInfo" }, { "button_menu_levelup", "BuildingInfo" }, { "button_menu_hire", "HireUnit" },
+            { "button_menu_upgrade", "TowerSwap" }, { "button_menu_garisson", "TowerGarrison" }, { "button_menu_blackmarket", "Magic" },
+            { "button_menu_training", "UnitUpgrade" }, { "button_menu_sell", "PromptPopup" }, { "button_menu_cancel", "PromptPopup" },
+            { "button_menu_finish_now", "CostPromptPopup" },
+        };
+
+        [Fact]
+        public void SelectedBuildingShowsTheButtonsOfItsKindEachWorkingUntilDeselected()
+        {
+            List<string> thrown = new List<string>();
+            UnityEngine.Application.LogCallback caught = (pText, pStack, pType) => { if (pType == UnityEngine.LogType.Exception) thrown.Add(pText + pStack); };
+            UnityEngine.Application.logMessageReceived += caught;
+            try
+            {
+                int[] special = { 2, 3, 11, 12, 13, 14, 15, 20, 21, 22, 23 };
+                PlayerBuildingEntity vault = Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => b.Level >= 0 && b.RemainingUpgradeTime == 0
+                    && !special.Contains(b.EntityData.ID) && new[] { 1, 2 }.All(GameData.Instance.BuildingData.GetBuildingLevelData(b.EntityData.ID, b.Level).ButtonType.Contains));
+                PressEach(vault, "button_menu_info", "button_menu_levelup");
+
+                PressEach(Idle(BuildingDataBag.BuildingType.GoldMine), "button_menu_cash");
+                PressEach(Idle(BuildingDataBag.BuildingType.ManaMine), "button_menu_booze");
+                PressEach(Idle(BuildingDataBag.BuildingType.Barrack), "button_menu_hire");
+                PressEach(Idle(BuildingDataBag.BuildingType.WatchTower), "button_menu_upgrade");
+                PressEach(Idle(BuildingDataBag.BuildingType.ArcherTower), "button_menu_upgrade", "button_menu_garisson");
+                PressEach(Idle(BuildingDataBag.BuildingType.RelicHall), "button_menu_blackmarket");
+                PressEach(Idle(BuildingDataBag.BuildingType.TrainingCenter), "button_menu_training");
+                PressEach(ArmyJobSetup.OnGrid(ArmyJobSetup.Spawn(game, 101)), "button_menu_sell");
+                // The stump's remove button shows the price's currency (gold).
+                PlayerBuildingEntity stump = ArmyJobSetup.OnGrid(ArmyJobSetup.Spawn(game, 201));
+                PressEach(stump, "button_menu_cash");
+
+                // A mine under upgrade offers finish-now and cancel in place of level up; the cancel prompt's OK ends the upgrade.
+                PlayerBuildingEntity mine = Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => b.EntityData.ID == (int)BuildingDataBag.BuildingType.GoldMine
+                    && b.Level >= 0 && b.Level < GameData.Instance.BuildingData.GetBuildingLevelCount(b.EntityData.ID) - 1 && b.RemainingUpgradeTime == 0);
+                BuildingUpgradeCost cost = GameData.Instance.BuildingData.GetBuildingLevelData(mine.EntityData.ID, mine.Level + 1).UpgradeCost;
+                ArmyJobSetup.Grant(game, GameServer.MoneyOf(cost.Currency), (int)cost.Amount);
+                NotificationCenter.Instance.Notify(BuildingManagerNotification.DO_UPGRADE_BUILDING, new BuildingManagerNotification.TransactionInfo { buildingId = mine.IndexId });
+                Assert.True(game.RunUntil(() => ArmyJobSetup.OnGrid(mine.IndexId).RemainingUpgradeTime > 0));
+                mine = ArmyJobSetup.OnGrid(mine.IndexId);
+                Assert.DoesNotContain("button_menu_levelup", PressEach(mine, "button_menu_cash", "button_menu_finish_now", "button_menu_cancel"));
+                UnityEngine.Object.FindObjectOfType<PromptPopup>().OnConfirmButton();
+                Assert.True(game.RunUntil(() => ArmyJobSetup.OnGrid(mine.IndexId).RemainingUpgradeTime == 0));
+                Close();
+
+                NotificationCenter.Instance.Notify(BuildingManagerNotification.DO_DESELECT);
+                Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 0, 2));
+            }
+            finally
+            {
+                UnityEngine.Application.logMessageReceived -= caught;
+            }
+            Assert.Empty(thrown);
+        }
+
+        /// <summary>A finished building of the kind, placed through the build job when the base has none.</summary>
+        private PlayerBuildingEntity Idle(BuildingDataBag.BuildingType pType)
+        {
+            return ArmyJobSetup.OnGrid(ArmyJobSetup.Building(game, pType).IndexId);
+        }
+
+        /// <summary>
+        /// Selects pBuilding as a tap does (BuildingEntityInput → the entity's selection handler) and checks its menu
+        /// holds pButtons; presses each (a fresh menu each time) and checks the window it opens, which is then closed.
+        /// The last press's window stays open. Gives the menu's button icons.
+        /// </summary>
+        private string[] PressEach(PlayerBuildingEntity pBuilding, params string[] pButtons)
+        {
+            string[] icons = null;
+            foreach (string pressed in pButtons)
+            {
+                Close();
+                TargetFollowingMenuButton[] buttons = Select(pBuilding);
+                icons = buttons.Select(Icon).ToArray();
+                Assert.All(pButtons, b => Assert.Contains(b, icons));
+                buttons.First(b => Icon(b) == pressed).ButtonClicked();
+                string window;
+                if (Opens.TryGetValue(pressed, out window))
+                {
+                    Assert.True(game.RunUntil(() => Shown() == window, 5), pressed + " did not open " + window);
+                }
+            }
+            return icons;
+        }
+
+        private TargetFollowingMenuButton[] Select(PlayerBuildingEntity pBuilding)
+        {
+            Context.BuildingManager.DeselectBuilding();
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 0, 2));
+            Context.BuildingManager.SetSelectedBuilding(pBuilding);
+            string name = GameData.Instance.Textdata.GetTextEntry(pBuilding.EntityData.NameId).Text;
             TargetFollowingMenu[] menus = null;
             Assert.True(game.RunUntil(() => (menus = UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>()).Length == 1 && menus[0].MenuTitle.text.StartsWith(name), 2));
-            TargetFollowingMenu menu = menus[0];
-            string[] icons = menu.GetComponentsInChildren<TargetFollowingMenuButton>().Where(b => b.gameObject.activeSelf)
-                .SelectMany(b => b.GetComponentsInChildren<UISprite>()).Select(s => s.spriteName).ToArray();
-            Assert.Contains("button_menu_info", icons);
-            Assert.Contains("button_menu_levelup", icons);
+            return menus[0].GetComponentsInChildren<TargetFollowingMenuButton>().Where(b => b.gameObject.activeSelf).ToArray();
+        }
 
-            NotificationCenter.Instance.Notify(BuildingManagerNotification.DO_DESELECT);
-            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 0, 2));
+        private static string Icon(TargetFollowingMenuButton pButton)
+        {
+            return pButton.GetComponentsInChildren<UISprite>().Select(s => s.spriteName).First(n => n != null && n.StartsWith("button_menu_"));
+        }
+
+        private static string Shown()
+        {
+            DialogInfo top = WindowManager.Instance.GetDialogAtDepth(0);
+            return top != null && top.state == DialogInfo.DialogState.ShowAnimationFinished ? top.name : null;
+        }
+
+        private void Close()
+        {
+            WindowManager.Instance.PopAllDialogs();
+            Assert.True(game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 5));
         }
     }
 }
