@@ -18,10 +18,12 @@ namespace JALVEDOR.NC.Manager
 		public const string FACTORY_RESOURCES_COLLECTION_REQUEST = "JALVEDOR.NC.Manager.Building.FACTORY_RESOURCES_COLLECTION_REQUEST";
 
 		/// <summary>
-		/// What the gold (gems) of a GOLD_SPENT notification bought.
+		/// What the gold (gems) of a GOLD_SPENT notification bought. CollectGold is 0: the building menu's
+		/// collect button is made with 0 for a gold mine and shows the cash icon for CollectGold.
 		/// </summary>
 		public enum ProductPurchasedWithGold
 		{
+			CollectGold,
 			BuilderRecruit,
 			BuildingUpgradeCost,
 			BuildingUpgradeTimer,
@@ -41,7 +43,6 @@ namespace JALVEDOR.NC.Manager
 			BossTalentReroll,
 			TrapRearm,
 			TrapMultipleRearm,
-			CollectGold,
 			Cash,
 			Juice,
 			Protection,
