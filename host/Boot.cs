@@ -22,9 +22,15 @@ namespace GameHost
 
 		public static StandInServers Servers { get; private set; }
 
+		/// <summary>The stand-in servers' address and login port that the settings name: those the host started, else the
+		/// default ports on 127.0.0.1 (servers that already run).</summary>
+		public static string Host { get; private set; }
+		public static int LoginPort { get; private set; }
+
 		/// <summary>
-		/// Points the platform's web requests at the stand-in servers (their maintenance answer names their login server),
-		/// registers the scene builders and builds the boot scene, or the scene named by pScene.
+		/// Points the platform's web requests, its login server list and the replay store at the stand-in servers (in
+		/// every run, so none reaches an address the code names), registers the scene builders and builds the boot
+		/// scene, or the scene named by pScene.
 		/// </summary>
 		public static void Start(StandInServers pServers, string pScene)
 		{
@@ -33,15 +39,18 @@ namespace GameHost
 			{
 				typeof(JALVEDOR.Network.NetworkSettings).GetProperty("Logger").SetValue(null, new JALVEDOR.Log.DummyLogger(0xFF, "net", 0));
 			}
-			if (pServers != null)
-			{
-				JALVEDOR.SOP.SopUrlHelper.BaseUrl = pServers.HttpBaseUrl;
-				// The replay store's addresses are settings: they point at the stand-in HTTP service.
-				JALVEDOR.ZenriTia.SharedData.ReplaySettingsData.Create();
-				var replay = JALVEDOR.DC.DataCenter.Instance.GetData<JALVEDOR.ZenriTia.SharedData.ReplaySettingsData>(JALVEDOR.ZenriTia.SharedData.ReplaySettingsData.DEBUG_REPLAY).Data;
-				replay.ReplayUploadServerUrl = pServers.ReplayUploadUrlTemplate;
-				replay.ReplayDownloadServerUrl = pServers.ReplayDownloadUrlTemplate;
-			}
+			StandInServerOptions defaults = new StandInServerOptions();
+			Host = pServers != null ? pServers.Host : defaults.Host;
+			LoginPort = pServers != null ? pServers.LoginPort : defaults.LoginPort;
+			string http = pServers != null ? pServers.HttpBaseUrl : "http://" + Host + ":" + defaults.HttpPort;
+			JALVEDOR.SOP.SopUrlHelper.BaseUrl = http;
+			// Without a maintenance answer the login server list stays empty and the code's own address is used.
+			SopGameProperty.Instance.AddServerData(new SopLoginServerData(Host, LoginPort));
+			// The replay store's addresses are settings: they point at the stand-in HTTP service.
+			JALVEDOR.ZenriTia.SharedData.ReplaySettingsData.Create();
+			var replay = JALVEDOR.DC.DataCenter.Instance.GetData<JALVEDOR.ZenriTia.SharedData.ReplaySettingsData>(JALVEDOR.ZenriTia.SharedData.ReplaySettingsData.DEBUG_REPLAY).Data;
+			replay.ReplayUploadServerUrl = StandInServers.ReplayUploadUrlAt(http);
+			replay.ReplayDownloadServerUrl = StandInServers.ReplayDownloadUrlAt(http);
 			foreach (string key in Milestones)
 			{
 				string milestone = key;

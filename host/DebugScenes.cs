@@ -30,19 +30,15 @@ namespace GameHost
 
 		/// <summary>
 		/// The developer login screen. Its custom server field is set to the stand-in servers' address and chosen, the
-		/// platform sign-in off (the choices DebugLoad keeps in PlayerPrefs), the platform's login server list names the
-		/// stand-in login server (DebugLoad picks the address only), and Start is pressed.
+		/// platform sign-in off (the choices DebugLoad keeps in PlayerPrefs), and Start is pressed; the platform's login
+		/// server list names the stand-in login server (Boot.Start; DebugLoad picks the address only).
 		/// </summary>
 		private static void BuildDebugLoad()
 		{
-			if (Boot.Servers != null)
-			{
-				PlayerPrefs.SetInt(DebugLoad.PREFKEY_USESOP, 0);
-				PlayerPrefs.SetString(DebugLoad.PREFKEY_CUSTOMSERVERIP, Boot.Servers.Options.Host);
-				PlayerPrefs.SetInt(DebugLoad.PREFKEY_SERVERID, 4);
-				SopGameProperty.Instance.AddServerData(new SopLoginServerData(Boot.Servers.Options.Host, Boot.Servers.Login.Port));
-				GUI.Click("Start");
-			}
+			PlayerPrefs.SetInt(DebugLoad.PREFKEY_USESOP, 0);
+			PlayerPrefs.SetString(DebugLoad.PREFKEY_CUSTOMSERVERIP, Boot.Host);
+			PlayerPrefs.SetInt(DebugLoad.PREFKEY_SERVERID, 4);
+			GUI.Click("Start");
 			Build(typeof(DebugLoad)).SetActive(true);
 		}
 

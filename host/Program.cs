@@ -10,7 +10,7 @@ namespace GameHost
 	/// The start: does the engine's part that Unity would do. It starts the stand-in servers, registers a builder for each
 	/// scene the game loads by name, builds the boot scene and runs frames.
 	/// Options: --seconds N (run time, default 60), --scene NAME (boot that scene instead of the game's boot scene),
-	/// --no-servers (use servers that already run), --fast (frames as fast as possible).
+	/// --no-servers (use servers that already run, on the default ports).
 	/// --free-ports: the stand-in servers listen on free ports (for a run beside others).
 	/// </summary>
 	public static class Program
@@ -22,7 +22,6 @@ namespace GameHost
 			double seconds = 60;
 			string scene = null;
 			bool servers = true;
-			bool fast = false;
 			StandInServerOptions options = new StandInServerOptions();
 			for (int i = 0; i < pArgs.Length; i++)
 			{
@@ -31,7 +30,6 @@ namespace GameHost
 					case "--seconds": seconds = double.Parse(pArgs[++i], System.Globalization.CultureInfo.InvariantCulture); break;
 					case "--scene": scene = pArgs[++i]; break;
 					case "--no-servers": servers = false; break;
-					case "--fast": fast = true; break;
 					case "--free-ports": options = new StandInServerOptions { LoginPort = 0, GamePort = 0, HttpPort = 0 }; break;
 					default: Console.Error.WriteLine("unknown option " + pArgs[i]); return 2;
 				}
@@ -45,7 +43,7 @@ namespace GameHost
 			try
 			{
 				Boot.Start(standIns, scene);
-				Run(seconds, fast, null);
+				Run(seconds, null);
 			}
 			finally
 			{
@@ -58,10 +56,11 @@ namespace GameHost
 		}
 
 		/// <summary>
-		/// Runs frames of FRAME_SECONDS, at the pace of the wall clock unless pFast, for up to pSeconds of wall time or
-		/// until pUntil holds or the game quits. True when pUntil held.
+		/// Runs frames of FRAME_SECONDS, at the pace of the wall clock (the game's timers count frame time and the servers
+		/// answer in wall time), for up to pSeconds of wall time or until pUntil holds or the game quits. True when pUntil
+		/// held.
 		/// </summary>
-		public static bool Run(double pSeconds, bool pFast, Func<bool> pUntil)
+		public static bool Run(double pSeconds, Func<bool> pUntil)
 		{
 			Stopwatch clock = Stopwatch.StartNew();
 			int frames = 0;
@@ -74,7 +73,7 @@ namespace GameHost
 				EngineLoop.Frame(FRAME_SECONDS);
 				frames++;
 				int wait = (int)(frames * FRAME_SECONDS * 1000 - clock.ElapsedMilliseconds);
-				if (!pFast && wait > 0)
+				if (wait > 0)
 				{
 					Thread.Sleep(wait);
 				}

@@ -297,8 +297,10 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// 1411 → 1006 + 1412 {NeedTime}: one upgrade at a time, with a finished Training Center; the next
-		/// level's UpgradeMoney in gold and its UpgradeTime. 1413 comes from the timer.
+		/// 1411 → 1006 + 1412 {NeedTime}: one upgrade at a time, with a finished Training Center; the current
+		/// level's UpgradeMoney in gold and its UpgradeTime (what UnitInfoSection shows and checks), the gold
+		/// missing topped up with gems (the request is sent once the screen's gem prompt is confirmed). 1413
+		/// comes from the timer.
 		/// </summary>
 		private void OnUpgradeSoldier(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_UPGRADESOLDIER pRequest)
 		{
@@ -312,20 +314,20 @@ namespace StandInServer
 				Refuse(pSave, "upgrade of soldier " + pRequest.SoldierId);
 				return;
 			}
-			SoldierLevelData next = data.LevelData[level + 1];
-			if (!Pay(pConnection, pSave, MoneyType.Gold, next.UpgradeMoney, false))
+			SoldierLevelData current = data.LevelData[level];
+			if (!Pay(pConnection, pSave, MoneyType.Gold, current.UpgradeMoney, true))
 			{
-				Refuse(pSave, "upgrade of soldier " + pRequest.SoldierId + " (cannot pay " + next.UpgradeMoney + ")");
+				Refuse(pSave, "upgrade of soldier " + pRequest.SoldierId + " (cannot pay " + current.UpgradeMoney + ")");
 				return;
 			}
 			pSave.SoldierLevels[pRequest.SoldierId] = level;
 			pSave.UpgradingSoldierId = pRequest.SoldierId;
-			pSave.SoldierUpgradeEndTime = now + Math.Max(0, next.UpgradeTime);
+			pSave.SoldierUpgradeEndTime = now + Math.Max(0, current.UpgradeTime);
 			MSG_RESP_UPGRADESOLDIER answer = MsgFactory.Create<MSG_RESP_UPGRADESOLDIER>();
 			answer.SoldierId = pRequest.SoldierId;
-			answer.NeedTime = Math.Max(0, next.UpgradeTime);
+			answer.NeedTime = Math.Max(0, current.UpgradeTime);
 			pConnection.Send(answer);
-			if (next.UpgradeTime <= 0)
+			if (current.UpgradeTime <= 0)
 			{
 				FinishSoldierUpgrade(pSave);
 			}

@@ -131,9 +131,13 @@ namespace StandInServer
 			{
 				FinishBuilding(pSave, building, now);
 			}
+			else if (needTime == 0)
+			{
+				PushSpellsOfRelicHall(pSave, building);
+			}
 		}
 
-		/// <summary>The build or upgrade is done: one level up, 1304 to the player.</summary>
+		/// <summary>The build or upgrade is done: one level up, 1304 to the player (and the progress it made).</summary>
 		private void FinishBuilding(PlayerSave pSave, BuildingState pBuilding, long pNow)
 		{
 			pBuilding.Level++;
@@ -145,6 +149,17 @@ namespace StandInServer
 			MSG_RESP_BUILDCOMPLETE complete = MsgFactory.Create<MSG_RESP_BUILDCOMPLETE>();
 			complete.IndexId = pBuilding.IndexId;
 			SendToUser(pSave.UserId, complete);
+			PushSpellsOfRelicHall(pSave, pBuilding);
+			PushProgress(pSave);
+		}
+
+		/// <summary>A Relic Hall's new level opens spells: 1604 again, so the magic screen knows them in this session.</summary>
+		private void PushSpellsOfRelicHall(PlayerSave pSave, BuildingState pBuilding)
+		{
+			if (pBuilding.BuildingId == (int)BuildingDataBag.BuildingType.RelicHall)
+			{
+				SendToUser(pSave.UserId, BuildMagicInfo(pSave));
+			}
 		}
 
 		private void CompleteDueBuildings(PlayerSave pSave, long pNow)

@@ -558,13 +558,13 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// 2212 Type 0 gives hero shards, Type 1 gems: the gang's wealth and the giver's own guild wealth (what
+		/// 2212 Type 1 gives hero shards (what GangDonation sends), Type 0 gems: the gang's wealth and the giver's own guild wealth (what
 		/// personal flag purchases spend) grow by the amount; 1006 and 2257 Type 2.
 		/// </summary>
 		private void OnDonate(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_CONSORTIAPRESENT pRequest)
 		{
 			Gang gang = GangOf(pSave);
-			byte currency = pRequest.Type == 1 ? MoneyGems : MoneyShards;
+			byte currency = pRequest.Type == 1 ? MoneyShards : MoneyGems;
 			if (gang == null || pRequest.Value <= 0 || MoneyOf(pSave, currency) < pRequest.Value)
 			{
 				return;
@@ -575,8 +575,8 @@ namespace StandInServer
 			lock (socialLock)
 			{
 				gang.Wealth += pRequest.Value;
-				if (pRequest.Type == 1) state.GangCreditDonation += pRequest.Value;
-				else state.GangChipDonation += pRequest.Value;
+				if (pRequest.Type == 1) state.GangChipDonation += pRequest.Value;
+				else state.GangCreditDonation += pRequest.Value;
 			}
 			Broadcast(gang, BroDonated, pSave.UserId, pRequest.Value);
 		}

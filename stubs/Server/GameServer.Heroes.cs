@@ -217,6 +217,7 @@ namespace StandInServer
 			}
 			answer.DataLen = num;
 			pConnection.Send(answer);
+			AddCounter(pSave.UserId, CounterHeroesHired, num);
 		}
 
 		/// <summary>1510 {HeroId} → 1006 (shards) + 1511: the hero for its ExchangeChip.xml HeroChipNum shards.</summary>

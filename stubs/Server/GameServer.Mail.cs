@@ -60,7 +60,7 @@ namespace StandInServer
 			pConnection.Send(answer);
 		}
 
-		/// <summary>Adds to one of the player's achievement counters.</summary>
+		/// <summary>Adds to one of the player's achievement counters and pushes the progress it changed.</summary>
 		public void AddCounter(long pUserId, int pCounter, long pAmount)
 		{
 			SocialState state = SocialOf(pUserId);
@@ -70,6 +70,47 @@ namespace StandInServer
 				state.Counters.TryGetValue(pCounter, out value);
 				state.Counters[pCounter] = value + pAmount;
 			}
+			PlayerSave save = players.Find(pUserId);
+			if (save != null)
+			{
+				lock (save)
+				{
+					PushProgress(save);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Brings the achievements up to date and sends 1904 for each one whose progress, level or flags changed
+		/// (AchievementManager and GiftBoxManager listen to it).
+		/// </summary>
+		public void PushProgress(PlayerSave pSave)
+		{
+			Dictionary<int, string> before = new Dictionary<int, string>();
+			foreach (AchievementState task in pSave.Achievements)
+			{
+				before[task.TaskId] = task.Num + "/" + task.LevelId + "/" + task.CompleteFlag + "/" + task.GainFlag;
+			}
+			RefreshAchievements(pSave);
+			foreach (AchievementState task in pSave.Achievements)
+			{
+				string was;
+				if (!before.TryGetValue(task.TaskId, out was) || was != task.Num + "/" + task.LevelId + "/" + task.CompleteFlag + "/" + task.GainFlag)
+				{
+					SendToUser(pSave.UserId, BuildAchievementUpdate(task));
+				}
+			}
+		}
+
+		private static MSG_RESP_UPDATEACHIEVEMENT BuildAchievementUpdate(AchievementState pTask)
+		{
+			MSG_RESP_UPDATEACHIEVEMENT message = MsgFactory.Create<MSG_RESP_UPDATEACHIEVEMENT>();
+			message.Data.TaskId = pTask.TaskId;
+			message.Data.Num = (uint)pTask.Num;
+			message.Data.LevelId = (byte)pTask.LevelId;
+			message.Data.CompleteFlag = (byte)pTask.CompleteFlag;
+			message.Data.GainFlag = (byte)pTask.GainFlag;
+			return message;
 		}
 
 		/// <summary>Progress toward one achievement: the building's level for building tasks, the counter for value tasks.</summary>
@@ -177,13 +218,7 @@ namespace StandInServer
 					task.GainFlag = 1;
 				}
 			}
-			MSG_RESP_UPDATEACHIEVEMENT answer = MsgFactory.Create<MSG_RESP_UPDATEACHIEVEMENT>();
-			answer.Data.TaskId = task.TaskId;
-			answer.Data.Num = (uint)task.Num;
-			answer.Data.LevelId = (byte)task.LevelId;
-			answer.Data.CompleteFlag = (byte)task.CompleteFlag;
-			answer.Data.GainFlag = (byte)task.GainFlag;
-			pConnection.Send(answer);
+			pConnection.Send(BuildAchievementUpdate(task));
 		}
 
 		/// <summary>

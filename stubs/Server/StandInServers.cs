@@ -77,13 +77,25 @@ namespace StandInServer
 		/// <summary>Replay upload URL template in the client's form ({0} = replay file name, {1} = game id).</summary>
 		public string ReplayUploadUrlTemplate
 		{
-			get { return HttpBaseUrl + "/replay/push?video={0}&g_id={1}"; }
+			get { return ReplayUploadUrlAt(HttpBaseUrl); }
 		}
 
 		/// <summary>Replay download URL template in the client's form ({0} = replay file name, {1} = game id).</summary>
 		public string ReplayDownloadUrlTemplate
 		{
-			get { return HttpBaseUrl + "/replay/pull?video={0}&g_id={1}"; }
+			get { return ReplayDownloadUrlAt(HttpBaseUrl); }
+		}
+
+		/// <summary>The upload template of an HTTP service at pHttpBaseUrl (one started elsewhere, too).</summary>
+		public static string ReplayUploadUrlAt(string pHttpBaseUrl)
+		{
+			return pHttpBaseUrl + "/replay/push?video={0}&g_id={1}";
+		}
+
+		/// <summary>The download template of an HTTP service at pHttpBaseUrl.</summary>
+		public static string ReplayDownloadUrlAt(string pHttpBaseUrl)
+		{
+			return pHttpBaseUrl + "/replay/pull?video={0}&g_id={1}";
 		}
 
 		public bool IsRunning

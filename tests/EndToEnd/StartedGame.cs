@@ -47,7 +47,7 @@ namespace Tests.EndToEnd
                 NotificationCenter.Instance.AddListener(milestone, () => Milestones.Add(milestone));
             }
             Boot.Start(Servers, null);
-            Program.Run(60, false, () => Milestones.Contains("GAME_LOAD_SCREEN_UNLOADED"));
+            Program.Run(60, () => Milestones.Contains("GAME_LOAD_SCREEN_UNLOADED"));
         }
 
         public long UserId { get { return AuthManager.Instance.UserID; } }
@@ -64,7 +64,7 @@ namespace Tests.EndToEnd
         /// <summary>Runs the program's frames, at the wall clock's pace, until pCondition holds (true) or pSeconds pass (false).</summary>
         public bool RunUntil(Func<bool> pCondition, double pSeconds = 10)
         {
-            return Program.Run(pSeconds, false, pCondition);
+            return Program.Run(pSeconds, pCondition);
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace Tests.EndToEnd
 			TrainingCenterSharedData shown = DataCenter.Instance.GetData<TrainingCenterSharedData>(DataNames.TrainingCenterData).Data;
 			int level = shown.GetLevelForSoldier(1);
 			int saved = game.Save.SoldierLevels[1];
-			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, GameData.Instance.SoldierData.GetSoldierData(1).LevelData[saved + 1].UpgradeMoney);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, GameData.Instance.SoldierData.GetSoldierData(1).LevelData[saved].UpgradeMoney);
 
 			NotificationCenter.Instance.Notify<int>("JALVEDOR.NC.Manager.TrainingCenter.TRAINING_CENTER_UPGRADE_SOLDIER", 1);
 			Assert.True(game.RunUntil(() => shown.SoldierBeingUpgraded == 1));

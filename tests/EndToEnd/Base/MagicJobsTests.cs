@@ -21,11 +21,7 @@ namespace Tests.EndToEnd
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, 21000);
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 1000);
 			MagicSharedData shown = DataCenter.Instance.GetData<MagicSharedData>(MagicSharedData.SHARED_DATA).Data;
-			// The spells the hall opened reach the client in the server's magic info (1604), as at login.
-			lock (game.Save)
-			{
-				game.Servers.Game.SendToUser(game.UserId, game.Servers.Game.BuildMagicInfo(game.Save));
-			}
+			// The spells the hall opened reach the client in the magic info (1604) that its build brings.
 			Assert.True(game.RunUntil(() => shown.GetMagicLevel(1) > 0));
 			int owned = game.Save.MagicSlots.Count;
 

@@ -75,14 +75,16 @@ namespace Tests.EndToEnd.Platform
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.Notice == "Strong only" && Gangs.PlayerGangInfo.IconID == 2));
             Assert.Equal(7, game.Servers.Game.FindGang(gangId).LimitBattlePower);
 
-            int gems = game.Save.Gems;
+            // The donation screen's type 1 gives shards (GangDonation.OnDonateConfirm).
+            ArmyJobSetup.Grant(game, GameServer.MoneyType.Shards, 5);
+            int shards = game.Save.Shards;
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_DONATION", 1, 5);
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.Wealth == 5));
-            Assert.Equal(gems - 5, game.Save.Gems);
+            Assert.Equal(shards - 5, game.Save.Shards);
             Assert.Equal(5, game.Servers.Game.FindGang(gangId).Wealth);
 
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_MEMBER_LIST", gangId, 0, 1);
-            Assert.True(game.RunUntil(() => Gangs.MemberListBuffer.MemberInfos.Any(m => m.UserID == game.UserId && m.CreditDonation == 5)));
+            Assert.True(game.RunUntil(() => Gangs.MemberListBuffer.MemberInfos.Any(m => m.UserID == game.UserId && m.HeroChipDonation == 5)));
         }
 
         [Fact]
