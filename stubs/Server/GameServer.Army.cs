@@ -50,29 +50,41 @@ namespace StandInServer
 			return Soldiers.GetSoldierLevelData(pSoldierId, Math.Max(0, SoldierLevel(pSave, pSoldierId)));
 		}
 
-		/// <summary>The housing space of the camp's finished and queued soldiers.</summary>
-		private static int CampSpaceUsed(PlayerSave pSave, int pCampIndexId)
+		/// <summary>The housing space of the camp's finished soldiers (pQueued false) or of its queue (true).</summary>
+		private static int CampSpaceUsed(PlayerSave pSave, int pCampIndexId, bool pQueued)
 		{
 			int used = 0;
 			List<SoldierCount> soldiers;
-			if (pSave.CampSoldiers.TryGetValue(pCampIndexId, out soldiers))
+			if (!pQueued && pSave.CampSoldiers.TryGetValue(pCampIndexId, out soldiers))
 			{
 				foreach (SoldierCount soldier in soldiers)
 				{
-					SoldierData data = Soldiers.GetSoldierData(soldier.SoldierId);
-					used += soldier.Num * (data != null ? data.Space : 1);
+					used += soldier.Num * SoldierSpace(soldier.SoldierId);
 				}
 			}
 			List<TrainingEntry> queue;
-			if (pSave.CampTraining.TryGetValue(pCampIndexId, out queue))
+			if (pQueued && pSave.CampTraining.TryGetValue(pCampIndexId, out queue))
 			{
 				foreach (TrainingEntry entry in queue)
 				{
-					SoldierData data = Soldiers.GetSoldierData(entry.SoldierId);
-					used += entry.Num * (data != null ? data.Space : 1);
+					used += entry.Num * SoldierSpace(entry.SoldierId);
 				}
 			}
 			return used;
+		}
+
+		private static int SoldierSpace(int pSoldierId)
+		{
+			SoldierData data = Soldiers.GetSoldierData(pSoldierId);
+			return data != null ? data.Space : 1;
+		}
+
+		/// <summary>The camp's SoldiersTotalNumber at its level.</summary>
+		private static int CampCapacity(PlayerSave pSave, int pCampIndexId)
+		{
+			BuildingState camp = pSave.FindBuilding(pCampIndexId);
+			BarrackBuildingLevelData campData = camp != null && camp.Level >= 0 ? Buildings.GetBuildingLevelData(camp.BuildingId, camp.Level) as BarrackBuildingLevelData : null;
+			return campData != null ? campData.SoldiersTotalNumber : 0;
 		}
 
 		private static BuildingState FindCamp(PlayerSave pSave, int pIndexId)
@@ -95,8 +107,8 @@ namespace StandInServer
 
 		/// <summary>
 		/// 1403 → 1006 + 1404 {NeedTime = BuildTime × Num}: mana (BuildCrystal each, topped up with gems when
-		/// CreditFlag is 1), room in the camp (SoldiersTotalNumber against Space). The queue's head runs; 1407
-		/// comes from the timer for each soldier.
+		/// CreditFlag is 1), room in the camp's queue (SoldiersTotalNumber against Space, as AvailableUnitItem checks
+		/// it). The queue's head runs; 1407 comes from the timer for each soldier that fits beside the finished ones.
 		/// </summary>
 		private void OnCreateSoldier(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_CREATESOLDIER pRequest)
 		{
@@ -109,9 +121,7 @@ namespace StandInServer
 				Refuse(pSave, "training of soldier " + pRequest.SoldierId + " in " + pRequest.BuildingIndexId);
 				return;
 			}
-			BarrackBuildingLevelData campData = Buildings.GetBuildingLevelData(camp.BuildingId, camp.Level) as BarrackBuildingLevelData;
-			int capacity = campData != null ? campData.SoldiersTotalNumber : 0;
-			if (CampSpaceUsed(pSave, camp.IndexId) + num * data.Space > capacity)
+			if (CampSpaceUsed(pSave, camp.IndexId, true) + num * data.Space > CampCapacity(pSave, camp.IndexId))
 			{
 				Refuse(pSave, "training of soldier " + pRequest.SoldierId + " (camp full)");
 				return;
@@ -208,7 +218,10 @@ namespace StandInServer
 			count.Num += pNum;
 		}
 
-		/// <summary>Timer: each soldier whose time is up joins the camp, 1407 to the player, the next one starts.</summary>
+		/// <summary>
+		/// Timer: each soldier whose time is up joins the camp, 1407 to the player, the next one starts. One that does
+		/// not fit beside the finished soldiers waits, ready, for room (HireUnitSection's GetCanFitNext).
+		/// </summary>
 		private void CompleteDueTraining(PlayerSave pSave, long pNow)
 		{
 			if (pSave.UpgradingSoldierId > 0 && pSave.SoldierUpgradeEndTime > 0 && pSave.SoldierUpgradeEndTime <= pNow)
@@ -221,6 +234,11 @@ namespace StandInServer
 				while (queue.Count > 0 && queue[0].EndTime > 0 && queue[0].EndTime <= pNow)
 				{
 					TrainingEntry head = queue[0];
+					if (CampSpaceUsed(pSave, camp.Key, false) + SoldierSpace(head.SoldierId) > CampCapacity(pSave, camp.Key))
+					{
+						head.EndTime = pNow;
+						break;
+					}
 					AddFinishedSoldiers(pSave, camp.Key, head.SoldierId, 1);
 					head.Num--;
 					long finished = head.EndTime;

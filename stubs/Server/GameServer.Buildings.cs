@@ -343,7 +343,10 @@ namespace StandInServer
 			extra.Removals.Remove(pBuilding.IndexId);
 		}
 
-		/// <summary>1321 → 1322: a tower becomes another tower type at its level, for that type's level price.</summary>
+		/// <summary>
+		/// 1321 → 1322: a tower becomes another tower type at its level, for that type's level price; gold it lacks is
+		/// paid in gems (TowerTypeSwapItem sends the request once its gem prompt is confirmed; the request has no flag).
+		/// </summary>
 		private void OnChangeBuilding(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_CHANGEBUILDING pRequest)
 		{
 			BuildingState building = pSave.FindBuilding(pRequest.InstanceIndexId);
@@ -355,7 +358,7 @@ namespace StandInServer
 				return;
 			}
 			GeneralBuildingLevelData levelData = Buildings.GetBuildingLevelData(pRequest.BuildingTypeId, building.Level);
-			if (!Pay(pConnection, pSave, levelData.UpgradeCost, false))
+			if (!Pay(pConnection, pSave, levelData.UpgradeCost, true))
 			{
 				Refuse(pSave, "tower swap (cannot pay " + levelData.UpgradeCost.Amount + ")");
 				return;

@@ -40,7 +40,11 @@ namespace StandInServer
 			return hall >= 0 && pData.BuildLevel <= hall + 1 ? 0 : -1;
 		}
 
-		/// <summary>1605 → 1006 + 1606: the spell at its level's Gold price into the next free slot (the hall's MaxBuyMagicKind).</summary>
+		/// <summary>
+		/// 1605 → 1006 + 1606: the spell at its level's Gold price into the next free slot (the hall's MaxBuyMagicKind).
+		/// Here and in an upgrade, gold the player lacks is paid in gems: MagicItem and MagicInfo send the request once
+		/// their gem prompt is confirmed, and the request has no flag for it.
+		/// </summary>
 		private void OnBuyMagic(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_BUYMAGICPROPS pRequest)
 		{
 			MagicData data = Magic.GetMagicData(pRequest.magicID);
@@ -60,7 +64,7 @@ namespace StandInServer
 			}
 			MagicDataItem item = data.GetItemByLevel(level + 1);
 			int price = item != null ? item.GetAttribute<int>(MagicDataItem.MagicAttribute.Gold) : 0;
-			if (!Pay(pConnection, pSave, MoneyType.Gold, price, false))
+			if (!Pay(pConnection, pSave, MoneyType.Gold, price, true))
 			{
 				Refuse(pSave, "purchase of magic " + pRequest.magicID + " (cannot pay " + price + ")");
 				return;
@@ -89,7 +93,7 @@ namespace StandInServer
 				return;
 			}
 			int price = item.GetAttribute<int>(MagicDataItem.MagicAttribute.UpgradeGold);
-			if (!Pay(pConnection, pSave, MoneyType.Gold, price, false))
+			if (!Pay(pConnection, pSave, MoneyType.Gold, price, true))
 			{
 				Refuse(pSave, "upgrade of magic " + pRequest.magicID + " (cannot pay " + price + ")");
 				return;

@@ -1,5 +1,9 @@
+using System;
 using System.Linq;
+using JALVEDOR.UI;
+using JALVEDOR.ZenriTia.UI;
 using JALVEDOR.DC;
+using JALVEDOR.ZenriTia;
 using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
@@ -28,19 +32,68 @@ namespace Tests.EndToEnd
 			Assert.Equal(queued + 1, game.Save.CampTraining[camp.IndexId].Single(e => e.SoldierId == 1).Num);
 		}
 
+		/// <summary>
+		/// The camp's own rule (HireUnitSection, AvailableUnitItem): the queue holds the camp's space even while finished
+		/// soldiers fill the camp; its head then waits for room. The hire tile's notice (the host's hire window has no tiles).
+		/// </summary>
 		[Fact]
-		public void SoldierUpgradeAtTheTrainingCenterEndsOneLevelUpWithTheSpeedUp()
+		public void FullCampStillQueuesWhatTheHireScreenAllows()
+		{
+			BuildingState camp = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.Barrack);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Mana, 3000);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 300);
+			ArmyCampSharedData creating = DataCenter.Instance.GetData<ArmyCampSharedData>(ArmyCampSharedData.GetCreatingSoldierSharedDataId(camp.IndexId)).Data;
+			ArmyCampSharedData completed = DataCenter.Instance.GetData<ArmyCampSharedData>(ArmyCampSharedData.GetCompletedSoldierSharedDataId(camp.IndexId)).Data;
+			int capacity = GameData.Instance.BuildingData.GetBarrackData().Levels[camp.Level].SoldiersTotalNumber;
+			Action hire = () =>
+			{
+				int queued = HireUnitSection.GetQueueSpaceUsed(creating);
+				NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_CREATE_SOLDIER", camp.IndexId, 1);
+				Assert.True(game.RunUntil(() => HireUnitSection.GetQueueSpaceUsed(creating) == queued + 1));
+			};
+
+			// Finished soldiers fill the camp: trained, then sped up.
+			while (HireUnitSection.GetSpaceUsed(completed) + HireUnitSection.GetQueueSpaceUsed(creating) < capacity)
+			{
+				hire();
+			}
+			NotificationCenter.Instance.Notify<int>("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_SPEED_SOLDIERS", camp.IndexId);
+			Assert.True(game.RunUntil(() => HireUnitSection.GetSpaceUsed(completed) == capacity && HireUnitSection.GetQueueSpaceUsed(creating) == 0));
+
+			hire();
+			Assert.Equal(1, game.Save.CampTraining[camp.IndexId].Sum(e => e.Num));
+			NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_CANCEL_SOLDIER", camp.IndexId, 1);
+			Assert.True(game.RunUntil(() => HireUnitSection.GetQueueSpaceUsed(creating) == 0));
+			Assert.Equal(capacity, game.Save.CampSoldiers[camp.IndexId].Sum(c => c.Num));
+		}
+
+		/// <summary>
+		/// P13 from the upgrade screen (UnitInfoSection): it shows the current level's price; short of gold, its prompt asks
+		/// the gems for the rest, and the server takes the shown gold and those gems.
+		/// </summary>
+		[Fact]
+		public void SoldierUpgradeCostsTheShownPriceWithTheGemsItsPromptAsksAndEndsOneLevelUpWithTheSpeedUp()
 		{
 			ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.TrainingCenter);
-			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 500);
 			TrainingCenterSharedData shown = DataCenter.Instance.GetData<TrainingCenterSharedData>(DataNames.TrainingCenterData).Data;
 			int level = shown.GetLevelForSoldier(1);
 			int saved = game.Save.SoldierLevels[1];
-			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, GameData.Instance.SoldierData.GetSoldierData(1).LevelData[saved].UpgradeMoney);
+			int price = GameData.Instance.SoldierData.GetSoldierData(1).LevelData[level].UpgradeMoney;
+			int gemsForTheRest = UIUtil.ConvertResourceToGems(1000, BuildingUpgradeCost.CurrencyType.Gold);
+			game.ServerSetsMoney(GameServer.MoneyType.Gold, pSave => pSave.Gold = price - 1000);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, gemsForTheRest + 500);
+			int gems = game.Save.Gems;
+			UnitInfoSection.OpenUpgradeWindow(1, level + 1);
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<UnitInfoSection>() != null));
+			UnitInfoSection screen = UnityEngine.Object.FindObjectOfType<UnitInfoSection>();
+			Assert.Contains(price.ToString("N0"), screen.UpgradeCostLabel.text);
 
-			NotificationCenter.Instance.Notify<int>("JALVEDOR.NC.Manager.TrainingCenter.TRAINING_CENTER_UPGRADE_SOLDIER", 1);
+			screen.OnUpgradeUnitButtonPress();
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CostPromptPopup>() != null));
+			UnityEngine.Object.FindObjectOfType<CostPromptPopup>().OnConfirmButton();
 			Assert.True(game.RunUntil(() => shown.SoldierBeingUpgraded == 1));
-			Assert.Equal(1, game.Save.UpgradingSoldierId);
+			Assert.Equal((1, 0, gems - gemsForTheRest), (game.Save.UpgradingSoldierId, game.Save.Gold, game.Save.Gems));
+			WindowManager.Instance.PopAllDialogs();
 			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.TrainingCenter.TRAINING_CENTER_SPEED_UPGRADE_SOLDIER");
 			Assert.True(game.RunUntil(() => shown.GetLevelForSoldier(1) == level + 1 && shown.SoldierBeingUpgraded == -1));
 			Assert.Equal(saved + 1, game.Save.SoldierLevels[1]);

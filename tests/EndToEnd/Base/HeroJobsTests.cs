@@ -19,8 +19,14 @@ namespace Tests.EndToEnd
 		[Fact]
 		public void HireWithGemsAndShardExchangeAddHeroes()
 		{
+			const int collector = 3;
+			AchievementSharedData achievements = DataCenter.Instance.GetData<AchievementSharedData>("JALVEDOR.SharedData.AchievementSharedData.Data").Data;
+			uint hires = achievements.GetAchievementInfo(collector).progressAmount;
 			HeroState hired = ArmyJobSetup.HireHero(game);
 			Assert.Equal(hired.HeroId, ArmyJobSetup.Heroes.GetHeroInfoByID(hired.IndexId).HeroID);
+			// The hire's progress toward the "hire heroes" achievement arrives in this session (1904).
+			Assert.True(game.RunUntil(() => achievements.GetAchievementInfo(collector).progressAmount > hires));
+			Assert.Equal((uint)game.Save.Achievements.Single(a => a.TaskId == collector).Num, achievements.GetAchievementInfo(collector).progressAmount);
 
 			// The shard exchange's first offer (the hire above is random: its hero may have none).
 			ExchangeChipData exchange = GameData.Instance.ExchangeChipData.GetExchangeChipDataByKind(0)[0];
