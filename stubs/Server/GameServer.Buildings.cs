@@ -131,9 +131,13 @@ namespace StandInServer
 			{
 				FinishBuilding(pSave, building, now);
 			}
+			else if (needTime == 0)
+			{
+				PushSpellsOfRelicHall(pSave, building);
+			}
 		}
 
-		/// <summary>The build or upgrade is done: one level up, 1304 to the player.</summary>
+		/// <summary>The build or upgrade is done: one level up, 1304 to the player (and the progress it made).</summary>
 		private void FinishBuilding(PlayerSave pSave, BuildingState pBuilding, long pNow)
 		{
 			pBuilding.Level++;
@@ -145,6 +149,17 @@ namespace StandInServer
 			MSG_RESP_BUILDCOMPLETE complete = MsgFactory.Create<MSG_RESP_BUILDCOMPLETE>();
 			complete.IndexId = pBuilding.IndexId;
 			SendToUser(pSave.UserId, complete);
+			PushSpellsOfRelicHall(pSave, pBuilding);
+			PushProgress(pSave);
+		}
+
+		/// <summary>A Relic Hall's new level opens spells: 1604 again, so the magic screen knows them in this session.</summary>
+		private void PushSpellsOfRelicHall(PlayerSave pSave, BuildingState pBuilding)
+		{
+			if (pBuilding.BuildingId == (int)BuildingDataBag.BuildingType.RelicHall)
+			{
+				SendToUser(pSave.UserId, BuildMagicInfo(pSave));
+			}
 		}
 
 		private void CompleteDueBuildings(PlayerSave pSave, long pNow)
@@ -328,7 +343,10 @@ namespace StandInServer
 			extra.Removals.Remove(pBuilding.IndexId);
 		}
 
-		/// <summary>1321 → 1322: a tower becomes another tower type at its level, for that type's level price.</summary>
+		/// <summary>
+		/// 1321 → 1322: a tower becomes another tower type at its level, for that type's level price; gold it lacks is
+		/// paid in gems (TowerTypeSwapItem sends the request once its gem prompt is confirmed; the request has no flag).
+		/// </summary>
 		private void OnChangeBuilding(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_CHANGEBUILDING pRequest)
 		{
 			BuildingState building = pSave.FindBuilding(pRequest.InstanceIndexId);
@@ -340,7 +358,7 @@ namespace StandInServer
 				return;
 			}
 			GeneralBuildingLevelData levelData = Buildings.GetBuildingLevelData(pRequest.BuildingTypeId, building.Level);
-			if (!Pay(pConnection, pSave, levelData.UpgradeCost, false))
+			if (!Pay(pConnection, pSave, levelData.UpgradeCost, true))
 			{
 				Refuse(pSave, "tower swap (cannot pay " + levelData.UpgradeCost.Amount + ")");
 				return;
