@@ -36,6 +36,7 @@ namespace GameHost
 			if (pServers != null)
 			{
 				JALVEDOR.SOP.SopUrlHelper.BaseUrl = pServers.HttpBaseUrl;
+				IGGSDKPlugin.EventConfigUrl = pServers.HttpBaseUrl + "/sop/event";
 				// The replay store's addresses are settings: they point at the stand-in HTTP service.
 				JALVEDOR.ZenriTia.SharedData.ReplaySettingsData.Create();
 				var replay = JALVEDOR.DC.DataCenter.Instance.GetData<JALVEDOR.ZenriTia.SharedData.ReplaySettingsData>(JALVEDOR.ZenriTia.SharedData.ReplaySettingsData.DEBUG_REPLAY).Data;

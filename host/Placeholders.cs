@@ -23,6 +23,7 @@ namespace GameHost
 			{ "ShopSection.PurchaseItemPrefab", typeof(JALVEDOR.ZenriTia.UI.ShopPurchaseItem) },
 			{ "ShopSection.BuildingItemPrefab", typeof(JALVEDOR.ZenriTia.UI.AvailableBuildingItem) },
 			{ "UnitUpgradeSection.upgradePrefab", typeof(JALVEDOR.ZenriTia.UI.UpgradeUnitItem) },
+			{ "GiftBoxSection.EventsRoot", typeof(DailyLoginSubSection) },
 		};
 
 		/// <summary>
@@ -46,6 +47,9 @@ namespace GameHost
 			{ "GangChatTab.chatInfoBoxPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ChatUserInfo) } },
 			{ "WorldChatTab.chatInfoBoxPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ChatUserInfo) } },
 			{ "HBGSection.WaveItemPrefab", new[] { typeof(HBGTierItem) } },
+			{ "GiftBoxSection.GiftItemPrefab", new[] { typeof(UILabel) } },
+			{ "GiftBoxSection.MailItemPrefab", new[] { typeof(UILabel) } },
+			{ "GiftBoxSection.EventItemPrefab", new[] { typeof(EventCarnivalItem) } },
 			{ "TombstoneManager.SoldierTombstonePrefab", new Type[0] },
 			{ "TombstoneManager.GreenTombstonePrefab", new Type[0] },
 			{ "TombstoneManager.BlueTombstonePrefab", new Type[0] },

@@ -269,7 +269,35 @@ namespace GameHost
 				// The mission screen has one chapter button per chapter of the mission data.
 				missions.MissionSelectArray = GameData.Instance.DungenData.GetDungeonIds().Select(pId => Placeholders.Add<MissionSelectItem>(Placeholders.Child(root, "Mission" + pId))).ToArray();
 			}
+			DailyLoginSubSection daily = root.GetComponentInChildren<DailyLoginSubSection>(true);
+			if (daily != null)
+			{
+				DailyLogin(daily);
+			}
 			root.SetActive(true);
+		}
+
+		/// <summary>
+		/// The gift box's daily login page: the scroll panel its grid lies in, a cell for each day of a page the data has (each with the
+		/// hero and resource atlases), and the detail panel: its icon, resource and hero backing atlases, a reveal effect
+		/// for each hero quality, and the claim button (its collider) that holds the claim sprite.
+		/// </summary>
+		private static void DailyLogin(DailyLoginSubSection pDaily)
+		{
+			Func<object, string, object> field = (pOwner, pName) => pOwner.GetType().GetField(pName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pOwner);
+			pDaily.gameObject.AddComponent<UIPanel>();
+			GameObject grid = ((UIGrid)field(pDaily, "gridDailyLoginItemGrid")).gameObject;
+			int days = Math.Min(GameData.Instance.DailyLoginData.GetDataList().Count, new JALVEDOR.ZenriTia.SharedData.DailyLoginSharedData().MaxItemCount);
+			for (int day = 0; day < days; day++)
+			{
+				Placeholders.Items(Placeholders.Add<DailyLoginItem>(Placeholders.Child(grid, "Day" + day)), "uiAtlas", 2);
+			}
+			DailyLoginItemDetail detail = (DailyLoginItemDetail)field(pDaily, "DailyLoginItemSelected");
+			Placeholders.Items(detail, "uiAtlas", 3);
+			Placeholders.Items(detail, "dailyLoginHeroFXs", 3);
+			UIButton claim = (UIButton)field(detail, "buttonClaim");
+			claim.gameObject.AddComponent<BoxCollider>();
+			((UISprite)field(detail, "spriteClaim")).transform.parent = claim.transform;
 		}
 
 		private const string FIGHT_CLUB = "JALVEDOR.NC.Context.FightClubContext.";

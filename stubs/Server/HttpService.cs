@@ -47,6 +47,10 @@ namespace StandInServer
 		public readonly List<Dictionary<string, string>> Events = new List<Dictionary<string, string>>();
 		/// <summary>The promoted app (id, title, content, img, points, points_name, target_app_sign, click_url: strings), or null.</summary>
 		public volatile Dictionary<string, string> Promotion;
+		/// <summary>Whether the free-gold offer wall is offered ("OfferShowFlag" of the start-up config).</summary>
+		public volatile bool OffersOpen;
+		/// <summary>Whether the cash rewards are offered ("CashShowFlag" of the start-up config).</summary>
+		public volatile bool CashOpen;
 
 		public HttpService(StandInServerOptions pOptions, AccountRegistry pAccounts, Func<int> pLoginPort)
 		{
@@ -107,7 +111,10 @@ namespace StandInServer
 			return replays.TryGetValue(pName, out bytes) ? (byte[])bytes.Clone() : null;
 		}
 
-		/// <summary>The maintenance/config JSON (startup-network.md §2.3): no maintenance, no update, this login server.</summary>
+		/// <summary>
+		/// The maintenance/config JSON (startup-network.md §2.3): no maintenance, no update, this login server; the
+		/// promotion, offer and cash flags "1" while the service holds a promotion, offers the offer wall, offers cash.
+		/// </summary>
 		public string MaintenanceJson()
 		{
 			Dictionary<string, string> update = new Dictionary<string, string>();
@@ -120,10 +127,10 @@ namespace StandInServer
 			update["size"] = "";
 			update["content"] = "";
 			update["bulletin_content"] = "";
-			update["CashShowFlag"] = "0";
+			update["CashShowFlag"] = CashOpen ? "1" : "0";
 			update["RateShowFlag"] = "0";
-			update["OfferShowFlag"] = "0";
-			update["PromotionShowFlag"] = "0";
+			update["OfferShowFlag"] = OffersOpen ? "1" : "0";
+			update["PromotionShowFlag"] = Promotion != null ? "1" : "0";
 			update["Promotion"] = "";
 			update["VideoOfferShowFlag"] = "";
 			update["LinkShowFlag"] = "";

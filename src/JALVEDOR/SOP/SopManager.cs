@@ -676,6 +676,7 @@ namespace JALVEDOR.SOP
 			// The event container is created before the ready notice, so the carnival callback and
 			// the server time pruning find it.
 			InitEventData ();
+			new SopAppPromotionManager ().InitData (this);
 			
 			// Listeners get the id, key and device address in that order; the third argument is
 			// the device address passed in as the guest id.

@@ -1,8 +1,10 @@
 // Stand-in for the platform SDK plugin (IGGSDKPlugin): sign-in answers with a local account kept in
-// PlayerPrefs, purchases answer unpaid (only a test's own call to SetPurchasesPaidForTest changes that),
+// PlayerPrefs, the event config is the platform HTTP service's event list, purchases answer unpaid (only a test's own call to SetPurchasesPaidForTest changes that),
 // and the SDK's pages, offer walls, ads and push sign-up are only recorded in Calls.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Text.Json;
 using UnityEngine;
 
 /// <summary>
@@ -15,6 +17,9 @@ public static class IGGSDKPlugin
 	private const string AccountIdKey = "IGGSDKPlugin.LocalAccountId";
 	private const string AccountKeyKey = "IGGSDKPlugin.LocalAccountKey";
 	private const string DeviceKey = "IGGSDKPlugin.LocalDevice";
+
+	/// <summary>The platform service's event list (the host points it at the stand-in HTTP service).</summary>
+	public static string EventConfigUrl = "http://127.0.0.1:47080/sop/event";
 
 	private static bool purchasesPaidForTest;
 	private static int orderCount;
@@ -87,10 +92,45 @@ public static class IGGSDKPlugin
 		Answer("getProductCallBack", "[]");
 	}
 
-	/// <summary>No event configuration exists for the stand-in SDK.</summary>
+	/// <summary>
+	/// Asks the event list of the platform's HTTP service (EventConfigUrl) and answers it as the event
+	/// config; the answer is a failure when the service has no events or does not answer.
+	/// </summary>
 	public static void LoadEventConfig()
 	{
-		Answer("EventCarnivalCallBackFailed", "no event config");
+		GameObject receiver = GameObject.Find(ReceiverName);
+		if (receiver != null)
+			receiver.GetComponent<MonoBehaviour>().StartCoroutine(LoadEvents());
+	}
+
+	private static IEnumerator LoadEvents()
+	{
+		WWW request = new WWW(EventConfigUrl);
+		yield return request;
+		string events = string.IsNullOrEmpty(request.error) ? request.text : null;
+		request.Dispose();
+		if (events == null || !HasEvents(events))
+		{
+			Answer("EventCarnivalCallBackFailed", "no event config");
+			yield break;
+		}
+		Answer("EventCarnivalCallBackSuccessful", events);
+	}
+
+	private static bool HasEvents(string pJson)
+	{
+		try
+		{
+			using (JsonDocument document = JsonDocument.Parse(pJson))
+			{
+				JsonElement list;
+				return document.RootElement.TryGetProperty("ActivityReport", out list) && list.ValueKind == JsonValueKind.Array && list.GetArrayLength() > 0;
+			}
+		}
+		catch (JsonException)
+		{
+			return false;
+		}
 	}
 
 	public static void OpenPushNotification()

@@ -1,20 +1,25 @@
 using System.Collections.Generic;
 using JALVEDOR.DC;
 using JALVEDOR.SOP;
-using JALVEDOR.Util;
+using JALVEDOR.UI;
+using JALVEDOR.ZenriTia.Context;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.ZenriTia.UI;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.EndToEnd.Platform
 {
-    /// <summary>P43: the event list and the app promotion the platform service publishes, loaded by SopEventCarnivalManager and SopAppPromotionManager.</summary>
-    public class EventTests
+    /// <summary>
+    /// P43: the events the platform service publishes, in the gift box's events tab, and its app promotion, shown when
+    /// the login gift box closes; both as the SDK's start (its auto login) loads them.
+    /// </summary>
+    public class EventTests : ThrownLog
     {
         private readonly StartedGame game = StartedGame.Instance;
 
         [Fact]
-        public void AnOpenWebEventFromTheServiceIsListedWithTheSignedLink()
+        public void AnOpenWebEventFromTheServiceIsListedAndItsButtonOpensTheSignedLink()
         {
             lock (game.Servers.Http.Events)
             {
@@ -27,40 +32,56 @@ namespace Tests.EndToEnd.Platform
             }
             game.Servers.Http.EventsOpen = true;
 
-            new SopEventCarnivalManager().InitData(MonoBehaviourUtility.Instance);
+            IGGSDKPlugin.AutoLogin();
             EventCarnivalData events = DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data;
-            bool loaded = game.RunUntil(() => events.IsOpen && events.GetCount() == 1);
+            bool loaded = game.RunUntil(() => DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data.GetCount() == 1);
             game.Servers.Http.EventsOpen = false;
             lock (game.Servers.Http.Events)
             {
                 game.Servers.Http.Events.Clear();
             }
-
             Assert.True(loaded);
-            EventCarnivalItemData item = events.GetList()[0];
-            Assert.Equal(("Gold rush", EventTaskType.Web, TextHelper.GetText(1879)), (item.Name, item.Type, item.ButtonComment));
-            Assert.Equal(game.Servers.Http.BaseUrl + "/rush?key=" + SopGameProperty.Instance.SignedKey, item.Url);
+
+            GiftBoxSection box = RewardTests.OpenGiftBox(game);
+            box.OnEventsTabPress();
+            EventCarnivalItem item = box.EventsRoot.GetComponentInChildren<EventCarnivalItem>();
+            Assert.Equal(("Gold rush", TextHelper.GetText(1879)), (item.labelTitle.text, item.labelButtonComment.text));
+            item.ButtonGetClick();
+            WindowManager.Instance.PopAllDialogs();
+            Assert.Equal("LoadWebView:" + game.Servers.Http.BaseUrl + "/rush?key=" + SopGameProperty.Instance.SignedKey, IGGSDKPlugin.Calls[IGGSDKPlugin.Calls.Count - 1]);
         }
 
         [Fact]
-        public void ThePromotedAppIsLoadedWithItsImageAndLink()
+        public void ThePromotedAppOpensWhenTheLoginGiftBoxCloses()
         {
             game.Servers.Http.Promotion = new Dictionary<string, string>
             {
                 { "id", "7" }, { "title", "Try our racer" }, { "content", "Install and get 50 gems" }, { "img", game.Servers.Http.BaseUrl + "/promo.png" },
                 { "points", "50" }, { "points_name", "gems" }, { "target_app_sign", "example.racer" }, { "click_url", game.Servers.Http.BaseUrl + "/racer" },
             };
-
+            PlayerPrefs.DeleteKey(GameSceneContext.LAST_PROMOTION_VIEWED_DATE_KEY);
+            // The start-up config the game asks first, then the SDK's start.
+            SopGameMaintanceManager.Instance.Init();
+            bool flagged = game.RunUntil(() => SopGameMaintanceManager.IsMaintenanceCheckDone && SopGameProperty.Instance.IsPromotionShowFlag);
             DataContainer<PromotionData> shared = DataCenter.Instance.GetData<PromotionData>(PromotionData.PROMOTION_DATA_ID);
             PromotionData before = shared.Data;
-            new SopAppPromotionManager().InitData(MonoBehaviourUtility.Instance);
+            IGGSDKPlugin.AutoLogin();
             bool loaded = game.RunUntil(() => shared.Data != null && shared.Data != before);
             game.Servers.Http.Promotion = null;
+            Assert.True(flagged && loaded);
 
-            Assert.True(loaded);
-            PromotionData promotion = shared.Data;
-            Assert.Equal(("7", "example.racer", "Try our racer", game.Servers.Http.BaseUrl + "/racer"), (promotion.PromotionId, promotion.PromotedAppId, promotion.Title, promotion.ClickUrl));
-            Assert.NotNull(promotion.BackgroundImage);
+            // The box the base opens on login, closed by its close button.
+            WindowManager.Instance.PopAllDialogs();
+            game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 5);
+            GiftBoxSection.OpenWindowToEvents();
+            RewardTests.Shown(game).mSectionWindow.SendMessage("OnClick");
+            bool shown = game.RunUntil(() => Object.FindObjectOfType<PromotionSection>() != null && WindowManager.Instance.GetDialogAtDepth(0).name == "Promotion");
+            string title = shown ? Object.FindObjectOfType<PromotionSection>().mSectionWindow.TitleLabel.text : null;
+            WindowManager.Instance.PopAllDialogs();
+
+            Assert.Equal("Try our racer", title);
+            Assert.True(PlayerPrefs.HasKey(GameSceneContext.LAST_PROMOTION_VIEWED_DATE_KEY));
+            Assert.Equal(("7", game.Servers.Http.BaseUrl + "/racer"), (shared.Data.PromotionId, shared.Data.ClickUrl));
         }
     }
 }

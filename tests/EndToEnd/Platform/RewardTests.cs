@@ -1,21 +1,50 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using JALVEDOR.DC;
 using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.UI;
+using JALVEDOR.ZenriTia.UI;
 using StandInServer;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.EndToEnd.Platform
 {
-    /// <summary>P28-P31: mail goods, gift box tasks, achievements and the daily login reward, claimed on the started game.</summary>
-    public class RewardTests
+    /// <summary>P28-P31: mail goods, gift box tasks and the daily login reward, claimed from the gift box's rows; achievements.</summary>
+    public class RewardTests : ThrownLog
     {
         private readonly StartedGame game = StartedGame.Instance;
 
         private static PlayerData Player
         {
             get { return StartedGame.Player; }
+        }
+
+        /// <summary>Opens the gift box from the main menu's button (over no other window) and runs until it is shown.</summary>
+        public static GiftBoxSection OpenGiftBox(StartedGame pGame)
+        {
+            WindowManager.Instance.PopAllDialogs();
+            pGame.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 5);
+            UnityEngine.Object.FindObjectOfType<MainMenu>().OnGiftBoxButtonPress();
+            return Shown(pGame);
+        }
+
+        /// <summary>Runs until the gift box is the window shown on top, and gives it.</summary>
+        public static GiftBoxSection Shown(StartedGame pGame)
+        {
+            Func<DialogInfo> top = () => WindowManager.Instance.GetDialogAtDepth(0);
+            Assert.True(pGame.RunUntil(() => top() != null && top().name == "GiftBox" && top().state == DialogInfo.DialogState.ShowAnimationFinished));
+            return ((Component)top().dialogSceneController).GetComponentInChildren<GiftBoxSection>();
+        }
+
+        /// <summary>The row of pPage that stands for the entry pId (its press carries the id), or null.</summary>
+        private static UILabel Row(GameObject pPage, int pId)
+        {
+            UIEventListener row = pPage.GetComponentsInChildren<UIEventListener>().FirstOrDefault(l => l.parameter is int && (int)l.parameter == pId);
+            return row != null ? row.GetComponent<UILabel>() : null;
         }
 
         [Fact]
@@ -27,15 +56,16 @@ namespace Tests.EndToEnd.Platform
             {
                 mail = game.Servers.Game.AddGiftMail(save, "Welcome back", 4 /* GoodsEmailType.OperationsResource */, 75, 0, 0, 0, 0);
             }
-            MailBoxData box = DataCenter.Instance.GetData<MailBoxData>(MailBoxData.MAIL_BOX_DATA_ID).Data;
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.MailBoxManager.MAILBOX_RELOAD_LIST_OF_MAILS");
-            Assert.True(game.RunUntil(() => box.ContainsMailBoxItem(mail.AutoId)));
-            MailBoxData.MailBoxItemData item = box.GetList().Single(m => m.ItemId == mail.AutoId);
-            Assert.Equal(("Welcome back", MailBoxData.MessageAssetType.Cash, 75), (item.Message, item.AssetType, item.AssetValue));
+            GiftBoxSection box = OpenGiftBox(game);
+            box.OnMailTabPress();
+            Assert.True(game.RunUntil(() => Row(box.MailRoot, mail.AutoId) != null));
+            Assert.Equal("Welcome back +75", Row(box.MailRoot, mail.AutoId).text);
 
             int gold = save.Gold;
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.MailBoxManager.MAILBOX_CLAIM_MESSAGE_ASSET", mail.AutoId);
-            Assert.True(game.RunUntil(() => !box.ContainsMailBoxItem(mail.AutoId) && Player.Gold == save.Gold));
+            Row(box.MailRoot, mail.AutoId).SendMessage("OnClick");
+            bool claimed = game.RunUntil(() => Row(box.MailRoot, mail.AutoId) == null && Player.Gold == save.Gold);
+            WindowManager.Instance.PopAllDialogs();
+            Assert.True(claimed);
             Assert.Equal(gold + 75, save.Gold);
             Assert.DoesNotContain(save.GiftMails, m => m.AutoId == mail.AutoId);
         }
@@ -47,13 +77,16 @@ namespace Tests.EndToEnd.Platform
             GiftBoxData gifts = DataCenter.Instance.GetData<GiftBoxData>(GiftBoxData.GIFT_BOX_DATA_ID).Data;
             ExtendTaskSharedData task = gifts.GetExtendTaskSharedDataById(collector);
             ValueAchievementLevelData level = GameData.Instance.AchievementData.GetValueAchievementLevelData(GameData.Instance.AchievementData.GetAchievementData(collector), task.LevelId);
-            // The card shows the reward of the level the server reports (levels count from 1).
-            Assert.Equal((level.AchievedValue, level.Reward.Amount), (task.GetCurrentLevelInfo().Num, task.GetCurrentLevelInfo().RewardAmount));
+            GiftBoxSection box = OpenGiftBox(game);
+            // The row shows the reward of the level the server reports (levels count from 1).
+            Assert.EndsWith(" " + task.Num + "/" + level.AchievedValue + " +" + level.Reward.Amount, Row(box.GiftsRoot, collector).text);
 
             game.Servers.Game.AddCounter(game.UserId, GameServer.CounterHeroesHired, level.AchievedValue);
             int shards = game.Save.Shards;
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GiftBox.GIFTBOX_REQUEST_REWARD", collector);
-            Assert.True(game.RunUntil(() => task.GainFlag == 1 && Player.Shards == game.Save.Shards));
+            Row(box.GiftsRoot, collector).SendMessage("OnClick");
+            bool claimed = game.RunUntil(() => task.GainFlag == 1 && Player.Shards == game.Save.Shards && Row(box.GiftsRoot, collector) == null);
+            WindowManager.Instance.PopAllDialogs();
+            Assert.True(claimed);
             Assert.Equal(shards + level.Reward.Amount, game.Save.Shards);
             Assert.Equal(GiftBoxDataStatus.Claimed, gifts.GetExtendTaskSharedDataById(collector).Status);
         }
@@ -82,15 +115,48 @@ namespace Tests.EndToEnd.Platform
             NotifyDelegate<DailyLoginItemInfo> onClaimed = pItem => claimed = pItem;
             NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.DailyLoginManagerNotification.DAILYLOGIN_RESPONSE_CLAIM", onClaimed);
             int honor = game.Save.Honor;
+            GiftBoxSection box = OpenGiftBox(game);
+            box.OnEventsTabPress();
+            DailyLoginItem[] cells = box.EventsRoot.GetComponentsInChildren<DailyLoginItem>();
+            Assert.Equal(daily.GetCurrentDailyLoginItemList().Take(cells.Length).Select(d => "DailyLoginItem_" + d.ID.ToString("00")), cells.Select(c => c.name));
 
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.DailyLoginManagerNotification.DAILYLOGIN_REQUEST_CLAIM");
+            box.EventsRoot.GetComponentInChildren<DailyLoginItemDetail>().ButtonClaimTrigger();
             bool answered = game.RunUntil(() => claimed != null && Player.Honor == game.Save.Honor);
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.DailyLoginManagerNotification.DAILYLOGIN_RESPONSE_CLAIM", onClaimed);
+            bool greyed = answered && cells.Single(c => c.name == "DailyLoginItem_" + claimed.ID.ToString("00")).transform.Find("spriteIcon").GetComponent<UISprite>().IsGrayscaled;
+            WindowManager.Instance.PopAllDialogs();
 
             Assert.True(answered);
             DailyLoginData day = GameData.Instance.DailyLoginData.GetDataList().Single(d => d.ID == claimed.ID);
             Assert.Equal(honor + day.StreetCredit, game.Save.Honor);
             Assert.Equal(DailyLoginItemState.Redeemed, claimed.State);
+            // Its cell shows it redeemed (greyed).
+            Assert.True(greyed);
+        }
+    }
+
+    /// <summary>A job's test fails when the game logs an exception while it runs.</summary>
+    public abstract class ThrownLog : IDisposable
+    {
+        private readonly List<string> thrown = new List<string>();
+
+        protected ThrownLog()
+        {
+            Application.logMessageReceived += Caught;
+        }
+
+        private void Caught(string pText, string pStack, LogType pType)
+        {
+            if (pType == LogType.Exception)
+            {
+                thrown.Add(pText + pStack);
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= Caught;
+            Assert.Empty(thrown);
         }
     }
 }
