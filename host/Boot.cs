@@ -44,6 +44,7 @@ namespace GameHost
 			LoginPort = pServers != null ? pServers.LoginPort : defaults.LoginPort;
 			string http = pServers != null ? pServers.HttpBaseUrl : "http://" + Host + ":" + defaults.HttpPort;
 			JALVEDOR.SOP.SopUrlHelper.BaseUrl = http;
+			IGGSDKPlugin.EventConfigUrl = http + "/sop/event";
 			// Without a maintenance answer the login server list stays empty and the code's own address is used.
 			SopGameProperty.Instance.AddServerData(new SopLoginServerData(Host, LoginPort));
 			// The replay store's addresses are settings: they point at the stand-in HTTP service.

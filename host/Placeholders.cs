@@ -21,6 +21,7 @@ namespace GameHost
 		{
 			{ "HireQueueStatusDisplay.ActiveButton", typeof(UISprite) },
 			{ "UnitUpgradeSection.upgradePrefab", typeof(JALVEDOR.ZenriTia.UI.UpgradeUnitItem) },
+			{ "GiftBoxSection.EventsRoot", typeof(DailyLoginSubSection) },
 		};
 
 		/// <summary>
@@ -47,6 +48,9 @@ namespace GameHost
 			{ "SettingSection.LoginItemPrefab", new[] { typeof(SettingLoginItem) } },
 			{ "ShopSection.PurchaseItemPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ShopPurchaseItem) } },
 			{ "ShopSection.BuildingItemPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.AvailableBuildingItem) } },
+			{ "GiftBoxSection.GiftItemPrefab", new[] { typeof(UILabel) } },
+			{ "GiftBoxSection.MailItemPrefab", new[] { typeof(UILabel) } },
+			{ "GiftBoxSection.EventItemPrefab", new[] { typeof(EventCarnivalItem) } },
 			{ "TombstoneManager.SoldierTombstonePrefab", new Type[0] },
 			{ "TombstoneManager.GreenTombstonePrefab", new Type[0] },
 			{ "TombstoneManager.BlueTombstonePrefab", new Type[0] },

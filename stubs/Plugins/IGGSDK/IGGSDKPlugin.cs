@@ -1,9 +1,12 @@
 // Stand-in for the platform SDK plugin (IGGSDKPlugin): sign-in answers with a local account kept in
 // PlayerPrefs, the device's one Google account (its user) can be bound to it and a switch to a bound
-// account logs in as the account it is bound to; purchases answer unpaid (only a test's own call to SetPurchasesPaidForTest changes that),
+// account logs in as the account it is bound to; the event config is the platform HTTP service's event list;
+// purchases answer unpaid (only a test's own call to SetPurchasesPaidForTest changes that),
 // and the SDK's pages, offer walls, ads and push sign-up are only recorded in Calls.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Text.Json;
 using UnityEngine;
 
 /// <summary>
@@ -19,6 +22,9 @@ public static class IGGSDKPlugin
 	private const string DeviceKey = "IGGSDKPlugin.LocalDevice";
 	/// <summary>Followed by a Google account's name: "id;key" of the account bound to it on this device.</summary>
 	private const string BindingKey = "IGGSDKPlugin.Binding.";
+
+	/// <summary>The platform service's event list (the host points it at the stand-in HTTP service).</summary>
+	public static string EventConfigUrl = "http://127.0.0.1:47080/sop/event";
 
 	private static bool purchasesPaidForTest;
 	private static int orderCount;
@@ -110,10 +116,45 @@ public static class IGGSDKPlugin
 		Answer("getProductCallBack", "[]");
 	}
 
-	/// <summary>No event configuration exists for the stand-in SDK.</summary>
+	/// <summary>
+	/// Asks the event list of the platform's HTTP service (EventConfigUrl) and answers it as the event
+	/// config; the answer is a failure when the service has no events or does not answer.
+	/// </summary>
 	public static void LoadEventConfig()
 	{
-		Answer("EventCarnivalCallBackFailed", "no event config");
+		GameObject receiver = GameObject.Find(ReceiverName);
+		if (receiver != null)
+			receiver.GetComponent<MonoBehaviour>().StartCoroutine(LoadEvents());
+	}
+
+	private static IEnumerator LoadEvents()
+	{
+		WWW request = new WWW(EventConfigUrl);
+		yield return request;
+		string events = string.IsNullOrEmpty(request.error) ? request.text : null;
+		request.Dispose();
+		if (events == null || !HasEvents(events))
+		{
+			Answer("EventCarnivalCallBackFailed", "no event config");
+			yield break;
+		}
+		Answer("EventCarnivalCallBackSuccessful", events);
+	}
+
+	private static bool HasEvents(string pJson)
+	{
+		try
+		{
+			using (JsonDocument document = JsonDocument.Parse(pJson))
+			{
+				JsonElement list;
+				return document.RootElement.TryGetProperty("ActivityReport", out list) && list.ValueKind == JsonValueKind.Array && list.GetArrayLength() > 0;
+			}
+		}
+		catch (JsonException)
+		{
+			return false;
+		}
 	}
 
 	public static void OpenPushNotification()
