@@ -19,7 +19,7 @@ namespace Tests.EndToEnd
 		[Fact]
 		public void HireWithGemsAndShardExchangeAddHeroes()
 		{
-			const int collector = 3;
+			const int collector = 9;
 			AchievementSharedData achievements = DataCenter.Instance.GetData<AchievementSharedData>("JALVEDOR.SharedData.AchievementSharedData.Data").Data;
 			uint hires = achievements.GetAchievementInfo(collector).progressAmount;
 			HeroState hired = ArmyJobSetup.HireHero(game);
