@@ -43,6 +43,8 @@ namespace Tests.EndToEnd
         private StartedGame()
         {
             EngineLoop.Reset();
+            // The platform offers the free-gold offer wall (the gift box lists its reward).
+            Servers.Http.OffersOpen = true;
             Servers.Start();
             foreach (string key in Boot.Milestones)
             {

@@ -41,7 +41,7 @@ namespace Tests.EndToEnd.Platform
         }
 
         /// <summary>The row of pPage that stands for the entry pId (its press carries the id), or null.</summary>
-        private static UILabel Row(GameObject pPage, int pId)
+        internal static UILabel Row(GameObject pPage, int pId)
         {
             UIEventListener row = pPage.GetComponentsInChildren<UIEventListener>().FirstOrDefault(l => l.parameter is int && (int)l.parameter == pId);
             return row != null ? row.GetComponent<UILabel>() : null;

@@ -43,12 +43,14 @@ namespace Tests.EndToEnd.Platform
             int thrown = game.Exceptions.Count;
             int calls = IGGSDKPlugin.Calls.Count;
 
-            // What the gift box's claim on its free-gold reward (id 3) sends.
-            NotificationCenter.Instance.Notify<int>(GiftBoxManagerNotification.GIFTBOX_REQUEST_REWARD, 3);
+            // The gift box's row of the free-gold reward (id 3).
+            RewardTests.Row(RewardTests.OpenGiftBox(game).GiftsRoot, 3).SendMessage("OnClick");
             Assert.True(game.RunUntil(() => StartedGame.Shown<FreeGoldPopup>() != null));
             StartedGame.Shown<FreeGoldPopup>().OnButtonTapjoy();
 
-            Assert.True(game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 5));
+            // The popup closes over the gift box it was opened from.
+            RewardTests.Shown(game);
+            WindowManager.Instance.PopAllDialogs();
             Assert.Equal(new[] { "TapjoyOfferWall" }, IGGSDKPlugin.Calls.Skip(calls));
             Assert.Empty(game.Exceptions.Skip(thrown));
         }
