@@ -107,8 +107,13 @@ namespace GameHost
 		private static void BuildBuilding(GameObject pPrefab, string pAsset)
 		{
 			BuildingDataBag data = GameData.Instance.BuildingData;
-			int id = data.GetBuildingIds().First(pId => Enumerable.Range(0, data.GetBuildingLevelCount(pId))
+			int id = data == null ? 0 : data.GetBuildingIds().FirstOrDefault(pId => Enumerable.Range(0, data.GetBuildingLevelCount(pId))
 				.Any(pLevel => data.GetBuildingLevelData(pId, pLevel).AssetName == pAsset));
+			if (id == 0)
+			{
+				// A model no building of the game data names (a test scene's, with no game data loaded): a blank object.
+				return;
+			}
 			BaseBuildingData building = data.GetBaseBuildingDataById(id);
 			float side = (building.Lattice2 * 2 + building.Lattice1) * 0.5f;
 			pPrefab.AddComponent<BoxCollider>().size = new Vector3(side, 1, side);

@@ -95,33 +95,14 @@ namespace Tests.Battle
         [Fact]
         public void BossReviveTestSceneRunsItsBattleToTheEnd()
         {
-            // The host's scene builders first: the stage's own prefabs then take the place of the host's.
-            Scenes.RegisterAll();
-            // The shipped data stops at town hall level 5 and has no hero 311; the game's test names both.
-            using var stage = new BattleStage((pFile, pText) =>
-            {
-                if (pFile == "Heroes.xml")
-                {
-                    string siska = Regex.Match(pText, "  <List Id=\"301\"[^\n]*\n").Value;
-                    return pText.Replace("</Heroes>", siska.Replace("Id=\"301\"", "Id=\"311\"").Replace("NextId=\"302\"", "NextId=\"-1\"") + "</Heroes>");
-                }
-                if (pFile == "Buildings.xml")
-                {
-                    Match top = Regex.Match(pText, "(    <List Lvl=\")5(\" [^\n]*\n)");
-                    return pText.Insert(top.Index + top.Length, string.Concat(Enumerable.Range(6, 15).Select(l => top.Groups[1].Value + l + top.Groups[2].Value)));
-                }
-                return pText;
-            });
-            // The test's scene as Unity's editor makes it: the default Main Camera and the object holding the test.
-            global::Tests.Test_BossReviveWhenItDead test = null;
-            EngineLoop.RegisterScene("Test_BossReviveWhenItDead", () =>
-            {
-                new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
-                test = new GameObject("Test_BossReviveWhenItDead").AddComponent<global::Tests.Test_BossReviveWhenItDead>();
-            });
+            using var stage = new BattleStage();
+            // The developer scenes' builders (the stage's prefabs stay).
+            DebugScenes.RegisterAll();
+            // The test's scene as the host builds it for `--scene`: the default Main Camera and the object holding the test.
             Application.LoadLevel("Test_BossReviveWhenItDead");
+            global::Tests.Test_BossReviveWhenItDead test = null;
 
-            Assert.True(BattleStage.Run(() => test != null && test.checkHeroUnit != null, 1000, FRAME));
+            Assert.True(BattleStage.Run(() => (test = test ?? UnityEngine.Object.FindObjectOfType<global::Tests.Test_BossReviveWhenItDead>()) != null && test.checkHeroUnit != null, 1000, FRAME));
             BattleHeroAttackerMobileUnit hero = test.checkHeroUnit;
             BattleData data = JALVEDOR.DC.DataCenter.Instance.GetData<BattleData>("JALVEDOR.SharedData.BattleData").Data;
             Assert.Equal(30f, hero.CurrentHealth);

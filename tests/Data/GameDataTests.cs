@@ -51,7 +51,7 @@ namespace Tests.Data
         {
             BuildingDataBag bag = Data().BuildingData;
             Assert.Equal("archertower_2", bag.GetBuildingLevelData(9, 1).AssetName);
-            Assert.Equal(5, bag.GetBuildingLevelCount(1));
+            Assert.Equal(20, bag.GetBuildingLevelCount(1));
             Assert.Equal(2, bag.GetTownHallData().Levels[0].GetBuildingQuantity(4));
             Assert.Contains(10, bag.GetNewBuildingsListForNextTownHallLevel(0));
             Assert.Equal(TargetPhysicalTypeFlags.Ground, bag.GetBombTrapData().Levels[0].TargetingFilter);

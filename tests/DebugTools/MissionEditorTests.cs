@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using GameHost;
+using JALVEDOR.GameContext;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Datas;
 using JALVEDOR.ZenriTia.Tools;
@@ -10,7 +13,10 @@ using Xunit;
 
 namespace Tests.DebugTools
 {
-    /// <summary>D4: the mission editor reads the dungeon file, checks each mission's layout on a scratch grid and writes the file back.</summary>
+    /// <summary>
+    /// D4: the mission editor reads the dungeon file, checks each mission's layout on a scratch grid and writes the file back;
+    /// from its scene, its menu loads a mission, creates a building and saves.
+    /// </summary>
     [Collection("Engine")]
     public class MissionEditorTests
     {
@@ -83,6 +89,56 @@ namespace Tests.DebugTools
 
             checker.CheckMissions(null);
             Assert.Equal("Mission Data is Invaild!", File.ReadAllText(ReportPath()));
+        }
+
+        [Fact]
+        public void TheEditorsMenuLoadsAMissionCreatesABuildingAndSavesIt()
+        {
+            EngineLoop.Reset();
+            List<string> errors = new List<string>();
+            Application.LogCallback log = (pText, pTrace, pType) => { if (pType == LogType.Exception || pType == LogType.Error) errors.Add(pText); };
+            Application.logMessageReceived += log;
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            try
+            {
+                Boot.Start(null, DebugScenes.MISSION_EDITOR);
+                Assert.True(EngineLoop.RunUntil(() => MissionEditor.Instance != null && MissionEditor.Instance.Context != null && MissionEditor.Instance.Context.BuildingManager != null, 30, Program.FRAME_SECONDS));
+                MissionEditorMenu menu = MissionEditor.Instance.menu;
+                menu.OnLoadMission();
+                Assert.StartsWith("Group 0 Mission 1 Mission 1", menu.infoLabel.text);
+                Assert.True(menu.createBuildingButton.gameObject.activeSelf);
+
+                // A level 2 archer tower is created and, once its model has loaded, selected: the label shows it.
+                menu.buildingPopup.value = "ArcherTower";
+                menu.levelInput.value = "2";
+                menu.OnCreateBuilding();
+                Assert.True(Program.Run(10, false, () => menu.infoLabel.text.StartsWith("Building Index")));
+                Assert.Contains("Building Name ArcherTower\nBuilding Level 2", menu.infoLabel.text);
+
+                // Saved (to a scratch copy, not the shipped file) and checked again.
+                TextAsset file = MissionEditor.Instance.dungenXml;
+                string name = file.name;
+                file.name = Path.Combine(dir, "Dungeons");
+                try
+                {
+                    menu.OnSaveMission();
+                }
+                finally
+                {
+                    file.name = name;
+                }
+                DungenData saved = new MissionEditorDataParser(new TextAsset(File.ReadAllText(Path.Combine(dir, "Dungeons.xml")))).ParseDungenData();
+                Assert.Contains(saved.GetMissionGroupDataById(0).missionDatas.Single(m => m.ID == 1).buildingDatas, b => b.BuildingId == 9 && b.Level == 2);
+                Assert.StartsWith("Group ID 0 Name Chapter 1 Mission ID 1", File.ReadAllText(ReportPath()));
+                Assert.Empty(errors);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+                GameContextManager.Instance.PopContext();
+                EngineLoop.RunFrames(3, Program.FRAME_SECONDS);
+                Directory.Delete(dir, true);
+            }
         }
     }
 }

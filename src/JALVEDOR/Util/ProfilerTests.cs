@@ -11,7 +11,7 @@ public class ProfilerTests {
 
 	private static int android_frameCounter = 1;
 
-	private static int total_unity_write_cycles=1;
+	private static int total_unity_write_cycles=0;
 	private static int unity_frameCounter = 1;
 
 	private int textureTotalRuntimeMemoryUsed_MB;
@@ -48,13 +48,11 @@ public class ProfilerTests {
 			unity_file_writer= new StreamWriter(filePath, true);
 			unity_file_writer.WriteLine("[['FRAME', 'MonoHeapSize_MB', 'MonoUsedSize_MB', 'TotalAllocated_MB', 'TotalReserved_MB', 'RuntimeMemorySize_MB_Textures', 'RuntimeMemorySize_MB_Meshes', 'RuntimeMemorySize_MB_AudioClips', 'RuntimeMemorySize_MB_AnimationClips', 'RuntimeMemorySize_MB_Materials'],");
 			unity_file_writer.Close();
-			total_unity_write_cycles++;
 		} else {
 			
 			unity_file_writer= new StreamWriter(filePath, true);
 			internal_WriteUnityMemoryStatsToFile();
 			unity_file_writer.Close();
-			total_unity_write_cycles++;
 		}
 	}
 
@@ -86,7 +84,7 @@ public class ProfilerTests {
 	public void ResetAndroidFrameCounter()
 	{
 		android_frameCounter = 1;
-		total_unity_write_cycles = 1;
+		total_unity_write_cycles = 0;
 	}
 
 

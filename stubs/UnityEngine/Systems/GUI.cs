@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the immediate-mode GUI (GUI, GUILayout, GUILayoutOption, GUISkin, GUIStyle), GUIElement,
-// GUIText, GL and Gizmos. Nothing is drawn; a button reports a click that the host or a test queued with GUI.Click.
+// GUIText, GL and Gizmos. Nothing is drawn; a button reports a click that the host or a test queued with GUI.Click; a text
+// field clicked into takes the typed characters (Input.inputString).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -78,6 +79,38 @@ namespace UnityEngine
 			return pendingClicks.Remove(pText);
 		}
 
+		private static int textFieldFrame = -1;
+		private static int textFieldCount;
+		private static int focusedTextField = -1;
+
+		/// <summary>
+		/// A text field, told apart by its place among the frame's text fields. A click queued on its text (a click into
+		/// it) gives it the keyboard focus; the focused field takes the characters typed this frame ('\b' deletes one).
+		/// </summary>
+		internal static string TextField(string pText)
+		{
+			if (textFieldFrame != Time.frameCount) {
+				textFieldFrame = Time.frameCount;
+				textFieldCount = 0;
+			}
+			int id = textFieldCount++;
+			if (TakeClick(pText)) {
+				focusedTextField = id;
+			}
+			if (id != focusedTextField || !enabled) {
+				return pText;
+			}
+			string text = pText ?? string.Empty;
+			foreach (char c in Input.inputString) {
+				if (c == '\b') {
+					text = text.Substring(0, System.Math.Max(0, text.Length - 1));
+				} else if (c != '\n' && c != '\r') {
+					text += c;
+				}
+			}
+			return text;
+		}
+
 		public static void Label(Rect pPosition, string pText) { }
 		public static bool Button(Rect pPosition, string pText) { return TakeClick(pText); }
 
@@ -128,8 +161,8 @@ namespace UnityEngine
 		public static void Label(string pText, GUIStyle pStyle, params GUILayoutOption[] pOptions) { }
 		public static bool Button(string pText, params GUILayoutOption[] pOptions) { return GUI.TakeClick(pText); }
 		public static bool Button(string pText, GUIStyle pStyle, params GUILayoutOption[] pOptions) { return GUI.TakeClick(pText); }
-		public static string TextField(string pText, params GUILayoutOption[] pOptions) { return pText; }
-		public static string TextField(string pText, GUIStyle pStyle, params GUILayoutOption[] pOptions) { return pText; }
+		public static string TextField(string pText, params GUILayoutOption[] pOptions) { return GUI.TextField(pText); }
+		public static string TextField(string pText, GUIStyle pStyle, params GUILayoutOption[] pOptions) { return GUI.TextField(pText); }
 		public static bool Toggle(bool pValue, string pText, params GUILayoutOption[] pOptions) { return GUI.TakeClick(pText) ? !pValue : pValue; }
 	}
 

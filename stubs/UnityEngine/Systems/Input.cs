@@ -60,6 +60,9 @@ namespace UnityEngine
 		private static readonly List<Touch> touchList = new List<Touch>();
 		private static readonly List<int> touchPhaseUntil = new List<int>();
 		private static int lastFrameSeen;
+		/// <summary>The characters typed and the last frame (Time.frameCount) they are seen in.</summary>
+		private static string typed = string.Empty;
+		private static int typedUntil;
 
 		/// <summary>Axes that are movements of one frame.</summary>
 		private static readonly string[] movementAxes = { "Mouse X", "Mouse Y", "Mouse ScrollWheel" };
@@ -68,6 +71,9 @@ namespace UnityEngine
 		public static bool mousePresent { get; set; } = true;
 		public static bool multiTouchEnabled { get; set; }
 		public static Vector3 acceleration { get; set; } = new Vector3(0f, 0f, -1f);
+
+		/// <summary>The characters typed this frame ('\b' a backspace, '\n' a return).</summary>
+		public static string inputString { get { Expire(); return typed; } }
 
 		public static int touchCount { get { Expire(); return touchList.Count; } }
 		public static Touch[] touches { get { Expire(); return touchList.ToArray(); } }
@@ -117,6 +123,14 @@ namespace UnityEngine
 			if (heldKeys.Remove(pKey)) {
 				upKeys[pKey] = Time.frameCount + 1;
 			}
+		}
+
+		/// <summary>Types pText: its characters are inputString for one frame (added to those typed before that frame).</summary>
+		public static void SimulateTyping(string pText)
+		{
+			Expire();
+			typed = (typedUntil > Time.frameCount ? typed : string.Empty) + pText;
+			typedUntil = Time.frameCount + 1;
 		}
 
 		public static void SimulateMouseButtonDown(int pButton) { SimulateKeyDown(KeyCode.Mouse0 + pButton); }
@@ -213,6 +227,9 @@ namespace UnityEngine
 		private static void Expire(int pFrame)
 		{
 			RemoveBefore(downKeys, pFrame);
+			if (typedUntil < pFrame) {
+				typed = string.Empty;
+			}
 			RemoveBefore(upKeys, pFrame);
 			foreach (KeyValuePair<string, int> pair in new List<KeyValuePair<string, int>>(frameAxes)) {
 				if (pair.Value < pFrame) {

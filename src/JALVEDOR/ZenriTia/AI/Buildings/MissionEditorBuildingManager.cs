@@ -36,9 +36,10 @@ namespace JALVEDOR.ZenriTia.AI.Buildings
 
         /// <summary>
         /// Places a building from its mission position (the core tile, as the server sends it) and
-        /// loads its model. Returns null when the game data has no such building.
+        /// loads its model, then selects it when pSelect. Returns null when the game data has no
+        /// such building.
         /// </summary>
-        public PlayerBuildingEntity AddBuilding(int pBuildingId, int pLevel, int pIndexId, int pStorage, ushort pPosX, ushort pPosY)
+        public PlayerBuildingEntity AddBuilding(int pBuildingId, int pLevel, int pIndexId, int pStorage, ushort pPosX, ushort pPosY, bool pSelect = false)
         {
             if (!GameData.Instance.BuildingData.HasBuildingDataForId(pBuildingId))
             {
@@ -60,6 +61,10 @@ namespace JALVEDOR.ZenriTia.AI.Buildings
                 building.SetSceneObject(result);
                 building.SceneObject.transform.parent = ParentObject.transform;
                 OnBuildingCreated(building);
+                if (pSelect)
+                {
+                    SetSelectedBuilding(building);
+                }
             });
 
             return building;
@@ -118,15 +123,11 @@ namespace JALVEDOR.ZenriTia.AI.Buildings
 
         /// <summary>
         /// The building data was added to the current mission by the menu; it is placed here and
-        /// selected so it can be dragged to its spot.
+        /// selected, once its model has loaded, so it can be dragged to its spot.
         /// </summary>
         private void OnCreateBuilding(Datas.BuildingData pBuildingData)
         {
-            PlayerBuildingEntity building = AddBuilding(pBuildingData.BuildingId, pBuildingData.Level, pBuildingData.IndexId, pBuildingData.Storage, pBuildingData.PosX, pBuildingData.PosY);
-            if (building != null)
-            {
-                SetSelectedBuilding(building);
-            }
+            AddBuilding(pBuildingData.BuildingId, pBuildingData.Level, pBuildingData.IndexId, pBuildingData.Storage, pBuildingData.PosX, pBuildingData.PosY, true);
         }
 
         private void OnDeleteSelectedBuilding()
