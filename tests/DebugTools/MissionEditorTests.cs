@@ -112,7 +112,7 @@ namespace Tests.DebugTools
                 menu.buildingPopup.value = "ArcherTower";
                 menu.levelInput.value = "2";
                 menu.OnCreateBuilding();
-                Assert.True(Program.Run(10, false, () => menu.infoLabel.text.StartsWith("Building Index")));
+                Assert.True(Program.Run(10, () => menu.infoLabel.text.StartsWith("Building Index")));
                 Assert.Contains("Building Name ArcherTower\nBuilding Level 2", menu.infoLabel.text);
 
                 // Saved (to a scratch copy, not the shipped file) and checked again.

@@ -25,8 +25,8 @@ namespace Tests.DebugTools
             try
             {
                 Boot.Start(null, pScene);
-                Assert.True(Program.Run(10, false, () => Ended(pScene, logged)));
-                Program.Run(1, false, null);
+                Assert.True(Program.Run(10, () => Ended(pScene, logged)));
+                Program.Run(1, null);
             }
             finally
             {
