@@ -268,6 +268,23 @@ namespace GameHost
 			{
 				// The mission screen has one chapter button per chapter of the mission data.
 				missions.MissionSelectArray = GameData.Instance.DungenData.GetDungeonIds().Select(pId => Placeholders.Add<MissionSelectItem>(Placeholders.Child(root, "Mission" + pId))).ToArray();
+				// Each chapter's battle set (the prefab its button loads): an item per battle of the chapter, with the collider its tap hits and a flame per star.
+				foreach (int chapter in GameData.Instance.DungenData.GetDungeonIds())
+				{
+					int id = chapter;
+					EngineLoop.RegisterPrefab("Prefabs/UIPrefabs/SubSections/Mission/mission_battle_set_" + id, pSet =>
+					{
+						foreach (EctypeItemData battle in GameData.Instance.DungenData.GetDungeon(id).GetDungeonBattles().Where(pBattle => pBattle.ID > 0))
+						{
+							GameObject child = Placeholders.Child(pSet, "Battle" + battle.ID);
+							MissionSelectBattleItem item = child.AddComponent<MissionSelectBattleItem>();
+							item.MissionBattleID = battle.ID;
+							item.itemCollider = child.AddComponent<BoxCollider>();
+							Placeholders.Add<MissionSelectBattleItem>(child);
+							Placeholders.Items(item, "FlameSprites", 3);
+						}
+					});
+				}
 			}
 			root.SetActive(true);
 		}

@@ -5,6 +5,7 @@ using JALVEDOR.GameContext;
 using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.Battle;
 using JALVEDOR.ZenriTia.Context;
+using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Datas;
 using JALVEDOR.ZenriTia.Mission;
 using JALVEDOR.ZenriTia.SharedData;
@@ -28,10 +29,21 @@ namespace Tests.EndToEnd.Modes
 			int triesBefore = game.Servers.Game.MissionTriesLeft(game.UserId);
 			Assert.True(triesBefore > 0 && missions.MissionCount == triesBefore);
 
-			// What MissionRewardDisplay.OnAttackButtonPress does once the loading window opened.
+			// The mission screen: the chapter's button, the mission's battle item in the chapter's set, the attack button.
+			using Thrown thrown = new Thrown();
+			MissionSection.OpenWindow();
+			MissionSection section = null;
+			Assert.True(game.RunUntil(() => (section = UnityEngine.Object.FindObjectOfType<MissionSection>()) != null && section.MissionSelectRoot.activeSelf));
+			int chapter = GameData.Instance.DungenData.GetDungeonIds().First(c => GameData.Instance.DungenData.GetDungeon(c).GetDungeonBattle(missionId) != null);
+			section.MissionSelectArray[chapter].SendMessage("OnClick");
+			MissionSelectBattleItem item = null;
+			Assert.True(game.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<MissionSelectBattleItem>().FirstOrDefault(i => i.MissionBattleID == missionId)) != null));
+			item.Select();
+			Assert.True(item.SelectSprite.activeSelf && MissionRewardDisplay.GetDisplay().gameObject.activeSelf);
+			Assert.Equal(GameData.Instance.DungenData.GetDungeonBattle(missionId).GetAttribute<int>(EctypeItemData.EctypeItemAttribute.Gold).ToString("N0"), MissionRewardDisplay.GetDisplay().MoneyLabel.text);
+			MissionRewardDisplay.GetDisplay().OnAttackButtonPress();
 			MissionBattleGameContext battle = null;
-			LoadingSection.OpenWindow(() => GameContextManager.Instance.PushContext(battle = new MissionBattleGameContext(missionId)), null);
-			Assert.True(game.RunUntil(() => battle != null && battle.BattleManager != null && battle.BattleManager.GetState() == MissionBattleManager.InternalState.Preparing, 20));
+			Assert.True(game.RunUntil(() => (battle = GameContextManager.Instance.GetCurrentContext<MissionBattleGameContext>()) != null && battle.BattleManager != null && battle.BattleManager.GetState() == MissionBattleManager.InternalState.Preparing, 20));
 			Assert.Equal(triesBefore - 1, game.Servers.Game.MissionTriesLeft(game.UserId));
 			Assert.Equal(triesBefore - 1, missions.MissionCount);
 
@@ -45,6 +57,7 @@ namespace Tests.EndToEnd.Modes
 			Assert.True(game.RunUntil(() => missions.MissionCount == GameServer.MissionLayouts.DungenNum));
 			Assert.Equal(gems - GameServer.MissionLayouts.Cash, game.Save.Gems);
 			Assert.Equal(GameServer.MissionLayouts.DungenNum, game.Servers.Game.MissionTriesLeft(game.UserId));
+			thrown.None();
 		}
 
 		/// <summary>

@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.EndToEnd
+{
+	/// <summary>The exceptions the game logs from its making to None(): a job that logs one is broken.</summary>
+	internal sealed class Thrown : IDisposable
+	{
+		private readonly List<string> thrown = new List<string>();
+
+		public Thrown()
+		{
+			Application.logMessageReceived += Caught;
+		}
+
+		private void Caught(string pText, string pStack, LogType pType)
+		{
+			if (pType == LogType.Exception)
+			{
+				thrown.Add(pText + pStack);
+			}
+		}
+
+		/// <summary>Checks that none was logged.</summary>
+		public void None()
+		{
+			Assert.Empty(thrown);
+		}
+
+		public void Dispose()
+		{
+			Application.logMessageReceived -= Caught;
+		}
+	}
+}
