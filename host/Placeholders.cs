@@ -46,6 +46,7 @@ namespace GameHost
 			{ "GangChatTab.chatInfoBoxPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ChatUserInfo) } },
 			{ "WorldChatTab.chatInfoBoxPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ChatUserInfo) } },
 			{ "HBGSection.WaveItemPrefab", new[] { typeof(HBGTierItem) } },
+			{ "HBGUIReference.TierItemPrefab", new[] { typeof(HBGTierItem) } },
 			{ "TombstoneManager.SoldierTombstonePrefab", new Type[0] },
 			{ "TombstoneManager.GreenTombstonePrefab", new Type[0] },
 			{ "TombstoneManager.BlueTombstonePrefab", new Type[0] },

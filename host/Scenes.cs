@@ -286,6 +286,16 @@ namespace GameHost
 					});
 				}
 			}
+			HBGSection hbg = root.GetComponent<HBGSection>();
+			if (hbg != null)
+			{
+				// A tier list per game mode (the array is indexed by the mode), a main tab per tab the section switches between, a ranking tab per ranking.
+				Placeholders.Items(hbg, "UIReferences", Enum.GetValues(typeof(JALVEDOR.ZenriTia.SharedData.HBGMode)).Length - 1);
+				// The tier item's trophy shows its icon (a level deeper than the placeholders reach).
+				Array.ForEach(hbg.UIReferences, pReference => Placeholders.Add<TrophyItem>(pReference.TierItemPrefab.Trophy.gameObject));
+				Placeholders.Items(hbg.MainTabController, "tabItems", Enum.GetValues(typeof(HBGSection.CustomTab)).Length - 1);
+				Placeholders.Items(hbg.RankingTabController, "tabItems", Enum.GetValues(typeof(JALVEDOR.ZenriTia.SharedData.HBGRanking)).Length - 1);
+			}
 			root.SetActive(true);
 		}
 

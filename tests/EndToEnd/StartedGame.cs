@@ -95,6 +95,7 @@ namespace Tests.EndToEnd
                 case GameServer.MoneyType.Honor: return Player.Honor;
                 case GameServer.MoneyType.Gems: return Player.Gems;
                 case GameServer.MoneyType.Shards: return Player.Shards;
+                case GameServer.MoneyType.Might: return Player.Might;
                 default: return -1;
             }
         }

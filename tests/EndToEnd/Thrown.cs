@@ -26,7 +26,7 @@ namespace Tests.EndToEnd
 		/// <summary>Checks that none was logged.</summary>
 		public void None()
 		{
-			Assert.Empty(thrown);
+			Assert.True(thrown.Count == 0, string.Join("\n", thrown));
 		}
 
 		public void Dispose()

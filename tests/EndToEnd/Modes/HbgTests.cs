@@ -27,13 +27,9 @@ namespace Tests.EndToEnd.Modes
 			var tiers = GameData.Instance.DefensiveBattleData.GetTierDatas();
 			int wave = tiers.First().BeginID + 1;
 
-			// What HBGSection sends for its ranking tab and its contents page.
-			NotificationCenter.Instance.Notify<HBGRanking, int>("JALVEDOR.NC.Context.HBGContex.REQUEST_RANK", HBGRanking.GLOBAL, wave);
-			Assert.True(game.RunUntil(() => hbg.GetRankingWave() == wave));
-			int ranked = game.Servers.Players.All().Count(p => game.Servers.Game.HbgOf(p.UserId).BestTimes.Keys.Any(k => k % 1000 == wave));
-			Assert.Equal(System.Math.Min(10, ranked), hbg.GetRankingInfo(HBGRanking.GLOBAL)?.Count ?? 0);
-
-			NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.HBGContex.REQUEST_BEST_RECORDS");
+			// The screen: the turf mode's button asks for the best records, the ranking tab lists the waves, a wave's item asks for its ranking.
+			using Thrown thrown = new Thrown();
+			HBGSection section = OpenMode(HBGMode.TurfTactics);
 			int waves = tiers.Sum(t => t.EndID - t.BeginID + 1);
 			Assert.True(game.RunUntil(() => hbg.GetWaveRecordCount() == waves));
 			GameServer.HbgProgress progress = game.Servers.Game.HbgOf(game.UserId);
@@ -42,6 +38,39 @@ namespace Tests.EndToEnd.Modes
 			// Tiers below the highest one the server's top wave opens show as completed.
 			int open = GameData.Instance.DefensiveBattleData.GetTopEnterTierLevel((ushort)progress.TopWave);
 			Assert.Equal(tiers.Select(t => t.Level < open), hbg.GetClearanceInfo().Select(c => c.IsCompleted));
+
+			// The tabs listen from their first frame.
+			Assert.True(game.RunUntil(() => section.MainTabController.tabItems[(int)HBGSection.CustomTab.RANKING].OnClick != null));
+			section.MainTabController.tabItems[(int)HBGSection.CustomTab.RANKING].OnItemClick();
+			HBGTierItem item = null;
+			Assert.True(game.RunUntil(() => (item = section.WaveGridPanel.GetComponentsInChildren<HBGTierItem>().SingleOrDefault(i => i.ID == wave)) != null && item.GetComponent<UIEventListener>()?.onClick != null));
+			Assert.Equal(waves, section.WaveGridPanel.GetComponentsInChildren<HBGTierItem>().Length);
+			item.SendMessage("OnClick");
+			Assert.True(game.RunUntil(() => hbg.GetRankingWave() == wave));
+			int ranked = game.Servers.Players.All().Count(p => game.Servers.Game.HbgOf(p.UserId).BestTimes.Keys.Any(k => k % 1000 == wave));
+			Assert.Equal(System.Math.Min(10, ranked), hbg.GetRankingInfo(HBGRanking.GLOBAL)?.Count ?? 0);
+			Assert.Equal(System.Math.Min(10, ranked), section.RankingGridPanel.GetComponentsInChildren<HBGRankingItem>().Length);
+			JALVEDOR.UI.WindowManager.Instance.PopAllDialogs();
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<HBGSection>() == null));
+			thrown.None();
+		}
+
+		/// <summary>The HBG window opened and the mode's button pressed.</summary>
+		private HBGSection OpenMode(HBGMode pMode)
+		{
+			HBGSection.OpenWindow();
+			Assert.True(game.RunUntil(() => JALVEDOR.UI.WindowManager.Instance.GetDialogAtDepth(0) is JALVEDOR.UI.DialogInfo top && top.name == "HereBeGangsters"
+				&& top.state == JALVEDOR.UI.DialogInfo.DialogState.ShowAnimationFinished));
+			HBGSection section = UnityEngine.Object.FindObjectOfType<HBGSection>();
+			if (pMode == HBGMode.TurfTactics)
+			{
+				section.OnSelectTurfTacticsMode();
+			}
+			else
+			{
+				section.OnSelectBigBadBossesMode();
+			}
+			return section;
 		}
 
 		/// <summary>
@@ -55,6 +84,9 @@ namespace Tests.EndToEnd.Modes
 			int turf = progress.TurfTries.Used, boss = progress.BossTries.Used;
 			Battle(HBGMode.TurfTactics, GameData.Instance.DefensiveBattleData.GetTierDatas().First().Level);
 			Assert.Equal(turf + 1, progress.TurfTries.Used);
+			// The bosses' button opens their tiers at the first tier's might.
+			uint power = (uint)GameData.Instance.HeroInvadeData.GetFirstTierData().NeedPower;
+			game.ServerSetsMoney(GameServer.MoneyType.Might, s => s.Might = System.Math.Max(s.Might, power));
 			Battle(HBGMode.BigBadBosses, progress.BossLevel + 1);
 			Assert.Equal(boss + 1, progress.BossTries.Used);
 		}
@@ -64,11 +96,21 @@ namespace Tests.EndToEnd.Modes
 			HBGContextNotification.ResultData? result = null;
 			NotifyDelegate<HBGContextNotification.ResultData> onResult = r => result = r;
 			NotificationCenter.Instance.AddListener("JALVEDOR.NC.Context.HBGContex.SHOW_RESULT", onResult);
-			// What HBGSection.OnChallenge does for the selected mode and tier.
-			JALVEDOR.UI.WindowManager.Instance.PopAllDialogs();
-			LoadingSection.OpenWindow(() => GameContextManager.Instance.PushContext(new HBGBattleContext(pMode, pLevel)));
+			// The screen: the mode's button, the tier's item in the mode's tier list, the challenge button.
+			using Thrown thrown = new Thrown();
+			HBGSection section = OpenMode(pMode);
+			HBGTierItem tier = null;
+			Assert.True(game.RunUntil(() => (tier = section.UIReferences[(int)pMode].TierGridPanel.GetComponentsInChildren<HBGTierItem>().SingleOrDefault(i => i.ID == pLevel)) != null
+				&& tier.GetComponent<UIEventListener>()?.onClick != null));
+			HereBeGangstersDataBag tiers = pMode == HBGMode.TurfTactics ? GameData.Instance.DefensiveBattleData : GameData.Instance.HeroInvadeData;
+			Assert.Equal(tiers.GetTierCount(), section.UIReferences[(int)pMode].TierGridPanel.GetComponentsInChildren<HBGTierItem>().Length);
+			Assert.True(tier.boxCollider.enabled);
+			tier.SendMessage("OnClick");
+			Assert.True(tier.Selected.activeSelf);
+			section.OnChallenge();
 			Assert.True(game.RunUntil(() => GameContextManager.Instance.GetCurrentContext<HBGBattleContext>()?.BattleManager.State == HBGBattleManager.InternalState.Battling
 				&& game.Servers.Game.SocialOf(game.UserId).Battle != null, 30));
+			Assert.Equal(pLevel, game.Servers.Game.HbgOf(game.UserId).Run.Tier);
 			UnityEngine.Object.FindObjectOfType<HBGBattleMenu>().OnEndBattleButtonPress();
 			bool shown = game.RunUntil(() => result != null, 20);
 			NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Context.HBGContex.SHOW_RESULT", onResult);
@@ -78,6 +120,7 @@ namespace Tests.EndToEnd.Modes
 			Assert.False(result.Value.isWin);
 			UnityEngine.Object.FindObjectOfType<HBGBattleResultsFX>().ButtonClicked();
 			game.BackAtBase();
+			thrown.None();
 			// Back at the base, a save still in the tutorial is greeted again (the next challenge closes it).
 			Assert.True(TutorialManager.Instance.IsStepCompleted(TutorialManager.GameTutorial.TROOPS)
 				|| game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MascotGreeting>() != null));
