@@ -47,6 +47,8 @@ namespace GameHost
 			{ "WorldChatTab.chatInfoBoxPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.ChatUserInfo) } },
 			{ "HBGSection.WaveItemPrefab", new[] { typeof(HBGTierItem) } },
 			{ "HBGUIReference.TierItemPrefab", new[] { typeof(HBGTierItem) } },
+			{ "FightClubSection.pObjectPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.FightClubItem) } },
+			{ "FightClubBattleHud.objectBattleHeroPrefab", new[] { typeof(JALVEDOR.ZenriTia.FightClub.FightClubDeployItem) } },
 			{ "TombstoneManager.SoldierTombstonePrefab", new Type[0] },
 			{ "TombstoneManager.GreenTombstonePrefab", new Type[0] },
 			{ "TombstoneManager.BlueTombstonePrefab", new Type[0] },

@@ -296,6 +296,14 @@ namespace GameHost
 				Placeholders.Items(hbg.MainTabController, "tabItems", Enum.GetValues(typeof(HBGSection.CustomTab)).Length - 1);
 				Placeholders.Items(hbg.RankingTabController, "tabItems", Enum.GetValues(typeof(JALVEDOR.ZenriTia.SharedData.HBGRanking)).Length - 1);
 			}
+			FightClubSection arena = root.GetComponent<FightClubSection>();
+			if (arena != null)
+			{
+				// A row per report the server's arena info carries.
+				Placeholders.Items(arena, "ReportItemList", new MSG_RESP_RACINGINFO().ReportData.Length);
+				// An opponent's tile shows its selection mark once clicked.
+				arena.pObjectPrefab.GetComponent<FightClubItem>().objectShowSelected.SetActive(false);
+			}
 			root.SetActive(true);
 		}
 
@@ -314,7 +322,8 @@ namespace GameHost
 			Hud<ReplayMenu>("Replay", REPLAY_MENU_LOADED, ReplayHudRoot);
 			Hud<HBGBattleMenu>("HereBeGangstersHud", null, (pMenu, pRoot) => pMenu.HUDRoot = pRoot);
 			Hud<HBGBattleResultsFX>("HereBeGangstersResultsFX", null, (pFx, pRoot) => pFx.UIRoot = pRoot);
-			Hud<FightClubBattleHud>("FightClubPreBattleHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => { });
+			// The pre-battle HUD deploys the hero picked in its list on the attacker's spawn spot a tap picks.
+			Hud<FightClubBattleHud>("FightClubPreBattleHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => Placeholders.Child(pRoot, "SpawnLocationSelector").AddComponent<HeroSpawnLocationSelector>());
 			Hud<FightClubDefenseHud>("FightClubDefenseHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => { });
 			Hud<ReplayMenu>("ReplayArena", REPLAY_MENU_LOADED, (pMenu, pRoot) =>
 			{

@@ -32,6 +32,8 @@ namespace Tests.EndToEnd.Modes
 
 			FightClubSection.OpenWindow();
 			Assert.True(game.RunUntil(() => arena.hasBeenSet && arena.RankingId == rank && UnityEngine.Object.FindObjectOfType<FightClubSection>() != null));
+			// A tile per opponent.
+			Assert.Equal(arena.GetRacingEnemyList().Select(e => e.UserId), UnityEngine.Object.FindObjectOfType<FightClubSection>().gridPanel.GetComponentsInChildren<FightClubItem>().Select(i => i.Data.UserId));
 			WindowManager.Instance.PopDialog();
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<FightClubSection>() == null));
 
@@ -61,46 +63,91 @@ namespace Tests.EndToEnd.Modes
 			Opponent();
 			FightClubData arena = DataCenter.Instance.GetData<FightClubData>(FightClubData.FIGHT_CLUB_DATA_ID).Data;
 			FightClubBattleHudData hud = DataCenter.Instance.GetData<FightClubBattleHudData>(FightClubBattleHudData.FIGHT_CLUB_BATTLE_HUD_DATA_ID).Data;
-			NotificationCenter.Instance.Notify(CONTEXT + "REQUEST_RACING_INFO");
-			Assert.True(game.RunUntil(() => hud.GetHeroCount() > 0 && arena.GetRacingEnemyList().Any(e => e.HeroLen > 0)));
-			RacingEnemyEntity enemy = arena.GetRacingEnemyList().First(e => e.HeroLen > 0);
 			int tries = game.Save.RacingNum;
+			using Thrown thrown = new Thrown();
 
-			// The opponent's challenge button; the HUD's hero pick on a lane spot, its start and its exit (a loss).
-			NotificationCenter.Instance.Notify<long>(CONTEXT + "REQUEST_RACING_BATTLE", enemy.UserId);
+			// The arena window's opponent tile (one with a fighting hero), its challenge button.
+			FightClubSection section = Open();
+			FightClubItem tile = null;
+			Assert.True(game.RunUntil(() => (tile = section.gridPanel.GetComponentsInChildren<FightClubItem>().FirstOrDefault(i => i.Data.HeroLen > 0)) != null));
+			RacingEnemyEntity enemy = tile.Data;
+			Assert.Equal(enemy.Name, tile.labelName.text);
+			tile.SendMessage("OnClick");
+			Assert.True(section.ChallengeButton.isEnabled);
+			section.OnChallenge();
 			Func<FightClubContext> fight = () => GameContextManager.Instance.GetCurrentContext<FightClubContext>();
 			Assert.True(game.RunUntil(() => fight()?.BattleManager.GetBattleController() is FightClubBattleController c && c.CurrentStage == FightClubBattleController.Stage.Deployment, 30));
 			Assert.Equal(tries - 1, game.Save.RacingNum);
-			NotificationCenter.Instance.Notify(CONTEXT + "DEPLOY", hud.GetHeroEntityMap().Values.First().Id, FightClubConsts.DeploymentPosition.Center, FightClubConsts.SubPosition.Front);
-			NotificationCenter.Instance.Notify(CONTEXT + "START_BATTLE");
+
+			// The HUD: a hero's item in its list, a tap on a lane's front spot, the start button, then the exit button (a loss).
+			FightClubBattleHud battleHud = UnityEngine.Object.FindObjectOfType<FightClubBattleHud>();
+			FightClubDeployItem heroItem = null;
+			Assert.True(game.RunUntil(() => (heroItem = battleHud.gridPanel.GetComponentsInChildren<FightClubDeployItem>().FirstOrDefault()) != null));
+			heroItem.SendMessage("OnClick");
+			UnityEngine.Object.FindObjectsOfType<SpawnLocation>().Single(l => l.GetTeam() == FightClubConsts.Team.Attacker && l.GetLane() == FightClubConsts.DeploymentPosition.Center
+				&& l.GetDepth() == FightClubConsts.SubPosition.Front).SendMessage("OnClick");
+			Assert.True(game.RunUntil(() => hud.GetHeroEntityMap().Values.Any(h => h.Deployed)));
+			battleHud.ButtonStartGetClick();
 			Assert.True(game.RunUntil(() => ((FightClubBattleController)fight().BattleManager.GetBattleController()).CurrentStage == FightClubBattleController.Stage.Fight));
-			NotificationCenter.Instance.Notify(CONTEXT + "EXIT_BATTLE");
+			battleHud.ButtonEndingBattleGetClick();
 			Func<BattleReport> report = () => game.Servers.Game.SocialOf(game.UserId).RacingReports.LastOrDefault(r => r.ReportId == fight().ReportId);
 			uint reportId = fight().ReportId;
 			Assert.True(game.RunUntil(() => report() != null && UnityEngine.Object.FindObjectOfType<JALVEDOR.ZenriTia.UI.FightClubBattleResult>() != null, 15));
 			Assert.Equal((enemy.UserId, 1), (report().DefenderId, report().Type));
 			UnityEngine.Object.FindObjectOfType<JALVEDOR.ZenriTia.UI.FightClubBattleResult>().ButtonExitGetClick();
-			game.BackAtBase();
+			AtBase();
 
-			// The replay the battle uploaded plays back to the recorded loss.
+			// The window's report row plays the replay the battle uploaded back to the recorded loss; its end button leaves it.
 			Assert.True(game.RunUntil(() => game.Servers.Http.FindReplay("replay_" + reportId + ".gz") != null));
+			section = Open();
+			FightClubReport row = null;
+			Assert.True(game.RunUntil(() => (row = section.ReportItemList.FirstOrDefault(r => r.gameObject.activeInHierarchy)) != null));
 			FightClubResultsData played = null;
 			NotifyDelegate<FightClubResultsData> onEnd = r => played = r;
 			NotificationCenter.Instance.AddListener(CONTEXT + "BATTLE_ENDED", onEnd);
-			UIUtil.EnterFightClubReplay(reportId, true);
+			row.ButtonGetClick();
 			bool ended = game.RunUntil(() => played != null, 60);
 			NotificationCenter.Instance.RemoveListener(CONTEXT + "BATTLE_ENDED", onEnd);
 			Assert.True(ended);
 			Assert.False(played.IsAttackerVictorious);
-			NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.BattleReplayContext.REQUEST_EXIT");
-			game.BackAtBase();
+			UnityEngine.Object.FindObjectOfType<ReplayMenu>().OnButtonEndGetClick();
+			AtBase();
 
-			// Extra tries: FightClubSection's buy button; the server takes the fee in gems and gives the day's tries back.
+			// Extra tries: the window and its buy button's prompt; the server takes the fee in gems
+			// and gives the day's tries back.
+			section = Open();
 			int gems = game.Save.Gems;
-			arena.SetBattleChances(game.Save.RacingNum);
 			int fee = arena.BuyBattleChancesFee;
-			NotificationCenter.Instance.Notify(CONTEXT + "REQUEST_RACING_ADD_BATTLE_NUM");
+			Assert.True(section.BuyMoreBattleChance.activeSelf);
+			section.OnBuyBattleChances();
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CostPromptPopup>() != null));
+			UnityEngine.Object.FindObjectOfType<CostPromptPopup>().OnConfirmButton();
 			Assert.True(game.RunUntil(() => game.Save.Gems == gems - fee && arena.BattleChances == game.Save.RacingNum && game.Save.RacingNum > tries - 1));
+			Assert.Equal(game.Save.RacingNum.ToString(), section.labelBattleChances.text);
+			WindowManager.Instance.PopAllDialogs();
+			Assert.True(game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0));
+			thrown.None();
+		}
+
+		/// <summary>Back at the base, where a save still in the tutorial is greeted over the window the battle or replay opened again.</summary>
+		private void AtBase()
+		{
+			game.BackAtBase();
+			Assert.True(JALVEDOR.ZenriTia.Tutorial.TutorialManager.Instance.IsStepCompleted(JALVEDOR.ZenriTia.Tutorial.TutorialManager.GameTutorial.TROOPS)
+				|| game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MascotGreeting>() != null));
+		}
+
+		/// <summary>The arena window on top (the one shown, else a new one), with the server's arena info.</summary>
+		private FightClubSection Open()
+		{
+			FightClubData arena = DataCenter.Instance.GetData<FightClubData>(FightClubData.FIGHT_CLUB_DATA_ID).Data;
+			Func<bool> shown = () => WindowManager.Instance.GetDialogAtDepth(0) is DialogInfo top && top.name == "FightClub" && top.state == DialogInfo.DialogState.ShowAnimationFinished;
+			if (!shown())
+			{
+				FightClubSection.OpenWindow();
+			}
+			Assert.True(game.RunUntil(() => shown() && arena.hasBeenSet && arena.BattleChances == game.Save.RacingNum));
+			return (FightClubSection)WindowManager.Instance.GetDialogAtDepth(0).dialogSceneController;
 		}
 
 		/// <summary>A second player of the stand-in server, signed in through its own account registry, with a fighting hero.</summary>
