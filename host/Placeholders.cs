@@ -37,6 +37,7 @@ namespace GameHost
 			{ "TargetFollowingUIManager.TimerBarPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingTimer) } },
 			{ "TargetFollowingUIManager.MeterPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingMeter) } },
 			{ "TargetFollowingMenu.MenuButtonPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingMenuButton), typeof(ButtonPressScale) } },
+			{ "BuildingMenu.MenuButtonPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.BuildingMenuButton) } },
 			{ "ChatSection.gangChatPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.GangChatTab) } },
 			{ "ChatSection.worldChatPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.WorldChatTab) } },
 			{ "ChatSection.privateChatPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.PrivateChatTab) } },

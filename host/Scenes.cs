@@ -197,6 +197,8 @@ namespace GameHost
 			}
 			GameObject cameraObject = Placeholders.Child(rig, "WorldCamera");
 			cameraObject.AddComponent<Camera>().tag = "MainCamera";
+			// Taps and clicks reach the buildings and the ground through the world camera.
+			cameraObject.AddComponent<UICamera>();
 			Placeholders.Add<WorldCameraController>(cameraObject);
 			return cameraObject;
 		}
@@ -209,6 +211,8 @@ namespace GameHost
 			Placeholders.Add<SubsectionManager>(Placeholders.Child(root, "SubsectionManager"));
 			// The menus, timers and meters over the base's buildings; a collection's burst has one unit per collected resource.
 			Placeholders.Add<TargetFollowingUIManager>(Placeholders.Child(root, "TargetFollowingUIManager"));
+			// The selected wall row's menu (its rotate and level-up buttons).
+			Placeholders.Add<BuildingMenu>(Placeholders.Child(root, "BuildingMenu"));
 			HudResourcesCollectionAnim burst = Resources.Load<GameObject>(Placeholders.TemplatePath(typeof(TargetFollowingUIManager), "ResourcesCollectionAnimPrefab")).GetComponent<HudResourcesCollectionAnim>();
 			burst.animUnits = new[] { BuildingDataBag.BuildingType.GoldMine, BuildingDataBag.BuildingType.ManaMine, BuildingDataBag.BuildingType.Debris }
 				.Select(pType => new CollectionAnimUnit { BuildingType = pType, AnimPrefab = Placeholders.Child(burst.gameObject, pType.ToString()), CollectionStartSFX_ID = "", CollectionPopSFX_ID = "" }).ToList();

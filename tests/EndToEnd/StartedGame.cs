@@ -100,6 +100,25 @@ namespace Tests.EndToEnd
             }
         }
 
+        /// <summary>A tap at the world point pWorld as the player's finger gives it: pressed over it for a frame, then lifted.</summary>
+        public void Tap(Vector3 pWorld)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(pWorld);
+            foreach (bool down in new[] { true, false })
+            {
+                if (down)
+                {
+                    Input.SimulateMouseButtonDown(0);
+                }
+                else
+                {
+                    Input.SimulateMouseButtonUp(0);
+                }
+                int frames = 0;
+                RunUntil(() => frames++ > 0);
+            }
+        }
+
         /// <summary>Runs until the base is shown again (GameSceneContext started), then checks the connection was kept.</summary>
         public void BackAtBase(double pSeconds = 20)
         {

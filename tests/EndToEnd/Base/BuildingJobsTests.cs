@@ -175,14 +175,27 @@ namespace Tests.EndToEnd.Base
 			int[] row = { before, before + 1 };
 			Assert.All(row, i => Assert.Equal((Wall, 0), (Saved(i).BuildingId, Saved(i).Level)));
 
-			Manager.SetSelectedBuilding((PlayerBuildingEntity)Manager.GetRegisteredBuildingEntity(before));
-			NotificationCenter.Instance.Notify(WallRowManagerNotification.DO_SELECT_WALL_ROW);
-			NotificationCenter.Instance.Notify(WallRowManagerNotification.DO_UPGRADE_WALL_ROW);
+			// The screen: a tap on the wall, its menu's full-row button, the row menu's level-up button, the cost prompt's confirm.
+			using Thrown thrown = new Thrown();
+			game.Tap(Manager.GetRegisteredBuildingEntity(before).SceneObject.transform.position);
+			TargetFollowingMenuButton fullRow = null;
+			Assert.True(game.RunUntil(() => (fullRow = Button<TargetFollowingMenuButton>("button_menu_row")) != null));
+			fullRow.ButtonClicked();
+			BuildingMenuButton levelUp = null;
+			Assert.True(game.RunUntil(() => (levelUp = Button<BuildingMenuButton>("button_menu_levelup")) != null));
+			Assert.NotNull(Button<BuildingMenuButton>("button_menu_rotate"));
+			int cost = row.Sum(i => (int)JALVEDOR.ZenriTia.Data.GameData.Instance.BuildingData.GetWallData().Levels[1].UpgradeCost.Amount);
+			Assert.Equal(cost.ToString("N0"), levelUp.ValueLabel.text);
+			levelUp.SendMessage("OnClick");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CostPromptPopup>() != null));
+			UnityEngine.Object.FindObjectOfType<CostPromptPopup>().OnConfirmButton();
 
 			Assert.True(game.RunUntil(() => row.All(i => Manager.GetRegisteredBuildingEntity(i).Level == 1)));
 			Assert.All(row, i => Assert.Equal(1, Saved(i).Level));
 			Assert.Equal(game.Save.Gold, Player.Gold);
 			Manager.DeselectBuilding();
+			Assert.True(game.RunUntil(() => Button<BuildingMenuButton>("button_menu_rotate") == null));
+			thrown.None();
 		}
 
 		[Fact]
@@ -221,6 +234,12 @@ namespace Tests.EndToEnd.Base
 			Assert.True(game.RunUntil(() => Player.Gold == gold + 100 && Player.WorkersMax == workers + 1 && Player.ProtectTimeStamp > protect + 86000));
 			Assert.Equal((gold + 100, workers + 1), (game.Save.Gold, game.Save.Workers));
 			Assert.Equal(game.Save.Gems, Player.Gems);
+		}
+
+		/// <summary>The shown menu button of type T whose icon is pIcon, or null.</summary>
+		private static T Button<T>(string pIcon) where T : Component
+		{
+			return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(b => b.gameObject.activeInHierarchy && b.GetComponentsInChildren<UISprite>().Any(s => s.spriteName == pIcon));
 		}
 
 		/// <summary>The screen's ghost then its confirm button; the index the server gave the building.</summary>

@@ -23,9 +23,9 @@ namespace Tests.EndToEnd.UI
             PlayerBuildingEntity building = context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => b.Level >= 0 && b.RemainingUpgradeTime == 0
                 && !special.Contains(b.EntityData.ID) && new[] { 1, 2 }.All(GameData.Instance.BuildingData.GetBuildingLevelData(b.EntityData.ID, b.Level).ButtonType.Contains));
 
-            // What a tap on the building does (BuildingEntityInput → the entity's selection handler).
+            // A tap on the building, through the world camera to its BuildingEntityInput.
             // A menu left open by an earlier selection goes at the end of the frame in which another building is selected.
-            context.BuildingManager.SetSelectedBuilding(building);
+            game.Tap(building.SceneObject.transform.position);
             string name = GameData.Instance.Textdata.GetTextEntry(building.EntityData.NameId).Text;
             TargetFollowingMenu[] menus = null;
             Assert.True(game.RunUntil(() => (menus = UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>()).Length == 1 && menus[0].MenuTitle.text.StartsWith(name), 2));
@@ -35,7 +35,9 @@ namespace Tests.EndToEnd.UI
             Assert.Contains("button_menu_info", icons);
             Assert.Contains("button_menu_levelup", icons);
 
-            NotificationCenter.Instance.Notify(BuildingManagerNotification.DO_DESELECT);
+            // A tap on free ground.
+            Point2D free = GridUtil.GetPlaceablePoint(context.GroundGrid, new Point2D(10, 40), new Point2D(2, 2), 2);
+            game.Tap(GridUtil.TileCoordToWorldPoint(free + new Point2D(1, 1), context.GroundGrid));
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 0, 2));
         }
     }
