@@ -308,6 +308,17 @@ namespace GameHost
 				// An opponent's tile shows its selection mark once clicked.
 				arena.pObjectPrefab.GetComponent<FightClubItem>().objectShowSelected.SetActive(false);
 			}
+			HeroConsumeSection consume = root.GetComponent<HeroConsumeSection>();
+			if (consume != null)
+			{
+				// A slot per hero the window can pick to consume (its DevourHeroIDs).
+				Placeholders.Items(consume, "HeroBeConsumedList", ((int[])typeof(HeroConsumeSection).GetField("DevourHeroIDs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(consume)).Length);
+			}
+			// A sprite effect (a hero's star pulse) plays at least one frame.
+			foreach (SpriteUIFXPlayer effect in root.GetComponentsInChildren<SpriteUIFXPlayer>(true))
+			{
+				typeof(SpriteUIFXPlayer).GetField("FrameNumbers", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(effect, new[] { 0 });
+			}
 			root.SetActive(true);
 		}
 

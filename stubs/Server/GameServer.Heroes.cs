@@ -303,24 +303,24 @@ namespace StandInServer
 			pConnection.Send(answer);
 		}
 
-		/// <summary>1508 → 1006 + 1509: the hero becomes its NextId, at that entry's NeedLvl, NeedGold and NeedHonor.</summary>
+		/// <summary>1508 → 1006 + 1509: the hero becomes its NextId, at its own entry's NeedLvl, NeedGold and NeedHonor (the upgrade screens read them there).</summary>
 		private void OnUpgradeHeroStar(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_UPGRADEHEROSTAR pRequest)
 		{
 			HeroState hero = FindHero(pSave, pRequest.HeroIndexId);
 			HeroData data = hero != null ? Heroes.GetHeroData(hero.HeroId) : null;
 			HeroData next = data != null && data.NextId > 0 ? Heroes.GetHeroData(data.NextId) : null;
-			if (next == null || HeroLevel(hero) < next.NeedLvl)
+			if (next == null || HeroLevel(hero) < data.NeedLvl)
 			{
 				Refuse(pSave, "star up of hero " + pRequest.HeroIndexId);
 				return;
 			}
-			if (pSave.Gold < next.NeedGold || pSave.Honor < next.NeedHonor)
+			if (pSave.Gold < data.NeedGold || pSave.Honor < data.NeedHonor)
 			{
 				Refuse(pSave, "star up of hero " + pRequest.HeroIndexId + " (cannot pay)");
 				return;
 			}
-			Pay(pConnection, pSave, MoneyType.Gold, next.NeedGold, false);
-			Pay(pConnection, pSave, MoneyType.Honor, next.NeedHonor, false);
+			Pay(pConnection, pSave, MoneyType.Gold, data.NeedGold, false);
+			Pay(pConnection, pSave, MoneyType.Honor, data.NeedHonor, false);
 			hero.HeroId = next.Id;
 			MSG_RESP_UPGRADEHEROSTAR answer = MsgFactory.Create<MSG_RESP_UPGRADEHEROSTAR>();
 			answer.HeroIndexId = hero.IndexId;

@@ -41,6 +41,20 @@ namespace Tests.EndToEnd
 			return pGame.Save.Heroes.Single(h => h.IndexId == next);
 		}
 
+		/// <summary>
+		/// The server changes the save's heroes (a battle's experience, a reward's hero) and sends its hero list (1501);
+		/// runs until pShown holds on the client.
+		/// </summary>
+		public static void ServerSetsHeroes(StartedGame pGame, Action<PlayerSave> pChange, Func<bool> pShown)
+		{
+			lock (pGame.Save)
+			{
+				pChange(pGame.Save);
+				pGame.Servers.Game.BuildHeroInfo(pGame.Save).ForEach(m => pGame.Servers.Game.SendToUser(pGame.UserId, m));
+			}
+			Assert.True(pGame.RunUntil(pShown));
+		}
+
 		/// <summary>A hero slot bought with gems (the bag's add-slot button) when the bag is full.</summary>
 		public static void MakeRoom(StartedGame pGame)
 		{

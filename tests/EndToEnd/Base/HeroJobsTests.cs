@@ -1,6 +1,8 @@
 using System.Linq;
 using JALVEDOR.DC;
 using JALVEDOR.NC;
+using JALVEDOR.UI;
+using JALVEDOR.ZenriTia.UI;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Hero;
 using JALVEDOR.ZenriTia.SharedData;
@@ -35,35 +37,61 @@ namespace Tests.EndToEnd
 			Assert.Equal(shards - exchange.HeroChipNum, StartedGame.Player.Shards);
 		}
 
+		/// <summary>P16: the bag's hero item opens its info, where it is locked; the bag's add-slot button buys a slot.</summary>
 		[Fact]
-		public void LockedHeroAndBoughtSlotShowInTheBag()
+		public void BagItemOpensItsInfoWhereItIsLockedAndASlotIsBought()
 		{
 			HeroState hero = ArmyJobSetup.HireHero(game);
-			NotificationCenter.Instance.Notify<int, bool>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_ISLOCK_HERO", hero.IndexId, true);
-			Assert.True(ArmyJobSetup.Heroes.CheckHeroLocked(hero.IndexId));
+			BuildingState altar = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.HeroAltar);
+			using Thrown thrown = new Thrown();
+			HeroBagSection.OpenWindow(altar.Level);
+			HeroBagSection bag = Shown<HeroBagSection>("HeroBag");
+			HeroItem item = bag.ItemRoot.GetComponentsInChildren<HeroItem>().Single(i => i.Data != null && i.Data.ServerIndexId == hero.IndexId);
+			item.SendMessage("OnClick");
+			HeroInfoSection info = Shown<HeroInfoSection>("HeroInfo");
+			Assert.Equal(GameData.Instance.Textdata.GetTextEntry(GameData.Instance.HeroData.GetHeroData(hero.HeroId).NameId).Text, info.HeroName.text);
+			info.OnButtonUnLockGetClick();
+			Assert.True(ArmyJobSetup.Heroes.CheckHeroLocked(hero.IndexId) && info.gameObjectLock.activeSelf);
+			WindowManager.Instance.PopDialog();
+			bag = Shown<HeroBagSection>("HeroBag");
+			Assert.True(bag.ItemRoot.GetComponentsInChildren<HeroItem>().Single(i => i.Data != null && i.Data.ServerIndexId == hero.IndexId).gameObjectLock.activeSelf);
 
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 50);
 			int slots = ArmyJobSetup.Heroes.GetCurrentUsableHeroSlotCount();
-			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_ADD_NEW_HERO_GRID");
-			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetCurrentUsableHeroSlotCount() == slots + 1));
+			int cells = bag.ItemRoot.GetComponentsInChildren<HeroItem>().Length;
+			Assert.True(bag.AddNewHeroGridItem.activeSelf);
+			bag.ButtonAddNewHeroGridGetClick();
+			Confirm();
+			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetCurrentUsableHeroSlotCount() == slots + 1 && bag.ItemRoot.GetComponentsInChildren<HeroItem>().Length == cells + 1));
 			Assert.Equal(StartedGame.Player.ChargeHeroNumber, GameServer.ExtraOf(game.Save).BoughtHeroSlots);
+			Close(thrown);
 		}
 
+		/// <summary>P17: the info's consume button, the trainee picked in the consume window, its consume button; then a talent re-roll.</summary>
 		[Fact]
 		public void ConsumedHeroFeedsTheOtherAndATalentReRollIsConfirmed()
 		{
 			HeroState main = ArmyJobSetup.HireHero(game);
-			HeroState meal = ArmyJobSetup.HireHero(game);
+			// A trainee a reward gave (the only consumable kind).
+			ArmyJobSetup.MakeRoom(game);
+			HeroState meal = null;
+			int mealId = game.Save.NextHeroIndexId;
+			ArmyJobSetup.ServerSetsHeroes(game, s => s.Heroes.Add(meal = new HeroState { IndexId = s.NextHeroIndexId++, HeroId = GameData.Instance.HeroData.GetHeroData().First(h => h.IsConsumable).Id }),
+				() => ArmyJobSetup.Heroes.GetHeroInfoByID(mealId) != null);
 			int skillExp = main.SkillExp;
-			JALVEDOR.NC.Manager.HeroManagerNotification.HeroMeal request = new JALVEDOR.NC.Manager.HeroManagerNotification.HeroMeal();
-			request.consumingHeroIndexId = main.IndexId;
-			request.consumedHeroIndexId = new[] { meal.IndexId, 0, 0, 0, 0 };
-			request.consumedHeroCount = 1;
-			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_CONSUME_HERO", request);
+			using Thrown thrown = new Thrown();
+			HeroInfoSection.OpenWindow(main.IndexId);
+			Shown<HeroInfoSection>("HeroInfo").OnButtonConsumeHeroGetClick();
+			HeroConsumeSection consume = Shown<HeroConsumeSection>("HeroConsume");
+			consume.consumeItemroot.GetComponentsInChildren<HeroConsumeItem>().Single(i => i.pMainHeroEntity.ServerIndexId == meal.IndexId).SendMessage("OnClick");
+			Assert.Equal(meal.IndexId, consume.HeroBeConsumedList.Single(i => i.gameObject.activeSelf).pMainHeroEntity.ServerIndexId);
+			consume.OnButtonConsumeGetClick();
 			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(meal.IndexId) == null));
 			Assert.DoesNotContain(meal, game.Save.Heroes);
 			Assert.True(main.SkillExp > skillExp);
 			Assert.Equal(main.SkillExp, ArmyJobSetup.Heroes.GetHeroInfoByID(main.IndexId).SkillExp);
+			Assert.DoesNotContain(consume.consumeItemroot.GetComponentsInChildren<HeroConsumeItem>(), i => i.pMainHeroEntity.ServerIndexId == meal.IndexId);
+			Close(thrown);
 
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 300);
 			NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_REROLL_TALENT", main.IndexId, 0);
@@ -72,6 +100,64 @@ namespace Tests.EndToEnd
 			NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_CONFIRM_REROLL_TALENT", main.IndexId, 1);
 			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(main.IndexId).TalentId == offered));
 			Assert.Equal(offered, main.TalentId);
+		}
+
+		/// <summary>P17: a hero at its star's top level, with the gold, honor and mission flames its entry names, starred up from its info.</summary>
+		[Fact]
+		public void HeroAtItsTopLevelIsStarredUp()
+		{
+			HeroData first = GameData.Instance.HeroData.GetHeroData().First(h => h.NextId > 0);
+			ArmyJobSetup.MakeRoom(game);
+			HeroState hero = null;
+			int index = game.Save.NextHeroIndexId;
+			// A hero that fought to its star's top level, and missions passed for the flames.
+			ArmyJobSetup.ServerSetsHeroes(game, s => s.Heroes.Add(hero = new HeroState { IndexId = s.NextHeroIndexId++, HeroId = first.Id, Exp = GameData.Instance.HeroLevelsData.GetHeroLevelsData((int)first.NeedLvl - 1).Exp }),
+				() => ArmyJobSetup.Heroes.GetHeroInfoByID(index)?.Lvl == first.NeedLvl);
+			var mission = GameServer.MissionLayouts.groupDatas.SelectMany(g => g.missionDatas).First();
+			lock (game.Save)
+			{
+				game.Servers.Game.SocialOf(game.UserId).MissionStars[mission.ID] = (int)first.DungeonStar;
+				game.Servers.Game.SendToUser(game.UserId, game.Servers.Game.BuildPassedMissions(game.Save));
+			}
+			MissionSharedData missions = DataCenter.Instance.GetData<MissionSharedData>(MissionSharedData.SHARED_DATA).Data;
+			Assert.True(game.RunUntil(() => missions.GetStarCount(mission.ID) == first.DungeonStar));
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, (int)first.NeedGold);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Honor, (int)first.NeedHonor);
+			int gold = game.Save.Gold;
+
+			using Thrown thrown = new Thrown();
+			HeroInfoSection.OpenWindow(hero.IndexId);
+			HeroInfoSection info = Shown<HeroInfoSection>("HeroInfo");
+			Assert.True(info.UpgradeButtonCollider.enabled);
+			info.OnButtonUpgradeHeroStarGetClick();
+			info.GetComponentInChildren<HeroUpgradeDisplay>(true).OnButtonUpgradeGetClick();
+			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(hero.IndexId).HeroID == first.NextId));
+			Assert.Equal(first.NextId, hero.HeroId);
+			Assert.Equal(gold - (int)first.NeedGold, game.Save.Gold);
+			Assert.True(game.RunUntil(() => info.HeroStar.text == GameData.Instance.HeroData.GetHeroData(first.NextId).Star.ToString()));
+			Close(thrown);
+		}
+
+		/// <summary>The window of the scene on top once shown.</summary>
+		private T Shown<T>(string pScene) where T : WindowSceneController
+		{
+			Assert.True(game.RunUntil(() => WindowManager.Instance.GetDialogAtDepth(0) is DialogInfo top && top.name == pScene && top.state == DialogInfo.DialogState.ShowAnimationFinished));
+			return (T)WindowManager.Instance.GetDialogAtDepth(0).dialogSceneController;
+		}
+
+		/// <summary>The cost prompt's confirm button.</summary>
+		private void Confirm()
+		{
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CostPromptPopup>() != null));
+			UnityEngine.Object.FindObjectOfType<CostPromptPopup>().OnConfirmButton();
+		}
+
+		/// <summary>Closes every window; no exception was logged.</summary>
+		private void Close(Thrown pThrown)
+		{
+			WindowManager.Instance.PopAllDialogs();
+			Assert.True(game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0));
+			pThrown.None();
 		}
 
 		[Fact]
