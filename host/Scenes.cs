@@ -202,6 +202,8 @@ namespace GameHost
 			}
 			GameObject cameraObject = Placeholders.Child(rig, "WorldCamera");
 			cameraObject.AddComponent<Camera>().tag = "MainCamera";
+			// Taps and clicks reach the buildings and the ground through the world camera.
+			cameraObject.AddComponent<UICamera>();
 			Placeholders.Add<WorldCameraController>(cameraObject);
 			return cameraObject;
 		}
@@ -214,6 +216,8 @@ namespace GameHost
 			Placeholders.Add<SubsectionManager>(Placeholders.Child(root, "SubsectionManager"));
 			// The menus, timers and meters over the base's buildings; a collection's burst has one unit per collected resource.
 			Placeholders.Add<TargetFollowingUIManager>(Placeholders.Child(root, "TargetFollowingUIManager"));
+			// The selected wall row's menu (its rotate and level-up buttons).
+			Placeholders.Add<BuildingMenu>(Placeholders.Child(root, "BuildingMenu"));
 			HudResourcesCollectionAnim burst = Resources.Load<GameObject>(Placeholders.TemplatePath(typeof(TargetFollowingUIManager), "ResourcesCollectionAnimPrefab")).GetComponent<HudResourcesCollectionAnim>();
 			burst.animUnits = new[] { BuildingDataBag.BuildingType.GoldMine, BuildingDataBag.BuildingType.ManaMine, BuildingDataBag.BuildingType.Debris }
 				.Select(pType => new CollectionAnimUnit { BuildingType = pType, AnimPrefab = Placeholders.Child(burst.gameObject, pType.ToString()), CollectionStartSFX_ID = "", CollectionPopSFX_ID = "" }).ToList();
@@ -273,6 +277,52 @@ namespace GameHost
 			{
 				// The mission screen has one chapter button per chapter of the mission data.
 				missions.MissionSelectArray = GameData.Instance.DungenData.GetDungeonIds().Select(pId => Placeholders.Add<MissionSelectItem>(Placeholders.Child(root, "Mission" + pId))).ToArray();
+				// Each chapter's battle set (the prefab its button loads): an item per battle of the chapter, with the collider its tap hits and a flame per star.
+				foreach (int chapter in GameData.Instance.DungenData.GetDungeonIds())
+				{
+					int id = chapter;
+					EngineLoop.RegisterPrefab("Prefabs/UIPrefabs/SubSections/Mission/mission_battle_set_" + id, pSet =>
+					{
+						foreach (EctypeItemData battle in GameData.Instance.DungenData.GetDungeon(id).GetDungeonBattles().Where(pBattle => pBattle.ID > 0))
+						{
+							GameObject child = Placeholders.Child(pSet, "Battle" + battle.ID);
+							MissionSelectBattleItem item = child.AddComponent<MissionSelectBattleItem>();
+							item.MissionBattleID = battle.ID;
+							item.itemCollider = child.AddComponent<BoxCollider>();
+							Placeholders.Add<MissionSelectBattleItem>(child);
+							Placeholders.Items(item, "FlameSprites", 3);
+						}
+					});
+				}
+			}
+			HBGSection hbg = root.GetComponent<HBGSection>();
+			if (hbg != null)
+			{
+				// A tier list per game mode (the array is indexed by the mode), a main tab per tab the section switches between, a ranking tab per ranking.
+				Placeholders.Items(hbg, "UIReferences", Enum.GetValues(typeof(JALVEDOR.ZenriTia.SharedData.HBGMode)).Length - 1);
+				// The tier item's trophy shows its icon (a level deeper than the placeholders reach).
+				Array.ForEach(hbg.UIReferences, pReference => Placeholders.Add<TrophyItem>(pReference.TierItemPrefab.Trophy.gameObject));
+				Placeholders.Items(hbg.MainTabController, "tabItems", Enum.GetValues(typeof(HBGSection.CustomTab)).Length - 1);
+				Placeholders.Items(hbg.RankingTabController, "tabItems", Enum.GetValues(typeof(JALVEDOR.ZenriTia.SharedData.HBGRanking)).Length - 1);
+			}
+			FightClubSection arena = root.GetComponent<FightClubSection>();
+			if (arena != null)
+			{
+				// A row per report the server's arena info carries.
+				Placeholders.Items(arena, "ReportItemList", new MSG_RESP_RACINGINFO().ReportData.Length);
+				// An opponent's tile shows its selection mark once clicked.
+				arena.pObjectPrefab.GetComponent<FightClubItem>().objectShowSelected.SetActive(false);
+			}
+			HeroConsumeSection consume = root.GetComponent<HeroConsumeSection>();
+			if (consume != null)
+			{
+				// A slot per hero the window can pick to consume (its DevourHeroIDs).
+				Placeholders.Items(consume, "HeroBeConsumedList", ((int[])typeof(HeroConsumeSection).GetField("DevourHeroIDs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(consume)).Length);
+			}
+			// A sprite effect (a hero's star pulse) plays at least one frame.
+			foreach (SpriteUIFXPlayer effect in root.GetComponentsInChildren<SpriteUIFXPlayer>(true))
+			{
+				typeof(SpriteUIFXPlayer).GetField("FrameNumbers", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(effect, new[] { 0 });
 			}
 			ShopSection shop = root.GetComponentInChildren<ShopSection>(true);
 			if (shop != null)
@@ -331,7 +381,8 @@ namespace GameHost
 			Hud<ReplayMenu>("Replay", REPLAY_MENU_LOADED, ReplayHudRoot);
 			Hud<HBGBattleMenu>("HereBeGangstersHud", null, (pMenu, pRoot) => pMenu.HUDRoot = pRoot);
 			Hud<HBGBattleResultsFX>("HereBeGangstersResultsFX", null, (pFx, pRoot) => pFx.UIRoot = pRoot);
-			Hud<FightClubBattleHud>("FightClubPreBattleHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => { });
+			// The pre-battle HUD deploys the hero picked in its list on the attacker's spawn spot a tap picks.
+			Hud<FightClubBattleHud>("FightClubPreBattleHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => Placeholders.Child(pRoot, "SpawnLocationSelector").AddComponent<HeroSpawnLocationSelector>());
 			Hud<FightClubDefenseHud>("FightClubDefenseHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => { });
 			Hud<ReplayMenu>("ReplayArena", REPLAY_MENU_LOADED, (pMenu, pRoot) =>
 			{

@@ -102,6 +102,7 @@ namespace Tests.EndToEnd
                 case GameServer.MoneyType.Honor: return Player.Honor;
                 case GameServer.MoneyType.Gems: return Player.Gems;
                 case GameServer.MoneyType.Shards: return Player.Shards;
+                case GameServer.MoneyType.Might: return Player.Might;
                 default: return -1;
             }
         }
@@ -111,6 +112,25 @@ namespace Tests.EndToEnd
         {
             JALVEDOR.UI.DialogInfo top = JALVEDOR.UI.WindowManager.Instance.GetDialogAtDepth(0);
             return top != null && top.state == JALVEDOR.UI.DialogInfo.DialogState.ShowAnimationFinished ? ((Component)top.dialogSceneController).GetComponentInChildren<T>() : null;
+        }
+
+        /// <summary>A tap at the world point pWorld as the player's finger gives it: pressed over it for a frame, then lifted.</summary>
+        public void Tap(Vector3 pWorld)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(pWorld);
+            foreach (bool down in new[] { true, false })
+            {
+                if (down)
+                {
+                    Input.SimulateMouseButtonDown(0);
+                }
+                else
+                {
+                    Input.SimulateMouseButtonUp(0);
+                }
+                int frames = 0;
+                RunUntil(() => frames++ > 0);
+            }
         }
 
         /// <summary>Runs until the base is shown again (GameSceneContext started), then checks the connection was kept.</summary>

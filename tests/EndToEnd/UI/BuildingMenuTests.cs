@@ -71,7 +71,9 @@ namespace Tests.EndToEnd.UI
                 Assert.True(game.RunUntil(() => ArmyJobSetup.OnGrid(mine.IndexId).RemainingUpgradeTime == 0));
                 Close();
 
-                NotificationCenter.Instance.Notify(BuildingManagerNotification.DO_DESELECT);
+                // A tap on free ground.
+                Point2D free = GridUtil.GetPlaceablePoint(Context.GroundGrid, new Point2D(10, 40), new Point2D(2, 2), 2);
+                game.Tap(GridUtil.TileCoordToWorldPoint(free + new Point2D(1, 1), Context.GroundGrid));
                 Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 0, 2));
             }
             finally
@@ -88,7 +90,7 @@ namespace Tests.EndToEnd.UI
         }
 
         /// <summary>
-        /// Selects pBuilding as a tap does (BuildingEntityInput → the entity's selection handler) and checks its menu
+        /// Selects pBuilding by a tap on it and checks its menu
         /// holds pButtons; presses each (a fresh menu each time) and checks the window it opens, which is then closed.
         /// The last press's window stays open. Gives the menu's button icons.
         /// </summary>
@@ -115,7 +117,8 @@ namespace Tests.EndToEnd.UI
         {
             Context.BuildingManager.DeselectBuilding();
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 0, 2));
-            Context.BuildingManager.SetSelectedBuilding(pBuilding);
+            // A tap on the building, through the world camera to its BuildingEntityInput.
+            game.Tap(pBuilding.SceneObject.transform.position);
             string name = GameData.Instance.Textdata.GetTextEntry(pBuilding.EntityData.NameId).Text;
             TargetFollowingMenu[] menus = null;
             Assert.True(game.RunUntil(() => (menus = UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>()).Length == 1 && menus[0].MenuTitle.text.StartsWith(name), 2));
