@@ -3,6 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using JALVEDOR.ZenriTia.Data;
+using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.UI;
 using UnityEngine;
 
 namespace GameHost
@@ -99,8 +104,9 @@ namespace GameHost
 					{
 						continue;
 					}
+					string key = type.Name + "." + field.Name;
 					Type[] parts;
-					if (Templates.TryGetValue(type.Name + "." + field.Name, out parts))
+					if (Templates.TryGetValue(key, out parts) || (parts = ItemPrefabParts(pTarget.GetType(), key, field)) != null)
 					{
 						int depth = pDepth;
 						EngineLoop.RegisterPrefab(TemplatePath(type, field.Name), pPrefab => Array.ForEach(parts, pPart => Fill(pPrefab.AddComponent(pPart), depth + 1)));
@@ -108,21 +114,88 @@ namespace GameHost
 						field.SetValue(pTarget, field.FieldType == typeof(GameObject) ? (object)template : template.GetComponent(field.FieldType));
 						continue;
 					}
-					object value = Make(pObject, field.Name, field.FieldType, pDepth);
+					Func<IList> values;
+					object value = ItemArrays.TryGetValue(key, out values) ? MakeItems(pObject, field.Name, field.FieldType.GetElementType(), values(), pDepth) : Make(pObject, field.Name, field.FieldType, pDepth);
 					if (value == null)
 					{
 						continue;
 					}
 					field.SetValue(pTarget, value);
-					// An item prefab carries the item component the code takes from each copy (the list it fills names it).
 					Type item;
-					if (!FieldComponents.TryGetValue(type.Name + "." + field.Name, out item))
+					if (FieldComponents.TryGetValue(key, out item) && pDepth + 1 < MAX_DEPTH)
 					{
-						item = field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 ? PrefabItemType(pTarget.GetType(), field.Name) : null;
+						Fill(((value as Component)?.gameObject ?? (GameObject)value).AddComponent(item), pDepth + 1);
 					}
-					if (item != null && pDepth + 1 < MAX_DEPTH)
+				}
+			}
+		}
+
+		/// <summary>
+		/// An item prefab (a field named for a prefab) is a template outside the scene carrying the item component the code
+		/// takes from each copy: the field's own component type, else the one FieldComponents or the list it fills names.
+		/// </summary>
+		private static Type[] ItemPrefabParts(Type pOwner, string pKey, FieldInfo pField)
+		{
+			if (pField.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
+			{
+				return null;
+			}
+			if (typeof(Component).IsAssignableFrom(pField.FieldType) && IsGameType(pField.FieldType) && !pField.FieldType.IsAbstract)
+			{
+				return new[] { pField.FieldType };
+			}
+			Type item;
+			if (pField.FieldType != typeof(GameObject) || !FieldComponents.TryGetValue(pKey, out item) && (item = PrefabItemType(pOwner, pField.Name)) == null)
+			{
+				return null;
+			}
+			return new[] { item };
+		}
+
+		/// <summary>
+		/// The items an item array holds, where the scene would list them: one per value, each value given to the item's
+		/// serialized field of its type (an enum, a slot's number), a value's component type added to the item's content root.
+		/// </summary>
+		private static readonly Dictionary<string, Func<IList>> ItemArrays = new Dictionary<string, Func<IList>>
+		{
+			// A unit button per soldier kind; a magic slot per owned-magic slot, opening at the relic hall's first level that holds it.
+			{ "HireUnitSection.AvailableUnitItemArray", () => GameData.Instance.SoldierData.SoldierData },
+			{ "MagicSection.OwnedMagicArray", () => Enumerable.Range(0, MagicSharedData.MAX_OWNED_SLOTS).Select(pSlot => Array.FindIndex(GameData.Instance.BuildingData.GetRelicHallhData().Levels, pLevel => pLevel.MaxBuyMagicKind > pSlot) + 1).ToList() },
+			// A hero slot per hero the bind message holds; a swap item per tower type.
+			{ "GarrisonSection.HeroBindingItem", () => new object[typeof(MSG_BUILDINGBINDHERO).GetField("HeroIndexId").GetCustomAttribute<MarshalAsAttribute>().SizeConst] },
+			{ "TowerTypeSwapSection.Towers", () => Enum.GetValues(typeof(TowerTypeSwapSection.TowerType)) },
+			// The gang join window: a row per gang of a page (pages of ten).
+			{ "GangJoinSection.GangItemList", () => new object[10] },
+		};
+
+		private static Array MakeItems(GameObject pParent, string pName, Type pElement, IList pValues, int pDepth)
+		{
+			Array items = Array.CreateInstance(pElement, pValues.Count);
+			for (int i = 0; i < pValues.Count; i++)
+			{
+				object item = Make(pParent, pName + i, pElement, pDepth);
+				foreach (object value in pValues[i] is ITuple tuple ? Enumerable.Range(0, tuple.Length).Select(t => tuple[t]) : new[] { pValues[i] })
+				{
+					Give(item, value, pDepth);
+				}
+				items.SetValue(item, i);
+			}
+			return items;
+		}
+
+		private static void Give(object pItem, object pValue, int pDepth)
+		{
+			for (Type type = pItem.GetType(); pValue != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => f.IsPublic || f.GetCustomAttribute<SerializeField>() != null))
+				{
+					if (field.FieldType == pValue.GetType())
 					{
-						Fill(((GameObject)value).AddComponent(item), pDepth + 1);
+						field.SetValue(pItem, pValue);
+					}
+					else if (pValue is Type part && field.FieldType == typeof(GameObject) && field.Name.EndsWith("Root"))
+					{
+						Fill(((GameObject)field.GetValue(pItem)).AddComponent(part), pDepth + 1);
 					}
 				}
 			}
@@ -176,11 +249,9 @@ namespace GameHost
 			}
 			if (pType.IsClass && pType.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(pType) && pType.GetConstructor(Type.EmptyTypes) != null)
 			{
+				// Serialized inline in its component, so filled at its component's depth.
 				object plain = Activator.CreateInstance(pType);
-				if (pDepth + 1 < MAX_DEPTH)
-				{
-					FillFields(plain, Child(pParent, pName), pDepth + 1);
-				}
+				FillFields(plain, Child(pParent, pName), pDepth);
 				return plain;
 			}
 			return null;
@@ -190,12 +261,7 @@ namespace GameHost
 		public static void Items(Component pOwner, string pField, int pCount)
 		{
 			FieldInfo field = pOwner.GetType().GetField(pField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			Array items = Array.CreateInstance(field.FieldType.GetElementType(), pCount);
-			for (int i = 0; i < pCount; i++)
-			{
-				items.SetValue(Make(pOwner.gameObject, pField + i, field.FieldType.GetElementType(), 0), i);
-			}
-			field.SetValue(pOwner, items);
+			field.SetValue(pOwner, MakeItems(pOwner.gameObject, pField, field.FieldType.GetElementType(), new object[pCount], 0));
 		}
 
 		public static GameObject Child(GameObject pParent, string pName)
