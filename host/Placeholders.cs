@@ -224,9 +224,10 @@ namespace GameHost
 				GameObject child = Child(pParent, pName);
 				return pType == typeof(GameObject) ? (object)child : child.transform;
 			}
-			if (typeof(Component).IsAssignableFrom(pType) && !pType.IsAbstract)
+			if (typeof(Component).IsAssignableFrom(pType) && (!pType.IsAbstract || pType == typeof(Collider)))
 			{
-				Component component = Child(pParent, pName).AddComponent(pType);
+				// A widget's collider is the box NGUI gives it.
+				Component component = Child(pParent, pName).AddComponent(pType == typeof(Collider) ? typeof(BoxCollider) : pType);
 				Fill(component, pDepth + 1);
 				return component;
 			}

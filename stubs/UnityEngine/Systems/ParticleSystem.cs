@@ -4,8 +4,9 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// A particle effect. Playing lasts its duration (forever when looping); particles from Emit live startLifetime
-	/// seconds. The withChildren forms also act on the systems in child objects.
+	/// seconds. The withChildren forms also act on the systems in child objects. Its renderer comes with it.
 	/// </summary>
+	[RequireComponent(typeof(ParticleSystemRenderer))]
 	public class ParticleSystem : Component
 	{
 		private bool playing;

@@ -384,6 +384,10 @@ namespace UnityEngine
 	{
 	}
 
+	public class ParticleSystemRenderer : Renderer
+	{
+	}
+
 	public class TrailRenderer : Renderer
 	{
 		public float time { get; set; } = 5f;

@@ -9,6 +9,7 @@ using JALVEDOR.ZenriTia.Context;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Hero;
 using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.UI;
 using StandInServer;
 using Xunit;
 
@@ -29,15 +30,21 @@ namespace Tests.EndToEnd
 			get { return DataCenter.Instance.GetData<PlayerHeroData>("JALVEDOR.ZenriTia.SharedData.PlayerHeroData.PLAYER_HERO_INFO_LIST").Data; }
 		}
 
-		/// <summary>A new hero hired with gems at the Hero Altar (HeroHireSection), a slot bought first when the bag is full.</summary>
+		/// <summary>
+		/// A new hero hired with gems at the Hero Altar: the hire window's one-hero button (HeroHireSection), its reveal on the
+		/// middle item with its effects, then the skip button; a slot bought first when the bag is full.
+		/// </summary>
 		public static HeroState HireHero(StartedGame pGame)
 		{
 			Building(pGame, BuildingDataBag.BuildingType.HeroAltar);
 			Grant(pGame, GameServer.MoneyType.Gems, 200);
 			MakeRoom(pGame);
 			int next = pGame.Save.NextHeroIndexId;
-			NotificationCenter.Instance.Notify<HeroConsts.Hero_Hire_Model, int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_MSG_REQUEST_CREATEHERO", HeroConsts.Hero_Hire_Model.Gold, 1, 0);
-			Assert.True(pGame.RunUntil(() => Heroes.GetHeroInfoByID(next) != null));
+			HeroHireSection window = Screens.Open<HeroHireSection>(pGame, () => HeroHireSection.OpenWindow(Heroes.GetCurrentUsableHeroSlotCount()));
+			window.OnButtonHireOneHeroGetClick();
+			Assert.True(pGame.RunUntil(() => Heroes.GetHeroInfoByID(next) != null && window.centerHireHeroItem.gameObject.activeSelf));
+			window.StopUIFXs();
+			Screens.Close(pGame);
 			return pGame.Save.Heroes.Single(h => h.IndexId == next);
 		}
 

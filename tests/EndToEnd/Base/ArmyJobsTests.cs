@@ -3,6 +3,7 @@ using JALVEDOR.DC;
 using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.UI;
 using StandInServer;
 using Xunit;
 
@@ -23,9 +24,20 @@ namespace Tests.EndToEnd
 			ArmyCampSharedData shown = DataCenter.Instance.GetData<ArmyCampSharedData>(ArmyCampSharedData.GetCreatingSoldierSharedDataId(camp.IndexId)).Data;
 			int queued = game.Save.CampTraining[camp.IndexId].Where(e => e.SoldierId == 1).Sum(e => e.Num);
 
-			NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_CREATE_SOLDIER", camp.IndexId, 1);
+			// A tutorial left running (the tutorial test's) turns a tap into its next step: its skip button ends it.
+			if (JALVEDOR.ZenriTia.Tutorial.TutorialManager.Instance.IsTutorialInProgress())
+			{
+				NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Tutorial.TUTORIAL_SKIP_ALL");
+			}
+			// The camp's hire button: the window shows a unit button per soldier kind, the brawler's (soldier 1) unlocked.
+			HireUnitSection window = Screens.Open<HireUnitSection>(game, () => HireUnitSection.OpenWindow(camp.IndexId, camp.Level));
+			Assert.Equal(GameData.Instance.SoldierData.SoldierData.Length, window.AvailableUnitItemArray.Length);
+			window.AvailableUnitItemArray.Single(i => i.name == "0_01").OnItemBodyClick();
 			Assert.True(game.RunUntil(() => shown.GetCreatingSoldiers().Any(s => s.SoldierId == 1 && s.Quantity == queued + 1)));
 			Assert.Equal(queued + 1, game.Save.CampTraining[camp.IndexId].Single(e => e.SoldierId == 1).Num);
+			Assert.True(game.RunUntil(() => window.QueueItemRoot.GetComponentsInChildren<QueuedUnitItem>().Length == shown.GetCreatingSoldiers().Count));
+			Assert.False(window.spaceLabel.text.StartsWith("0/"));
+			Screens.Close(game);
 		}
 
 		[Fact]

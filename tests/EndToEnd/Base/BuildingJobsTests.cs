@@ -154,11 +154,17 @@ namespace Tests.EndToEnd.Base
 			Swap(index, original);
 		}
 
+		/// <summary>The tower's swap button: the window lists an item per tower type (in the types' order); the wanted one's swap button.</summary>
 		private void Swap(int pIndexId, int pTowerType)
 		{
 			BuyWithGems(4000, true);
-			Notify(BuildingManagerNotification.DO_TOWER_SWAP, new BuildingManagerNotification.TowerSwapInfo { BuildingInstanceId = pIndexId, DesiredTowerType = (TowerTypeSwapSection.TowerType)pTowerType });
+			BuildingState tower = Saved(pIndexId);
+			TowerTypeSwapSection window = Screens.Open<TowerTypeSwapSection>(game, () => TowerTypeSwapSection.OpenWindow(pIndexId, tower.BuildingId, tower.Level));
+			TowerTypeSwapItem[] items = window.GetComponentsInChildren<TowerTypeSwapItem>();
+			Assert.Equal(Enum.GetValues(typeof(TowerTypeSwapSection.TowerType)).Length, items.Length);
+			items[Array.IndexOf(Enum.GetValues(typeof(TowerTypeSwapSection.TowerType)), (TowerTypeSwapSection.TowerType)pTowerType)].OnButtonClick();
 			Assert.True(game.RunUntil(() => Manager.GetRegisteredBuildingEntity(pIndexId)?.EntityData.ID == pTowerType));
+			Screens.Close(game);
 		}
 
 		[Fact]

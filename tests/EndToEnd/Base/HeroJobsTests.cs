@@ -4,6 +4,7 @@ using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.Hero;
 using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.UI;
 using StandInServer;
 using Xunit;
 
@@ -90,9 +91,15 @@ namespace Tests.EndToEnd
 			BuildingState tower = game.Save.BuildingsOfType((int)BuildingDataBag.BuildingType.WatchTower).First();
 			HeroState hero = ArmyJobSetup.HireHero(game);
 			BuildingBindHeroesData shown = DataCenter.Instance.GetData<BuildingBindHeroesData>("JALVEDOR.ZenriTia.SharedData.BuildingBindHerosData.Player.BUILDING_BIND_HERO").Data;
-			NotificationCenter.Instance.Notify<int, int[], int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_BUILDING_BIND_HERO", tower.IndexId, new[] { hero.IndexId }, 1);
+			// The tower's garrison button: the free heroes listed, the tower's hero slots above them; a tap on the hero places it.
+			GarrisonSection window = Screens.Open<GarrisonSection>(game, () => GarrisonSection.OpenWindow(tower.IndexId, tower.BuildingId, tower.Level));
+			HeroConsumeItem[] slots = window.GetComponentsInChildren<HeroConsumeItem>(true).Where(i => i.name.StartsWith("HeroBindingItem")).ToArray();
+			Assert.Equal(3, slots.Length);
+			window.GetComponentsInChildren<HeroConsumeItem>(true).Single(i => !slots.Contains(i) && i.pMainHeroEntity.ServerIndexId == hero.IndexId).SendMessage("OnClick");
 			Assert.True(game.RunUntil(() => shown.GetBuildingBindHeroInfoByID(tower.IndexId).HeroIndexId.Take(1).Contains((byte)hero.IndexId)));
 			Assert.Equal(new[] { hero.IndexId }, GameServer.ExtraOf(game.Save).Garrisons[tower.IndexId]);
+			Assert.True(game.RunUntil(() => slots[0].gameObject.activeSelf && slots[0].pMainHeroEntity.ServerIndexId == hero.IndexId));
+			Screens.Close(game);
 		}
 
 		[Fact]
