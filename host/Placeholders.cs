@@ -28,6 +28,7 @@ namespace GameHost
 			{ "ShopSection.PurchaseItemPrefab", typeof(JALVEDOR.ZenriTia.UI.ShopPurchaseItem) },
 			{ "ShopSection.BuildingItemPrefab", typeof(JALVEDOR.ZenriTia.UI.AvailableBuildingItem) },
 			{ "UnitUpgradeSection.upgradePrefab", typeof(JALVEDOR.ZenriTia.UI.UpgradeUnitItem) },
+			{ "ReportsSection.gameObjectReportItemPrefab", typeof(BattleReportItem) },
 		};
 
 		/// <summary>
@@ -164,6 +165,8 @@ namespace GameHost
 			// A hero slot per hero the bind message holds; a swap item per tower type.
 			{ "GarrisonSection.HeroBindingItem", () => new object[typeof(MSG_BUILDINGBINDHERO).GetField("HeroIndexId").GetCustomAttribute<MarshalAsAttribute>().SizeConst] },
 			{ "TowerTypeSwapSection.Towers", () => Enum.GetValues(typeof(TowerTypeSwapSection.TowerType)) },
+			// A report row's three stars.
+			{ "BattleReportItem.gameObjectWinnerStar", () => new object[3] },
 			// The gang join window: a row per gang of a page (pages of ten).
 			{ "GangJoinSection.GangItemList", () => new object[10] },
 		};

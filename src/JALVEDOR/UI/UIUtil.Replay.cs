@@ -1,4 +1,6 @@
 using JALVEDOR.GameContext;
+using JALVEDOR.NC;
+using JALVEDOR.NC.Context;
 using JALVEDOR.ZenriTia.Context;
 using JALVEDOR.ZenriTia.Replay;
 using JALVEDOR.ZenriTia.UI;
@@ -17,10 +19,18 @@ namespace JALVEDOR.UI
         /// </summary>
         public static void EnterBattleReplay(uint pReportId, bool pClosePopups)
         {
+            // The screens that offer replays hear the try, the start (before the popups close) and the end of entering.
+            NotificationCenter.Instance.Notify<uint>(BattleReplayContextNotification.TRY_ENTER_REPLAY, pReportId);
             ReplayUtils.DownloadReplay(pReportId, (pData, pResult) =>
             {
                 PlayerBaseReplayData data = pData as PlayerBaseReplayData;
-                if (pResult != ReplayUtils.DownloadResult.Ok || data == null)
+                bool ok = pResult == ReplayUtils.DownloadResult.Ok && data != null;
+                if (ok)
+                {
+                    NotificationCenter.Instance.Notify<ReplayConstants.BattleType>(BattleReplayContextNotification.REPLAY_ENTER_START, ReplayConstants.BattleType.PvP);
+                }
+                NotificationCenter.Instance.Notify<bool, ReplayConstants.BattleType>(BattleReplayContextNotification.REPLAY_ENTER_COMPLETE, ok, ReplayConstants.BattleType.PvP);
+                if (!ok)
                 {
                     ShowReplayError(pResult);
                     return;

@@ -58,37 +58,39 @@ namespace Tests.EndToEnd.Modes
         [Fact]
         public void VisitAnotherPlayer_ShowsThatBaseAndReturnsHome()
         {
-            PlayerSave other = Opponent();
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.PlayerViewContext.PLAYERVIEW_CONTEXT_REQUEST_VIEW_PLAYER_BASE", other.UserId, (byte)0);
+            // From the report of the last attack: its row selected, the window's visit button.
+            BattleReport report = LastAttackReport();
+            PlayerSave other = game.Servers.Players.Find(report.DefenderId);
+            BattleReportItem row = ReportRow(report, out ReportsSection window);
+            row.SendMessage("OnClick");
+            window.OnButtonViewUserGetClick();
             Func<PlayerViewGameSceneContext> view = () => GameContextManager.Instance.GetCurrentContext<PlayerViewGameSceneContext>();
             Assert.True(game.RunUntil(() => view() != null && view().ViewedManager != null
                 && view().ViewedManager.BuildingManager.GetAllBuildings().Count == other.Buildings.Count, 20));
 
             Assert.Equal(other.Buildings.Select(b => (b.IndexId, b.BuildingId)).OrderBy(b => b),
                 view().ViewedManager.BuildingManager.GetAllBuildings().Values.Select(b => (b.IndexId, b.EntityData.ID)).OrderBy(b => b));
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.PlayerViewContext.PLAYERVIEW_CONTEXT_REQUEST_RETURN_HOME");
+            UnityEngine.Object.FindObjectOfType<PlayerViewMenu>().OnButtonReturnGetClick();
             game.BackAtBase(15);
+            // The reports window comes back over the base.
+            Assert.True(game.RunUntil(() => Screens.IsOpen("BattleReport")));
+            Screens.Close(game);
         }
 
         [Fact]
         public void BattleReports_ListAndReadTheServersReport()
         {
             BattleReport report = LastAttackReport();
-            BattleReportData reports = JALVEDOR.DC.DataCenter.Instance.GetData<BattleReportData>(BattleReportData.BATTLEREPORT_DATA_ID).Data;
-            MSG_RESP_READEMAIL read = null;
-            NotifyDelegate<MSG_RESP_READEMAIL> onRead = r => read = r;
-            NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.BattleReport.BATTLE_REPORT_RESPONSE_READEMAIL", onRead);
+            BattleReportItem row = ReportRow(report, out ReportsSection window);
+            Assert.Equal((report.DefenderId, (-report.Gold).ToString(), (-report.Mana).ToString()), (row.GetUserID(), row.labelMoney.text, row.labelMana.text));
 
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.BattleReport.BATTLE_REPORT_REQUEST_EMAILINFO", 0);
-            Assert.True(game.RunUntil(() => reports.GetCurrentPageEmailInfoMap().ContainsKey(report.AutoId)));
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.BattleReport.BATTLE_REPORT_REQUEST_READEMAIL", report.AutoId);
-            Assert.True(game.RunUntil(() => read != null));
-            NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.BattleReport.BATTLE_REPORT_RESPONSE_READEMAIL", onRead);
-
-            var item = reports.GetEmailInfoByEmailId(report.AutoId);
-            Assert.Equal((report.DefenderId, report.ReportId, report.Gold), (item.SrcUserId, item.ReportId, item.Money));
-            Assert.Equal(report.AutoId, read.AutoId);
-            Assert.True(report.Read);
+            // The row's result button: the battle HUD over the window shows the report's result (1105); its exit brings the window back.
+            row.ButtonShowBattleResultGetClick();
+            Assert.True(game.RunUntil(() => report.Read && UnityEngine.Object.FindObjectOfType<BattleResutlsFX>() != null && UnityEngine.Object.FindObjectOfType<BattleMenu>().BattleFinishedHUDRoot.activeSelf));
+            Assert.False(window.animatedRoot.activeSelf);
+            UnityEngine.Object.FindObjectOfType<BattleMenu>().OnExitButtonPress();
+            Assert.True(game.RunUntil(() => window.animatedRoot.activeSelf && UnityEngine.Object.FindObjectOfType<BattleMenu>() == null));
+            Screens.Close(game);
         }
 
         [Fact]
@@ -100,15 +102,28 @@ namespace Tests.EndToEnd.Modes
             NotificationCenter.Instance.AddListener("JALVEDOR.NC.Context.BattleReplayContext.REPLAY_END_BATTLE", onEnd);
             Assert.True(game.RunUntil(() => game.Servers.Http.FindReplay("replay_" + report.ReportId + ".gz") != null));
 
-            UIUtil.EnterBattleReplay(report.ReportId, true);
+            // The report row's replay button.
+            ReportRow(report, out _).ButtonViewBattleVideoGetClick();
             Assert.True(game.RunUntil(() => played != null, 30));
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Context.BattleReplayContext.REPLAY_END_BATTLE", onEnd);
             BattleReplayContext replay = GameContextManager.Instance.GetCurrentContext<BattleReplayContext>();
             PlayerSave defender = game.Servers.Players.Find(report.DefenderId);
             Assert.Equal(defender.Buildings.Count, replay.BattleManager.GetBattleController().BuildingManager.GetAllBuildings().Count);
             Assert.Equal((report.Stars, report.Gold), (played.StarsEarned, played.EarnedMoney));
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Context.BattleReplayContext.REQUEST_EXIT");
+            UnityEngine.Object.FindObjectOfType<ReplayMenu>().OnButtonEndGetClick();
             game.BackAtBase(15);
+            Assert.True(game.RunUntil(() => Screens.IsOpen("BattleReport")));
+            Screens.Close(game);
+        }
+
+        /// <summary>The main menu's reports button: the window lists a row per report of the server's page (1103); pReport's row.</summary>
+        private BattleReportItem ReportRow(BattleReport pReport, out ReportsSection pWindow)
+        {
+            ReportsSection window = pWindow = Screens.Open<ReportsSection>(game, ReportsSection.OpenWindow);
+            BattleReportItem row = null;
+            // A window the base shows meanwhile (a new save's mascot greeting) may cover it.
+            Assert.True(game.RunUntil(() => (row = window.GetComponentsInChildren<BattleReportItem>(true).FirstOrDefault(r => r.GetEmailID() == pReport.AutoId)) != null));
+            return row;
         }
 
         /// <summary>A second player of the stand-in server, signed in through its own account registry, without shield, with mana to loot.</summary>
