@@ -263,6 +263,11 @@ namespace GameHost
 			{
 				Placeholders.Add(root, pType);
 			}
+			if (pType == typeof(ChatSection))
+			{
+				// The chat window polls the server's chat while it is open.
+				root.AddComponent<ChatPolling>();
+			}
 			MissionSection missions = root.GetComponent<MissionSection>();
 			if (missions != null)
 			{

@@ -6,6 +6,7 @@ using JALVEDOR.DC;
 using JALVEDOR.Network;
 using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.UI;
 using StandInServer;
 using Xunit;
 
@@ -27,14 +28,35 @@ namespace Tests.EndToEnd.Platform
         }
 
         [Fact]
-        public void WorldChatComesBackThroughThePoll()
+        public void WorldChatRowsShowAndAFriendIsAddedFromARow()
         {
+            SocialPeer other = SocialPeer.Get(game, 1);
+            ChatFriendSharedData friends = DataCenter.Instance.GetData<ChatFriendSharedData>(ChatFriendSharedData.SHARED_DATA).Data;
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Chat.CHAT_RemoveFriend", other.UserId);
+            Assert.True(game.RunUntil(() => !friends.IsFriend(other.UserId)));
             string line = "hello world " + Environment.TickCount;
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Chat.CHAT_SEND_WORLD", line);
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Chat.CHAT_POLL");
+            MSG_REQUEST_CHAT said = MsgFactory.Create<MSG_REQUEST_CHAT>();
+            WireText.Write(said.Content, line);
+            other.Send(said);
 
-            // The poll answers from the server's world log only.
-            Assert.True(game.RunUntil(() => Lines(ChatLogSharedData.SHARED_DATA_WORLD).Contains(line)));
+            // The main menu's chat button: the world tab's rows, filled by the window's poll; the player sends a line of the list.
+            ChatSection window = Screens.Open<ChatSection>(game, ChatSection.OpenWindow);
+            WorldChatTab world = window.GetComponentInChildren<WorldChatTab>();
+            Assert.True(game.RunUntil(() => world.chatList.items.Count > 0));
+            string mine = world.chatList.value = world.chatList.items[0];
+            world.OnSendClick();
+            Func<long, string, ChatItem> row = (pUser, pLine) => world.Items.FirstOrDefault(i => i.gameObject.activeSelf && i.ChatData.UserId == pUser && i.ChatData.Message == pLine);
+            Assert.True(game.RunUntil(() => row(other.UserId, line) != null && row(game.UserId, mine) != null, 15));
+
+            // The other player's row: its pop-up's add-friend button; the friend is kept on the server and shown online.
+            row(other.UserId, line).OnClick();
+            window.GetComponentInChildren<ChatUserInfo>().OnAddFriend_NGUI();
+            Assert.True(game.RunUntil(() => friends.IsFriend(other.UserId)));
+            Assert.Contains(other.UserId, game.Save.Friends);
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Chat.CHAT_CHECKFRIENDSONLINE");
+            Assert.True(game.RunUntil(() => friends.Friends[other.UserId].Online));
+            Assert.Equal(other.Name, friends.Friends[other.UserId].Name);
+            Screens.Close(game);
         }
 
         [Fact]
@@ -50,21 +72,6 @@ namespace Tests.EndToEnd.Platform
             WireText.Write(answer.Content, "heard you");
             other.Send(answer);
             Assert.True(game.RunUntil(() => Lines(ChatLogSharedData.SHARED_DATA_PRIVATE).Contains("heard you")));
-        }
-
-        [Fact]
-        public void AddingAFriendKeepsThemOnTheServerAndShowsThemOnline()
-        {
-            SocialPeer other = SocialPeer.Get(game, 1);
-            ChatFriendSharedData friends = DataCenter.Instance.GetData<ChatFriendSharedData>(ChatFriendSharedData.SHARED_DATA).Data;
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Chat.CHAT_RemoveFriend", other.UserId);
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Chat.CHAT_AddFriend", new FriendData { Id = other.UserId, Name = other.Name });
-
-            Assert.True(game.RunUntil(() => friends.IsFriend(other.UserId)));
-            Assert.Contains(other.UserId, game.Save.Friends);
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Chat.CHAT_CHECKFRIENDSONLINE");
-            Assert.True(game.RunUntil(() => friends.Friends[other.UserId].Online));
-            Assert.Equal(other.Name, friends.Friends[other.UserId].Name);
         }
 
         [Fact]
