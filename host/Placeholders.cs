@@ -29,6 +29,13 @@ namespace GameHost
 			{ "ShopSection.BuildingItemPrefab", typeof(JALVEDOR.ZenriTia.UI.AvailableBuildingItem) },
 			{ "UnitUpgradeSection.upgradePrefab", typeof(JALVEDOR.ZenriTia.UI.UpgradeUnitItem) },
 			{ "ReportsSection.gameObjectReportItemPrefab", typeof(BattleReportItem) },
+			{ "GangJoinItem.ButtonApply", typeof(BoxCollider) },
+		};
+
+		/// <summary>The text a label holds in its scene where the code reads it back (the gang create page's reputation).</summary>
+		private static readonly Dictionary<string, string> LabelTexts = new Dictionary<string, string>
+		{
+			{ "GangJoinSection.labelReputation", "0" },
 		};
 
 		/// <summary>
@@ -122,6 +129,11 @@ namespace GameHost
 						continue;
 					}
 					field.SetValue(pTarget, value);
+					string text;
+					if (LabelTexts.TryGetValue(key, out text))
+					{
+						((UILabel)value).text = text;
+					}
 					Type item;
 					if (FieldComponents.TryGetValue(key, out item) && pDepth + 1 < MAX_DEPTH)
 					{
@@ -167,8 +179,11 @@ namespace GameHost
 			{ "TowerTypeSwapSection.Towers", () => Enum.GetValues(typeof(TowerTypeSwapSection.TowerType)) },
 			// A report row's three stars.
 			{ "BattleReportItem.gameObjectWinnerStar", () => new object[3] },
-			// The gang join window: a row per gang of a page (pages of ten).
+			// The gang windows: a row per gang of a page (pages of ten), the four tabs with their contents, a slot (numbered from 1) per flag kind.
 			{ "GangJoinSection.GangItemList", () => new object[10] },
+			{ "GangManagementSection.Tabs", () => new[] { (GangManagementSection.GangManagementTabType.GuildInfo, typeof(GangInformation)), (GangManagementSection.GangManagementTabType.Donation, typeof(GangDonation)),
+				(GangManagementSection.GangManagementTabType.Study, typeof(GangStudy)), (GangManagementSection.GangManagementTabType.MemberApplications, typeof(GangApplicants)) } },
+			{ "GangFlagsSection.GangFlagItems", () => GameData.Instance.GangData.FlagsData.flagDataMap.Values.Select(pFlag => pFlag.MagicID).Distinct().Select((pMagic, pSlot) => pSlot + 1).ToList() },
 		};
 
 		private static Array MakeItems(GameObject pParent, string pName, Type pElement, IList pValues, int pDepth)

@@ -4,6 +4,7 @@ using JALVEDOR.Network;
 using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.UI;
 using StandInServer;
 using Xunit;
 
@@ -34,17 +35,18 @@ namespace Tests.EndToEnd.Platform
             SocialPeer leader = SocialPeer.Get(game, 1);
             int gangId = leader.OwnGang();
             LeaveGang();
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_RANK", 0, 0, leader.Name + "Gang");
-            Assert.True(game.RunUntil(() => Gangs.GangListBuffer.GangInfos.Any(g => g.GangID == gangId)));
+            // The guild hall's join button: a row per gang of the first page.
+            GangJoinSection window = Screens.Open<GangJoinSection>(game, GangJoinSection.OpenWindow);
+            GangJoinItem found = Widget<GangJoinItem>(window, "GangItemSearch");
+            Assert.True(game.RunUntil(() => Gangs.GangListBuffer.GangInfos.Count > 0
+                && window.GetComponentsInChildren<GangJoinItem>().Count(r => r != found) == System.Math.Min(10, Gangs.GangListBuffer.GangInfos.Count)));
 
-            int? answer = null;
-            NotifyDelegate<int> onJoin = pError => answer = pError;
-            NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.GangManager.GANG_RESP_JOIN2", onJoin);
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_JOIN2", gangId);
-            bool answered = game.RunUntil(() => answer != null);
-            NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.GangManager.GANG_RESP_JOIN2", onJoin);
-            Assert.True(answered && answer == 0);
-            Assert.Contains(game.UserId, game.Servers.Game.FindGang(gangId).Applicants);
+            // The search page: the gang's name typed, the search button, the found row's apply button.
+            Widget<UILabel>(window, "labelSearchName").text = leader.Name + "Gang";
+            window.OnButtonRearchGang();
+            Assert.True(game.RunUntil(() => found.gameObject.activeSelf && found.Name.text == leader.Name + "Gang"));
+            found.OnButtonApply();
+            Assert.True(game.RunUntil(() => game.Servers.Game.FindGang(gangId).Applicants.Contains(game.UserId)));
 
             MSG_REQUEST_DEALCONSORTIAAUTHUSER accept = MsgFactory.Create<MSG_REQUEST_DEALCONSORTIAAUTHUSER>();
             accept.ObjUserId = game.UserId;
@@ -53,6 +55,11 @@ namespace Tests.EndToEnd.Platform
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.GangID == gangId));
             Assert.Equal(gangId, game.Save.GangId);
             Assert.Equal(leader.UserId, Gangs.PlayerGangInfo.LeaderID);
+            // Now in a gang, the window gives way to the gang's own, on its info tab.
+            GangManagementSection management = null;
+            Assert.True(game.RunUntil(() => (management = Screens.Top<GangManagementSection>()) != null && !Screens.IsOpen("GangJoin")));
+            Assert.True(game.RunUntil(() => Widget<UILabel>(management, "GuildName").text == leader.Name + "Gang"));
+            Screens.Close(game);
         }
 
         [Fact]
@@ -71,18 +78,29 @@ namespace Tests.EndToEnd.Platform
         public void TheLeaderEditsDonatesAndSeesTheMembers()
         {
             int gangId = NewOwnGang();
+            // The gang window (the guild hall's enter button) on its info tab: the members' rows, the leader's own among them.
+            GangManagementSection window = Screens.Open<GangManagementSection>(game, GangManagementSection.OpenWindow);
+            Assert.True(game.RunUntil(() => window.GetComponentsInChildren<GangMemberItem>().Length == Gangs.PlayerGangInfo.MemberCount));
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_EDIT", 7, 2, "Strong only");
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.Notice == "Strong only" && Gangs.PlayerGangInfo.IconID == 2));
             Assert.Equal(7, game.Servers.Game.FindGang(gangId).LimitBattlePower);
+            Assert.Equal("Strong only", Widget<UILabel>(window, "GuildNoticeLabel").text);
 
+            // The donation tab: 5 typed, its donate button and the prompt's confirm; shown again, it lists the donation.
+            ArmyJobSetup.Grant(game, GameServer.MoneyType.Shards, 5);
             int gems = game.Save.Gems;
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_DONATION", 1, 5);
+            window.DonationPressed();
+            GangDonation donation = window.GetComponentInChildren<GangDonation>();
+            Widget<UIInput>(donation, "DonationInput").value = "5";
+            donation.OnDonationPressed();
+            Screens.Open<CostPromptPopup>(game, () => { }).OnConfirmButton();
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.Wealth == 5));
             Assert.Equal(gems - 5, game.Save.Gems);
             Assert.Equal(5, game.Servers.Game.FindGang(gangId).Wealth);
-
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_MEMBER_LIST", gangId, 0, 1);
+            window.GuildInfoPressed();
+            window.DonationPressed();
             Assert.True(game.RunUntil(() => Gangs.MemberListBuffer.MemberInfos.Any(m => m.UserID == game.UserId && m.CreditDonation == 5)));
+            Screens.Close(game);
         }
 
         [Fact]
@@ -95,11 +113,14 @@ namespace Tests.EndToEnd.Platform
             join.ConsortiaId = gangId;
             Assert.Equal(0, applicant.Ask<MSG_RESP_JOINCONSORTIA2>(join).ErrorCode);
 
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_APPLICANT_LIST", 0);
-            Assert.True(game.RunUntil(() => Gangs.ApplicantListBuffer.ApplicantInfos.Any(a => a.UserID == applicant.UserId && a.Name == applicant.Name)));
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_PROCESS_APPLICANT_ACCEPT", applicant.UserId);
+            // The gang window's applicants tab: the applicant's row and its accept button.
+            GangManagementSection window = Screens.Open<GangManagementSection>(game, () => GangManagementSection.OpenWindowToTab(GangManagementSection.GangManagementTabType.MemberApplications));
+            GangApplicantItem row = null;
+            Assert.True(game.RunUntil(() => (row = window.GetComponentsInChildren<GangApplicantItem>().FirstOrDefault(a => a.name == "item_" + applicant.UserId.ToString("D9"))) != null));
+            row.OnAcceptClicked();
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.MemberCount == 2));
             Assert.True(game.Servers.Game.FindGang(gangId).Members.ContainsKey(applicant.UserId));
+            Screens.Close(game);
         }
 
         [Fact]
@@ -120,6 +141,14 @@ namespace Tests.EndToEnd.Platform
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_BUY_FLAG", 0, studied, 1);
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.ActivatedFlagID == studied && Gangs.PlayerGangInfo.ActivatedFlagNum == 1));
             Assert.Equal(100000 - GameServer.SharedGameData().GangData.LevelsData.GetLevelDataByLevel(1).UpgradeMoney - flag.UpgradeMoney - GameServer.SharedGameData().GangData.FlagsData.GetFlagDataByID(studied).CostMoney, gang.Wealth);
+
+            // The guild hall's flags button: a slot per flag kind, the active flag and its uses on the buy panel.
+            ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.GuildHall);
+            GangFlagsSection window = Screens.Open<GangFlagsSection>(game, GangFlagsSection.OpenWindow);
+            Assert.Single(window.GetComponentsInChildren<GangFlagItem>(true));
+            Assert.True(game.RunUntil(() => Widget<UILabel>(window, "AmountLabel").text == "1"
+                && Widget<UILabel>(window, "FlagName").text == TextHelper.GetText(GameServer.SharedGameData().GangData.FlagsData.GetFlagDataByID(studied).NameID)));
+            Screens.Close(game);
         }
 
         [Fact]
@@ -145,17 +174,33 @@ namespace Tests.EndToEnd.Platform
             Assert.True(game.RunUntil(() => game.Servers.Game.GangOf(game.Save) == null && !Gangs.IsPlayerHaveGang));
         }
 
-        /// <summary>A new gang the player leads, created through the create screen's request (the price added first).</summary>
+        /// <summary>
+        /// A new gang the player leads, made on the join window's create page (the name typed, the create button; the price
+        /// granted first); the window gives way to the gang's own, which shows its name.
+        /// </summary>
         private int NewOwnGang()
         {
             LeaveGang();
-            game.Save.Gold += GameServer.SharedGameData().GangData.CreateMoney;
+            ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, GameServer.SharedGameData().GangData.CreateMoney);
             int gold = game.Save.Gold;
-            GangSharedData.GangInfo info = new GangSharedData.GangInfo { Name = "Ours" + System.Environment.TickCount % 100000, Notice = "welcome", IconID = 1 };
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_CREATE", info);
-            Assert.True(game.RunUntil(() => Gangs.IsPlayerHaveGang && Gangs.PlayerGangInfo.Name == info.Name));
+            string name = "Ours" + System.Environment.TickCount % 100000;
+            GangJoinSection window = Screens.Open<GangJoinSection>(game, GangJoinSection.OpenWindow);
+            window.OnTabButtonCreateGang();
+            Widget<UILabel>(window, "labelName").text = name;
+            Widget<UILabel>(window, "labelNotice").text = "welcome";
+            window.OnButtonCreateGang();
+            Assert.True(game.RunUntil(() => Gangs.IsPlayerHaveGang && Gangs.PlayerGangInfo.Name == name));
             Assert.Equal(gold - GameServer.SharedGameData().GangData.CreateMoney, game.Save.Gold);
+            GangManagementSection management = null;
+            Assert.True(game.RunUntil(() => (management = Screens.Top<GangManagementSection>()) != null && Widget<UILabel>(management, "GuildName").text == name));
+            Screens.Close(game);
             return Gangs.PlayerGangInfo.GangID;
+        }
+
+        /// <summary>The window's widget pName (a label the player types into, an item the code fills), found by its name in the scene.</summary>
+        private static T Widget<T>(UnityEngine.Component pWindow, string pName) where T : UnityEngine.Component
+        {
+            return pWindow.GetComponentsInChildren<T>(true).First(w => w.name == pName);
         }
     }
 }

@@ -25,7 +25,10 @@ namespace Tests.EndToEnd.UI
             }
         }
 
-        /// <summary>Scene name → the OpenWindow call the screens make (arguments from the player's save).</summary>
+        /// <summary>
+        /// Scene name → the OpenWindow call the screens make (arguments from the player's save). The gang's own windows
+        /// (GangManagement, GangFlags) open only for a player in a gang with a guild hall: GangTests opens them.
+        /// </summary>
         private static readonly Dictionary<string, Action<PlayerSave>> Openers = new Dictionary<string, Action<PlayerSave>>
         {
             { "Mission", s => MissionSection.OpenWindow() },
@@ -37,7 +40,6 @@ namespace Tests.EndToEnd.UI
             { "InfoPopup", s => InfoPopup.OpenStreetCredWindow() },
             { "PromptPopup", s => PromptPopup.OpenNeedFightersWindow() },
             { "HeroBag", s => HeroBagSection.OpenWindow(1) },
-            { "GangManagement", s => GangManagementSection.OpenWindow() },
             { "ReputationRanking", s => ReputationRankingSection.OpenWindow() },
             { "FightClub", s => FightClubSection.OpenWindow() },
             { "BattleReport", s => ReportsSection.OpenWindow() },
@@ -45,7 +47,6 @@ namespace Tests.EndToEnd.UI
             { "GameConnect", s => GameConnect.OpenWindow() },
             { "UnitInfo", s => UnitInfoSection.OpenInfoWindow(1, 1) },
             { "Ranking", s => RankingSection.OpenWindow() },
-            { "GangFlags", s => GangFlagsSection.OpenWindow() },
             { "Promotion", s => PromotionSection.OpenWindow("text", "title", null, "http://127.0.0.1/") },
             { "BossRecruit", s => HeroHireSection.OpenWindow(1) },
             { "GangSearch", s => GangSearchSection.OpenWindow() },
