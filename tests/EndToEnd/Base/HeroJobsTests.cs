@@ -90,6 +90,11 @@ namespace Tests.EndToEnd
 		{
 			BuildingState tower = game.Save.BuildingsOfType((int)BuildingDataBag.BuildingType.WatchTower).First();
 			HeroState hero = ArmyJobSetup.HireHero(game);
+			// The garrison lists only heroes that fight.
+			while (GameData.Instance.HeroData.GetHeroData(hero.HeroId).UnFight == 1)
+			{
+				hero = ArmyJobSetup.HireHero(game);
+			}
 			BuildingBindHeroesData shown = DataCenter.Instance.GetData<BuildingBindHeroesData>("JALVEDOR.ZenriTia.SharedData.BuildingBindHerosData.Player.BUILDING_BIND_HERO").Data;
 			// The tower's garrison button: the free heroes listed, the tower's hero slots above them; a tap on the hero places it.
 			GarrisonSection window = Screens.Open<GarrisonSection>(game, () => GarrisonSection.OpenWindow(tower.IndexId, tower.BuildingId, tower.Level));

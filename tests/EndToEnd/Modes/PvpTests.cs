@@ -85,8 +85,13 @@ namespace Tests.EndToEnd.Modes
             Assert.Equal((report.DefenderId, (-report.Gold).ToString(), (-report.Mana).ToString()), (row.GetUserID(), row.labelMoney.text, row.labelMana.text));
 
             // The row's result button: the battle HUD over the window shows the report's result (1105); its exit brings the window back.
+            MSG_RESP_READEMAIL read = null;
+            NotifyDelegate<MSG_RESP_READEMAIL> onRead = r => read = r;
+            NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.BattleReport.BATTLE_REPORT_RESPONSE_READEMAIL", onRead);
             row.ButtonShowBattleResultGetClick();
-            Assert.True(game.RunUntil(() => report.Read && UnityEngine.Object.FindObjectOfType<BattleResutlsFX>() != null && UnityEngine.Object.FindObjectOfType<BattleMenu>().BattleFinishedHUDRoot.activeSelf));
+            bool shown = game.RunUntil(() => read != null && UnityEngine.Object.FindObjectOfType<BattleMenu>()?.BattleFinishedHUDRoot.activeSelf == true);
+            NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.BattleReport.BATTLE_REPORT_RESPONSE_READEMAIL", onRead);
+            Assert.True(shown && report.Read && read.AutoId == report.AutoId);
             Assert.False(window.animatedRoot.activeSelf);
             UnityEngine.Object.FindObjectOfType<BattleMenu>().OnExitButtonPress();
             Assert.True(game.RunUntil(() => window.animatedRoot.activeSelf && UnityEngine.Object.FindObjectOfType<BattleMenu>() == null));
