@@ -32,9 +32,6 @@ namespace Tests.EndToEnd
         public readonly StandInServers Servers = new StandInServers(new StandInServerOptions { LoginPort = 0, GamePort = 0, HttpPort = 0 });
         public readonly List<string> Milestones = new List<string>();
 
-        /// <summary>Every exception the program has logged, in order.</summary>
-        public readonly List<string> Exceptions = new List<string>();
-
         public static StartedGame Instance
         {
             get { return instance ?? (instance = new StartedGame()); }
@@ -53,8 +50,6 @@ namespace Tests.EndToEnd
             }
             Boot.Start(Servers, null);
             Program.Run(60, () => Milestones.Contains("GAME_LOAD_SCREEN_UNLOADED"));
-            // After the start: the game's own log handler (GameConnectManager) replaces the ones before it.
-            Application.logMessageReceived += (pText, pStack, pType) => { if (pType == LogType.Exception) Exceptions.Add(pText + pStack); };
         }
 
         public long UserId { get { return AuthManager.Instance.UserID; } }
@@ -105,13 +100,6 @@ namespace Tests.EndToEnd
                 case GameServer.MoneyType.Might: return Player.Might;
                 default: return -1;
             }
-        }
-
-        /// <summary>The window on top of WindowManager's stack, once shown, when it is or holds a T; else null.</summary>
-        public static T Shown<T>() where T : Component
-        {
-            JALVEDOR.UI.DialogInfo top = JALVEDOR.UI.WindowManager.Instance.GetDialogAtDepth(0);
-            return top != null && top.state == JALVEDOR.UI.DialogInfo.DialogState.ShowAnimationFinished ? ((Component)top.dialogSceneController).GetComponentInChildren<T>() : null;
         }
 
         /// <summary>A tap at the world point pWorld as the player's finger gives it: pressed over it for a frame, then lifted.</summary>

@@ -34,4 +34,16 @@ namespace Tests.EndToEnd
 			Application.logMessageReceived -= Caught;
 		}
 	}
+
+	/// <summary>A test class each of whose tests fails when the game logs an exception while it runs.</summary>
+	public abstract class ThrownLog : IDisposable
+	{
+		private readonly Thrown thrown = new Thrown();
+
+		public void Dispose()
+		{
+			thrown.Dispose();
+			thrown.None();
+		}
+	}
 }

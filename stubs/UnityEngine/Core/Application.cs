@@ -23,6 +23,8 @@ namespace UnityEngine
 		internal static string s_LoadedLevelName = "";
 		internal static int s_LoadedLevel = -1;
 		static readonly List<LogCallback> s_LogCallbacks = new List<LogCallback>();
+		/// <summary>The one callback RegisterLogCallback sets (it replaces the last one; logMessageReceived's subscribers stay).</summary>
+		static LogCallback s_RegisteredCallback;
 
 		// ---- levels ----
 
@@ -116,7 +118,8 @@ namespace UnityEngine
 		{
 			lock (s_LogCallbacks)
 			{
-				s_LogCallbacks.Clear();
+				s_LogCallbacks.Remove(s_RegisteredCallback);
+				s_RegisteredCallback = handler;
 				if (handler != null) s_LogCallbacks.Add(handler);
 			}
 		}
@@ -145,6 +148,7 @@ namespace UnityEngine
 			s_LoadedLevelName = "";
 			s_LoadedLevel = -1;
 			lock (s_LogCallbacks) s_LogCallbacks.Clear();
+			s_RegisteredCallback = null;
 			runInBackground = false;
 			targetFrameRate = -1;
 		}

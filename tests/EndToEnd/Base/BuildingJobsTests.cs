@@ -66,20 +66,20 @@ namespace Tests.EndToEnd.Base
 			game.ServerSetsMoney(GameServer.MoneyType.Mana, s => s.Mana = 20);
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 100);
 			int gems = Player.Gems;
-			int thrown = game.Exceptions.Count;
+			using Thrown thrown = new Thrown();
 
 			int index = ArmyJobSetup.GhostThenConfirm(game, () =>
 			{
 				PressInShop(GoldMine);
-				Assert.True(game.RunUntil(() => StartedGame.Shown<CostPromptPopup>() != null));
-				StartedGame.Shown<CostPromptPopup>().OnConfirmButton();
+				Assert.True(game.RunUntil(() => Screens.Top<CostPromptPopup>() != null));
+				Screens.Top<CostPromptPopup>().OnConfirmButton();
 			});
 			Manager.DeselectBuilding();
 
 			Assert.Equal((GoldMine, 0), (Saved(index).BuildingId, Saved(index).Level));
 			Assert.True(game.RunUntil(() => Player.Gems < gems && Player.Mana == 0));
 			Assert.Equal((game.Save.Gems, 0), (Player.Gems, game.Save.Mana));
-			Assert.Empty(game.Exceptions.Skip(thrown));
+			thrown.None();
 		}
 
 		[Fact]
@@ -274,10 +274,10 @@ namespace Tests.EndToEnd.Base
 		/// <summary>The building chosen in the shop, then its ghost's confirm button; the index the server gave the building.</summary>
 		private int Place(int pBuildingId)
 		{
-			int thrown = game.Exceptions.Count;
+			using Thrown thrown = new Thrown();
 			int index = ArmyJobSetup.GhostThenConfirm(game, () => PressInShop(pBuildingId));
 			Manager.DeselectBuilding();
-			Assert.Empty(game.Exceptions.Skip(thrown));
+			thrown.None();
 			return index;
 		}
 
@@ -285,8 +285,8 @@ namespace Tests.EndToEnd.Base
 		private void PressInShop(int pBuildingId)
 		{
 			UnityEngine.Object.FindObjectOfType<MainMenu>().OnShopButtonPress();
-			Assert.True(game.RunUntil(() => StartedGame.Shown<ShopSection>() != null));
-			ShopSection shop = StartedGame.Shown<ShopSection>();
+			Assert.True(game.RunUntil(() => Screens.Top<ShopSection>() != null));
+			ShopSection shop = Screens.Top<ShopSection>();
 			shop.ChoiceButtons.Single(b => b.ButtonType <= ShopSection.ShopCatagoryType.Offence && JALVEDOR.ZenriTia.Data.GameData.Instance.ShopData.getBuildingCategoryBuildingIDs((int)b.ButtonType).Contains(pBuildingId)).SendMessage("OnClick");
 			shop.ItemRoot.GetComponentsInChildren<AvailableBuildingItem>().Single(i => i.name == "item_" + pBuildingId.ToString("D5")).SendMessage("OnClick");
 		}

@@ -49,9 +49,7 @@ namespace Tests.EndToEnd.Platform
         [Fact]
         public void TheSettingsAccountItemBindsTheAccountThenSwitchesToIt()
         {
-            List<string> thrown = new List<string>();
-            UnityEngine.Application.LogCallback caught = (pText, pStack, pType) => { if (pType == UnityEngine.LogType.Exception) thrown.Add(pText + pStack); };
-            UnityEngine.Application.logMessageReceived += caught;
+            using Thrown thrown = new Thrown();
             long player = game.UserId;
             bool? linked = null, switched = null;
             NotifyDelegate<bool> onLinked = pLinked => linked = pLinked;
@@ -59,7 +57,7 @@ namespace Tests.EndToEnd.Platform
             NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.Sop.MSG_ACCOUNT_LINKED", onLinked);
             NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.Sop.MSG_ACCOUNT_SWITCHED", onSwitched);
             UnityEngine.Object.FindObjectOfType<MainMenu>().OnSettingButtonPress();
-            Assert.True(game.RunUntil(() => SettingsTests.Shown("Setting")));
+            Assert.True(game.RunUntil(() => Screens.TopName() == "Setting"));
             SettingSection settings = UnityEngine.Object.FindObjectOfType<SettingSection>();
             SettingLoginItem item = Assert.Single(settings.LoginItemRoot.GetComponentsInChildren<SettingLoginItem>());
 
@@ -68,11 +66,10 @@ namespace Tests.EndToEnd.Platform
             bool boundShown = UnityEngine.Object.FindObjectsOfType<OverScreenTextLine>().Any(l => l.GetComponent<UILabel>().text == TextHelper.GetText(34101));
             MessageConnection before = game.Servers.Game.ConnectionsOf(player).Single();
             item.SendMessage("OnClick");
-            bool connecting = game.RunUntil(() => SettingsTests.Shown("GameConnect"));
+            bool connecting = game.RunUntil(() => Screens.TopName() == "GameConnect");
             bool reloaded = game.RunUntil(() => switched != null && game.Servers.Game.ConnectionsOf(player).Any(c => c != before) && ZenriTiaServerConnection.Instance.IsConnected() && UnityEngine.Object.FindObjectOfType<LoadingSection>() == null, 30);
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.Sop.MSG_ACCOUNT_LINKED", onLinked);
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.Sop.MSG_ACCOUNT_SWITCHED", onSwitched);
-            UnityEngine.Application.logMessageReceived -= caught;
 
             Assert.True(bound && linked.Value && boundShown);
             Assert.True(connecting);
@@ -81,7 +78,7 @@ namespace Tests.EndToEnd.Platform
             Assert.True(SopGameProperty.Instance.IsBind);
             Assert.True(game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0));
             game.BackAtBase();
-            Assert.Empty(thrown);
+            thrown.None();
         }
 
         [Fact]

@@ -134,29 +134,4 @@ namespace Tests.EndToEnd.Platform
             Assert.True(greyed);
         }
     }
-
-    /// <summary>A job's test fails when the game logs an exception while it runs.</summary>
-    public abstract class ThrownLog : IDisposable
-    {
-        private readonly List<string> thrown = new List<string>();
-
-        protected ThrownLog()
-        {
-            Application.logMessageReceived += Caught;
-        }
-
-        private void Caught(string pText, string pStack, LogType pType)
-        {
-            if (pType == LogType.Exception)
-            {
-                thrown.Add(pText + pStack);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= Caught;
-            Assert.Empty(thrown);
-        }
-    }
 }

@@ -39,43 +39,33 @@ namespace Tests.EndToEnd.Platform
         [Fact]
         public void ALanguageWithoutTextsKeepsTheCurrentOneAndEnglishReloadsItsTexts()
         {
-            List<string> thrown = new List<string>();
-            Application.LogCallback caught = (pText, pStack, pType) => { if (pType == LogType.Exception) thrown.Add(pText + pStack); };
-            Application.logMessageReceived += caught;
+            using Thrown thrown = new Thrown();
             string reloaded = null;
             NotifyDelegate<string> onReloaded = pLanguage => reloaded = pLanguage;
             NotificationCenter.Instance.AddListener(LanguageSystem.LANGUAGE_RELOADED, onReloaded);
             Object.FindObjectOfType<MainMenu>().OnSettingButtonPress();
-            Assert.True(game.RunUntil(() => Shown("Setting")));
+            Assert.True(game.RunUntil(() => Screens.TopName() == "Setting"));
             SettingSection section = Object.FindObjectOfType<SettingSection>();
 
             section.OnLanguageButtonPress();
-            Assert.True(game.RunUntil(() => Shown("SelectLanguage")));
+            Assert.True(game.RunUntil(() => Screens.TopName() == "SelectLanguage"));
             SelectLanguageSection languages = Object.FindObjectOfType<SelectLanguageSection>();
             languages.OnSelectGerman();
             game.RunUntil(() => reloaded != null, 1);
-            (string, bool) afterGerman = (reloaded ?? LanguageSystem.Instance.Language, Shown("SelectLanguage"));
+            (string, bool) afterGerman = (reloaded ?? LanguageSystem.Instance.Language, Screens.TopName() == "SelectLanguage");
             TextDataBag texts = GameData.Instance.Textdata;
             languages.OnSelectEnglish();
-            bool closed = game.RunUntil(() => reloaded != null && Shown("Setting"));
+            bool closed = game.RunUntil(() => reloaded != null && Screens.TopName() == "Setting");
             NotificationCenter.Instance.RemoveListener(LanguageSystem.LANGUAGE_RELOADED, onReloaded);
             string flag = section.LanguageFlag.spriteName;
             WindowManager.Instance.PopAllDialogs();
-            Application.logMessageReceived -= caught;
 
             Assert.Equal(("en", true), afterGerman);
             Assert.True(closed);
             Assert.Equal("en", reloaded);
             Assert.NotSame(texts, GameData.Instance.Textdata);
             Assert.Equal("flag_en", flag);
-            Assert.Empty(thrown);
-        }
-
-        /// <summary>The window on top of WindowManager's stack is pScene, shown.</summary>
-        internal static bool Shown(string pScene)
-        {
-            DialogInfo top = WindowManager.Instance.GetDialogAtDepth(0);
-            return top != null && top.name == pScene && top.state == DialogInfo.DialogState.ShowAnimationFinished;
+            thrown.None();
         }
     }
 }

@@ -18,14 +18,14 @@ namespace Tests.EndToEnd.Platform
         public void AConfirmedGemPackEndsUnpaidWithoutGems()
         {
             int gems = game.Save.Gems;
-            int thrown = game.Exceptions.Count;
+            using Thrown thrown = new Thrown();
             PurchaseShopDataItem pack = GameData.Instance.ShopData.getPurchaseGemAndResourcesShopData().ShopItems.First(r => r.buyType == PurchaseShopDataItem.BuyType.Gems);
 
             UnityEngine.Object.FindObjectOfType<MainMenu>().OnGemsButtonPress();
-            Assert.True(game.RunUntil(() => StartedGame.Shown<ShopSection>() != null));
-            StartedGame.Shown<ShopSection>().ItemRoot.GetComponentsInChildren<ShopPurchaseItem>().Single(i => i.name.StartsWith(pack.Id.ToString("D2") + "_")).OnButtonClick();
-            Assert.True(game.RunUntil(() => StartedGame.Shown<PromptPopup>() != null));
-            StartedGame.Shown<PromptPopup>().OnConfirmButton();
+            Assert.True(game.RunUntil(() => Screens.Top<ShopSection>() != null));
+            Screens.Top<ShopSection>().ItemRoot.GetComponentsInChildren<ShopPurchaseItem>().Single(i => i.name.StartsWith(pack.Id.ToString("D2") + "_")).OnButtonClick();
+            Assert.True(game.RunUntil(() => Screens.Top<PromptPopup>() != null));
+            Screens.Top<PromptPopup>().OnConfirmButton();
             bool failed = game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<OverScreenTextLine>().Any(l => l.GetComponent<UILabel>().text == TextHelper.GetText(1873)));
             game.RunUntil(() => false, 0.5);
             WindowManager.Instance.PopAllDialogs();
@@ -34,25 +34,25 @@ namespace Tests.EndToEnd.Platform
             Assert.True(failed);
             Assert.Equal(gems, game.Save.Gems);
             Assert.Equal(gems, StartedGame.Player.Gems);
-            Assert.Empty(game.Exceptions.Skip(thrown));
+            thrown.None();
         }
 
         [Fact]
         public void FreeGoldRewardOpensTheOfferWall()
         {
-            int thrown = game.Exceptions.Count;
+            using Thrown thrown = new Thrown();
             int calls = IGGSDKPlugin.Calls.Count;
 
             // The gift box's row of the free-gold reward (id 3).
             RewardTests.Row(RewardTests.OpenGiftBox(game).GiftsRoot, 3).SendMessage("OnClick");
-            Assert.True(game.RunUntil(() => StartedGame.Shown<FreeGoldPopup>() != null));
-            StartedGame.Shown<FreeGoldPopup>().OnButtonTapjoy();
+            Assert.True(game.RunUntil(() => Screens.Top<FreeGoldPopup>() != null));
+            Screens.Top<FreeGoldPopup>().OnButtonTapjoy();
 
             // The popup closes over the gift box it was opened from.
             RewardTests.Shown(game);
             WindowManager.Instance.PopAllDialogs();
             Assert.Equal(new[] { "TapjoyOfferWall" }, IGGSDKPlugin.Calls.Skip(calls));
-            Assert.Empty(game.Exceptions.Skip(thrown));
+            thrown.None();
         }
     }
 }

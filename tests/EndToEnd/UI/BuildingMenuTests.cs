@@ -36,51 +36,42 @@ namespace Tests.EndToEnd.UI
         [Fact]
         public void SelectedBuildingShowsTheButtonsOfItsKindEachWorkingUntilDeselected()
         {
-            List<string> thrown = new List<string>();
-            UnityEngine.Application.LogCallback caught = (pText, pStack, pType) => { if (pType == UnityEngine.LogType.Exception) thrown.Add(pText + pStack); };
-            UnityEngine.Application.logMessageReceived += caught;
-            try
-            {
-                int[] special = { 2, 3, 11, 12, 13, 14, 15, 20, 21, 22, 23 };
-                PlayerBuildingEntity vault = Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => b.Level >= 0 && b.RemainingUpgradeTime == 0
-                    && !special.Contains(b.EntityData.ID) && new[] { 1, 2 }.All(GameData.Instance.BuildingData.GetBuildingLevelData(b.EntityData.ID, b.Level).ButtonType.Contains));
-                PressEach(vault, "button_menu_info", "button_menu_levelup");
+            using Thrown thrown = new Thrown();
+            int[] special = { 2, 3, 11, 12, 13, 14, 15, 20, 21, 22, 23 };
+            PlayerBuildingEntity vault = Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => b.Level >= 0 && b.RemainingUpgradeTime == 0
+                && !special.Contains(b.EntityData.ID) && new[] { 1, 2 }.All(GameData.Instance.BuildingData.GetBuildingLevelData(b.EntityData.ID, b.Level).ButtonType.Contains));
+            PressEach(vault, "button_menu_info", "button_menu_levelup");
 
-                PressEach(Idle(BuildingDataBag.BuildingType.GoldMine), "button_menu_cash");
-                PressEach(Idle(BuildingDataBag.BuildingType.ManaMine), "button_menu_booze");
-                PressEach(Idle(BuildingDataBag.BuildingType.Barrack), "button_menu_hire");
-                PressEach(Idle(BuildingDataBag.BuildingType.WatchTower), "button_menu_upgrade");
-                PressEach(Idle(BuildingDataBag.BuildingType.ArcherTower), "button_menu_upgrade", "button_menu_garisson");
-                PressEach(Idle(BuildingDataBag.BuildingType.RelicHall), "button_menu_blackmarket");
-                PressEach(Idle(BuildingDataBag.BuildingType.TrainingCenter), "button_menu_training");
-                PressEach(ArmyJobSetup.OnGrid(ArmyJobSetup.Spawn(game, 101)), "button_menu_sell");
-                // The stump's remove button shows the price's currency (gold).
-                PlayerBuildingEntity stump = ArmyJobSetup.OnGrid(ArmyJobSetup.Spawn(game, 201));
-                PressEach(stump, "button_menu_cash");
+            PressEach(Idle(BuildingDataBag.BuildingType.GoldMine), "button_menu_cash");
+            PressEach(Idle(BuildingDataBag.BuildingType.ManaMine), "button_menu_booze");
+            PressEach(Idle(BuildingDataBag.BuildingType.Barrack), "button_menu_hire");
+            PressEach(Idle(BuildingDataBag.BuildingType.WatchTower), "button_menu_upgrade");
+            PressEach(Idle(BuildingDataBag.BuildingType.ArcherTower), "button_menu_upgrade", "button_menu_garisson");
+            PressEach(Idle(BuildingDataBag.BuildingType.RelicHall), "button_menu_blackmarket");
+            PressEach(Idle(BuildingDataBag.BuildingType.TrainingCenter), "button_menu_training");
+            PressEach(ArmyJobSetup.OnGrid(ArmyJobSetup.Spawn(game, 101)), "button_menu_sell");
+            // The stump's remove button shows the price's currency (gold).
+            PlayerBuildingEntity stump = ArmyJobSetup.OnGrid(ArmyJobSetup.Spawn(game, 201));
+            PressEach(stump, "button_menu_cash");
 
-                // A mine under upgrade offers finish-now and cancel in place of level up; the cancel prompt's OK ends the upgrade.
-                PlayerBuildingEntity mine = Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => b.EntityData.ID == (int)BuildingDataBag.BuildingType.GoldMine
-                    && b.Level >= 0 && b.Level < GameData.Instance.BuildingData.GetBuildingLevelCount(b.EntityData.ID) - 1 && b.RemainingUpgradeTime == 0);
-                BuildingUpgradeCost cost = GameData.Instance.BuildingData.GetBuildingLevelData(mine.EntityData.ID, mine.Level + 1).UpgradeCost;
-                ArmyJobSetup.Grant(game, GameServer.MoneyOf(cost.Currency), (int)cost.Amount);
-                NotificationCenter.Instance.Notify(BuildingManagerNotification.DO_UPGRADE_BUILDING, new BuildingManagerNotification.TransactionInfo { buildingId = mine.IndexId });
-                Assert.True(game.RunUntil(() => ArmyJobSetup.OnGrid(mine.IndexId).RemainingUpgradeTime > 0));
-                mine = ArmyJobSetup.OnGrid(mine.IndexId);
-                Assert.DoesNotContain("button_menu_levelup", PressEach(mine, "button_menu_cash", "button_menu_finish_now", "button_menu_cancel"));
-                UnityEngine.Object.FindObjectOfType<PromptPopup>().OnConfirmButton();
-                Assert.True(game.RunUntil(() => ArmyJobSetup.OnGrid(mine.IndexId).RemainingUpgradeTime == 0));
-                Close();
+            // A mine under upgrade offers finish-now and cancel in place of level up; the cancel prompt's OK ends the upgrade.
+            PlayerBuildingEntity mine = Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => b.EntityData.ID == (int)BuildingDataBag.BuildingType.GoldMine
+                && b.Level >= 0 && b.Level < GameData.Instance.BuildingData.GetBuildingLevelCount(b.EntityData.ID) - 1 && b.RemainingUpgradeTime == 0);
+            BuildingUpgradeCost cost = GameData.Instance.BuildingData.GetBuildingLevelData(mine.EntityData.ID, mine.Level + 1).UpgradeCost;
+            ArmyJobSetup.Grant(game, GameServer.MoneyOf(cost.Currency), (int)cost.Amount);
+            NotificationCenter.Instance.Notify(BuildingManagerNotification.DO_UPGRADE_BUILDING, new BuildingManagerNotification.TransactionInfo { buildingId = mine.IndexId });
+            Assert.True(game.RunUntil(() => ArmyJobSetup.OnGrid(mine.IndexId).RemainingUpgradeTime > 0));
+            mine = ArmyJobSetup.OnGrid(mine.IndexId);
+            Assert.DoesNotContain("button_menu_levelup", PressEach(mine, "button_menu_cash", "button_menu_finish_now", "button_menu_cancel"));
+            UnityEngine.Object.FindObjectOfType<PromptPopup>().OnConfirmButton();
+            Assert.True(game.RunUntil(() => ArmyJobSetup.OnGrid(mine.IndexId).RemainingUpgradeTime == 0));
+            Close();
 
-                // A tap on free ground.
-                Point2D free = GridUtil.GetPlaceablePoint(Context.GroundGrid, new Point2D(10, 40), new Point2D(2, 2), 2);
-                game.Tap(GridUtil.TileCoordToWorldPoint(free + new Point2D(1, 1), Context.GroundGrid));
-                Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 0, 2));
-            }
-            finally
-            {
-                UnityEngine.Application.logMessageReceived -= caught;
-            }
-            Assert.Empty(thrown);
+            // A tap on free ground.
+            Point2D free = GridUtil.GetPlaceablePoint(Context.GroundGrid, new Point2D(10, 40), new Point2D(2, 2), 2);
+            game.Tap(GridUtil.TileCoordToWorldPoint(free + new Point2D(1, 1), Context.GroundGrid));
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 0, 2));
+            thrown.None();
         }
 
         /// <summary>A finished building of the kind, placed through the build job when the base has none.</summary>
@@ -107,7 +98,7 @@ namespace Tests.EndToEnd.UI
                 string window;
                 if (Opens.TryGetValue(pressed, out window))
                 {
-                    Assert.True(game.RunUntil(() => Shown() == window, 5), pressed + " did not open " + window);
+                    Assert.True(game.RunUntil(() => Screens.TopName() == window, 5), pressed + " did not open " + window);
                 }
             }
             return icons;
@@ -128,12 +119,6 @@ namespace Tests.EndToEnd.UI
         private static string Icon(TargetFollowingMenuButton pButton)
         {
             return pButton.GetComponentsInChildren<UISprite>().Select(s => s.spriteName).First(n => n != null && n.StartsWith("button_menu_"));
-        }
-
-        private static string Shown()
-        {
-            DialogInfo top = WindowManager.Instance.GetDialogAtDepth(0);
-            return top != null && top.state == DialogInfo.DialogState.ShowAnimationFinished ? top.name : null;
         }
 
         private void Close()

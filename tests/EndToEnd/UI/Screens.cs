@@ -12,19 +12,15 @@ namespace Tests.EndToEnd
     /// </summary>
     internal static class Screens
     {
-        private static readonly List<string> thrown = new List<string>();
-
-        static Screens()
-        {
-            Application.logMessageReceived += (pText, pStack, pType) => { if (pType == LogType.Exception) thrown.Add(pText + pStack); };
-        }
+        private static Thrown thrown = new Thrown();
 
         /// <summary>Opens the window through pOpen (what its button calls), runs until it is shown on top and gives its section; the first window starts the watch for exceptions.</summary>
         public static T Open<T>(StartedGame pGame, Action pOpen) where T : Component
         {
             if (WindowManager.Instance.GetLoadedDialogsCount() == 0)
             {
-                thrown.Clear();
+                thrown.Dispose();
+                thrown = new Thrown();
             }
             pOpen();
             T shown = null;
@@ -37,6 +33,13 @@ namespace Tests.EndToEnd
         {
             DialogInfo top = WindowManager.Instance.GetDialogAtDepth(0);
             return top != null && top.state == DialogInfo.DialogState.ShowAnimationFinished ? ((Component)top.dialogSceneController).GetComponentInChildren<T>(true) : null;
+        }
+
+        /// <summary>The scene name of the window shown on top, or null.</summary>
+        public static string TopName()
+        {
+            DialogInfo top = WindowManager.Instance.GetDialogAtDepth(0);
+            return top != null && top.state == DialogInfo.DialogState.ShowAnimationFinished ? top.name : null;
         }
 
         /// <summary>Whether the window of the scene pScene is on the window stack (under another one or on top).</summary>
@@ -57,7 +60,7 @@ namespace Tests.EndToEnd
         {
             WindowManager.Instance.PopAllDialogs();
             Assert.True(pGame.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 5));
-            Assert.Empty(thrown);
+            thrown.None();
         }
     }
 }

@@ -74,9 +74,7 @@ namespace Tests.EndToEnd.UI
         public void WindowOpensAndItsCloseButtonClosesIt(string pScene)
         {
             // A window piece that throws (a tab in its Awake or Start, an item in its OnDestroy) is a broken window.
-            List<string> thrown = new List<string>();
-            UnityEngine.Application.LogCallback caught = (pText, pStack, pType) => { if (pType == UnityEngine.LogType.Exception) thrown.Add(pText + pStack); };
-            UnityEngine.Application.logMessageReceived += caught;
+            using Thrown thrown = new Thrown();
             Openers[pScene](game.Save);
             Assert.True(game.RunUntil(() => Shown(pScene) != null, 5), pScene + " did not open");
             WindowSceneController window = Shown(pScene);
@@ -87,8 +85,7 @@ namespace Tests.EndToEnd.UI
                 game.RunUntil(() => (page = Shown(pScene) ?? pressed) != pressed || WindowManager.Instance.GetLoadedDialogsCount() == 0, 5);
             }
             Assert.True(game.RunUntil(() => window == null && WindowManager.Instance.GetLoadedDialogsCount() == 0, 5), pScene + " did not close");
-            UnityEngine.Application.logMessageReceived -= caught;
-            Assert.Empty(thrown);
+            thrown.None();
         }
 
         /// <summary>The close button the window's frame carries: the popup frame's, the section frame's close, else the window's own.</summary>
