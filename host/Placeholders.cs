@@ -192,6 +192,8 @@ namespace GameHost
 			{ "GangJoinSection.GangItemList", () => new object[10] },
 			{ "GangManagementSection.Tabs", () => new[] { (GangManagementSection.GangManagementTabType.GuildInfo, typeof(GangInformation)), (GangManagementSection.GangManagementTabType.Donation, typeof(GangDonation)),
 				(GangManagementSection.GangManagementTabType.Study, typeof(GangStudy)), (GangManagementSection.GangManagementTabType.MemberApplications, typeof(GangApplicants)) } },
+			// The study tab's rows: the gang's level, the riches flag, the protection flag (GangStudy fills three).
+			{ "GangStudy.GangStudyItemList", () => new object[3] },
 			{ "GangFlagsSection.GangFlagItems", () => GameData.Instance.GangData.FlagsData.flagDataMap.Values.Select(pFlag => pFlag.MagicID).Distinct().Select((pMagic, pSlot) => pSlot + 1).ToList() },
 		};
 

@@ -595,9 +595,9 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// 2225 Type 0: an officer buys flag uses for the gang with the gang's wealth (CostMoney each); Type 1: a
-		/// member buys uses for themselves with their guild wealth (Buy_PersonalMoney each). 2226 ErrorCode 1 when
-		/// short or not allowed.
+		/// 2225 Type 0: an officer activates the flag for the gang with the gang's wealth (CostMoney, which the study row
+		/// sends as Num), one use more; Type 1: a member buys Num uses for themselves with their guild wealth
+		/// (Buy_PersonalMoney each). 2226 ErrorCode 1 when short or not allowed.
 		/// </summary>
 		private void OnBuyFlag(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_CONSORTIABUYBUFFER pRequest)
 		{
@@ -607,7 +607,7 @@ namespace StandInServer
 			answer.UserId = pSave.UserId;
 			answer.Type = pRequest.Type;
 			answer.BufferId = pRequest.BufferId;
-			int num = Math.Max(1, pRequest.Num);
+			int num = pRequest.Type == 0 ? 1 : Math.Max(1, pRequest.Num);
 			answer.ErrorCode = 1;
 			if (gang != null && flag != null)
 			{
@@ -681,6 +681,32 @@ namespace StandInServer
 					gang.FlagLevels.Add(next.ID);
 				}
 				Broadcast(gang, BroFlagUp, pSave.UserId, 0);
+			}
+		}
+
+		/// <summary>
+		/// The flag uses the player bought for themselves, a slot per flag kind (the client keys them by the flag's kind):
+		/// the kind's last bought row id and its uses.
+		/// </summary>
+		private void FillGangFlagRoleInfo(PlayerSave pSave, MSG_DBSERVER_ROLEINFO pMessage)
+		{
+			List<int> kinds = new List<int>();
+			lock (socialLock)
+			{
+				foreach (KeyValuePair<int, int> bought in SocialOf(pSave.UserId).GangFlags)
+				{
+					int kind = kinds.IndexOf(GangTables().FlagsData.GetFlagDataByID(bought.Key).MagicID);
+					if (kind < 0 && kinds.Count < pMessage.ConsortiaBufId.Length)
+					{
+						kind = kinds.Count;
+						kinds.Add(GangTables().FlagsData.GetFlagDataByID(bought.Key).MagicID);
+					}
+					if (kind >= 0)
+					{
+						pMessage.ConsortiaBufId[kind] = (byte)Math.Max(pMessage.ConsortiaBufId[kind], bought.Key);
+						pMessage.ConsortiaBufNum[kind] = (byte)Math.Min(byte.MaxValue, pMessage.ConsortiaBufNum[kind] + bought.Value);
+					}
+				}
 			}
 		}
 

@@ -198,6 +198,7 @@ namespace StandInServer
 			message.HonorHeroNum = ExtraOf(pSave).HonorHireDay == now / 86400 ? ExtraOf(pSave).HonorHires : 0;
 			message.ServerTime = now;
 			FillModeRoleInfo(pSave, message);
+			FillGangFlagRoleInfo(pSave, message);
 			return message;
 		}
 

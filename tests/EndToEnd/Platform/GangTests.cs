@@ -2,6 +2,7 @@ using System.Linq;
 using JALVEDOR.DC;
 using JALVEDOR.Network;
 using JALVEDOR.NC;
+using JALVEDOR.UI;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.ZenriTia.UI;
@@ -32,6 +33,7 @@ namespace Tests.EndToEnd.Platform
         [Fact]
         public void SearchingAndApplyingJoinsTheOtherPlayersGangOnceTheyAccept()
         {
+            using Thrown thrown = new Thrown();
             SocialPeer leader = SocialPeer.Get(game, 1);
             int gangId = leader.OwnGang();
             LeaveGang();
@@ -59,7 +61,16 @@ namespace Tests.EndToEnd.Platform
             GangManagementSection management = null;
             Assert.True(game.RunUntil(() => (management = Screens.Top<GangManagementSection>()) != null && !Screens.IsOpen("GangJoin")));
             Assert.True(game.RunUntil(() => Widget<UILabel>(management, "GuildName").text == leader.Name + "Gang"));
-            Screens.Close(game);
+
+            // The info tab's leave button and the prompt's confirm: the prompt closes every window, the player is out of the gang;
+            // the server's gang info then clears the gang data (the info tab, gone, no longer shows its banner).
+            management.GetComponentInChildren<GangInformation>().OnLeavePress();
+            Screens.Open<PromptPopup>(game, () => { }).OnConfirmButton();
+            Assert.True(game.RunUntil(() => game.Servers.Game.GangOf(game.Save) == null && !Gangs.IsPlayerHaveGang && WindowManager.Instance.GetLoadedDialogsCount() == 0));
+            Assert.DoesNotContain(game.UserId, game.Servers.Game.FindGang(gangId).Members.Keys);
+            game.Servers.Game.ConnectionsOf(game.UserId).Single().Send(game.Servers.Game.BuildGangInfoFull(game.Save));
+            Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.IconID < 0));
+            thrown.None();
         }
 
         [Fact]
@@ -81,9 +92,17 @@ namespace Tests.EndToEnd.Platform
             // The gang window (the guild hall's enter button) on its info tab: the members' rows, the leader's own among them.
             GangManagementSection window = Screens.Open<GangManagementSection>(game, GangManagementSection.OpenWindow);
             Assert.True(game.RunUntil(() => window.GetComponentsInChildren<GangMemberItem>().Length == Gangs.PlayerGangInfo.MemberCount));
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_EDIT", 7, 2, "Strong only");
-            Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.Notice == "Strong only" && Gangs.PlayerGangInfo.IconID == 2));
+            // The info tab's edit button: the edit page, the requirement (up to the player's might) and notice typed, its confirm button.
+            ArmyJobSetup.Grant(game, GameServer.MoneyType.Might, 7);
+            int banner = Gangs.PlayerGangInfo.IconID;
+            window.GetComponentInChildren<GangInformation>().OnEditPress();
+            GangInformationEdit edit = window.GetComponentInChildren<GangInformationEdit>();
+            Widget<UIInput>(edit, "RequiredRepInput").value = "7";
+            Widget<UIInput>(edit, "NoticeInput").value = "Strong only";
+            edit.OnEditConfirm();
+            Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.Notice == "Strong only" && Gangs.PlayerGangInfo.MinBattlePowerRequirement == 7));
             Assert.Equal(7, game.Servers.Game.FindGang(gangId).LimitBattlePower);
+            Assert.Equal(banner, Gangs.PlayerGangInfo.IconID);
             Assert.Equal("Strong only", Widget<UILabel>(window, "GuildNoticeLabel").text);
 
             // The donation tab (its type 1 gives shards): 5 typed, its donate button and the prompt's confirm; shown again, it lists the donation.
@@ -126,29 +145,70 @@ namespace Tests.EndToEnd.Platform
         [Fact]
         public void TheGangLevelsUpStudiesAFlagAndBuysItsUses()
         {
+            using Thrown thrown = new Thrown();
             int gangId = NewOwnGang();
             Gang gang = game.Servers.Game.FindGang(gangId);
             gang.Wealth = 100000;
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_UPGRADE", 0, 0);
+            game.Servers.Game.ConnectionsOf(game.UserId).Single().Send(game.Servers.Game.BuildGangInfoFull(game.Save));
+            Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.Wealth == 100000));
+
+            // The gang window's study tab: a row for the gang's level, then one per flag (riches, protection).
+            GangManagementSection window = Screens.Open<GangManagementSection>(game, () => GangManagementSection.OpenWindowToTab(GangManagementSection.GangManagementTabType.Study));
+            GangStudyItem level = Widget<GangStudyItem>(window, "GangStudyItemList0");
+            GangStudyItem protection = Widget<GangStudyItem>(window, "GangStudyItemList2");
+            level.OnUpgrade();
+            Upgrade();
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.Level + 1 == gang.Level && gang.Level == 2));
             Assert.Equal(GameServer.SharedGameData().GangData.LevelsData.GetLevelDataByLevel(2).LeaguerNum, Gangs.PlayerGangInfo.MaxMemberCount);
 
             GangDataBag.GangFlagLevelData flag = Gangs.GetFlagLevelDataFromMagicID(101);
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_UPGRADE", 1, flag.ID);
+            protection.OnUpgrade();
+            Upgrade();
             Assert.True(game.RunUntil(() => Gangs.GetFlagLevelDataFromMagicID(101).Level == flag.Level + 1));
             int studied = Gangs.GetFlagLevelDataFromMagicID(101).ID;
 
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_BUY_FLAG", 0, studied, 1);
+            protection.OnActivateClicked();
+            Screens.Open<PromptPopup>(game, () => { }).OnConfirmButton();
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.ActivatedFlagID == studied && Gangs.PlayerGangInfo.ActivatedFlagNum == 1));
             Assert.Equal(100000 - GameServer.SharedGameData().GangData.LevelsData.GetLevelDataByLevel(1).UpgradeMoney - flag.UpgradeMoney - GameServer.SharedGameData().GangData.FlagsData.GetFlagDataByID(studied).CostMoney, gang.Wealth);
 
-            // The guild hall's flags button: a slot per flag kind, the active flag and its uses on the buy panel.
+            // The row's buy button: the flags window, a slot per flag kind, the active flag and its uses on the buy panel.
             ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.GuildHall);
-            GangFlagsSection window = Screens.Open<GangFlagsSection>(game, GangFlagsSection.OpenWindow);
-            Assert.Single(window.GetComponentsInChildren<GangFlagItem>(true));
-            Assert.True(game.RunUntil(() => Widget<UILabel>(window, "AmountLabel").text == "1"
-                && Widget<UILabel>(window, "FlagName").text == TextHelper.GetText(GameServer.SharedGameData().GangData.FlagsData.GetFlagDataByID(studied).NameID)));
+            protection.OnBuyClicked();
+            GangFlagsSection flags = Screens.Open<GangFlagsSection>(game, () => { });
+            Assert.True(game.RunUntil(() => Widget<UILabel>(flags, "AmountLabel").text == "1"
+                && Widget<UILabel>(flags, "FlagName").text == TextHelper.GetText(GameServer.SharedGameData().GangData.FlagsData.GetFlagDataByID(studied).NameID)));
+            // The player's own guild wealth (what donations earn), as the server's role info brings it; the buy button.
+            int price = GameServer.SharedGameData().GangData.FlagsData.GetFlagDataByID(studied).Buy_PersonalMoney;
+            lock (game.Save)
+            {
+                game.Save.GuildWealth += price;
+            }
+            game.Servers.Game.ConnectionsOf(game.UserId).Single().Send(game.Servers.Game.BuildRoleInfo(game.Save));
+            Assert.True(game.RunUntil(() => Gangs.PlayerGangMemberInfo.HeroChipDonation == game.Save.GuildWealth));
+            flags.OnBuyClick();
+            Assert.True(game.RunUntil(() => Gangs.PlayerGangFlagInfo.AvailableFlagsByMagicID[101].UsesRemaining == 1));
+            Assert.Equal("1", Widget<UILabel>(flags.GetComponentsInChildren<GangFlagItem>(true).First(), "CountLabel").text);
+            // The next role info (a login's) still holds the bought use.
+            lock (game.Save)
+            {
+                game.Save.GuildWealth += price;
+            }
+            game.Servers.Game.ConnectionsOf(game.UserId).Single().Send(game.Servers.Game.BuildRoleInfo(game.Save));
+            Assert.True(game.RunUntil(() => Gangs.PlayerGangMemberInfo.HeroChipDonation == game.Save.GuildWealth && game.Save.GuildWealth >= price));
+            Assert.Equal(1, Gangs.PlayerGangFlagInfo.AvailableFlagsByMagicID[101].UsesRemaining);
             Screens.Close(game);
+            thrown.None();
+        }
+
+        /// <summary>The level-up page the row's upgrade button opened: its upgrade button, the prompt's confirm, its back button.</summary>
+        private void Upgrade()
+        {
+            GangFlagInfoSection info = Screens.Open<GangFlagInfoSection>(game, () => { });
+            info.OnUpgradeClick();
+            Screens.Open<PromptPopup>(game, () => { }).OnConfirmButton();
+            Assert.True(game.RunUntil(() => Screens.Top<GangFlagInfoSection>() != null));
+            info.OnBackPress();
         }
 
         [Fact]
@@ -163,7 +223,7 @@ namespace Tests.EndToEnd.Platform
             Assert.True(game.RunUntil(() => SocialTests.Lines(ChatLogSharedData.SHARED_DATA_GANG).Contains("gang meets at dawn")));
         }
 
-        /// <summary>Leaves any gang the player is in (the leave button of the gang screen).</summary>
+        /// <summary>Leaves any gang the player is in with the notice the gang window's leave prompt sends (the button itself: the first test).</summary>
         private void LeaveGang()
         {
             if (game.Servers.Game.GangOf(game.Save) == null)
