@@ -165,7 +165,7 @@ namespace StandInServer
 			pConnection.Send(message);
 		}
 
-		/// <summary>2205 ErrorCode: 0 created, 1 already in a gang, 2 empty name, 3 name taken, 4 not enough gold.</summary>
+		/// <summary>2205 ErrorCode as GangManager reads it: 0 created, 1 empty name, 3 name taken, 4 not enough gold, 5 already in a gang.</summary>
 		private void OnCreateGang(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_CREATECONSORTIA pRequest)
 		{
 			string name = WireText.Read(pRequest.Name);
@@ -177,11 +177,11 @@ namespace StandInServer
 			{
 				if (GangOf(pSave) != null)
 				{
-					answer.ErrorCode = 1;
+					answer.ErrorCode = 5;
 				}
 				else if (name.Trim().Length == 0)
 				{
-					answer.ErrorCode = 2;
+					answer.ErrorCode = 1;
 				}
 				else if (new List<Gang>(gangs.Values).Exists(g => string.Equals(g.Name, name, StringComparison.OrdinalIgnoreCase)))
 				{

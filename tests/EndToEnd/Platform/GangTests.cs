@@ -75,6 +75,24 @@ namespace Tests.EndToEnd.Platform
         }
 
         [Fact]
+        public void ACreateTheServerRefusesShowsWhy()
+        {
+            SocialPeer leader = SocialPeer.Get(game, 1);
+            int gangId = leader.OwnGang();
+            LeaveGang();
+            GangJoinSection window = Screens.Open<GangJoinSection>(game, GangJoinSection.OpenWindow);
+            window.OnTabButtonCreateGang();
+            // Taken into the other gang while the create page is open: the server refuses, the page says why.
+            game.Servers.Game.FindGang(gangId).Members[game.UserId] = GameServer.JobMember;
+            game.Save.GangId = gangId;
+            ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, GameServer.SharedGameData().GangData.CreateMoney);
+            Widget<UILabel>(window, "labelName").text = "Second" + System.Environment.TickCount % 100000;
+            window.OnButtonCreateGang();
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<OverScreenTextLine>().Any(l => l.GetComponent<UILabel>().text == TextHelper.GetText(2575))));
+            Screens.Close(game);
+        }
+
+        [Fact]
         public void TheLeaderEditsDonatesAndSeesTheMembers()
         {
             int gangId = NewOwnGang();
