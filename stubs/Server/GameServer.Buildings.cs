@@ -344,26 +344,29 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// 1321 → 1322: a tower becomes another tower type at its level, for that type's level price; gold it lacks is
+		/// 1321 → 1322: a tower becomes another tower type at its level (a watch tower's at level 0, as
+		/// TowerTypeSwapSection shows it), for that type's level price; gold it lacks is
 		/// paid in gems (TowerTypeSwapItem sends the request once its gem prompt is confirmed; the request has no flag).
 		/// </summary>
 		private void OnChangeBuilding(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_CHANGEBUILDING pRequest)
 		{
 			BuildingState building = pSave.FindBuilding(pRequest.InstanceIndexId);
+			int level = building != null && building.BuildingId == StartingBase.WatchTower ? 0 : building?.Level ?? -1;
 			if (building == null || !IsTower(building.BuildingId) || !IsTower(pRequest.BuildingTypeId)
 				|| building.BuildingId == pRequest.BuildingTypeId || building.UpgradeEndTime > Now()
-				|| building.Level < 0 || building.Level >= Buildings.GetBuildingLevelCount(pRequest.BuildingTypeId))
+				|| building.Level < 0 || level >= Buildings.GetBuildingLevelCount(pRequest.BuildingTypeId))
 			{
 				Refuse(pSave, "tower swap of " + pRequest.InstanceIndexId + " to " + pRequest.BuildingTypeId);
 				return;
 			}
-			GeneralBuildingLevelData levelData = Buildings.GetBuildingLevelData(pRequest.BuildingTypeId, building.Level);
+			GeneralBuildingLevelData levelData = Buildings.GetBuildingLevelData(pRequest.BuildingTypeId, level);
 			if (!Pay(pConnection, pSave, levelData.UpgradeCost, true))
 			{
 				Refuse(pSave, "tower swap (cannot pay " + levelData.UpgradeCost.Amount + ")");
 				return;
 			}
 			building.BuildingId = pRequest.BuildingTypeId;
+			building.Level = level;
 			MSG_RESP_CHANGEBUILDING answer = MsgFactory.Create<MSG_RESP_CHANGEBUILDING>();
 			answer.InstanceIndexId = building.IndexId;
 			answer.BuildingTypeId = building.BuildingId;

@@ -185,8 +185,17 @@ namespace Tests.EndToEnd.Base
 			TowerTypeSwapSection window = Screens.Open<TowerTypeSwapSection>(game, () => TowerTypeSwapSection.OpenWindow(pIndexId, tower.BuildingId, tower.Level));
 			TowerTypeSwapItem[] items = window.GetComponentsInChildren<TowerTypeSwapItem>();
 			Assert.Equal(Enum.GetValues(typeof(TowerTypeSwapSection.TowerType)).Length, items.Length);
-			items[Array.IndexOf(Enum.GetValues(typeof(TowerTypeSwapSection.TowerType)), (TowerTypeSwapSection.TowerType)pTowerType)].OnButtonClick();
+			TowerTypeSwapItem item = items[Array.IndexOf(Enum.GetValues(typeof(TowerTypeSwapSection.TowerType)), (TowerTypeSwapSection.TowerType)pTowerType)];
+			// The item shows the level the tower takes (a watch tower's options all at level 0) and its price.
+			UILabel[] labels = item.GetComponentsInChildren<UILabel>(true);
+			string level = labels.First(l => l.name == "LevelLabel").text;
+			int price = int.Parse(labels.First(l => l.name == "SwapCostLabel").text, System.Globalization.NumberStyles.AllowThousands);
+			int gold = game.Save.Gold;
+			item.OnButtonClick();
 			Assert.True(game.RunUntil(() => Manager.GetRegisteredBuildingEntity(pIndexId)?.EntityData.ID == pTowerType));
+			Assert.Equal(gold - price, game.Save.Gold);
+			Assert.Equal(level, TextHelper.GetFormattedText(60015, Saved(pIndexId).Level + 1));
+			Assert.Equal(Saved(pIndexId).Level, ((PlayerBuildingEntity)Manager.GetRegisteredBuildingEntity(pIndexId)).Level);
 			Screens.Close(game);
 		}
 
