@@ -58,18 +58,43 @@ namespace Tests.Data
             TextDataBag texts = Data().Textdata;
             var literal = new Regex(@"(?:GetText\w*|GetFormattedText|GetPluralText|SetTitleToTextEntry|SetErrorMessage|SetAttributeUI)\s*\(\s*(\d+)"
                 + @"|(?:int\s+(?!\w*BASE\b)\w*(?:TEXT|TID|MESSAGE_INDEX)\w*|\w*(?:TextID|TitleId))\s*=\s*(\d+)\s*;");
-            DirectoryInfo root = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(root.FullName, "src", "JALVEDOR")))
-            {
-                root = root.Parent;
-            }
-            var named = Directory.GetFiles(Path.Combine(root.FullName, "src"), "*.cs", SearchOption.AllDirectories)
+            var named = Directory.GetFiles(Path.Combine(Root(), "src"), "*.cs", SearchOption.AllDirectories)
                 .SelectMany(f => literal.Matches(File.ReadAllText(f)).Select(m => int.Parse(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value)))
                 .Concat(new[] { typeof(TextId), typeof(TextEvents.EVENT_ZENRITIA_TARGETMENUSECTION), typeof(JALVEDOR.ZenriTia.SharedData.DailyLoginItemState), typeof(MagicDataItem.MagicAttribute) }
                     .SelectMany(t => Enum.GetValues(t).Cast<object>().Select(Convert.ToInt32)).Where(i => i >= 1000))
                 .Distinct().ToList();
             Assert.True(named.Count > 250);
             Assert.Empty(named.Where(i => texts.GetTextEntry(i).Text == "#" + i));
+        }
+
+        /// <summary>
+        /// The ids the code computes (tutorial page texts, hero career names) and the ids the buildings' and gang's tables
+        /// name have an entry each, and no two of these name one id: a shared id reads another screen's meaning.
+        /// </summary>
+        [Fact]
+        public void ComputedAndTableTextIdsEachHaveTheirOwnEntry()
+        {
+            TextDataBag texts = Data().Textdata;
+            string folder = Path.Combine(Root(), "Assets", "Resources", "GameData");
+            var tutorial = (JALVEDOR.ZenriTia.Tutorial.TutorialManager)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(JALVEDOR.ZenriTia.Tutorial.TutorialManager));
+            var ids = Enumerable.Range(1, tutorial.GetTotalPagesCount()).Select(tutorial.GetTutorialPageData)
+                .SelectMany(p => new[] { ("tutorial top", p.TopTextID), ("tutorial bottom", p.BottomTextID) })
+                .Concat(Regex.Matches(File.ReadAllText(Path.Combine(folder, "Heroes.xml")), @"Career=""(\d+)""").Select(m => ("career", 1600 + int.Parse(m.Groups[1].Value))))
+                .Concat(new[] { "Buildings.xml", "Gang.xml" }.SelectMany(f => Regex.Matches(File.ReadAllText(Path.Combine(folder, f)), @"((?:Name|Text)I[dD])=""(\d+)""")
+                    .Select(m => (f + m.Groups[1].Value, int.Parse(m.Groups[2].Value)))))
+                .Distinct().ToList();
+            Assert.Empty(ids.Where(i => texts.GetTextEntry(i.Item2).Text == "#" + i.Item2));
+            Assert.Empty(ids.GroupBy(i => i.Item2).Where(g => g.Count() > 1));
+        }
+
+        private static string Root()
+        {
+            DirectoryInfo root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(root.FullName, "src", "JALVEDOR")))
+            {
+                root = root.Parent;
+            }
+            return root.FullName;
         }
 
         [Fact]
