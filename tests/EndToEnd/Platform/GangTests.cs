@@ -90,6 +90,8 @@ namespace Tests.EndToEnd.Platform
             window.OnButtonCreateGang();
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<OverScreenTextLine>().Any(l => l.GetComponent<UILabel>().text == TextHelper.GetText(2575))));
             Screens.Close(game);
+            // The price granted goes back: full vaults would turn later tests' gold away.
+            ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, -GameServer.SharedGameData().GangData.CreateMoney);
         }
 
         [Fact]
