@@ -86,6 +86,26 @@ namespace Tests.EndToEnd.Platform
         }
 
         [Fact]
+        public void ACreateTheServerRefusesShowsWhy()
+        {
+            SocialPeer leader = SocialPeer.Get(game, 1);
+            int gangId = leader.OwnGang();
+            LeaveGang();
+            GangJoinSection window = Screens.Open<GangJoinSection>(game, GangJoinSection.OpenWindow);
+            window.OnTabButtonCreateGang();
+            // Taken into the other gang while the create page is open: the server refuses, the page says why.
+            game.Servers.Game.FindGang(gangId).Members[game.UserId] = GameServer.JobMember;
+            game.Save.GangId = gangId;
+            ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, GameServer.SharedGameData().GangData.CreateMoney);
+            Widget<UILabel>(window, "labelName").text = "Second" + System.Environment.TickCount % 100000;
+            window.OnButtonCreateGang();
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<OverScreenTextLine>().Any(l => l.GetComponent<UILabel>().text == TextHelper.GetText(2575))));
+            Screens.Close(game);
+            // The price granted goes back: full vaults would turn later tests' gold away.
+            ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, -GameServer.SharedGameData().GangData.CreateMoney);
+        }
+
+        [Fact]
         public void TheLeaderEditsDonatesAndSeesTheMembers()
         {
             int gangId = NewOwnGang();
