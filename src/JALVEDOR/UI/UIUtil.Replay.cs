@@ -19,17 +19,33 @@ namespace JALVEDOR.UI
         /// </summary>
         public static void EnterBattleReplay(uint pReportId, bool pClosePopups)
         {
-            // The screens that offer replays hear the try, the start (before the popups close) and the end of entering.
+            EnterReplay<PlayerBaseReplayData>(pReportId, pClosePopups, ReplayConstants.BattleType.PvP, pData => new BattleReplayContext(pData));
+        }
+
+        /// <summary>
+        /// As EnterBattleReplay, for a fight club battle (FightClubReplayContext).
+        /// </summary>
+        public static void EnterFightClubReplay(uint pReportId, bool pClosePopups)
+        {
+            EnterReplay<FightClubReplayData>(pReportId, pClosePopups, ReplayConstants.BattleType.FightClub, pData => new FightClubReplayContext(pData));
+        }
+
+        /// <summary>
+        /// Downloads replay pReportId as a T and pushes the context pMakeContext makes of it. The screens that offer
+        /// replays (report rows, the fight club window) hear the try, the start (before the popups close) and the end of entering.
+        /// </summary>
+        private static void EnterReplay<T>(uint pReportId, bool pClosePopups, ReplayConstants.BattleType pType, System.Func<T, IGameContext> pMakeContext) where T : class
+        {
             NotificationCenter.Instance.Notify<uint>(BattleReplayContextNotification.TRY_ENTER_REPLAY, pReportId);
             ReplayUtils.DownloadReplay(pReportId, (pData, pResult) =>
             {
-                PlayerBaseReplayData data = pData as PlayerBaseReplayData;
+                T data = pData as T;
                 bool ok = pResult == ReplayUtils.DownloadResult.Ok && data != null;
                 if (ok)
                 {
-                    NotificationCenter.Instance.Notify<ReplayConstants.BattleType>(BattleReplayContextNotification.REPLAY_ENTER_START, ReplayConstants.BattleType.PvP);
+                    NotificationCenter.Instance.Notify<ReplayConstants.BattleType>(BattleReplayContextNotification.REPLAY_ENTER_START, pType);
                 }
-                NotificationCenter.Instance.Notify<bool, ReplayConstants.BattleType>(BattleReplayContextNotification.REPLAY_ENTER_COMPLETE, ok, ReplayConstants.BattleType.PvP);
+                NotificationCenter.Instance.Notify<bool, ReplayConstants.BattleType>(BattleReplayContextNotification.REPLAY_ENTER_COMPLETE, ok, pType);
                 if (!ok)
                 {
                     ShowReplayError(pResult);
@@ -39,28 +55,7 @@ namespace JALVEDOR.UI
                 {
                     WindowManager.Instance.PopAllDialogs();
                 }
-                LoadingSection.OpenWindow(() => GameContextManager.Instance.PushContext(new BattleReplayContext(data)));
-            });
-        }
-
-        /// <summary>
-        /// As EnterBattleReplay, for a fight club battle (FightClubReplayContext).
-        /// </summary>
-        public static void EnterFightClubReplay(uint pReportId, bool pClosePopups)
-        {
-            ReplayUtils.DownloadReplay(pReportId, (pData, pResult) =>
-            {
-                FightClubReplayData data = pData as FightClubReplayData;
-                if (pResult != ReplayUtils.DownloadResult.Ok || data == null)
-                {
-                    ShowReplayError(pResult);
-                    return;
-                }
-                if (pClosePopups)
-                {
-                    WindowManager.Instance.PopAllDialogs();
-                }
-                LoadingSection.OpenWindow(() => GameContextManager.Instance.PushContext(new FightClubReplayContext(data)));
+                LoadingSection.OpenWindow(() => GameContextManager.Instance.PushContext(pMakeContext(data)));
             });
         }
 

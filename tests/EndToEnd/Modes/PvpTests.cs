@@ -33,13 +33,9 @@ namespace Tests.EndToEnd.Modes
         public void AttackRandomPlayer_ShowsTheOpponentsBaseFinishesAndReturnsToBase()
         {
             Opponent();
-            int camp = game.Save.BuildingsOfType(StartingBase.ArmyCamp).First().IndexId;
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_CREATE_MULTIPLE_SOLDIERS_WITH_GEMS", camp, 1, Taps);
-            Assert.True(game.RunUntil(() => game.Save.CampTraining[camp].Count > 0));
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_SPEED_SOLDIERS", camp);
-            Assert.True(game.RunUntil(() => UIUtil.DoesPlayerHaveFighters() && game.Save.CampTraining[camp].Count == 0));
+            Fighters();
             int goldBefore = game.Save.Gold, manaBefore = game.Save.Mana;
-            BattleResultData result = Attack(out PvpBattleHasOpenedParams opened, out BattleInProgress battle);
+            BattleResultData result = Attack(RandomAttack, out PvpBattleHasOpenedParams opened, out BattleInProgress battle);
 
             BattleReport report = game.Servers.Game.SocialOf(game.UserId).Reports.Last();
             Assert.True(battle.Begun);
@@ -53,6 +49,28 @@ namespace Tests.EndToEnd.Modes
             Assert.Equal((opened.opponentId, 0, result.EarnedMoney, result.EarnedCrystal, result.EarnedHonorPoints), (report.DefenderId, report.Stars, report.Gold, report.Mana, report.Honor));
             Assert.Equal((goldBefore + result.EarnedMoney, manaBefore + result.EarnedCrystal), (game.Save.Gold, game.Save.Mana));
             Assert.Equal(0, game.Save.ProtectEndTime);
+        }
+
+        [Fact]
+        public void Revenge_FromTheReportRow_AttacksThatPlayerAndReturnsToBase()
+        {
+            using Thrown thrown = new Thrown();
+            BattleReport report = LastAttackReport();
+            int reports = game.Servers.Game.SocialOf(game.UserId).Reports.Count;
+            Opponent();
+            Fighters();
+            // The report row selected, the window's attack button.
+            BattleReportItem row = ReportRow(report, out ReportsSection window);
+            row.SendMessage("OnClick");
+            Attack(window.OnButtonAttackUserGetClick, out PvpBattleHasOpenedParams opened, out BattleInProgress battle);
+            Assert.Equal(report.DefenderId, opened.opponentId);
+            Assert.True(battle.Begun && battle.OpponentId == report.DefenderId);
+            Assert.Equal((reports + 1, report.DefenderId), (game.Servers.Game.SocialOf(game.UserId).Reports.Count, game.Servers.Game.SocialOf(game.UserId).Reports.Last().DefenderId));
+            // A save still in the tutorial is greeted back at the base; the greeting is closed.
+            Assert.True(JALVEDOR.ZenriTia.Tutorial.TutorialManager.Instance.IsStepCompleted(JALVEDOR.ZenriTia.Tutorial.TutorialManager.GameTutorial.TROOPS)
+                || game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MascotGreeting>() != null));
+            Screens.Close(game);
+            thrown.None();
         }
 
         [Fact]
@@ -140,6 +158,22 @@ namespace Tests.EndToEnd.Modes
             return opponent;
         }
 
+        /// <summary>Ten brawlers trained in the army camp and sped up with gems.</summary>
+        private void Fighters()
+        {
+            int camp = game.Save.BuildingsOfType(StartingBase.ArmyCamp).First().IndexId;
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_CREATE_MULTIPLE_SOLDIERS_WITH_GEMS", camp, 1, Taps);
+            Assert.True(game.RunUntil(() => game.Save.CampTraining[camp].Count > 0));
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_SPEED_SOLDIERS", camp);
+            Assert.True(game.RunUntil(() => UIUtil.DoesPlayerHaveFighters() && game.Save.CampTraining[camp].Count == 0));
+        }
+
+        /// <summary>The main menu's fight button past its prompts (StartPVPBattle: loading screen, then a PVPBattleContext for a random opponent).</summary>
+        private static void RandomAttack()
+        {
+            LoadingSection.OpenWindow(() => GameContextManager.Instance.PushContext(new PVPBattleContext(PVPBattleManager.RANDOM_OPPONENT_ID)), null);
+        }
+
         /// <summary>The server's report of this player's last attack; one attack is made first when there is none.</summary>
         private BattleReport LastAttackReport()
         {
@@ -147,17 +181,16 @@ namespace Tests.EndToEnd.Modes
             if (last() == null)
             {
                 Opponent();
-                Attack(out _, out _);
+                Attack(RandomAttack, out _, out _);
             }
             return last();
         }
 
         /// <summary>
-        /// The main menu's fight button past its prompts (StartPVPBattle: loading screen, then a PVPBattleContext for a random
-        /// opponent), taps on the ground east of the mana vault (the first starts the fight, each deploys the selected soldier while
+        /// pStart (a screen's attack button), taps on the ground east of the mana vault (the first starts the fight, each deploys the selected soldier while
         /// any is left), frames until a building fell, the end button, and the results screen's exit.
         /// </summary>
-        private BattleResultData Attack(out PvpBattleHasOpenedParams pOpened, out BattleInProgress pBattle)
+        private BattleResultData Attack(Action pStart, out PvpBattleHasOpenedParams pOpened, out BattleInProgress pBattle)
         {
             PvpBattleHasOpenedParams? opened = null;
             BattleResultData result = null;
@@ -166,7 +199,7 @@ namespace Tests.EndToEnd.Modes
             NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.PVPBattle.PVP_BATTLE_HAS_OPENED", onOpened);
             NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.PVPBattle.PVP_BATTLE_HAS_FINISHED", onFinished);
 
-            LoadingSection.OpenWindow(() => GameContextManager.Instance.PushContext(new PVPBattleContext(PVPBattleManager.RANDOM_OPPONENT_ID)), null);
+            pStart();
             Assert.True(game.RunUntil(() => opened != null, 20));
             pBattle = game.Servers.Game.SocialOf(game.UserId).Battle;
             GameObject ground = UnityEngine.Object.FindObjectOfType<GroundCollider>().gameObject;
