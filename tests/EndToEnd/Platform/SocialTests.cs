@@ -30,6 +30,7 @@ namespace Tests.EndToEnd.Platform
         [Fact]
         public void WorldChatRowsShowAndAFriendIsAddedFromARow()
         {
+            using Thrown thrown = new Thrown();
             SocialPeer other = SocialPeer.Get(game, 1);
             ChatFriendSharedData friends = DataCenter.Instance.GetData<ChatFriendSharedData>(ChatFriendSharedData.SHARED_DATA).Data;
             NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Chat.CHAT_RemoveFriend", other.UserId);
@@ -48,15 +49,32 @@ namespace Tests.EndToEnd.Platform
             Func<long, string, ChatItem> row = (pUser, pLine) => world.Items.FirstOrDefault(i => i.gameObject.activeSelf && i.ChatData.UserId == pUser && i.ChatData.Message == pLine);
             Assert.True(game.RunUntil(() => row(other.UserId, line) != null && row(game.UserId, mine) != null, 15));
 
-            // The other player's row: its pop-up's add-friend button; the friend is kept on the server and shown online.
+            // The other player's row: its pop-up's add-friend button; the friend is kept on the server.
             row(other.UserId, line).OnClick();
             window.GetComponentInChildren<ChatUserInfo>().OnAddFriend_NGUI();
             Assert.True(game.RunUntil(() => friends.IsFriend(other.UserId)));
             Assert.Contains(other.UserId, game.Save.Friends);
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Chat.CHAT_CHECKFRIENDSONLINE");
-            Assert.True(game.RunUntil(() => friends.Friends[other.UserId].Online));
-            Assert.Equal(other.Name, friends.Friends[other.UserId].Name);
+
+            // The world tab, then the friends tab: the friend's row shows the friend online.
+            Tab(window.OnWorldMode_NGUI);
+            Tab(window.OnFriendsMode_NGUI);
+            Func<FriendItem> friendRow = () => window.GetComponentsInChildren<FriendItem>().FirstOrDefault(f => f.FriendId == other.UserId);
+            Assert.True(game.RunUntil(() => friendRow() != null && friends.Friends[other.UserId].Online));
+            Assert.True(game.RunUntil(() => friendRow().ChatEnabled));
+            Assert.Equal(other.Name, friendRow().FriendName);
             Screens.Close(game);
+            thrown.None();
+        }
+
+        /// <summary>A press of the chat window's tab toggle whose handler is pHandler (it acts when its toggle turns on).</summary>
+        private static void Tab(Action pHandler)
+        {
+            UIToggle toggle = new UnityEngine.GameObject("tab").AddComponent<UIToggle>();
+            toggle.value = true;
+            UIToggle.current = toggle;
+            pHandler();
+            UIToggle.current = null;
+            UnityEngine.Object.Destroy(toggle.gameObject);
         }
 
         [Fact]
