@@ -48,7 +48,7 @@ namespace GameHost
 			{ "TargetFollowingUIManager.ResourcesCollectionAnimPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.HudResourcesCollectionAnim) } },
 			{ "TargetFollowingUIManager.TimerBarPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingTimer) } },
 			{ "TargetFollowingUIManager.MeterPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingMeter) } },
-			{ "TargetFollowingMenu.MenuButtonPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingMenuButton), typeof(ButtonPressScale) } },
+			{ "TargetFollowingMenu.MenuButtonPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.TargetFollowingMenuButton), typeof(ButtonPressScale), typeof(TutorialStepItem) } },
 			{ "BuildingMenu.MenuButtonPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.BuildingMenuButton) } },
 			{ "ChatSection.gangChatPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.GangChatTab) } },
 			{ "ChatSection.worldChatPrefab", new[] { typeof(JALVEDOR.ZenriTia.UI.WorldChatTab) } },

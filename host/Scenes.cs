@@ -137,6 +137,13 @@ namespace GameHost
 				case BuildingDataBag.BuildingType.ManaMine:
 					Placeholders.Add<FactoryReadyToCollectNotificationGraphics>(pPrefab);
 					break;
+				case BuildingDataBag.BuildingType.Barrack:
+					// The hire step's first item: selecting the barrack (then its menu's hire button, then a unit).
+					TutorialBuildingStepItem step = pPrefab.AddComponent<TutorialBuildingStepItem>();
+					step.TutorialStep = JALVEDOR.ZenriTia.Tutorial.TutorialManager.GameTutorial.HIRE;
+					step.GuideStep = 1;
+					step.ItemRoot = pPrefab;
+					break;
 				case BuildingDataBag.BuildingType.BombTrap:
 				case BuildingDataBag.BuildingType.HeroTrap:
 				case BuildingDataBag.BuildingType.AirTrap:
@@ -212,7 +219,10 @@ namespace GameHost
 		private static void BuildMainHud()
 		{
 			GameObject root = Placeholders.Root("MainHud");
-			HudResourcesDisplay counters = Placeholders.Add<MainMenu>(root).ResourcesMenu;
+			MainMenu menu = Placeholders.Add<MainMenu>(root);
+			HudResourcesDisplay counters = menu.ResourcesMenu;
+			// The tutorial's skip button, shown while a step runs.
+			Placeholders.Add<TutorialSkipButton>(Placeholders.Child(menu.MenuRoot, "TutorialSkipButton"));
 			Placeholders.Add<SubsectionManager>(Placeholders.Child(root, "SubsectionManager"));
 			// The menus, timers and meters over the base's buildings; a collection's burst has one unit per collected resource.
 			Placeholders.Add<TargetFollowingUIManager>(Placeholders.Child(root, "TargetFollowingUIManager"));
@@ -385,6 +395,7 @@ namespace GameHost
 			Hud<BattleResutlsFX>("BattleResultsFX", null, (pFx, pRoot) => pFx.UIRoot = pRoot);
 			Hud<ReplayMenu>("Replay", REPLAY_MENU_LOADED, ReplayHudRoot);
 			Hud<HBGBattleMenu>("HereBeGangstersHud", null, (pMenu, pRoot) => pMenu.HUDRoot = pRoot);
+			Hud<TutorialUITracer>("TutorialTracer", null, (pTracer, pRoot) => pTracer.ScaledRoot = pRoot);
 			Hud<HBGBattleResultsFX>("HereBeGangstersResultsFX", null, (pFx, pRoot) => pFx.UIRoot = pRoot);
 			// The pre-battle HUD deploys the hero picked in its list on the attacker's spawn spot a tap picks.
 			Hud<FightClubBattleHud>("FightClubPreBattleHud", FIGHT_CLUB + "MENU_LOADED", (pHud, pRoot) => Placeholders.Child(pRoot, "SpawnLocationSelector").AddComponent<HeroSpawnLocationSelector>());
