@@ -265,6 +265,74 @@ namespace Tests.EndToEnd.Base
 			Assert.Equal(game.Save.Gems, Player.Gems);
 		}
 
+		/// <summary>
+		/// Every builder busy and a shop building that takes time (its first level given 60 s here, in the client's and
+		/// the server's data): the shop's builder prompt, confirmed, pays gems to finish the build that ends first, and the
+		/// ghost confirmed with them is built.
+		/// </summary>
+		[Fact]
+		public void ShopBuildingWithNoFreeBuilderFinishesTheNextBuildWithGems()
+		{
+			var available = DataCenter.Instance.GetData<System.Collections.Generic.Dictionary<int, BuildingManagerData.ShopBuildingInfo>>(BuildingManagerData.AVAILABLE_STORE_BUILDINGS).Data;
+			int kind = new[] { GoldMine, ManaMine, 6, 7, 3 }.First(k => available.TryGetValue(k, out var i) && i.buildingMax > i.builtCount);
+			JALVEDOR.ZenriTia.Data.GeneralBuildingLevelData[] firstLevels = { JALVEDOR.ZenriTia.Data.GameData.Instance.BuildingData.GetBuildingLevelData(kind, 0), GameServer.Buildings.GetBuildingLevelData(kind, 0) };
+			System.Reflection.PropertyInfo time = typeof(JALVEDOR.ZenriTia.Data.GeneralBuildingLevelData).GetProperty("UpgradeTime");
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 5000);
+			try
+			{
+				foreach (JALVEDOR.ZenriTia.Data.GeneralBuildingLevelData level in firstLevels)
+				{
+					time.SetValue(level, (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)60);
+				}
+				// The builders' jobs: upgrades of idle buildings, topped up with gems.
+				foreach (PlayerBuildingEntity idle in Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().Where(b => b.Level >= 0 && b.RemainingUpgradeTime == 0
+					&& b.Level + 1 < JALVEDOR.ZenriTia.Data.GameData.Instance.BuildingData.GetBuildingLevelCount(b.EntityData.ID)).ToList())
+				{
+					if (Player.WorkersUsed >= Player.WorkersMax)
+					{
+						break;
+					}
+					int used = Player.WorkersUsed;
+					Notify(BuildingManagerNotification.DO_UPGRADE_BUILDING, new BuildingManagerNotification.TransactionInfo { buildingId = idle.IndexId, useGems = true });
+					game.RunUntil(() => Player.WorkersUsed > used, 3);
+				}
+				Assert.Equal(Player.WorkersMax, Player.WorkersUsed);
+				BuildingState next = game.Save.Buildings.Where(b => b.UpgradeEndTime > 0).OrderBy(b => b.UpgradeEndTime).First();
+				(int index, int level) first = (next.IndexId, next.Level);
+				JALVEDOR.ZenriTia.Data.BuildingUpgradeCost cost = firstLevels[0].UpgradeCost;
+				BuyWithGems((int)cost.Amount, cost.Currency == JALVEDOR.ZenriTia.Data.BuildingUpgradeCost.CurrencyType.Gold);
+				int gems = Player.Gems;
+				using Thrown thrown = new Thrown();
+
+				int built = ArmyJobSetup.GhostThenConfirm(game, () =>
+				{
+					PressInShop(kind);
+					Assert.True(game.RunUntil(() => StartedGame.Shown<CostPromptPopup>() != null));
+					StartedGame.Shown<CostPromptPopup>().OnConfirmButton();
+				});
+				Manager.DeselectBuilding();
+
+				Assert.True(game.RunUntil(() => OnGrid(first.index).Level == first.level + 1 && Player.Gems < gems));
+				Assert.Equal((kind, true), (Saved(built).BuildingId, Saved(built).UpgradeEndTime > 0));
+				Assert.Equal((first.level + 1, 0L), (Saved(first.index).Level, Saved(first.index).UpgradeEndTime));
+				Assert.Equal(game.Save.Gems, Player.Gems);
+				thrown.None();
+			}
+			finally
+			{
+				foreach (JALVEDOR.ZenriTia.Data.GeneralBuildingLevelData level in firstLevels)
+				{
+					time.SetValue(level, (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)0);
+				}
+				// The builders are freed for the tests after.
+				foreach (PlayerBuildingEntity running in Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().Where(b => b.RemainingUpgradeTime > 0).ToList())
+				{
+					NotificationCenter.Instance.Notify<int>(BuildingManagerNotification.DO_CANCEL_BUILDING, running.IndexId);
+				}
+				game.RunUntil(() => Player.WorkersUsed == 0, 5);
+			}
+		}
+
 		/// <summary>The shown menu button of type T whose icon is pIcon, or null.</summary>
 		private static T Button<T>(string pIcon) where T : Component
 		{
