@@ -29,12 +29,17 @@ namespace Tests.EndToEnd.Platform
                     { "ImageIcon", "2" }, { "SmallIcon", "1" }, { "Url", game.Servers.Http.BaseUrl + "/rush?key={signed_key}" },
                     { "StartTime", "" }, { "EndTime", "" }, { "Remark", "" },
                 });
+                game.Servers.Http.Events.Add(new Dictionary<string, string>
+                {
+                    { "Name", "Gem week" }, { "Comment", "" }, { "Time", "" }, { "RewardComment", "" }, { "TaskID", "1" },
+                    { "ImageIcon", "1" }, { "SmallIcon", "" }, { "Url", "" }, { "StartTime", "" }, { "EndTime", "" }, { "Remark", "" },
+                });
             }
             game.Servers.Http.EventsOpen = true;
 
             IGGSDKPlugin.AutoLogin();
             EventCarnivalData events = DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data;
-            bool loaded = game.RunUntil(() => DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data.GetCount() == 1);
+            bool loaded = game.RunUntil(() => DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data.GetCount() == 2);
             game.Servers.Http.EventsOpen = false;
             lock (game.Servers.Http.Events)
             {
@@ -44,11 +49,19 @@ namespace Tests.EndToEnd.Platform
 
             GiftBoxSection box = RewardTests.OpenGiftBox(game);
             box.OnEventsTabPress();
-            EventCarnivalItem item = box.EventsRoot.GetComponentInChildren<EventCarnivalItem>();
+            EventCarnivalItem[] items = box.EventsRoot.GetComponentsInChildren<EventCarnivalItem>();
+            EventCarnivalItem item = items[0];
             Assert.Equal(("Gold rush", TextHelper.GetText(1879)), (item.labelTitle.text, item.labelButtonComment.text));
             item.ButtonGetClick();
-            WindowManager.Instance.PopAllDialogs();
             Assert.Equal("LoadWebView:" + game.Servers.Http.BaseUrl + "/rush?key=" + SopGameProperty.Instance.SignedKey, IGGSDKPlugin.Calls[IGGSDKPlugin.Calls.Count - 1]);
+
+            // A shop event's button opens the shop on its stash page.
+            Assert.Equal(("Gem week", TextHelper.GetText(1878)), (items[1].labelTitle.text, items[1].labelButtonComment.text));
+            items[1].ButtonGetClick();
+            bool shop = game.RunUntil(() => StartedGame.Shown<ShopSection>() != null);
+            int packs = shop ? StartedGame.Shown<ShopSection>().ItemRoot.GetComponentsInChildren<ShopPurchaseItem>().Length : -1;
+            WindowManager.Instance.PopAllDialogs();
+            Assert.Equal(JALVEDOR.ZenriTia.Data.GameData.Instance.ShopData.getPurchaseGemAndResourcesShopData().ShopItems.Length, packs);
         }
 
         [Fact]
