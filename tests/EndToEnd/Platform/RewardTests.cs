@@ -120,6 +120,18 @@ namespace Tests.EndToEnd.Platform
             DailyLoginItem[] cells = box.EventsRoot.GetComponentsInChildren<DailyLoginItem>();
             Assert.Equal(daily.GetCurrentDailyLoginItemList().Take(cells.Length).Select(d => "DailyLoginItem_" + d.ID.ToString("00")), cells.Select(c => c.name));
 
+            // Another day's cell, pressed: it is marked and the detail shows it, not claimable; then today's again.
+            DailyLoginItemInfo today = daily.SelectedItemInfo;
+            DailyLoginItem other = cells.First(c => c.name != "DailyLoginItem_" + today.ID.ToString("00"));
+            other.SendMessage("OnClick");
+            DailyLoginItemInfo chosen = daily.SelectedItemInfo;
+            bool marked = other.transform.Find("ItemSelected").gameObject.activeSelf;
+            Collider claim = ((UIButton)typeof(DailyLoginItemDetail).GetField("buttonClaim", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(box.EventsRoot.GetComponentInChildren<DailyLoginItemDetail>())).GetComponent<Collider>();
+            bool shut = !claim.enabled;
+            cells.Single(c => c.name == "DailyLoginItem_" + today.ID.ToString("00")).SendMessage("OnClick");
+            Assert.Equal(("DailyLoginItem_" + chosen.ID.ToString("00"), true, false, true), (other.name, marked, chosen.CanClaim, shut));
+            Assert.Equal((today.ID, true), (daily.SelectedItemInfo.ID, claim.enabled));
+
             box.EventsRoot.GetComponentInChildren<DailyLoginItemDetail>().ButtonClaimTrigger();
             bool answered = game.RunUntil(() => claimed != null && Player.Honor == game.Save.Honor);
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.DailyLoginManagerNotification.DAILYLOGIN_RESPONSE_CLAIM", onClaimed);
