@@ -3,7 +3,6 @@
 // and traps. Costs, times, production and storage come from the client's Buildings.xml and Shop.xml.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Xml;
 using JALVEDOR.Network;
 using JALVEDOR.UI;
@@ -95,7 +94,7 @@ namespace StandInServer
 			}
 			GeneralBuildingLevelData levelData = bag.GetBuildingLevelData(pRequest.BuildingId, targetLevel);
 			int needTime = Math.Max(0, (int)levelData.UpgradeTime);
-			if (needTime > 0 && BusyWorkers(pSave, now) >= pSave.Workers && !(pRequest.QueueCreditFlag != 0 && FreeBuilderWithGems(pConnection, pSave, now)))
+			if (needTime > 0 && BusyWorkers(pSave, now) >= pSave.Workers)
 			{
 				Refuse(pSave, "build without a free builder");
 				return;
@@ -233,21 +232,6 @@ namespace StandInServer
 				return;
 			}
 			FinishBuilding(pSave, building, now);
-		}
-
-		/// <summary>
-		/// With gems for a build that finds no free builder (CostPromptPopup.OpenBuildNeedBuildersWindow): the
-		/// build that ends first is finished for UIUtil.ConvertBuildingTimeToGems of its time left.
-		/// </summary>
-		private bool FreeBuilderWithGems(MessageConnection pConnection, PlayerSave pSave, long pNow)
-		{
-			BuildingState next = pSave.Buildings.Where(b => b.UpgradeEndTime > pNow).OrderBy(b => b.UpgradeEndTime).FirstOrDefault();
-			if (next == null || !PayGems(pConnection, pSave, UIUtil.ConvertBuildingTimeToGems(PlayerSave.SecondsLeft(next.UpgradeEndTime, pNow))))
-			{
-				return false;
-			}
-			FinishBuilding(pSave, next, pNow);
-			return true;
 		}
 
 		/// <summary>1313 → 1314, when the building exists and the centre lies inside the grid.</summary>

@@ -129,9 +129,8 @@ namespace JALVEDOR.ZenriTia.UI
 
 		/// <summary>
 		/// Chooses the building at pIndex of the list: its ghost is placed and the shop closes. When
-		/// the player has too little of the building's gold or mana, or no free builder for a build
-		/// that takes time, the cost prompt offers it for gems first, and the ghost placed then is
-		/// confirmed with gems.
+		/// the player has too little of the building's gold or mana, the cost prompt offers the rest
+		/// for gems first, and the ghost placed then is confirmed with gems.
 		/// </summary>
 		public void OnBuildingItemPress(int pIndex)
 		{
@@ -140,31 +139,12 @@ namespace JALVEDOR.ZenriTia.UI
 				return;
 			}
 			int buildingID = shownBuildingIDs[pIndex];
-			GeneralBuildingLevelData levelData = GameData.Instance.BuildingData.GetBuildingLevelData(buildingID, 0);
-			BuildingUpgradeCost cost = levelData.UpgradeCost;
+			BuildingUpgradeCost cost = GameData.Instance.BuildingData.GetBuildingLevelData(buildingID, 0).UpgradeCost;
 			int missing = (int)cost.Amount - (cost.Currency == BuildingUpgradeCost.CurrencyType.Gold ? UIUtil.getPlayerGold() : UIUtil.getPlayerMana());
-			// As BuildingLevelUpUI: a build that takes time needs a free builder.
-			PlayerData player = DataCenter.Instance.GetData<PlayerData>(PlayerData.PLAYER_DATA_ID).Data;
-			bool noBuilder = player.WorkersUsed >= player.WorkersMax && levelData.UpgradeTime > 0;
-			string context = UIUtil.GetBuildingUpgradeContextString(buildingID, 0);
 			if ((cost.Currency == BuildingUpgradeCost.CurrencyType.Gold || cost.Currency == BuildingUpgradeCost.CurrencyType.Crystal) && missing > 0)
 			{
-				if (noBuilder)
-				{
-					CostPromptPopup.OpenBuildNeedResourcesAndBuilders(buildingID, missing, cost.Currency, OnBuildWithGems, true,
-						PlayerManagerNotification.ProductPurchasedWithGold.BuildingUpgradeCost, context);
-				}
-				else
-				{
-					CostPromptPopup.OpenBuildNeedResourcesWindow(buildingID, missing, cost.Currency, OnBuildWithGems, true,
-						PlayerManagerNotification.ProductPurchasedWithGold.BuildingUpgradeCost, context);
-				}
-				return;
-			}
-			if (noBuilder)
-			{
-				CostPromptPopup.OpenBuildNeedBuildersWindow(buildingID, OnBuildWithGems, true,
-					PlayerManagerNotification.ProductPurchasedWithGold.BuildingUpgradeTimer, context);
+				CostPromptPopup.OpenBuildNeedResourcesWindow(buildingID, missing, cost.Currency, OnBuildWithGems, true,
+					PlayerManagerNotification.ProductPurchasedWithGold.BuildingUpgradeCost, UIUtil.GetBuildingUpgradeContextString(buildingID, 0));
 				return;
 			}
 			WindowManager.Instance.PopAllDialogs();
