@@ -58,8 +58,8 @@ namespace Tests.EndToEnd.Platform
             // A shop event's button opens the shop on its stash page.
             Assert.Equal(("Gem week", TextHelper.GetText(1878)), (items[1].labelTitle.text, items[1].labelButtonComment.text));
             items[1].ButtonGetClick();
-            bool shop = game.RunUntil(() => StartedGame.Shown<ShopSection>() != null);
-            int packs = shop ? StartedGame.Shown<ShopSection>().ItemRoot.GetComponentsInChildren<ShopPurchaseItem>().Length : -1;
+            bool shop = game.RunUntil(() => Screens.Top<ShopSection>() != null);
+            int packs = shop ? Screens.Top<ShopSection>().ItemRoot.GetComponentsInChildren<ShopPurchaseItem>().Length : -1;
             WindowManager.Instance.PopAllDialogs();
             Assert.Equal(JALVEDOR.ZenriTia.Data.GameData.Instance.ShopData.getPurchaseGemAndResourcesShopData().ShopItems.Length, packs);
         }
