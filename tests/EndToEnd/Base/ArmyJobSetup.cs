@@ -49,6 +49,26 @@ namespace Tests.EndToEnd
 			return pGame.Save.Heroes.Single(h => h.IndexId == next);
 		}
 
+		/// <summary>A fighting hero (the trainee doesn't fight) hired through the hire window.</summary>
+		public static HeroState HireFighter(StartedGame pGame)
+		{
+			HeroState hero = HireHero(pGame);
+			for (int i = 0; i < 8 && GameData.Instance.HeroData.GetHeroData(hero.HeroId).UnFight == 1; i++)
+			{
+				hero = HireHero(pGame);
+			}
+			return hero;
+		}
+
+		/// <summary>pHero set to defend the hero base pHeroBase; runs until it stands there (its art loads after the answer).</summary>
+		public static void SetAtHeroBase(StartedGame pGame, BuildingState pHeroBase, HeroState pHero)
+		{
+			NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_SET_BASE", pHeroBase.IndexId, pHero.IndexId);
+			string art = GameData.Instance.HeroData.GetHeroData(pHero.HeroId).AssetName + "_base_prefab";
+			Assert.True(pGame.RunUntil(() => Heroes.GetHeroInfoByID(pHero.IndexId).HeroSiteID == pHeroBase.IndexId
+				&& UnityEngine.Object.FindObjectsOfType<PathFollower>().Any(p => p.name.StartsWith(art))));
+		}
+
 		/// <summary>
 		/// The server changes the save's heroes (a battle's experience, a reward's hero) and sends its hero list (1501);
 		/// runs until pShown holds on the client.

@@ -171,9 +171,8 @@ namespace Tests.EndToEnd
 		public void HeroSetToDefendTheHeroBase()
 		{
 			BuildingState heroBase = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.HeroBase);
-			HeroState hero = ArmyJobSetup.HireHero(game);
-			NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_SET_BASE", heroBase.IndexId, hero.IndexId);
-			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(hero.IndexId).HeroSiteID == heroBase.IndexId));
+			HeroState hero = ArmyJobSetup.HireFighter(game);
+			ArmyJobSetup.SetAtHeroBase(game, heroBase, hero);
 			Assert.Equal(hero.IndexId, heroBase.Storage);
 		}
 

@@ -51,14 +51,7 @@ namespace Tests.EndToEnd.Modes
 			if (!UIUtil.DoesPlayerHaveHeroes(true, true) || !game.Save.Heroes.Any(fights))
 			{
 				BuildingState heroBase = ArmyJobSetup.Building(game, JALVEDOR.ZenriTia.Data.BuildingDataBag.BuildingType.HeroBase);
-				HeroState hero = game.Save.Heroes.FirstOrDefault(fights);
-				for (int i = 0; i < 8 && hero == null; i++)
-				{
-					hero = ArmyJobSetup.HireHero(game);
-					hero = fights(hero) ? hero : null;
-				}
-				NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_SET_BASE", heroBase.IndexId, hero.IndexId);
-				Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetHeroInfoByID(hero.IndexId).HeroSiteID == heroBase.IndexId));
+				ArmyJobSetup.SetAtHeroBase(game, heroBase, game.Save.Heroes.FirstOrDefault(fights) ?? ArmyJobSetup.HireFighter(game));
 			}
 			Opponent();
 			FightClubData arena = DataCenter.Instance.GetData<FightClubData>(FightClubData.FIGHT_CLUB_DATA_ID).Data;
