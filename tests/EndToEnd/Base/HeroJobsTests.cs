@@ -71,7 +71,8 @@ namespace Tests.EndToEnd
 			Confirm();
 			Assert.True(game.RunUntil(() => ArmyJobSetup.Heroes.GetCurrentUsableHeroSlotCount() == slots + 1 && bag.ItemRoot.GetComponentsInChildren<HeroItem>().Length == cells + 1));
 			Assert.Equal(StartedGame.Player.ChargeHeroNumber, GameServer.ExtraOf(game.Save).BoughtHeroSlots);
-			Close(thrown);
+			Screens.PopAll(game, 10);
+			thrown.None();
 		}
 
 		/// <summary>P17: the info's consume button, the trainee picked in the consume window, its consume button; then a talent re-roll.</summary>
@@ -98,7 +99,8 @@ namespace Tests.EndToEnd
 			Assert.True(main.SkillExp > skillExp);
 			Assert.Equal(main.SkillExp, ArmyJobSetup.Heroes.GetHeroInfoByID(main.IndexId).SkillExp);
 			Assert.DoesNotContain(consume.consumeItemroot.GetComponentsInChildren<HeroConsumeItem>(), i => i.pMainHeroEntity.ServerIndexId == meal.IndexId);
-			Close(thrown);
+			Screens.PopAll(game, 10);
+			thrown.None();
 
 			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, 300);
 			NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.HeroManager.HERO_REQUEST_REROLL_TALENT", main.IndexId, 0);
@@ -142,7 +144,8 @@ namespace Tests.EndToEnd
 			Assert.Equal(first.NextId, hero.HeroId);
 			Assert.Equal(gold - (int)first.NeedGold, game.Save.Gold);
 			Assert.True(game.RunUntil(() => info.HeroStar.text == GameData.Instance.HeroData.GetHeroData(first.NextId).Star.ToString()));
-			Close(thrown);
+			Screens.PopAll(game, 10);
+			thrown.None();
 		}
 
 		/// <summary>The window of the scene on top once shown.</summary>
@@ -157,14 +160,6 @@ namespace Tests.EndToEnd
 		{
 			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CostPromptPopup>() != null));
 			UnityEngine.Object.FindObjectOfType<CostPromptPopup>().OnConfirmButton();
-		}
-
-		/// <summary>Closes every window; no exception was logged.</summary>
-		private void Close(Thrown pThrown)
-		{
-			WindowManager.Instance.PopAllDialogs();
-			Assert.True(game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0));
-			pThrown.None();
 		}
 
 		[Fact]

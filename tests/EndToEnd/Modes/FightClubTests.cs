@@ -117,8 +117,7 @@ namespace Tests.EndToEnd.Modes
 			UnityEngine.Object.FindObjectOfType<CostPromptPopup>().OnConfirmButton();
 			Assert.True(game.RunUntil(() => game.Save.Gems == gems - fee && arena.BattleChances == game.Save.RacingNum && game.Save.RacingNum > tries - 1));
 			Assert.Equal(game.Save.RacingNum.ToString(), section.labelBattleChances.text);
-			WindowManager.Instance.PopAllDialogs();
-			Assert.True(game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0));
+			Screens.PopAll(game, 10);
 			thrown.None();
 		}
 

@@ -65,7 +65,7 @@ namespace Tests.EndToEnd.UI
             Assert.DoesNotContain("button_menu_levelup", PressEach(mine, "button_menu_cash", "button_menu_finish_now", "button_menu_cancel"));
             UnityEngine.Object.FindObjectOfType<PromptPopup>().OnConfirmButton();
             Assert.True(game.RunUntil(() => ArmyJobSetup.OnGrid(mine.IndexId).RemainingUpgradeTime == 0));
-            Close();
+            Screens.PopAll(game);
 
             // A tap on free ground.
             Point2D free = GridUtil.GetPlaceablePoint(Context.GroundGrid, new Point2D(10, 40), new Point2D(2, 2), 2);
@@ -90,7 +90,7 @@ namespace Tests.EndToEnd.UI
             string[] icons = null;
             foreach (string pressed in pButtons)
             {
-                Close();
+                Screens.PopAll(game);
                 TargetFollowingMenuButton[] buttons = Select(pBuilding);
                 icons = buttons.Select(Icon).ToArray();
                 Assert.All(pButtons, b => Assert.Contains(b, icons));
@@ -119,12 +119,6 @@ namespace Tests.EndToEnd.UI
         private static string Icon(TargetFollowingMenuButton pButton)
         {
             return pButton.GetComponentsInChildren<UISprite>().Select(s => s.spriteName).First(n => n != null && n.StartsWith("button_menu_"));
-        }
-
-        private void Close()
-        {
-            WindowManager.Instance.PopAllDialogs();
-            Assert.True(game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 5));
         }
     }
 }

@@ -55,11 +55,17 @@ namespace Tests.EndToEnd
             return false;
         }
 
+        /// <summary>Closes every window still open and runs until they are gone (within pSeconds).</summary>
+        public static void PopAll(StartedGame pGame, double pSeconds = 5)
+        {
+            WindowManager.Instance.PopAllDialogs();
+            Assert.True(pGame.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, pSeconds));
+        }
+
         /// <summary>Closes every window still open and checks no exception was logged since the window opened.</summary>
         public static void Close(StartedGame pGame)
         {
-            WindowManager.Instance.PopAllDialogs();
-            Assert.True(pGame.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 5));
+            PopAll(pGame);
             thrown.None();
         }
     }
