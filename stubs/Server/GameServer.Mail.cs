@@ -3,6 +3,7 @@
 // with rewards from the client's data tables (Achievements.xml, DailyLogin.xml).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using JALVEDOR.Network;
 using JALVEDOR.ZenriTia.Data;
 
@@ -86,16 +87,13 @@ namespace StandInServer
 		/// </summary>
 		public void PushProgress(PlayerSave pSave)
 		{
-			Dictionary<int, string> before = new Dictionary<int, string>();
-			foreach (AchievementState task in pSave.Achievements)
-			{
-				before[task.TaskId] = task.Num + "/" + task.LevelId + "/" + task.CompleteFlag + "/" + task.GainFlag;
-			}
+			Func<AchievementState, (int, int, int, int)> progress = pTask => (pTask.Num, pTask.LevelId, pTask.CompleteFlag, pTask.GainFlag);
+			Dictionary<int, (int, int, int, int)> before = pSave.Achievements.ToDictionary(pTask => pTask.TaskId, progress);
 			RefreshAchievements(pSave);
 			foreach (AchievementState task in pSave.Achievements)
 			{
-				string was;
-				if (!before.TryGetValue(task.TaskId, out was) || was != task.Num + "/" + task.LevelId + "/" + task.CompleteFlag + "/" + task.GainFlag)
+				(int, int, int, int) was;
+				if (!before.TryGetValue(task.TaskId, out was) || was != progress(task))
 				{
 					SendToUser(pSave.UserId, BuildAchievementUpdate(task));
 				}
