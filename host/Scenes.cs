@@ -451,7 +451,8 @@ namespace GameHost
 			foreach (JALVEDOR.ZenriTia.FightClub.FightClubConsts.Team team in Enum.GetValues(typeof(JALVEDOR.ZenriTia.FightClub.FightClubConsts.Team)))
 			{
 				float side = team == JALVEDOR.ZenriTia.FightClub.FightClubConsts.Team.Attacker ? -1 : 1;
-				Mark<JALVEDOR.ZenriTia.FightClub.BaseLocation>(pRoot, "Base" + team, new Vector3(side * 16, 0, 0), ("team", team));
+				// A base can fall: its mark carries a building's graphics part, as a building's prefab does.
+				Placeholders.Add<BuildingEntityGraphics>(Mark<JALVEDOR.ZenriTia.FightClub.BaseLocation>(pRoot, "Base" + team, new Vector3(side * 16, 0, 0), ("team", team)).gameObject);
 				for (int lane = 0; lane < JALVEDOR.ZenriTia.FightClub.FightClubConsts.DEPLOYMENT_POSITION_COUNT; lane++)
 				{
 					for (int depth = 0; depth < JALVEDOR.ZenriTia.FightClub.FightClubConsts.SUB_POSITION_COUNT; depth++)
@@ -467,7 +468,7 @@ namespace GameHost
 			}
 		}
 
-		private static void Mark<T>(GameObject pRoot, string pName, Vector3 pPosition, params (string Field, object Value)[] pFields) where T : Component
+		private static T Mark<T>(GameObject pRoot, string pName, Vector3 pPosition, params (string Field, object Value)[] pFields) where T : Component
 		{
 			GameObject mark = Placeholders.Child(pRoot, pName);
 			mark.transform.position = pPosition;
@@ -476,6 +477,7 @@ namespace GameHost
 			{
 				typeof(T).GetField(field.Field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, field.Value);
 			}
+			return component;
 		}
 
 		private static void Sender(GameObject pObject, string pKey, NotificationSender.Parameter pParameter)

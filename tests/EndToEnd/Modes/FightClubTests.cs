@@ -12,12 +12,13 @@ using JALVEDOR.ZenriTia.UI;
 using StandInServer;
 using Tests.EndToEnd.Base;
 using Xunit;
+using FightClubBattleResult = JALVEDOR.ZenriTia.FightClub.FightClubBattleResult;
 
 namespace Tests.EndToEnd.Modes
 {
 	/// <summary>
 	/// The fight club screen: the server's arena rank, tries and opponents reach the screen's data; P39: an arena challenge
-	/// (1704/1705) fought and left (1711) to its result, its replay, then extra tries (1712/1713).
+	/// (1704/1705) fought until a base falls (1711) to its result, its replay, then extra tries (1712/1713).
 	/// </summary>
 	public class FightClubTests
 	{
@@ -72,7 +73,7 @@ namespace Tests.EndToEnd.Modes
 			Assert.True(game.RunUntil(() => fight()?.BattleManager.GetBattleController() is FightClubBattleController c && c.CurrentStage == FightClubBattleController.Stage.Deployment, 30));
 			Assert.Equal(tries - 1, game.Save.RacingNum);
 
-			// The HUD: a hero's item in its list, a tap on a lane's front spot, the start button, then the exit button (a loss).
+			// The HUD: a hero's item in its list, a tap on a lane's front spot, the start button.
 			FightClubBattleHud battleHud = UnityEngine.Object.FindObjectOfType<FightClubBattleHud>();
 			FightClubDeployItem heroItem = null;
 			Assert.True(game.RunUntil(() => (heroItem = battleHud.gridPanel.GetComponentsInChildren<FightClubDeployItem>().FirstOrDefault()) != null));
@@ -80,17 +81,23 @@ namespace Tests.EndToEnd.Modes
 			UnityEngine.Object.FindObjectsOfType<SpawnLocation>().Single(l => l.GetTeam() == FightClubConsts.Team.Attacker && l.GetLane() == FightClubConsts.DeploymentPosition.Center
 				&& l.GetDepth() == FightClubConsts.SubPosition.Front).SendMessage("OnClick");
 			Assert.True(game.RunUntil(() => hud.GetHeroEntityMap().Values.Any(h => h.Deployed)));
+			// The fight goes on until a base falls (the pre-end notice its fall sends tells who won), the fight and its replay alike.
+			FightClubBattleResult? fell = null;
+			NotifyDelegate<FightClubBattleResult> onFall = r => fell = r;
+			NotificationCenter.Instance.AddListener(CONTEXT + "PRE_END_BATTLE", onFall);
 			battleHud.ButtonStartGetClick();
 			Assert.True(game.RunUntil(() => ((FightClubBattleController)fight().BattleManager.GetBattleController()).CurrentStage == FightClubBattleController.Stage.Fight));
-			battleHud.ButtonEndingBattleGetClick();
+			Assert.True(game.RunUntil(() => fell != null, 120));
+			bool won = fell == FightClubBattleResult.Won;
+			fell = null;
 			Func<BattleReport> report = () => game.Servers.Game.SocialOf(game.UserId).RacingReports.LastOrDefault(r => r.ReportId == fight().ReportId);
 			uint reportId = fight().ReportId;
 			Assert.True(game.RunUntil(() => report() != null && UnityEngine.Object.FindObjectOfType<JALVEDOR.ZenriTia.UI.FightClubBattleResult>() != null, 15));
-			Assert.Equal((enemy.UserId, 1), (report().DefenderId, report().Type));
+			Assert.Equal((enemy.UserId, won ? 0 : 1), (report().DefenderId, report().Type));
 			UnityEngine.Object.FindObjectOfType<JALVEDOR.ZenriTia.UI.FightClubBattleResult>().ButtonExitGetClick();
 			AtBase();
 
-			// The window's report row plays the replay the battle uploaded back to the recorded loss; its end button leaves it.
+			// The window's report row plays the replay the battle uploaded to the same end; its end button leaves it.
 			Assert.True(game.RunUntil(() => game.Servers.Http.FindReplay("replay_" + reportId + ".gz") != null));
 			section = Open();
 			FightClubReport row = null;
@@ -101,8 +108,9 @@ namespace Tests.EndToEnd.Modes
 			row.ButtonGetClick();
 			bool ended = game.RunUntil(() => played != null, 60);
 			NotificationCenter.Instance.RemoveListener(CONTEXT + "BATTLE_ENDED", onEnd);
+			NotificationCenter.Instance.RemoveListener(CONTEXT + "PRE_END_BATTLE", onFall);
 			Assert.True(ended);
-			Assert.False(played.IsAttackerVictorious);
+			Assert.Equal((won ? FightClubBattleResult.Won : FightClubBattleResult.Lost, won), (fell, played.IsAttackerVictorious));
 			UnityEngine.Object.FindObjectOfType<ReplayMenu>().OnButtonEndGetClick();
 			AtBase();
 
