@@ -193,6 +193,8 @@ namespace GameHost
 			// The study tab's rows: the gang's level, the riches flag, the protection flag (GangStudy fills three).
 			{ "GangStudy.GangStudyItemList", () => new object[3] },
 			{ "GangFlagsSection.GangFlagItems", () => GameData.Instance.GangData.FlagsData.flagDataMap.Values.Select(pFlag => pFlag.MagicID).Distinct().Select((pMagic, pSlot) => pSlot + 1).ToList() },
+			// The member menu's name label in each of its menus (regular, vice leader, leader).
+			{ "GangMemberMenu.NameLabels", () => new object[3] },
 		};
 
 		private static Array MakeItems(GameObject pParent, string pName, Type pElement, IList pValues, int pDepth)

@@ -143,7 +143,7 @@ namespace Tests.EndToEnd.Platform
         }
 
         [Fact]
-        public void TheLeaderAcceptsAnApplicantIntoTheGang()
+        public void TheLeaderAcceptsAnApplicantIntoTheGangThenRemovesThem()
         {
             int gangId = NewOwnGang();
             SocialPeer applicant = SocialPeer.Get(game, 2);
@@ -159,7 +159,20 @@ namespace Tests.EndToEnd.Platform
             row.OnAcceptClicked();
             Assert.True(game.RunUntil(() => Gangs.PlayerGangInfo.MemberCount == 2));
             Assert.True(game.Servers.Game.FindGang(gangId).Members.ContainsKey(applicant.UserId));
+
+            // The info tab: the new member's row opens the member menu, its Remove; the prompt names the member, its confirm.
+            using Thrown thrown = new Thrown();
+            window.GuildInfoPressed();
+            GangMemberItem member = null;
+            Assert.True(game.RunUntil(() => (member = window.GetComponentsInChildren<GangMemberItem>().FirstOrDefault(m => Widget<UILabel>(m, "NameLabel").text == applicant.Name)) != null));
+            member.OnBodyClicked();
+            member.menu.OnRemoveMemberClick();
+            PromptPopup prompt = Screens.Open<PromptPopup>(game, () => { });
+            Assert.Equal(TextHelper.GetFormattedText(36142, applicant.Name), prompt.ContentsLabel.text);
+            prompt.OnConfirmButton();
+            Assert.True(game.RunUntil(() => !game.Servers.Game.FindGang(gangId).Members.ContainsKey(applicant.UserId) && Gangs.PlayerGangInfo.MemberCount == 1));
             Screens.Close(game);
+            thrown.None();
         }
 
         [Fact]
