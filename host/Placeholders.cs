@@ -195,6 +195,8 @@ namespace GameHost
 			{ "GangFlagsSection.GangFlagItems", () => GameData.Instance.GangData.FlagsData.flagDataMap.Values.Select(pFlag => pFlag.MagicID).Distinct().Select((pMagic, pSlot) => pSlot + 1).ToList() },
 			// The member menu's name label in each of its menus (regular, vice leader, leader).
 			{ "GangMemberMenu.NameLabels", () => new object[3] },
+			// The web view's edge marks: top, bottom, left, right.
+			{ "WebViewSection.WebLimit", () => new object[4] },
 		};
 
 		private static Array MakeItems(GameObject pParent, string pName, Type pElement, IList pValues, int pDepth)

@@ -78,6 +78,9 @@ namespace Tests.EndToEnd.UI
             Openers[pScene](game.Save);
             Assert.True(game.RunUntil(() => Shown(pScene) != null, 5), pScene + " did not open");
             WindowSceneController window = Shown(pScene);
+            // Its pieces' Start runs in the frame after it shows.
+            int shown = UnityEngine.Time.frameCount;
+            Assert.True(game.RunUntil(() => UnityEngine.Time.frameCount > shown + 1));
             // A paged window (the tutorial's) shows its next page over the last: its button is pressed on every page.
             for (WindowSceneController page = window, pressed = null; page != pressed; )
             {
