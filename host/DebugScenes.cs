@@ -66,6 +66,13 @@ namespace GameHost
 			{
 				BuildFxCharacter(root.GetComponent<FXsCharactersTestTool>());
 			}
+			if (pComponent == typeof(SkillTestScene))
+			{
+				// The scene's buttons are shown, and it spawns one unit of the asset picked.
+				System.Reflection.BindingFlags field = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+				pComponent.GetField("_enableGUI", field).SetValue(root.GetComponent(pComponent), true);
+				pComponent.GetField("_numberToSpawn", field).SetValue(root.GetComponent(pComponent), 1);
+			}
 			if (pComponent == typeof(Tests.Test_BossReviveWhenItDead))
 			{
 				// The test scene's own camera (its Start puts an AudioListener on the main camera).

@@ -54,6 +54,9 @@ public class SkillTestScene : MonoBehaviour
 	
 	private GameObject _targetUnit;
 
+	// The skill player's callback timer, as a battle's, advanced in Update.
+	private BattleCallbackTimer _callbackTimer = new BattleCallbackTimer();
+
 	#region Scene Loading
 	
 	private void Awake()
@@ -264,6 +267,7 @@ public class SkillTestScene : MonoBehaviour
 		                            Profiler.GetTotalReservedMemory());
 
         _performanceSummary.text = _finalSummary.ToString();
+		_callbackTimer.Update();
 	}
 	
 	#endregion Performance Gathering
@@ -347,16 +351,17 @@ public class SkillTestScene : MonoBehaviour
 		BattleMobileTestUnit unit = new BattleMobileTestUnit (_targetUnit, _grid);
 		
 		MobileUnitSkillEffectPlayer skillPlayer = _instances [0].GetComponent<MobileUnitSkillEffectPlayer> ();
+		typeof(MobileUnitSkillEffectPlayer).GetField("callbackTimer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(skillPlayer, _callbackTimer);
 		skillPlayer.OnSkillFired (new HeroSkillData());
 		List<IAttackableEntity> hitTargets = new List<IAttackableEntity> ();
 		hitTargets.Add (unit);
-		skillPlayer.FireEnhancementSkill (new HeroSkillEnhancementData (), hitTargets, null);
+		skillPlayer.FireEnhancementSkill (new HeroSkillEnhancementData (), hitTargets, () => Debug.Log("Enhancement skill hit"));
 		
 		HeroSkillTimedDamageData data = new HeroSkillTimedDamageData ();
 		// Timed damage repeats 12 times at an interval of 500.
 		data.Interval = 500;
 		data.RepeatCount = 12;
-		skillPlayer.FireTimeDamageSkill (data, hitTargets, null);
+		skillPlayer.FireTimeDamageSkill (data, hitTargets, () => Debug.Log("Timed damage skill hit"));
 	}
 	
 	private void PlayAttack(MeshAnimator pAnimator)
