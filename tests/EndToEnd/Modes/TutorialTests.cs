@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using JALVEDOR.GameContext;
 using JALVEDOR.NC;
@@ -12,7 +13,7 @@ using Xunit;
 
 namespace Tests.EndToEnd.Modes
 {
-	/// <summary>P24: a new save's tutorial, from the mascot's greeting through its pages to the tutorial battle and back, then its hire step.</summary>
+	/// <summary>P24: a new save's tutorial, from the mascot's greeting through its pages to the tutorial battle and back, then its hire steps up to the missions step.</summary>
 	public class TutorialTests
 	{
 		private readonly StartedGame game = StartedGame.Instance;
@@ -40,19 +41,40 @@ namespace Tests.EndToEnd.Modes
 			using Thrown thrown = new Thrown();
 			Pages(2);
 			Assert.True(game.RunUntil(() => TutorialUICollector.Instance != null));
-			game.Tap(ArmyJobSetup.OnGrid(ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.Barrack).IndexId).SceneObject.transform.position);
+			int camp = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.Barrack).IndexId;
+			game.Tap(ArmyJobSetup.OnGrid(camp).SceneObject.transform.position);
 			TargetFollowingMenuButton hire = null;
 			Assert.True(game.RunUntil(() => (hire = UnityEngine.Object.FindObjectsOfType<TargetFollowingMenuButton>()
 				.FirstOrDefault(b => b.GetComponent<TutorialStepItem>().TutorialStep == TutorialManager.GameTutorial.HIRE)) != null));
 			hire.ButtonClicked();
 			HireUnitSection window = null;
 			Assert.True(game.RunUntil(() => (window = Screens.Top<HireUnitSection>()) != null));
+			ICollection<NewGuideDataItem> set = GameData.Instance.NewGuideData.GetNewGuideSoldiers().GetItems();
+			System.Func<NewGuideDataItem, int> queued = u => game.Save.CampTraining[camp].Where(e => e.SoldierId == u.ID).Sum(e => e.Num);
+			Dictionary<NewGuideDataItem, int> before = set.ToDictionary(u => u, queued);
 			window.AvailableUnitItemArray.Single(i => i.name == "0_01").OnItemBodyClick();
-			Assert.True(game.RunUntil(() => (game.Save.Guide & 1 << (int)TutorialManager.GameTutorial.HIRE) != 0));
 			Assert.True(TutorialManager.Instance.IsTutorialInProgress(TutorialManager.GameTutorial.HIRE2));
-			// The skip button ends the tutorial: the base is lit and takes taps again.
-			UnityEngine.Object.FindObjectOfType<TutorialSkipButton>().SendMessage("OnClick");
+			Assert.True(game.RunUntil(() => (game.Save.Guide & 1 << (int)TutorialManager.GameTutorial.HIRE) != 0));
+			// The tap queued the tutorial's starting unit set in the camp; the server's answer ends HIRE2, and MISSIONS starts with its pages.
+			Assert.True(game.RunUntil(() => (game.Save.Guide & 1 << (int)TutorialManager.GameTutorial.HIRE2) != 0));
+			Assert.All(set, u => Assert.Equal(before[u] + u.Num, queued(u)));
+			Assert.True(TutorialManager.Instance.IsTutorialInProgress(TutorialManager.GameTutorial.MISSIONS));
+			// Its pages close the windows (the hire screen too) and lead to its guide.
+			Pages(2);
+			Assert.True(game.RunUntil(() => TutorialUICollector.Instance != null && WindowManager.Instance.GetLoadedDialogsCount() == 0));
+			// The skip button's notice ends the tutorial (the button hides on HIRE2's completion, after MISSIONS's start showed
+			// it): the base is lit and takes taps again.
+			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Tutorial.TUTORIAL_SKIP_ALL");
 			Assert.True(game.RunUntil(() => TutorialUICollector.Instance == null && WindowManager.Instance.GetLoadedDialogsCount() == 0));
+			// The set leaves the queue again (the queue's cancel, a unit a notice): the camp tests after find the camp as it was.
+			foreach (NewGuideDataItem unit in set)
+			{
+				for (int i = 0; i < unit.Num; i++)
+				{
+					NotificationCenter.Instance.Notify<int, int>("JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_CANCEL_SOLDIER", camp, unit.ID);
+				}
+			}
+			Assert.True(game.RunUntil(() => set.All(u => queued(u) == before[u])));
 			thrown.None();
 		}
 

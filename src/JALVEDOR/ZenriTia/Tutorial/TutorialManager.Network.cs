@@ -1,3 +1,4 @@
+using JALVEDOR.NC;
 using JALVEDOR.Network;
 using JALVEDOR.ZenriTia.Authentication;
 using JALVEDOR.ZenriTia.Network;
@@ -6,18 +7,20 @@ namespace JALVEDOR.ZenriTia.Tutorial
 {
 	/// <summary>
 	/// The tutorial's server side: the Guide flags come with the role info (507) and are stored with
-	/// 1021 UPDATEGUIDE.
+	/// 1021 UPDATEGUIDE; the answers to the starting unit set's queue requests (1404) end HIRE2.
 	/// </summary>
 	public partial class TutorialManager
 	{
 		partial void RegisterServerMessages()
 		{
 			ZenriTiaServerConnection.Instance.RegisterOnMessageReceivedDelegate<MSG_DBSERVER_ROLEINFO>(OnRoleInfo, ZenriTiaServerConnection.StateGame);
+			ZenriTiaServerConnection.Instance.RegisterOnMessageReceivedDelegate<MSG_RESP_CREATESOLDIER>(OnCreateSoldier, ZenriTiaServerConnection.StateGame);
 		}
 
 		partial void UnregisterServerMessages()
 		{
 			ZenriTiaServerConnection.Instance.UnregisterOnMessageReceivedDelegate<MSG_DBSERVER_ROLEINFO>(OnRoleInfo);
+			ZenriTiaServerConnection.Instance.UnregisterOnMessageReceivedDelegate<MSG_RESP_CREATESOLDIER>(OnCreateSoldier);
 		}
 
 		private void OnRoleInfo(IMessage pMessage)
@@ -28,6 +31,15 @@ namespace JALVEDOR.ZenriTia.Tutorial
 				return;
 			}
 			SetGuideFlags(received.Guide);
+		}
+
+		/// <summary>The server's answer to a queue request: the starting unit set's last one ends HIRE2.</summary>
+		private void OnCreateSoldier(IMessage pMessage)
+		{
+			if (startingSetAnswersLeft > 0 && --startingSetAnswersLeft == 0)
+			{
+				NotificationCenter.Instance.Notify<GameTutorial>(TUTORIAL_COMPLETE_STEP, GameTutorial.HIRE2);
+			}
 		}
 
 		partial void SendGuideFlags(int pFlags)

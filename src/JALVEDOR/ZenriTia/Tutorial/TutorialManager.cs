@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using JALVEDOR.NC;
+using JALVEDOR.ZenriTia.Data;
 
 namespace JALVEDOR.ZenriTia.Tutorial
 {
@@ -9,7 +10,9 @@ namespace JALVEDOR.ZenriTia.Tutorial
 	/// server keeps which are done as the role info's Guide flags, one bit per step (1 &lt;&lt; step).
 	/// A step starts on TUTORIAL_START_STEP and ends on TUTORIAL_COMPLETE_STEP, which stores the
 	/// new flags and asks the main menu for the next step (TUTORIAL_CHECK_MAIN_GUIDE);
-	/// TUTORIAL_SKIP_ALL marks every step done. The server side is in TutorialManager.Network.cs.
+	/// TUTORIAL_SKIP_ALL marks every step done. HIRE's unit tap queues the starting unit set
+	/// (TUTORIAL_QUEUE_STARTING_UNIT_SET); HIRE2 ends once the server has answered it. The server
+	/// side is in TutorialManager.Network.cs.
 	/// </summary>
 	public partial class TutorialManager
 	{
@@ -28,6 +31,8 @@ namespace JALVEDOR.ZenriTia.Tutorial
 		private const string TUTORIAL_SKIP_ALL = "JALVEDOR.NC.Manager.Tutorial.TUTORIAL_SKIP_ALL";
 		private const string TUTORIAL_PLAYER_DATA_RECEIVED = "JALVEDOR.NC.Manager.Tutorial.TUTORIAL_PLAYER_DATA_RECEIVED";
 		private const string TUTORIAL_CHECK_MAIN_GUIDE = "JALVEDOR.NC.Manager.Tutorial.TUTORIAL_CHECK_MAIN_GUIDE";
+		private const string TUTORIAL_QUEUE_STARTING_UNIT_SET = "JALVEDOR.NC.Manager.Tutorial.TUTORIAL_QUEUE_STARTING_UNIT_SET";
+		private const string ARMY_CAMP_CREATE_MULTIPLE_SOLDIERS = "JALVEDOR.NC.Manager.ArmyCamp.ARMY_CAMP_CREATE_MULTIPLE_SOLDIERS";
 
 		/// <summary>
 		/// Info window pages per step, numbered from 1 across all steps (the window shows picture
@@ -57,6 +62,8 @@ namespace JALVEDOR.ZenriTia.Tutorial
 
 		private int guideFlags;
 		private GameTutorial currentStep = GameTutorial.NONE;
+		/// <summary>The starting unit set's queue requests the server has not answered yet.</summary>
+		private int startingSetAnswersLeft;
 
 		public static void Create()
 		{
@@ -77,6 +84,7 @@ namespace JALVEDOR.ZenriTia.Tutorial
 			NotificationCenter.Instance.AddListener<GameTutorial>(TUTORIAL_START_STEP, OnStartStep);
 			NotificationCenter.Instance.AddListener<GameTutorial>(TUTORIAL_COMPLETE_STEP, OnCompleteStep);
 			NotificationCenter.Instance.AddListener(TUTORIAL_SKIP_ALL, OnSkipAll);
+			NotificationCenter.Instance.AddListener<int>(TUTORIAL_QUEUE_STARTING_UNIT_SET, OnQueueStartingUnitSet);
 			RegisterServerMessages();
 		}
 
@@ -85,6 +93,7 @@ namespace JALVEDOR.ZenriTia.Tutorial
 			NotificationCenter.Instance.RemoveListener<GameTutorial>(TUTORIAL_START_STEP, OnStartStep);
 			NotificationCenter.Instance.RemoveListener<GameTutorial>(TUTORIAL_COMPLETE_STEP, OnCompleteStep);
 			NotificationCenter.Instance.RemoveListener(TUTORIAL_SKIP_ALL, OnSkipAll);
+			NotificationCenter.Instance.RemoveListener<int>(TUTORIAL_QUEUE_STARTING_UNIT_SET, OnQueueStartingUnitSet);
 			UnregisterServerMessages();
 			currentStep = GameTutorial.NONE;
 			guideFlags = 0;
@@ -170,6 +179,19 @@ namespace JALVEDOR.ZenriTia.Tutorial
 			else
 			{
 				NotificationCenter.Instance.Notify(TUTORIAL_CHECK_MAIN_GUIDE);
+			}
+		}
+
+		/// <summary>
+		/// Queues the tutorial's starting unit set (the one its battle deploys) in the army camp
+		/// pArmyCampId, each unit type as one request.
+		/// </summary>
+		private void OnQueueStartingUnitSet(int pArmyCampId)
+		{
+			foreach (NewGuideDataItem item in GameData.Instance.NewGuideData.GetNewGuideSoldiers().GetItems())
+			{
+				startingSetAnswersLeft++;
+				NotificationCenter.Instance.Notify<int, int, int>(ARMY_CAMP_CREATE_MULTIPLE_SOLDIERS, pArmyCampId, item.ID, item.Num);
 			}
 		}
 

@@ -202,8 +202,8 @@ namespace JALVEDOR.ZenriTia.UI
             }
             else
             {
-                // While the tutorial runs, a tap only advances the HIRE step to HIRE2 instead of
-                // hiring.
+                // While the tutorial runs, a tap queues the starting unit set (TutorialManager) and
+                // advances the HIRE step to HIRE2 instead of hiring one unit.
                 this.isPressed = false;
                 NC.NotificationCenter.Instance.Notify<int>("JALVEDOR.NC.Manager.Tutorial.TUTORIAL_QUEUE_STARTING_UNIT_SET", this.armyCampID);
 
