@@ -51,6 +51,8 @@ namespace StandInServer
 		public volatile bool OffersOpen;
 		/// <summary>Whether the cash rewards are offered ("CashShowFlag" of the start-up config).</summary>
 		public volatile bool CashOpen;
+		/// <summary>Whether the rating reward is offered ("RateShowFlag" of the start-up config).</summary>
+		public volatile bool RatingOpen;
 
 		public HttpService(StandInServerOptions pOptions, AccountRegistry pAccounts, Func<int> pLoginPort)
 		{
@@ -112,23 +114,24 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// The maintenance/config JSON (startup-network.md §2.3): no maintenance, no update, this login server; the
-		/// promotion, offer and cash flags "1" while the service holds a promotion, offers the offer wall, offers cash.
+		/// The maintenance/config JSON (startup-network.md §2.3): the maintenance message, versions and bulletin of the
+		/// options, this login server; the promotion, offer, cash and rating flags "1" while the service holds a promotion,
+		/// offers the offer wall, cash, the rating reward.
 		/// </summary>
 		public string MaintenanceJson()
 		{
 			Dictionary<string, string> update = new Dictionary<string, string>();
-			update["isMaintain"] = "0";
-			update["Message"] = "";
+			update["isMaintain"] = options.MaintenanceMessage.Length > 0 ? "1" : "0";
+			update["Message"] = options.MaintenanceMessage;
 			update["isUpdate"] = "0";
 			update["url"] = "";
-			update["version"] = options.ClientVersion;
+			update["version"] = options.LatestClientVersion;
 			update["version_prompt"] = options.ClientVersion;
 			update["size"] = "";
 			update["content"] = "";
-			update["bulletin_content"] = "";
+			update["bulletin_content"] = options.Bulletin;
 			update["CashShowFlag"] = CashOpen ? "1" : "0";
-			update["RateShowFlag"] = "0";
+			update["RateShowFlag"] = RatingOpen ? "1" : "0";
 			update["OfferShowFlag"] = OffersOpen ? "1" : "0";
 			update["PromotionShowFlag"] = Promotion != null ? "1" : "0";
 			update["Promotion"] = "";

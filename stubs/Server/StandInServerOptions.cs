@@ -24,8 +24,17 @@ namespace StandInServer
 		/// <summary>Lowest client version the login server accepts; an older one is told to update (533, code 110).</summary>
 		public uint MinimumClientVersion = 1300;
 
-		/// <summary>Client version string the maintenance reply announces ("version" and "version_prompt").</summary>
+		/// <summary>Lowest client version the maintenance reply lets play ("version_prompt"); an older client must update.</summary>
 		public string ClientVersion = "1.4";
+
+		/// <summary>Newest client version the maintenance reply announces ("version"); an older client is asked to update.</summary>
+		public string LatestClientVersion = "1.4";
+
+		/// <summary>While not empty, the maintenance reply says the game is in maintenance with this message ("isMaintain", "Message").</summary>
+		public string MaintenanceMessage = "";
+
+		/// <summary>Bulletin the maintenance reply carries ("bulletin_content"); empty for none.</summary>
+		public string Bulletin = "";
 
 		/// <summary>Name given to a new player; null gives "Player" followed by the user id.</summary>
 		public string NewPlayerName;

@@ -13,36 +13,65 @@ namespace Tests.EndToEnd.Platform
 {
     /// <summary>
     /// P42: binding the account to the device's account from the settings window, then switching to it, and the platform
-    /// service's version check (maintenance/update prompt), asked again from the running game;
+    /// service's check (maintenance, update and bulletin prompts), asked again from the running game;
     /// P47: the push sign-up the platform login makes (the code schedules no local notifications of its own).
     /// </summary>
     public class AccountTests
     {
         private readonly StartedGame game = StartedGame.Instance;
 
+        /// <summary>
+        /// The loader's check shows the first prompt the service's state calls for: maintenance (its message), a newer lowest
+        /// version (the update in the store), a newer latest version (an update that can be put off), a bulletin (shown, then
+        /// passed); with none it passes.
+        /// </summary>
         [Fact]
-        public void AServiceRequiringANewerVersionForcesTheUpdateToTheStore()
+        public void TheLoadersCheckShowsThePromptTheServiceCallsFor()
         {
-            string version = game.Servers.Options.ClientVersion;
-            List<SopLoginServerData> logins = new List<SopLoginServerData>(SopGameProperty.Instance.LoginServerList);
-            game.Servers.Options.ClientVersion = "9.9";
-            SopGameMaintanceManager.Instance.Init();
-            bool offered = game.RunUntil(() => GameConnectPop.IsActive());
-            game.Servers.Options.ClientVersion = version;
-            GameConnectPopType shown = GameConnectPop.GetPopupType();
-            UnityEngine.Object.FindObjectOfType<GameConnectPop>().OnOkButtonClick();
+            StandInServerOptions options = game.Servers.Options;
+            string version = options.ClientVersion;
+            GameConnectPop prompt = UnityEngine.Object.FindObjectOfType<GameConnectPop>();
+            options.MaintenanceMessage = "Back at noon";
+            options.ClientVersion = options.LatestClientVersion = "9.9";
+            options.Bulletin = "Double gold today";
+            (GameConnectPopType, string) maintenance = (Check(game), prompt.labelContent.text);
+
+            options.MaintenanceMessage = "";
+            GameConnectPopType forced = Check(game);
+            prompt.OnOkButtonClick();
             int storeVisits = IGGSDKPlugin.Calls.FindAll(c => c.StartsWith("UpdateAppInStore")).Count;
 
-            // The same check against the current version passes without a popup.
-            SopGameMaintanceManager.Instance.Init();
-            bool passed = game.RunUntil(() => SopGameMaintanceManager.IsMaintenanceCheckDone);
+            options.ClientVersion = version;
+            GameConnectPopType recommended = Check(game);
+            prompt.OnCancelButtonClick();
+            bool putOff = SopGameMaintanceManager.IsMaintenanceCheckDone && !GameConnectPop.IsActive();
+
+            options.LatestClientVersion = version;
+            (GameConnectPopType, string) bulletin = (Check(game), prompt.labelContent.text);
+            prompt.OnOkButtonClick();
+            bool passed = SopGameMaintanceManager.IsMaintenanceCheckDone && !GameConnectPop.IsActive();
+
+            options.Bulletin = "";
+            Assert.Equal((GameConnectPopType.None, true), (Check(game), SopGameMaintanceManager.IsMaintenanceCheckDone));
+            Assert.Equal((GameConnectPopType.Maintenance, "Back at noon"), maintenance);
+            Assert.Equal((GameConnectPopType.ForceUpdate, 1), (forced, storeVisits));
+            Assert.Equal((GameConnectPopType.RecommendUpdate, true), (recommended, putOff));
+            Assert.Equal((GameConnectPopType.Advertising, "Double gold today", true), (bulletin.Item1, bulletin.Item2, passed));
+        }
+
+        /// <summary>
+        /// Runs the loader's check again, as the start runs it, until it shows a prompt or passes, and gives the prompt (None
+        /// when it passed); the prompt shown before is closed first, the login server list is left as it was.
+        /// </summary>
+        internal static GameConnectPopType Check(StartedGame pGame)
+        {
+            List<SopLoginServerData> logins = new List<SopLoginServerData>(SopGameProperty.Instance.LoginServerList);
             GameConnectPop.CloseWindow();
+            SopGameMaintanceManager.Instance.Init();
+            pGame.RunUntil(() => GameConnectPop.IsActive() || SopGameMaintanceManager.IsMaintenanceCheckDone);
             SopGameProperty.Instance.LoginServerList.Clear();
             SopGameProperty.Instance.LoginServerList.AddRange(logins);
-
-            Assert.True(offered && passed);
-            Assert.Equal(GameConnectPopType.ForceUpdate, shown);
-            Assert.Equal(1, storeVisits);
+            return GameConnectPop.GetPopupType();
         }
 
         /// <summary>The settings window lists the device's account: pressed, it binds the player's account to it; pressed again, the game switches to the account bound to it (the same player) and reloads its base.</summary>
