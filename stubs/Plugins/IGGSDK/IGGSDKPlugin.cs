@@ -1,8 +1,7 @@
 // Stand-in for the platform SDK plugin (IGGSDKPlugin): sign-in answers with a local account kept in
 // PlayerPrefs, the device's one Google account (its user) can be bound to it and a switch to a bound
 // account logs in as the account it is bound to; the event config is the platform HTTP service's event list;
-// purchases answer unpaid (only a test's own call to SetPurchasesPaidForTest changes that),
-// and the SDK's pages, offer walls, ads and push sign-up are only recorded in Calls.
+// purchases answer unpaid and the SDK's pages, offer walls, ads and push sign-up are only recorded in Calls.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,9 +24,6 @@ public static class IGGSDKPlugin
 
 	/// <summary>The platform service's event list (the host points it at the stand-in HTTP service).</summary>
 	public static string EventConfigUrl = "http://127.0.0.1:47080/sop/event";
-
-	private static bool purchasesPaidForTest;
-	private static int orderCount;
 
 	/// <summary>Every call that has no answer besides being made, by name (and argument).</summary>
 	public static readonly List<string> Calls = new List<string>();
@@ -92,22 +88,10 @@ public static class IGGSDKPlugin
 		return true;
 	}
 
-	/// <summary>Takes no money: the answer is a failed payment unless a test allowed payment.</summary>
+	/// <summary>Takes no money: the answer is a failed payment.</summary>
 	public static void BuyProduct(string pProductId)
 	{
-		if (!purchasesPaidForTest)
-		{
-			Answer("payFailedCallBack", pProductId);
-			return;
-		}
-		orderCount++;
-		Answer("paySuccessCallBack", pProductId + ";test-order-" + orderCount);
-	}
-
-	/// <summary>For tests only: lets purchases succeed (true) or end unpaid again (false).</summary>
-	public static void SetPurchasesPaidForTest(bool pPaid)
-	{
-		purchasesPaidForTest = pPaid;
+		Answer("payFailedCallBack", pProductId);
 	}
 
 	/// <summary>The stand-in store sells nothing: the product list is empty.</summary>

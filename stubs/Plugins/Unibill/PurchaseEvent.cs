@@ -4,12 +4,6 @@
 /// </summary>
 public class PurchaseEvent
 {
-	public PurchaseEvent(PurchasableItem pItem, string pReceipt)
-	{
-		PurchasedItem = pItem;
-		Receipt = pReceipt;
-	}
-
 	public PurchasableItem PurchasedItem { get; private set; }
 
 	public string Receipt { get; private set; }

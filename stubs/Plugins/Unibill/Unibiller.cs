@@ -1,5 +1,5 @@
 // Stand-in for Unibill's Unibiller store front: the store is reachable but takes no money, so every
-// purchase ends failed (unpaid); only a test's own call to SetPurchasesPaidForTest may let one complete.
+// purchase ends failed (unpaid).
 using System;
 using System.Collections.Generic;
 
@@ -10,8 +10,6 @@ using System.Collections.Generic;
 public static class Unibiller
 {
 	private static readonly Dictionary<string, PurchasableItem> items = new Dictionary<string, PurchasableItem>();
-	private static bool purchasesPaidForTest;
-	private static int receiptCount;
 
 	public static event Action<UnibillState> onBillerReady;
 	public static event Action<bool> onTransactionsRestored;
@@ -48,20 +46,7 @@ public static class Unibiller
 	public static void initiatePurchase(string pId, string pDeveloperPayload)
 	{
 		PurchasableItem item = GetPurchasableItemById(pId) ?? new PurchasableItem(pId);
-		if (!purchasesPaidForTest)
-		{
-			if (onPurchaseFailed != null)
-				onPurchaseFailed(item);
-			return;
-		}
-		receiptCount++;
-		if (onPurchaseCompleteEvent != null)
-			onPurchaseCompleteEvent(new PurchaseEvent(item, "test-receipt-" + receiptCount + ":" + pId + ":" + pDeveloperPayload));
-	}
-
-	/// <summary>For tests only: lets purchases complete (true) or end unpaid again (false).</summary>
-	public static void SetPurchasesPaidForTest(bool pPaid)
-	{
-		purchasesPaidForTest = pPaid;
+		if (onPurchaseFailed != null)
+			onPurchaseFailed(item);
 	}
 }
