@@ -576,8 +576,9 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// 1337 → 1338 {Result 0, or 1 = ERROR_CODE_BALANCE}: re-arming costs what the client shows
-		/// (UIUtil.GetBuildingUpgradeCost(trap, 0), i.e. the trap's level-1 entry); Storage 1 = armed.
+		/// 1337 → 1338 {Result 0, or 1 = ERROR_CODE_BALANCE}: re-arming costs what the trap's re-arm button shows
+		/// (UIUtil.GetBuildingUpgradeCost(trap, level), its current level's entry), gold it lacks paid in gems (the
+		/// button sends the request once its gem prompt is confirmed); Storage 1 = armed.
 		/// </summary>
 		private void OnResetTrap(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_RESET_TRAP pRequest)
 		{
@@ -589,9 +590,8 @@ namespace StandInServer
 				Refuse(pSave, "re-arm of " + pRequest.idPlayerBldg + " (no trap)");
 				return;
 			}
-			int count = Buildings.GetBuildingLevelCount(trap.BuildingId);
-			GeneralBuildingLevelData levelData = Buildings.GetBuildingLevelData(trap.BuildingId, Math.Min(1, count - 1));
-			if (trap.Storage == 0 && !Pay(pConnection, pSave, levelData.UpgradeCost, false))
+			GeneralBuildingLevelData levelData = Buildings.GetBuildingLevelData(trap.BuildingId, Math.Max(0, trap.Level));
+			if (trap.Storage == 0 && !Pay(pConnection, pSave, levelData.UpgradeCost, true))
 			{
 				answer.Result = (int)ERROR_CODE_BUILDING_OP_RESULT.ERROR_CODE_BALANCE;
 				pConnection.Send(answer);

@@ -29,6 +29,19 @@ namespace Tests.UI
             Assert.Equal(4, UIUtil.ConvertResourceToGems(4000, BuildingUpgradeCost.CurrencyType.Crystal));
         }
 
+        /// <summary>
+        /// A building's price is the level entry its caller names (0-based): an obstacle's removal and a trap's re-arm the
+        /// current one, an upgrade level + 1, which a one-level obstacle doesn't have.
+        /// </summary>
+        [Fact]
+        public void BuildingPriceIsTheLevelEntryTheCallerNames()
+        {
+            GameData.Instance.LoadAsynchronous();
+            BuildingUpgradeCost rock = UIUtil.GetBuildingUpgradeCost(202, 0);
+            Assert.Equal((BuildingUpgradeCost.CurrencyType.Crystal, 200), (rock.Currency, (int)rock.Amount));
+            Assert.Equal(0, (int)UIUtil.GetBuildingUpgradeCost(202, 0 + 1).Amount);
+        }
+
         [Fact]
         public void TimeGemsGrowAlongTheCurveAndSoldiersCostHalf()
         {

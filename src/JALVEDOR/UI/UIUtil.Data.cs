@@ -17,12 +17,13 @@ namespace JALVEDOR.UI
         private const int TEXT_BUY_HERO_SLOT = 91001;
 
         /// <summary>
-        /// The cost to build (level 1) or upgrade to pLevel. A level 0 (rearming a trap) is read as
-        /// level 1. No data for the level gives a cost of 0 gold.
+        /// The cost in the level entry pLevel (0-based, as buildings count levels): the entry a
+        /// building reaches by an upgrade (level + 1), or its current one (an obstacle's removal, a
+        /// trap's re-arm). No data for the level gives a cost of 0 gold.
         /// </summary>
         public static BuildingUpgradeCost GetBuildingUpgradeCost(int pBuildingID, int pLevel)
         {
-            GeneralBuildingLevelData levelData = GetLevelData(pBuildingID, pLevel < 1 ? 1 : pLevel);
+            GeneralBuildingLevelData levelData = GetLevelData(pBuildingID, pLevel);
             if (levelData == null)
             {
                 BuildingUpgradeCost none = new BuildingUpgradeCost();
@@ -71,7 +72,7 @@ namespace JALVEDOR.UI
         private static GeneralBuildingLevelData GetLevelData(int pBuildingID, int pLevel)
         {
             BuildingDataBag bag = GameData.Instance.BuildingData;
-            if (!bag.HasBuildingDataForId(pBuildingID) || pLevel < 1 || pLevel >= bag.GetBuildingLevelCount(pBuildingID))
+            if (!bag.HasBuildingDataForId(pBuildingID) || pLevel < 0 || pLevel >= bag.GetBuildingLevelCount(pBuildingID))
             {
                 return null;
             }

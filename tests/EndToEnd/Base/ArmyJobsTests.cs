@@ -3,12 +3,15 @@ using System.Linq;
 using JALVEDOR.UI;
 using JALVEDOR.ZenriTia.UI;
 using JALVEDOR.DC;
+using JALVEDOR.GameContext;
 using JALVEDOR.ZenriTia;
+using JALVEDOR.ZenriTia.Context;
 using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
 using JALVEDOR.ZenriTia.UI;
 using StandInServer;
+using Tests.EndToEnd.UI;
 using Xunit;
 
 namespace Tests.EndToEnd
@@ -115,20 +118,56 @@ namespace Tests.EndToEnd
 		public void RearmAllTrapsRearmsATriggeredTrap()
 		{
 			BuildingState trap = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.BombTrap);
-			// Re-arming costs the trap's second level entry (what the screen shows).
-			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, (int)GameData.Instance.BuildingData.GetBuildingLevelData(trap.BuildingId, 1).UpgradeCost.Amount);
-			// A lost defence triggered it (the server's save and the battle report 2001 on the client).
-			lock (game.Save)
-			{
-				trap.Storage = 0;
-			}
-			TrapsManager.Instance.SetPlayerTrapTriggeredInBattle(trap.IndexId);
-			TrapsManager.Instance.SetTriggeredTraps();
+			// Re-arming costs the trap's level entry (what the screen shows).
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, (int)GameData.Instance.BuildingData.GetBuildingLevelData(trap.BuildingId, trap.Level).UpgradeCost.Amount);
+			SetOff(trap);
 
 			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.TrapManager.REARM_ALL_TRAPS");
-			PlayerBuildingData buildings = DataCenter.Instance.GetData<PlayerBuildingData>("JALVEDOR.ZenriTia.SharedData.PlayerBuildingData.Data").Data;
-			Assert.True(game.RunUntil(() => buildings.TryGetBuilding(trap.IndexId).Storage == 1));
+			Assert.True(game.RunUntil(() => Buildings.TryGetBuilding(trap.IndexId).Storage == 1));
 			Assert.Equal(1, trap.Storage);
+		}
+
+		/// <summary>
+		/// P14 from a set-off trap's menu: its re-arm button shows the trap's level price; with 10 gold, pressed, it opens the
+		/// gem prompt for the rest, and confirmed, the server arms the trap for the gold and those gems.
+		/// </summary>
+		[Fact]
+		public void TrapRearmedShortOfGoldTakesTheGoldAndTheGemsItsPromptAsks()
+		{
+			BuildingState trap = ArmyJobSetup.Building(game, BuildingDataBag.BuildingType.BombTrap);
+			int price = (int)GameData.Instance.BuildingData.GetBuildingLevelData(trap.BuildingId, trap.Level).UpgradeCost.Amount;
+			int gemsForTheRest = UIUtil.ConvertResourceToGems(price - 10, BuildingUpgradeCost.CurrencyType.Gold);
+			game.ServerSetsMoney(GameServer.MoneyType.Gold, pSave => pSave.Gold = 10);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, gemsForTheRest);
+			int gems = game.Save.Gems;
+			SetOff(trap);
+
+			TargetFollowingMenuButton rearm = BuildingMenuTests.Select(game, ArmyJobSetup.OnGrid(trap.IndexId)).Single(b => BuildingMenuTests.Icon(b) == "button_menu_rearm_trap");
+			Assert.Equal(price.ToString("N0"), BuildingMenuTests.Price(rearm));
+			rearm.ButtonClicked();
+			Assert.True(game.RunUntil(() => Screens.Top<CostPromptPopup>() != null));
+			Screens.Top<CostPromptPopup>().OnConfirmButton();
+			Assert.True(game.RunUntil(() => Buildings.TryGetBuilding(trap.IndexId).Storage == 1));
+			Assert.Equal((1, 0, gems - gemsForTheRest), (trap.Storage, game.Save.Gold, game.Save.Gems));
+			Assert.True(game.RunUntil(() => StartedGame.Player.Gems == game.Save.Gems && StartedGame.Player.Gold == 0));
+			GameContextManager.Instance.GetCurrentContext<GameSceneContext>().BuildingManager.DeselectBuilding();
+			Screens.Close(game);
+		}
+
+		private static PlayerBuildingData Buildings
+		{
+			get { return DataCenter.Instance.GetData<PlayerBuildingData>("JALVEDOR.ZenriTia.SharedData.PlayerBuildingData.Data").Data; }
+		}
+
+		/// <summary>A lost defence sets the trap off: the server's save, and the battle report 2001 on the client.</summary>
+		private void SetOff(BuildingState pTrap)
+		{
+			lock (game.Save)
+			{
+				pTrap.Storage = 0;
+			}
+			TrapsManager.Instance.SetPlayerTrapTriggeredInBattle(pTrap.IndexId);
+			TrapsManager.Instance.SetTriggeredTraps();
 		}
 	}
 }

@@ -50,9 +50,13 @@ namespace Tests.EndToEnd.UI
             PressEach(Idle(BuildingDataBag.BuildingType.RelicHall), "button_menu_blackmarket");
             PressEach(Idle(BuildingDataBag.BuildingType.TrainingCenter), "button_menu_training");
             PressEach(ArmyJobSetup.OnGrid(ArmyJobSetup.Spawn(game, 101)), "button_menu_sell");
-            // The stump's remove button shows the price's currency (gold).
+            // The stump's remove button shows its price (100 gold); with the gold, pressed, the stump goes.
             PlayerBuildingEntity stump = ArmyJobSetup.OnGrid(ArmyJobSetup.Spawn(game, 201));
-            PressEach(stump, "button_menu_cash");
+            ArmyJobSetup.Grant(game, GameServer.MoneyType.Gold, 100);
+            TargetFollowingMenuButton removeStump = Select(game, stump).Single(b => Icon(b) == "button_menu_cash");
+            Assert.Equal("100", Price(removeStump));
+            removeStump.ButtonClicked();
+            Assert.True(game.RunUntil(() => ArmyJobSetup.OnGrid(stump.IndexId) == null));
 
             // A mine under upgrade offers finish-now and cancel in place of level up; the cancel prompt's OK ends the upgrade.
             PlayerBuildingEntity mine = Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => b.EntityData.ID == (int)BuildingDataBag.BuildingType.GoldMine
@@ -74,6 +78,36 @@ namespace Tests.EndToEnd.UI
             thrown.None();
         }
 
+        /// <summary>
+        /// A rock's remove button shows its price, 200 mana; with 70, pressed, it opens the gem prompt for the rest, and
+        /// confirmed, the rock goes for the mana and those gems (less the gems found under it, which the screen shows).
+        /// </summary>
+        [Fact]
+        public void RockShortOfManaGoesForTheManaAndTheGemsItsPromptAsks()
+        {
+            using Thrown thrown = new Thrown();
+            PlayerBuildingEntity rock = ArmyJobSetup.OnGrid(ArmyJobSetup.Spawn(game, 202));
+            int gemsForTheRest = UIUtil.ConvertResourceToGems(200 - 70, BuildingUpgradeCost.CurrencyType.Crystal);
+            game.ServerSetsMoney(GameServer.MoneyType.Mana, s => s.Mana = 70);
+            ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, gemsForTheRest);
+            int gems = game.Save.Gems;
+            int found = 0;
+            NotifyDelegate<BuildingManagerNotification.FactoryBuildingInfo> onFound = pInfo => found = pInfo.level;
+            NotificationCenter.Instance.AddListener(BuildingManagerNotification.FACTORY_RESOURCES_COLLECTED, onFound);
+
+            TargetFollowingMenuButton remove = Select(game, rock).Single(b => Icon(b) == "button_menu_booze");
+            Assert.Equal("200", Price(remove));
+            remove.ButtonClicked();
+            Assert.True(game.RunUntil(() => Screens.Top<CostPromptPopup>() != null, 5));
+            Screens.Top<CostPromptPopup>().OnConfirmButton();
+            Assert.True(game.RunUntil(() => ArmyJobSetup.OnGrid(rock.IndexId) == null && StartedGame.Player.Gems == gems - gemsForTheRest + found));
+            NotificationCenter.Instance.RemoveListener(BuildingManagerNotification.FACTORY_RESOURCES_COLLECTED, onFound);
+            Assert.Null(ArmyJobSetup.Saved(game, rock.IndexId));
+            Assert.Equal((0, 0, gems - gemsForTheRest + found), (StartedGame.Player.Mana, game.Save.Mana, game.Save.Gems));
+            Screens.PopAll(game);
+            thrown.None();
+        }
+
         /// <summary>A finished building of the kind, placed through the build job when the base has none.</summary>
         private PlayerBuildingEntity Idle(BuildingDataBag.BuildingType pType)
         {
@@ -91,7 +125,7 @@ namespace Tests.EndToEnd.UI
             foreach (string pressed in pButtons)
             {
                 Screens.PopAll(game);
-                TargetFollowingMenuButton[] buttons = Select(pBuilding);
+                TargetFollowingMenuButton[] buttons = Select(game, pBuilding);
                 icons = buttons.Select(Icon).ToArray();
                 Assert.All(pButtons, b => Assert.Contains(b, icons));
                 buttons.First(b => Icon(b) == pressed).ButtonClicked();
@@ -104,19 +138,27 @@ namespace Tests.EndToEnd.UI
             return icons;
         }
 
-        private TargetFollowingMenuButton[] Select(PlayerBuildingEntity pBuilding)
+        /// <summary>pBuilding selected by a tap on it; gives the shown buttons of the menu over it.</summary>
+        internal static TargetFollowingMenuButton[] Select(StartedGame pGame, PlayerBuildingEntity pBuilding)
         {
             Context.BuildingManager.DeselectBuilding();
-            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 0, 2));
+            Assert.True(pGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>().Length == 0, 2));
             // A tap on the building, through the world camera to its BuildingEntityInput.
-            game.Tap(pBuilding.SceneObject.transform.position);
+            pGame.Tap(pBuilding.SceneObject.transform.position);
             string name = GameData.Instance.Textdata.GetTextEntry(pBuilding.EntityData.NameId).Text;
             TargetFollowingMenu[] menus = null;
-            Assert.True(game.RunUntil(() => (menus = UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>()).Length == 1 && menus[0].MenuTitle.text.StartsWith(name), 2));
+            Assert.True(pGame.RunUntil(() => (menus = UnityEngine.Object.FindObjectsOfType<TargetFollowingMenu>()).Length == 1 && menus[0].MenuTitle.text.StartsWith(name), 2));
             return menus[0].GetComponentsInChildren<TargetFollowingMenuButton>().Where(b => b.gameObject.activeSelf).ToArray();
         }
 
-        private static string Icon(TargetFollowingMenuButton pButton)
+        /// <summary>The price the button shows.</summary>
+        internal static string Price(TargetFollowingMenuButton pButton)
+        {
+            return pButton.GetComponentsInChildren<UILabel>(true).First(l => l.name == "CurrencyLabel").text;
+        }
+
+        /// <summary>The button's icon sprite name (button_menu_...).</summary>
+        internal static string Icon(TargetFollowingMenuButton pButton)
         {
             return pButton.GetComponentsInChildren<UISprite>().Select(s => s.spriteName).First(n => n != null && n.StartsWith("button_menu_"));
         }
