@@ -531,7 +531,10 @@ namespace StandInServer
 			pConnection.Send(answer);
 		}
 
-		/// <summary>1333 → 1334: every listed wall one level up at once, for the sum of their next levels' prices.</summary>
+		/// <summary>
+		/// 1333 → 1334: every listed wall one level up at once, for the sum of their next levels' prices; gold it lacks is
+		/// paid in gems (the row's level-up button sends the request once its gem prompt is confirmed; no flag on the wire).
+		/// </summary>
 		private void OnUpgradeWalls(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_UPGRADEWALL pRequest)
 		{
 			List<BuildingState> walls = new List<BuildingState>();
@@ -553,17 +556,10 @@ namespace StandInServer
 			}
 			foreach (KeyValuePair<BuildingUpgradeCost.CurrencyType, int> price in cost)
 			{
-				if (price.Key != BuildingUpgradeCost.CurrencyType.None && Money(pSave, MoneyOf(price.Key)) < price.Value)
+				if (price.Key != BuildingUpgradeCost.CurrencyType.None && !Pay(pConnection, pSave, MoneyOf(price.Key), price.Value, true))
 				{
 					Refuse(pSave, "wall row upgrade (cannot pay " + price.Value + ")");
 					return;
-				}
-			}
-			foreach (KeyValuePair<BuildingUpgradeCost.CurrencyType, int> price in cost)
-			{
-				if (price.Key != BuildingUpgradeCost.CurrencyType.None)
-				{
-					Pay(pConnection, pSave, MoneyOf(price.Key), price.Value, false);
 				}
 			}
 			MSG_RESP_UPGRADEWALL answer = MsgFactory.Create<MSG_RESP_UPGRADEWALL>();

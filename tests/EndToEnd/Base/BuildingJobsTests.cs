@@ -5,6 +5,7 @@ using JALVEDOR.GameContext;
 using JALVEDOR.NC;
 using JALVEDOR.NC.Manager;
 using JALVEDOR.Network;
+using JALVEDOR.UI;
 using JALVEDOR.ZenriTia.Buildings;
 using JALVEDOR.ZenriTia.Context;
 using JALVEDOR.ZenriTia.SharedData;
@@ -203,36 +204,38 @@ namespace Tests.EndToEnd.Base
 		public void WallRowBuiltFromAPositionIsUpgradedTogether()
 		{
 			BuyWithGems(900, true);
-			Point2D start = GridUtil.GetPlaceablePoint(Context.GroundGrid, new Point2D(70, 10), new Point2D(4, 3), 2);
-			int before = game.Save.NextBuildingIndexId;
-			ArmyJobSetup.GhostThenConfirm(game, () => NotificationCenter.Instance.Notify<int, Point2D>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING_WITH_POSITION, Wall, start + new Point2D(1, 1)));
-			// The placed wall chains the next wall's ghost beside it.
-			ArmyJobSetup.GhostThenConfirm(game, null);
-			UnityEngine.Object.FindObjectOfType<TargetFollowingBuildButtons>().OnCancel();
-			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<TargetFollowingBuildButtons>() == null));
-			int[] row = { before, before + 1 };
-			Assert.All(row, i => Assert.Equal((Wall, 0), (Saved(i).BuildingId, Saved(i).Level)));
+			int[] row = WallRow(new Point2D(70, 10), 2);
 
 			// The screen: a tap on the wall, its menu's full-row button, the row menu's level-up button, the cost prompt's confirm.
 			using Thrown thrown = new Thrown();
-			game.Tap(Manager.GetRegisteredBuildingEntity(before).SceneObject.transform.position);
-			TargetFollowingMenuButton fullRow = null;
-			Assert.True(game.RunUntil(() => (fullRow = Button<TargetFollowingMenuButton>("button_menu_row")) != null));
-			fullRow.ButtonClicked();
-			BuildingMenuButton levelUp = null;
-			Assert.True(game.RunUntil(() => (levelUp = Button<BuildingMenuButton>("button_menu_levelup")) != null));
-			Assert.NotNull(Button<BuildingMenuButton>("button_menu_rotate"));
-			int cost = row.Sum(i => (int)JALVEDOR.ZenriTia.Data.GameData.Instance.BuildingData.GetWallData().Levels[1].UpgradeCost.Amount);
-			Assert.Equal(cost.ToString("N0"), levelUp.ValueLabel.text);
-			levelUp.SendMessage("OnClick");
-			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CostPromptPopup>() != null));
-			UnityEngine.Object.FindObjectOfType<CostPromptPopup>().OnConfirmButton();
-
-			Assert.True(game.RunUntil(() => row.All(i => Manager.GetRegisteredBuildingEntity(i).Level == 1)));
+			SelectRow(row[0]);
+			LevelUpRow(row);
 			Assert.All(row, i => Assert.Equal(1, Saved(i).Level));
 			Assert.Equal(game.Save.Gold, Player.Gold);
 			Manager.DeselectBuilding();
 			Assert.True(game.RunUntil(() => Button<BuildingMenuButton>("button_menu_rotate") == null));
+			thrown.None();
+		}
+
+		/// <summary>A row of three with 40 gold: the row's level-up button opens the gem prompt for the gold it lacks; confirmed, the server takes the gold and those gems.</summary>
+		[Fact]
+		public void WallRowShortOfGoldIsUpgradedWithTheGemsItsPromptAsks()
+		{
+			BuyWithGems(150, true);
+			int[] row = WallRow(new Point2D(60, 30), 3);
+			int cost = row.Length * (int)JALVEDOR.ZenriTia.Data.GameData.Instance.BuildingData.GetWallData().Levels[1].UpgradeCost.Amount;
+			int gemsForTheRest = UIUtil.ConvertResourceToGems(cost - 40, JALVEDOR.ZenriTia.Data.BuildingUpgradeCost.CurrencyType.Gold);
+			game.ServerSetsMoney(GameServer.MoneyType.Gold, s => s.Gold = 40);
+			ArmyJobSetup.Grant(game, GameServer.MoneyType.Gems, gemsForTheRest);
+			int gems = game.Save.Gems;
+
+			using Thrown thrown = new Thrown();
+			SelectRow(row[1]);
+			LevelUpRow(row);
+			Assert.All(row, i => Assert.Equal(1, Saved(i).Level));
+			Assert.True(game.RunUntil(() => Player.Gems == gems - gemsForTheRest));
+			Assert.Equal((0, 0, gems - gemsForTheRest), (Player.Gold, game.Save.Gold, game.Save.Gems));
+			Manager.DeselectBuilding();
 			thrown.None();
 		}
 
@@ -272,6 +275,48 @@ namespace Tests.EndToEnd.Base
 			Assert.True(game.RunUntil(() => Player.Gold == gold + 100 && Player.WorkersMax == workers + 1 && Player.ProtectTimeStamp > protect + 86000));
 			Assert.Equal((gold + 100, workers + 1), (game.Save.Gold, game.Save.Workers));
 			Assert.Equal(game.Save.Gems, Player.Gems);
+		}
+
+		/// <summary>
+		/// pCount new walls in a row near pNear, built as the player builds them: the wall's ghost at a position, then each
+		/// placed wall's chained ghost beside it confirmed, the last one cancelled. Their indexes.
+		/// </summary>
+		private int[] WallRow(Point2D pNear, int pCount)
+		{
+			Point2D start = GridUtil.GetPlaceablePoint(Context.GroundGrid, pNear, new Point2D(12, 8), 2);
+			int before = game.Save.NextBuildingIndexId;
+			ArmyJobSetup.GhostThenConfirm(game, () => NotificationCenter.Instance.Notify<int, Point2D>(BuildingManagerNotification.DO_CREATE_GHOST_BUILDING_WITH_POSITION, Wall, start + new Point2D(9, 4)));
+			for (int i = 1; i < pCount; i++)
+			{
+				ArmyJobSetup.GhostThenConfirm(game, null);
+			}
+			UnityEngine.Object.FindObjectOfType<TargetFollowingBuildButtons>().OnCancel();
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<TargetFollowingBuildButtons>() == null));
+			int[] row = Enumerable.Range(before, pCount).ToArray();
+			Assert.All(row, i => Assert.Equal((Wall, 0), (Saved(i).BuildingId, Saved(i).Level)));
+			return row;
+		}
+
+		/// <summary>The row of pWall selected as the player does: a tap on the wall, then its menu's full-row button; the HUD shows the row's menu.</summary>
+		private void SelectRow(int pWall)
+		{
+			game.Tap(Manager.GetRegisteredBuildingEntity(pWall).SceneObject.transform.position);
+			TargetFollowingMenuButton fullRow = null;
+			Assert.True(game.RunUntil(() => (fullRow = Button<TargetFollowingMenuButton>("button_menu_row")) != null));
+			fullRow.ButtonClicked();
+			Assert.True(game.RunUntil(() => Button<BuildingMenuButton>("button_menu_rotate") != null));
+		}
+
+		/// <summary>The selected row's level-up button, which shows the walls' next level price, and its prompt's confirm; runs until the walls are a level up.</summary>
+		private void LevelUpRow(int[] pRow)
+		{
+			BuildingMenuButton levelUp = Button<BuildingMenuButton>("button_menu_levelup");
+			int cost = pRow.Length * (int)JALVEDOR.ZenriTia.Data.GameData.Instance.BuildingData.GetWallData().Levels[1].UpgradeCost.Amount;
+			Assert.Equal(cost.ToString("N0"), levelUp.ValueLabel.text);
+			levelUp.SendMessage("OnClick");
+			Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CostPromptPopup>() != null));
+			UnityEngine.Object.FindObjectOfType<CostPromptPopup>().OnConfirmButton();
+			Assert.True(game.RunUntil(() => pRow.All(i => Manager.GetRegisteredBuildingEntity(i).Level == 1)));
 		}
 
 		/// <summary>The shown menu button of type T whose icon is pIcon, or null.</summary>
