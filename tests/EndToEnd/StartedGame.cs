@@ -105,20 +105,29 @@ namespace Tests.EndToEnd
         /// <summary>A tap at the world point pWorld as the player's finger gives it: pressed over it for a frame, then lifted.</summary>
         public void Tap(Vector3 pWorld)
         {
-            Input.mousePosition = Camera.main.WorldToScreenPoint(pWorld);
-            foreach (bool down in new[] { true, false })
+            Drag(pWorld, pWorld, 0);
+        }
+
+        /// <summary>A drag as the player's finger gives it: pressed over pFrom for a frame, moved to pTo over pSteps frames, then lifted.</summary>
+        public void Drag(Vector3 pFrom, Vector3 pTo, int pSteps = 10)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(pFrom);
+            Input.SimulateMouseButtonDown(0);
+            Frame();
+            for (int step = 1; step <= pSteps; step++)
             {
-                if (down)
-                {
-                    Input.SimulateMouseButtonDown(0);
-                }
-                else
-                {
-                    Input.SimulateMouseButtonUp(0);
-                }
-                int frames = 0;
-                RunUntil(() => frames++ > 0);
+                Input.mousePosition = Camera.main.WorldToScreenPoint(Vector3.Lerp(pFrom, pTo, (float)step / pSteps));
+                Frame();
             }
+            Input.SimulateMouseButtonUp(0);
+            Frame();
+        }
+
+        /// <summary>Runs one frame.</summary>
+        private void Frame()
+        {
+            int frames = 0;
+            RunUntil(() => frames++ > 0);
         }
 
         /// <summary>Runs until the base is shown again (GameSceneContext started), then checks the connection was kept.</summary>

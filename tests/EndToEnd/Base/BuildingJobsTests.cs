@@ -239,6 +239,44 @@ namespace Tests.EndToEnd.Base
 			thrown.None();
 		}
 
+		/// <summary>
+		/// The row menu's rotate button turns a selected row about its middle wall; dragged to free ground and left, the row
+		/// stands there on the grid and in the save. Dropped across another building and left, it goes back to where it
+		/// stood, as a moved building does.
+		/// </summary>
+		[Fact]
+		public void RotatedWallRowStandsWhereItIsLeft()
+		{
+			BuyWithGems(150, true);
+			int[] row = WallRow(new Point2D(60, 50), 3);
+			Point2D middle = OnGrid(row[1]).TopLeftCoords;
+			// The coordinate the walls share once the row is turned: a row along x turns into one along y.
+			bool alongX = OnGrid(row[0]).TopLeftCoords.y == middle.y;
+			Func<Point2D, int> shared = p => alongX ? p.x : p.y;
+			Func<int, Point2D> at = i => Manager.GetRegisteredBuildingEntity(i).TopLeftCoords;
+
+			using Thrown thrown = new Thrown();
+			SelectRow(row[1]);
+			Button<BuildingMenuButton>("button_menu_rotate").SendMessage("OnClick");
+			Assert.All(row, i => Assert.Equal(shared(middle), shared(at(i))));
+			game.Drag(Manager.GetRegisteredBuildingEntity(row[1]).SceneObject.transform.position, GridUtil.TileCoordToWorldPoint(middle + new Point2D(-6, 0), Context.GroundGrid));
+			Manager.DeselectBuilding();
+			Assert.All(row, i => Assert.NotNull(OnGrid(i)));
+			Point2D[] placed = row.Select(i => OnGrid(i).TopLeftCoords).ToArray();
+			Assert.Single(placed.Select(shared).Distinct());
+			Assert.All(placed, p => Assert.True(p.x < middle.x));
+			Assert.True(game.RunUntil(() => row.All(i => Saved(i).PosX == OnGrid(i).TopLeftCoords.x && Saved(i).PosY == OnGrid(i).TopLeftCoords.y)));
+
+			// Dropped on the town hall, then left.
+			SelectRow(row[1]);
+			game.Drag(Manager.GetRegisteredBuildingEntity(row[1]).SceneObject.transform.position, Context.GroundGrid.EntityList.OfType<PlayerBuildingEntity>().First(b => b.EntityData.ID == 1).SceneObject.transform.position);
+			Assert.NotEqual(placed, row.Select(at));
+			Manager.DeselectBuilding();
+			Assert.Equal(placed, row.Select(i => OnGrid(i).TopLeftCoords));
+			Assert.True(game.RunUntil(() => row.All(i => Saved(i).PosX == OnGrid(i).TopLeftCoords.x && Saved(i).PosY == OnGrid(i).TopLeftCoords.y)));
+			thrown.None();
+		}
+
 		[Fact]
 		public void CollectedGoldGoesIntoTheVaults()
 		{
