@@ -531,7 +531,10 @@ namespace StandInServer
 			pConnection.Send(answer);
 		}
 
-		/// <summary>1333 → 1334: every listed wall one level up at once, for the sum of their next levels' prices.</summary>
+		/// <summary>
+		/// 1333 → 1334: every listed wall one level up at once, for the sum of their next levels' prices; gold it lacks is
+		/// paid in gems (the row's level-up button sends the request once its gem prompt is confirmed; no flag on the wire).
+		/// </summary>
 		private void OnUpgradeWalls(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_UPGRADEWALL pRequest)
 		{
 			List<BuildingState> walls = new List<BuildingState>();
@@ -553,17 +556,10 @@ namespace StandInServer
 			}
 			foreach (KeyValuePair<BuildingUpgradeCost.CurrencyType, int> price in cost)
 			{
-				if (price.Key != BuildingUpgradeCost.CurrencyType.None && Money(pSave, MoneyOf(price.Key)) < price.Value)
+				if (price.Key != BuildingUpgradeCost.CurrencyType.None && !Pay(pConnection, pSave, MoneyOf(price.Key), price.Value, true))
 				{
 					Refuse(pSave, "wall row upgrade (cannot pay " + price.Value + ")");
 					return;
-				}
-			}
-			foreach (KeyValuePair<BuildingUpgradeCost.CurrencyType, int> price in cost)
-			{
-				if (price.Key != BuildingUpgradeCost.CurrencyType.None)
-				{
-					Pay(pConnection, pSave, MoneyOf(price.Key), price.Value, false);
 				}
 			}
 			MSG_RESP_UPGRADEWALL answer = MsgFactory.Create<MSG_RESP_UPGRADEWALL>();
@@ -576,8 +572,9 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// 1337 → 1338 {Result 0, or 1 = ERROR_CODE_BALANCE}: re-arming costs what the client shows
-		/// (UIUtil.GetBuildingUpgradeCost(trap, 0), i.e. the trap's level-1 entry); Storage 1 = armed.
+		/// 1337 → 1338 {Result 0, or 1 = ERROR_CODE_BALANCE}: re-arming costs what the trap's re-arm button shows
+		/// (UIUtil.GetBuildingUpgradeCost(trap, level), its current level's entry), gold it lacks paid in gems (the
+		/// button sends the request once its gem prompt is confirmed); Storage 1 = armed.
 		/// </summary>
 		private void OnResetTrap(MessageConnection pConnection, PlayerSave pSave, MSG_REQUEST_RESET_TRAP pRequest)
 		{
@@ -589,9 +586,8 @@ namespace StandInServer
 				Refuse(pSave, "re-arm of " + pRequest.idPlayerBldg + " (no trap)");
 				return;
 			}
-			int count = Buildings.GetBuildingLevelCount(trap.BuildingId);
-			GeneralBuildingLevelData levelData = Buildings.GetBuildingLevelData(trap.BuildingId, Math.Min(1, count - 1));
-			if (trap.Storage == 0 && !Pay(pConnection, pSave, levelData.UpgradeCost, false))
+			GeneralBuildingLevelData levelData = Buildings.GetBuildingLevelData(trap.BuildingId, Math.Max(0, trap.Level));
+			if (trap.Storage == 0 && !Pay(pConnection, pSave, levelData.UpgradeCost, true))
 			{
 				answer.Result = (int)ERROR_CODE_BUILDING_OP_RESULT.ERROR_CODE_BALANCE;
 				pConnection.Send(answer);
