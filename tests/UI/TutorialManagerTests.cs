@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using JALVEDOR.NC;
 using JALVEDOR.ZenriTia.Tutorial;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.UI
@@ -29,6 +30,9 @@ namespace Tests.UI
                 NotificationCenter.Instance.Notify(COMPLETE, TutorialManager.GameTutorial.TROOPS);
                 Assert.True(tutorial.IsStepCompleted(TutorialManager.GameTutorial.TROOPS));
                 Assert.False(tutorial.IsTutorialInProgress());
+                // The next step is asked for once the step's end has reached every listener, on the next frame.
+                Assert.Empty(checks);
+                EngineLoop.Frame(0.02f);
                 Assert.Single(checks);
                 Assert.Empty(completely);
 

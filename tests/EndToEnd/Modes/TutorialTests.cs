@@ -62,9 +62,8 @@ namespace Tests.EndToEnd.Modes
 			// Its pages close the windows (the hire screen too) and lead to its guide.
 			Pages(2);
 			Assert.True(game.RunUntil(() => TutorialUICollector.Instance != null && WindowManager.Instance.GetLoadedDialogsCount() == 0));
-			// The skip button's notice ends the tutorial (the button hides on HIRE2's completion, after MISSIONS's start showed
-			// it): the base is lit and takes taps again.
-			NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Tutorial.TUTORIAL_SKIP_ALL");
+			// The skip button (shown again for MISSIONS) ends the tutorial: the base is lit and takes taps again.
+			UnityEngine.Object.FindObjectOfType<TutorialSkipButton>().SendMessage("OnClick");
 			Assert.True(game.RunUntil(() => TutorialUICollector.Instance == null && WindowManager.Instance.GetLoadedDialogsCount() == 0));
 			// The set leaves the queue again (the queue's cancel, a unit a notice): the camp tests after find the camp as it was.
 			foreach (NewGuideDataItem unit in set)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using JALVEDOR.NC;
+using JALVEDOR.Timers;
 using JALVEDOR.ZenriTia.Data;
 
 namespace JALVEDOR.ZenriTia.Tutorial
@@ -9,7 +10,7 @@ namespace JALVEDOR.ZenriTia.Tutorial
 	/// The first-time tutorial's step machine. The steps run in the order of GameTutorial; the
 	/// server keeps which are done as the role info's Guide flags, one bit per step (1 &lt;&lt; step).
 	/// A step starts on TUTORIAL_START_STEP and ends on TUTORIAL_COMPLETE_STEP, which stores the
-	/// new flags and asks the main menu for the next step (TUTORIAL_CHECK_MAIN_GUIDE);
+	/// new flags and, on the next frame, asks the main menu for the next step (TUTORIAL_CHECK_MAIN_GUIDE);
 	/// TUTORIAL_SKIP_ALL marks every step done. HIRE's unit tap queues the starting unit set
 	/// (TUTORIAL_QUEUE_STARTING_UNIT_SET); HIRE2 ends once the server has answered it. The server
 	/// side is in TutorialManager.Network.cs.
@@ -178,8 +179,16 @@ namespace JALVEDOR.ZenriTia.Tutorial
 			}
 			else
 			{
-				NotificationCenter.Instance.Notify(TUTORIAL_CHECK_MAIN_GUIDE);
+				// The next step is asked for on the next frame, once every listener has taken this
+				// step's end (the skip button hides on it, and would hide the next step's too).
+				new Timer(0).Elapsed += OnNextStepTimer;
 			}
+		}
+
+		private void OnNextStepTimer(Timer pTimer)
+		{
+			pTimer.Dispose();
+			NotificationCenter.Instance.Notify(TUTORIAL_CHECK_MAIN_GUIDE);
 		}
 
 		/// <summary>
