@@ -57,9 +57,12 @@ public class AwailableReward : MonoBehaviour {
 
     TutorialManager.Instance.TutorialCompletely += OnTutorialCompletely;
     giftBoxDataContainer = DataCenter.Instance.GetData<GiftBoxData>("JALVEDOR.SharedData.GiftBoxData");
-    // The gift box count stays 0 until this container raises its first change event, because no
-    // initial read is made here.
+    // Gift box count is read now only if the container is initialized; otherwise its first change
+    // event sets it.
     giftBoxDataContainer.OnDataChanged += OnGiftBoxDataGetChanged;
+    if (giftBoxDataContainer.IsInitialized) {
+      OnGiftBoxDataGetChanged(giftBoxDataContainer.Data);
+    }
     mailBoxDataContainer = DataCenter.Instance.GetData<MailBoxData>("JALVEDOR.SharedData.MailBoxData");
     mailBoxDataContainer.OnDataChanged += OnMailBoxDataGetChanged;
     // Mail count is read now only if the container is initialized; otherwise its first change
