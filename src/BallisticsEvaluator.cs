@@ -38,7 +38,7 @@ public struct BallisticsEvaluator
         float moveXZ = vecDistance.magnitude;
 
         // The solver receives pGravity as passed, not its absolute value.
-        initialAngle = CalculateRequiredLaunchIncline(pSpeed, pGravity, moveXZ, moveY, indirect);
+        initialAngle = CalculateRequiredLaunchIncline(pSpeed, pGravity, moveXZ, -moveY, indirect);
         // Splits launch speed into horizontal and vertical parts; at 45 degrees and speed 10 each
         // is about 7.07.
         initialSpeedXZ = Mathf.Cos(Mathf.Deg2Rad * initialAngle) * initialSpeed;
