@@ -153,14 +153,14 @@ public class BattleSkillJackFrost : CustomBattleSkillBehaviour
             Origin = skillOrigin,
             ReversedRotationDirection = angleIncreasePerSecond < 0f,
             StartPoint = new Point2D(
-                Mathf.RoundToInt(currentRadius * Mathf.Cos(currentAngleDegrees * Mathf.Deg2Rad)),
-                Mathf.RoundToInt(currentRadius * Mathf.Sin(currentAngleDegrees * Mathf.Deg2Rad))
+                Mathf.RoundToInt(skillOrigin.x + currentRadius * Mathf.Cos(currentAngleDegrees * Mathf.Deg2Rad)),
+                Mathf.RoundToInt(skillOrigin.y + currentRadius * Mathf.Sin(currentAngleDegrees * Mathf.Deg2Rad))
             ),
         };
         // Point2D is built from integers, so both points are rounded.
         shortPath.EndPoint = new Point2D(
-            Mathf.RoundToInt(shortPath.EndRadius * Mathf.Cos(shortPath.EndAngleDegrees * Mathf.Deg2Rad)),
-            Mathf.RoundToInt(shortPath.EndRadius * Mathf.Sin(shortPath.EndAngleDegrees * Mathf.Deg2Rad))
+            Mathf.RoundToInt(skillOrigin.x + shortPath.EndRadius * Mathf.Cos(shortPath.EndAngleDegrees * Mathf.Deg2Rad)),
+            Mathf.RoundToInt(skillOrigin.y + shortPath.EndRadius * Mathf.Sin(shortPath.EndAngleDegrees * Mathf.Deg2Rad))
         );
 
         return shortPath;
