@@ -45,6 +45,13 @@ public class CameraController : MonoBehaviour
         rotationY = m_transformCached.rotation.eulerAngles.y;
     }
 
+    void OnDestroy()
+    {
+        PinchGesture.PinchDetectedCallback -= PinchGestureDelegate;
+        SwipeGesture.SwipeDetectedCallback -= SwipeGestureDelegate;
+        TiltGesture.TiltDetectedCallback -= TiltGestureDelegate;
+    }
+
     void Reset()
     {
         m_transformCached.rotation = Quaternion.Euler(m_StartAngleX, m_transformCached.rotation.eulerAngles.y, m_transformCached.rotation.eulerAngles.z);
