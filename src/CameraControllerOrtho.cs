@@ -74,6 +74,7 @@ public class CameraControllerOrtho : MonoBehaviour
 	public void ChangeToDirection(CameraDirection nextDirection)
     {
         currentDirection = nextDirection;
+        currentEuler = eulerAngles[(int)currentDirection];
     	CalculateBounds();
         UpdateCameraPosition();
     }
@@ -205,7 +206,8 @@ public class CameraControllerOrtho : MonoBehaviour
 
     public void TiltGestureDetected(float amount)
     {
-        currentEuler.x += amount * Time.deltaTime * 3000;
+        float pitch = currentEuler.x + amount * Time.deltaTime * 3000;
+        if (pitch > 0 && pitch < 180) currentEuler.x = pitch;
         CalculateBounds();
         MovePoint(Vector2.zero);
     }
