@@ -52,7 +52,7 @@ public class DailyLoginSubSection : MonoBehaviour
     void OnResponseClaim(DailyLoginItemInfo pData)
     {
         UIUtil.SetActive(DailyLoginCountOn, DailyLoginSharedDataContainer.Data.IsClaiming);
-        UIUtil.SetActive(DailyLoginCountOff, DailyLoginSharedDataContainer.Data.IsClaiming);
+        UIUtil.SetActive(DailyLoginCountOff, !DailyLoginSharedDataContainer.Data.IsClaiming);
 
         List<DailyLoginItemInfo> ItemList = DailyLoginSharedDataContainer.Data.GetCurrentDailyLoginItemList();
 
@@ -104,7 +104,7 @@ public class DailyLoginSubSection : MonoBehaviour
 	void OnDailyLoginDataChanged(DailyLoginSharedData pData)
 	{
         UIUtil.SetActive(DailyLoginCountOn, DailyLoginSharedDataContainer.Data.IsClaiming);
-        UIUtil.SetActive(DailyLoginCountOff, DailyLoginSharedDataContainer.Data.IsClaiming);
+        UIUtil.SetActive(DailyLoginCountOff, !DailyLoginSharedDataContainer.Data.IsClaiming);
 
         List<DailyLoginItemInfo> ItemList = pData.GetCurrentDailyLoginItemList();
 		
