@@ -52,6 +52,11 @@ public class GamePlayCameraControllerDemo : MonoBehaviour {
 		TransformZoom = transform.parent;
 	}
 
+	void OnDestroy()
+	{
+        SetGestureHandlerActive(false);
+	}
+
 	// Update is called once per frame
 	void Update () 
 	{
