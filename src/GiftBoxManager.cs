@@ -461,7 +461,7 @@ public class GiftBoxManager
 
                 this.giftBoxData.UpdateExtendTaskSharedData(tempData);
 
-                DebugLog("enable:" + tempData.IsEnable + "id:" + tempData.Id + "completeflag:" + tempData.CompleteFlag + "GainFlag:" + tempData.GainFlag + " : levelid:" + msg.Data[i].LevelId + " max num:" + emtInfo.MaxNum + "levelid:" + tempData.LevelId + "might" + playerDataContainer.Data.Might);
+                DebugLog("enable:" + tempData.IsEnable + "id:" + tempData.Id + "completeflag:" + tempData.CompleteFlag + "GainFlag:" + tempData.GainFlag + " : levelid:" + msg.Data[i].LevelId + " max num:" + (emtInfo != null ? emtInfo.MaxNum.ToString() : "null") + "levelid:" + tempData.LevelId + "might" + playerDataContainer.Data.Might);
                 this.giftBoxData.UpdateExtendTaskSharedData(tempData);
             }
         }
@@ -549,9 +549,10 @@ public class GiftBoxManager
                 cashRewardStatus == GiftBoxDataStatus.UnCompletely)
             {
                 // facebook bind id 不需要SOP检查
-                if (id == 6)
+                if (id == 6 && cashRewardStatus != GiftBoxDataStatus.None)
                 {
                     this.GainCashReward(id);
+                    return;
                 }
 
                 // Generic rule: an UnCompletely reward other than 1, 3, 4 and 7 gets a claim
