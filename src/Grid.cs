@@ -8,6 +8,7 @@ public class Grid
 {
 	private GridTile[][] tiles;				///< Member containing all tiles on this grid.
 	private List<IGridEntity> entityList;	///< Member containing all entities that exist on this grid.
+	private List<IGridEntity> defendingEntities = new List<IGridEntity>();	///< Member containing entities added with a defend area.
 
 	/// <summary>
 	/// Constructor for this class.
@@ -85,6 +86,7 @@ public class Grid
 		if( pHasDefendArea )
 		{
 			AddBuildingDefendArea( p_entity );
+			defendingEntities.Add( p_entity );
 		}
 		entityList.Add( p_entity );
 	}
@@ -192,10 +194,11 @@ public class Grid
 		}
 
 		// Defend Area
+		defendingEntities.Remove( p_entity );
 		if( pIsClearDefendArea )
 		{
-			// Clearing is not reference-counted. Overlapping defend zones of other buildings are
-			// cleared along with this one.
+			// Tiles in this zone are cleared, then the zones of remaining defending buildings are
+			// marked again.
 			int startX = Mathf.Clamp( p_entity.TopLeftCoords.x - p_entity.DefendRange, 0, Size.x );
 			int startY = Mathf.Clamp( p_entity.TopLeftCoords.y - p_entity.DefendRange, 0, Size.y );
 
@@ -211,6 +214,10 @@ public class Grid
 						tiles[i][j].IsDefendArea = false;
 					}
 				}
+			}
+			foreach( IGridEntity other in defendingEntities )
+			{
+				AddBuildingDefendArea( other );
 			}
 		}
 		
@@ -363,6 +370,7 @@ public class Grid
 		}
 		// Resetting makes every tile walkable, empty and outside any defend zone again.
 		entityList.Clear();
+		defendingEntities.Clear();
 	}
 
 	/// <summary>
