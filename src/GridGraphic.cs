@@ -52,13 +52,15 @@ public class GridGraphic : MonoBehaviour
 		if( pIsShow )
 		{
 			GetComponent<Renderer>().material.SetTexture("_MapTex",pTexture);
-			// Showing the texture resets alpha to fully opaque. It does not clear a fade that is
+			// Showing the texture resets alpha to fully opaque. It also clears a fade that is
 			// in progress.
 			currentAlpha = 1f;
+			this.is_StartFadeOut = false;
+			GetComponent<Renderer>().material.SetFloat( "_MapAlpha", currentAlpha );
 		}
 		else
 		{
-			// The fade is driven by Update and is never reset to false here.
+			// The fade is driven by Update and is reset to false when the texture is shown again.
 			this.is_StartFadeOut = true;
 		}
 	}
