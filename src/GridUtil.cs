@@ -302,7 +302,7 @@ public static class GridUtil
 		return new Rect() 
 		{ 
 			x = pGrid.TileSize.x * ( pRectangle.TopLeft.x			- pGrid.Size.x * 0.5f ), 
-			y = pGrid.TileSize.y * ( pRectangle.TopLeft.y			- pGrid.Size.x * 0.5f ), 
+			y = pGrid.TileSize.y * ( pRectangle.TopLeft.y			- pGrid.Size.y * 0.5f ), 
 			width = pRectangle.Size.x * pGrid.TileSize.x, 
 			height = pRectangle.Size.y * pGrid.TileSize.y 
 		};
@@ -321,7 +321,7 @@ public static class GridUtil
 		// tile lines still snap.
 		Point2D topLeft = new Point2D(
 			Mathf.RoundToInt( pRect.x / pGrid.TileSize.x + pGrid.Size.x * 0.5f ),
-			Mathf.RoundToInt( pRect.y / pGrid.TileSize.y + pGrid.Size.x * 0.5f ) 
+			Mathf.RoundToInt( pRect.y / pGrid.TileSize.y + pGrid.Size.y * 0.5f ) 
 			);
 		toret.TopLeft = topLeft;
 
