@@ -92,6 +92,7 @@ namespace JALVEDOR.Animation
 			if (this.playbackAdapter != null)
 			{
 				adaptableAnimationPlayer.playbackAdapter = this.playbackAdapter;
+				adaptableAnimationPlayer.LoadingState = this.LoadingState;
 				adaptableAnimationPlayer.playbackAdapter.MovedTo(pTarget);
 			}
 			// Cleared even when null, so this component's OnDestroy never disposes the adapter now
