@@ -4,7 +4,7 @@ using UnityEngine;
 namespace JALVEDOR.Animation
 {
     /// <summary>
-    /// Drives Animator state names. Pausing uses Animator playback mode; queueing does nothing and
+    /// Drives Animator state names. Pausing freezes the Animator (speed 0); queueing does nothing and
     /// looping is always reported false.
     /// </summary>
     public class AnimatorPlaybackAdapter: AbstractAnimationPlaybackAdapter
@@ -28,9 +28,9 @@ namespace JALVEDOR.Animation
 
         public override void PlayAnimation(AnimationPlaybackInfo pPlaybackInfo)
         {
-            // Leave playback mode first so the animator advances normally again.
+            // Restore the speed first so the animator advances normally again.
             if (this.isPaused) {
-                this.animator.StopPlayback();
+                this.animator.speed = 1f;
                 this.isPaused = false;
             }
 
@@ -39,14 +39,14 @@ namespace JALVEDOR.Animation
 
         public override void GoToPausedFrame(string pAnimationName, float pNormalizedFrameTime)
         {
-            // Playback mode is entered once; repeated pauses only change the state and time.
+            // The animator is frozen once (speed 0); repeated pauses only change the state and time.
             if (!this.isPaused) {
-                this.animator.StartPlayback();
+                this.animator.speed = 0f;
                 this.isPaused = true;
             }
 
-            this.animator.Play(pAnimationName);
-            this.animator.playbackTime = pNormalizedFrameTime;
+            this.animator.Play(pAnimationName, -1, pNormalizedFrameTime);
+            this.animator.Update(0f);
         }
         #region AbstractAnimationPlaybackAdapter implementation
 

@@ -295,6 +295,8 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string pName, float pValue) { floats[pName] = pValue; }
+		/// <summary>Evaluates the pose at the current time; the stand-in holds no pose to evaluate.</summary>
+		public void Update(float pDeltaTime) { }
 		public void SetTrigger(string pName) { triggers.Add(pName); }
 		public void StartPlayback() { InPlayback = true; }
 		public void StopPlayback() { InPlayback = false; }
