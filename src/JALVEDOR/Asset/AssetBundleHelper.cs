@@ -50,8 +50,10 @@ namespace JALVEDOR.Asset {
 
 				if(info.refCount <= 0) {
 					// Bundle may still be null here if the count hits zero before loading
-					// completes.
-					info.bundle.Unload(info.unloadAllAssetsOnRelease);
+					// completes; it is then unloaded once loading finishes.
+					if(info.bundle != null) {
+						info.bundle.Unload(info.unloadAllAssetsOnRelease);
+					}
 					bundleData.Remove(bundlePath);
 				}
 			}
@@ -101,9 +103,13 @@ namespace JALVEDOR.Asset {
         }
 
         private void LoadBundle(BundleInfo pBundleInfo) {
-            // On failure the entry is dropped, so queued callbacks are never invoked and a later
+            // On failure the entry is dropped and queued callbacks receive null; a later
             // Retain starts a fresh load.
             LoadBundle(pBundleInfo.BundlePath, pBundleInfo.Version, pBundleInfo.Crc, (AssetBundle pBundle) => {
+				if(pBundle != null && pBundleInfo.refCount <= 0) {
+					pBundle.Unload(pBundleInfo.unloadAllAssetsOnRelease);
+					return;
+				}
 				if(pBundle != null) {
 					pBundleInfo.bundle = pBundle;
 					// Cleared after invoking so each waiting caller is called only once.
@@ -119,6 +125,15 @@ namespace JALVEDOR.Asset {
 					pBundleInfo.callbacks.Clear();
 				} else {
 					bundleData.Remove(pBundleInfo.BundlePath);
+					if (pBundleInfo.bundleLoadedCallback != null) {
+						pBundleInfo.bundleLoadedCallback(null);
+						pBundleInfo.bundleLoadedCallback = null;
+					}
+
+					foreach (var cInfo in pBundleInfo.callbacks) {
+						cInfo.callback(null);
+					}
+					pBundleInfo.callbacks.Clear();
 				}
             });
         }
