@@ -48,7 +48,9 @@ namespace JALVEDOR
         {
             for (int i = 0; i < coroutines.Count; i++) {
                 if (coroutines[i].Id == pId) {
+                    JalvedorCoroutine cancelled = coroutines[i];
                     coroutines.RemoveAt(i);
+                    waitCoroutineStructure.Update(cancelled.Id, coroutines);
                     return true;
                 }
             }
