@@ -69,16 +69,19 @@ namespace JALVEDOR.NC
 
 			// Keys whose listener text is empty are skipped. Each remaining key's text is followed
 			// by "\n", and an empty string means there are no listeners.
-			Dictionary<string, NotificationData>.Enumerator e = notificationTable.GetEnumerator();
-			while(e.MoveNext())
+			lock(LockObj)
 			{
-				KeyValuePair<string, NotificationData> pair = e.Current;
-				string pairListeners = pair.Value.GetCurrentListeners();
-				bool hasPairListeners = !string.IsNullOrEmpty(pairListeners);
-
-				if (hasPairListeners)
+				Dictionary<string, NotificationData>.Enumerator e = notificationTable.GetEnumerator();
+				while(e.MoveNext())
 				{
-					output = output + pairListeners + "\n";
+					KeyValuePair<string, NotificationData> pair = e.Current;
+					string pairListeners = pair.Value.GetCurrentListeners();
+					bool hasPairListeners = !string.IsNullOrEmpty(pairListeners);
+
+					if (hasPairListeners)
+					{
+						output = output + pairListeners + "\n";
+					}
 				}
 			}
 
@@ -345,10 +348,13 @@ namespace JALVEDOR.NC
 		{
 			// The entry is always created if missing, so the returned Notification refers to the
 			// same data that later listeners register on.
-			NotificationData notData = GetNotificationData(pKey, true);
-			Notification notification = new Notification(pKey, notData);
+			lock(LockObj)
+			{
+				NotificationData notData = GetNotificationData(pKey, true);
+				Notification notification = new Notification(pKey, notData);
 
-			return notification;
+				return notification;
+			}
 		}
 
 		Dictionary<string, NotificationData> notificationTable;
