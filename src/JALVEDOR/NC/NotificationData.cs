@@ -103,78 +103,89 @@ namespace JALVEDOR.NC
 		/// </summary>
 		public void Notify ()
 		{
-			if (notificationCount <= 0) {
-				lock (NotificationCenter.LockObj) {
+			lock (NotificationCenter.LockObj) {
+				if (notificationCount <= 0) {
 					notificationCount++;
+					try {
+						CopyToAuxiliarArray ();
+						for (int i = 0; i < auxiliarCallbackList.Count; i++) {
+							DelegateData callback = auxiliarCallbackList [i];
 
-					CopyToAuxiliarArray ();
-					for (int i = 0; i < auxiliarCallbackList.Count; i++) {
-						DelegateData callback = auxiliarCallbackList [i];
-
-						if (callback.Callback is NotifyDelegate) {
-							((NotifyDelegate)callback.Callback) ();
-							UpdateCount (callback);
+							if (callback.Callback is NotifyDelegate) {
+								((NotifyDelegate)callback.Callback) ();
+								UpdateCount (callback);
+							}
 						}
+					} finally {
+						notificationCount--;
 					}
-					notificationCount--;
 				}
 			}
 		}
 
 		public void Notify<Param0> (Param0 pParam0)
 		{
-			if (notificationCount <= 0) {
-				notificationCount++;
-				lock (NotificationCenter.LockObj) {
-					CopyToAuxiliarArray ();
-					for (int i = 0; i < auxiliarCallbackList.Count; i++) {
-						DelegateData callback = auxiliarCallbackList [i];
+			lock (NotificationCenter.LockObj) {
+				if (notificationCount <= 0) {
+					notificationCount++;
+					try {
+						CopyToAuxiliarArray ();
+						for (int i = 0; i < auxiliarCallbackList.Count; i++) {
+							DelegateData callback = auxiliarCallbackList [i];
 
-						if (callback.Callback is NotifyDelegate<Param0>) {
-							((NotifyDelegate<Param0>)callback.Callback) (pParam0);
-							UpdateCount (callback);
+							if (callback.Callback is NotifyDelegate<Param0>) {
+								((NotifyDelegate<Param0>)callback.Callback) (pParam0);
+								UpdateCount (callback);
+							}
 						}
+					} finally {
+						notificationCount--;
 					}
 				}
-				notificationCount--;
 			}
 		}
 
 		public void Notify<Param0, Param1> (Param0 pParam0, Param1 pParam1)
 		{
-			if (notificationCount <= 0) {
-				notificationCount++;
-				lock (NotificationCenter.LockObj) {
-					CopyToAuxiliarArray ();
-					for (int i = 0; i < auxiliarCallbackList.Count; i++) {
-						DelegateData callback = auxiliarCallbackList [i];
+			lock (NotificationCenter.LockObj) {
+				if (notificationCount <= 0) {
+					notificationCount++;
+					try {
+						CopyToAuxiliarArray ();
+						for (int i = 0; i < auxiliarCallbackList.Count; i++) {
+							DelegateData callback = auxiliarCallbackList [i];
 
-						if (callback.Callback is NotifyDelegate<Param0, Param1>) {
-							((NotifyDelegate<Param0, Param1>)callback.Callback) (pParam0, pParam1);
-							UpdateCount (callback);
+							if (callback.Callback is NotifyDelegate<Param0, Param1>) {
+								((NotifyDelegate<Param0, Param1>)callback.Callback) (pParam0, pParam1);
+								UpdateCount (callback);
+							}
 						}
+					} finally {
+						notificationCount--;
 					}
 				}
-				notificationCount--;
 			}
 		}
 
 		public void Notify<Param0, Param1, Param2> (Param0 pParam0, Param1 pParam1, Param2 pParam2)
 		{
-			if (notificationCount <= 0) {
-				notificationCount++;
-				lock (NotificationCenter.LockObj) {
-					CopyToAuxiliarArray ();
-					for (int i = 0; i < auxiliarCallbackList.Count; i++) {
-						DelegateData callback = auxiliarCallbackList [i];
+			lock (NotificationCenter.LockObj) {
+				if (notificationCount <= 0) {
+					notificationCount++;
+					try {
+						CopyToAuxiliarArray ();
+						for (int i = 0; i < auxiliarCallbackList.Count; i++) {
+							DelegateData callback = auxiliarCallbackList [i];
 
-						if (callback.Callback is NotifyDelegate<Param0, Param1, Param2>) {
-							((NotifyDelegate<Param0, Param1, Param2>)callback.Callback) (pParam0, pParam1, pParam2);
-							UpdateCount (callback);
+							if (callback.Callback is NotifyDelegate<Param0, Param1, Param2>) {
+								((NotifyDelegate<Param0, Param1, Param2>)callback.Callback) (pParam0, pParam1, pParam2);
+								UpdateCount (callback);
+							}
 						}
+					} finally {
+						notificationCount--;
 					}
 				}
-				notificationCount--;
 			}
 		}
 
