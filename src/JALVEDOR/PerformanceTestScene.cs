@@ -201,10 +201,10 @@ namespace JALVEDOR
 			
 			//Calculate the amount to spawn in
 			float sqrt = Mathf.Sqrt(_numberToSpawn);
-			// Floor by ceil cells always hold at least the count: 10 gives sqrt 3.16, a 3 by 4
-			// block, stopped after 10.
+			// Width is the floored root and height the rows needed to hold the count: 10 gives
+			// sqrt 3.16, a 3 by 4 block, stopped after 10.
 			int width = Mathf.FloorToInt(sqrt);
-			int height = Mathf.CeilToInt(sqrt);
+			int height = (width > 0) ? Mathf.CeilToInt((float)_numberToSpawn / width) : 0;
 			// Grid extents are in x/y; moving y into z turns them into a ground-plane x/z offset
 			// for centring.
 			gridExtents.z = gridExtents.y;
