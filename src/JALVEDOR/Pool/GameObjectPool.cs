@@ -93,6 +93,10 @@ namespace JALVEDOR.Pool
 			// Throws KeyNotFoundException for an object this pool did not create, or one whose id
 			// was cleared by ClearAll.
 			int prefabKey = instantiatedObjectIds[pObj.GetInstanceID()];
+			if (!objectPoolDict.ContainsKey(prefabKey))
+			{
+				objectPoolDict.Add(prefabKey, new Queue<GameObject>());
+			}
 			Queue<GameObject> queue = objectPoolDict[prefabKey];
 			queue.Enqueue(pObj);
 		}
