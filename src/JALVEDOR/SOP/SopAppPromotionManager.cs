@@ -71,6 +71,11 @@ namespace JALVEDOR.SOP
 
 		public IEnumerator LoadBackgroundImage(string pBackgroundImageUrl)
 		{
+			backgroundImage = null;
+			if (string.IsNullOrEmpty(pBackgroundImageUrl))
+			{
+				yield break;
+			}
 			WWW backgroundImageWWW = new WWW(pBackgroundImageUrl);
 			yield return backgroundImageWWW;
 			// Read before Dispose, since the texture comes from the finished request.
