@@ -65,7 +65,7 @@ namespace JALVEDOR.SOP {
 			}
 			DebugLog("GetEventData:" + pString);
 			try {
-				// Any failure here, such as a cast to the wrong type or a missing Url, lands in
+				// Any failure here, such as a cast to the wrong type, lands in
 				// the catch below and turns the event flag off.
 				Hashtable maintanceInfo = (Hashtable)MiniJSON.jsonDecode(pString);
 				if (maintanceInfo.Contains("isOpen")) {
@@ -92,9 +92,9 @@ namespace JALVEDOR.SOP {
 							data.Url = (string)reportInfo["Url"];
 							data.StartTime = (string)reportInfo["StartTime"];
 							data.EndTime = (string)reportInfo["EndTime"];
-							// A missing Url makes data.Url null, so Contains throws and the whole
-							// list load is abandoned.
-							if (data.Url.Contains("{signed_key}")) {
+							// A missing Url leaves data.Url null, and the signed key step is
+							// skipped.
+							if (data.Url != null && data.Url.Contains("{signed_key}")) {
 								data.Url = data.Url.Replace("{signed_key}", SopGameProperty.Instance.SignedKey);
 							}
 							data.Remark = (string)reportInfo["Remark"];

@@ -1117,9 +1117,8 @@ namespace JALVEDOR.SOP
 							eventCarnivalItemData.StartTime = (string)nodeHashtable ["StartTime"];
 							eventCarnivalItemData.EndTime = (string)nodeHashtable ["EndTime"];
 							// The signed key is substituted into the link so the page receives the
-							// current login key; a missing Url throws here and the catch closes
-							// the event.
-							if (eventCarnivalItemData.Url.Contains("{signed_key}") == true) {
+							// current login key; a missing Url skips this step.
+							if (eventCarnivalItemData.Url != null && eventCarnivalItemData.Url.Contains("{signed_key}") == true) {
 								eventCarnivalItemData.Url = eventCarnivalItemData.Url.Replace ("{signed_key}", SopGameProperty.Instance.SignedKey);
 							}
 							
