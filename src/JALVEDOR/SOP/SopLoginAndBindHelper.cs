@@ -311,7 +311,7 @@ namespace JALVEDOR.SOP
         {
             string strResponseMessage = pResponseMessage;
             DebugLog("binding user response: JSONString is:" + strResponseMessage);
-            if (strResponseMessage == null)
+            if (string.IsNullOrEmpty(strResponseMessage))
             {
                 DebugLog("get nothing from sop server about binding user:");
             }
@@ -402,7 +402,7 @@ namespace JALVEDOR.SOP
         {
             string strResponseMessage = pResponseMessage;
             DebugLog("binding user response: JSONString is:" + strResponseMessage);
-            if (strResponseMessage == null)
+            if (string.IsNullOrEmpty(strResponseMessage))
             {
                 GameConnectPop.OpenWindow(GameConnectPopType.Reconnect, ReconnectGameCenterLogin, ReconnectCancelOnGameCenterLogin);
             }
@@ -472,7 +472,7 @@ namespace JALVEDOR.SOP
         {
             string strResponseMessage = pResponseMessage;
             DebugLog("binding user response: JSONString is:" + strResponseMessage);
-            if (strResponseMessage == null)
+            if (string.IsNullOrEmpty(strResponseMessage))
             {
                 DebugLog("get nothing from sop server about binding user:");
                 GameConnectPop.OpenWindow(GameConnectPopType.Reconnect, ReconnectAgain, ReconnectCancelOnHandleAnonymousLogin);
@@ -630,7 +630,7 @@ namespace JALVEDOR.SOP
             string strResponseMessage = pResponseMessage;
             DebugLog("get json:" + pResponseMessage);
             bool bSuccessLogin = false;
-            if (strResponseMessage == null)
+            if (string.IsNullOrEmpty(strResponseMessage))
             {
                 DebugLog("googleplay user login fail in sop server!!!! maybe this account is not binded with any iggid:" + strResponseMessage);
             }
@@ -866,8 +866,8 @@ namespace JALVEDOR.SOP
         private void OnRequestAdxCollectCallback(string pString)
         {
             pSopJsonObject = null;
-            Hashtable jsonTable = (Hashtable)MiniJSON.jsonDecode(pString);
-            if (jsonTable.Contains("error_no"))
+            Hashtable jsonTable = string.IsNullOrEmpty(pString) ? null : (Hashtable)MiniJSON.jsonDecode(pString);
+            if (jsonTable != null && jsonTable.Contains("error_no"))
             {
                 int nCodeValue = -1;
 
@@ -1141,6 +1141,7 @@ namespace JALVEDOR.SOP
                     else
                     {
                         DebugLog("SOPLoginAndBindHelper.HandleAnonymousLogin(): failed~~~~~~~~ sop server is dead:" + LoginAccessKey);
+                        GameConnectPop.OpenWindow(GameConnectPopType.Reconnect, ReconnectAgain, ReconnectCancelOnHandleAnonymousLogin);
                     }
                 }
                 else
@@ -1148,6 +1149,7 @@ namespace JALVEDOR.SOP
                     string describe = String.Empty;
                     string errStr = (String)jsonTable["errStr"];
                     DebugLog("sop server is dead guest login Got errcode :" + describe + (int)errCode + ": " + errStr);
+                    GameConnectPop.OpenWindow(GameConnectPopType.Reconnect, ReconnectAgain, ReconnectCancelOnHandleAnonymousLogin);
                 }
             }
         }
@@ -1235,7 +1237,7 @@ namespace JALVEDOR.SOP
             string strResponseMessage = pResponseMessage;
             DebugLog("googleplayerlogin get message is:" + strResponseMessage);
             JALVEDOR.NC.NotificationCenter.Instance.RemoveListener<string>("JALVEDOR.NC.Manager.Sop.MSG_GOOGLEPLAY_LOGIN", OnHandleGooglePlayLogin);
-            if (strResponseMessage == null)
+            if (string.IsNullOrEmpty(strResponseMessage))
             {
                 DebugLog("googleplay user login fail in sop server!!!! maybe this account is not binded with any iggid:" + strResponseMessage);
 
