@@ -58,6 +58,7 @@ namespace JALVEDOR.UI
 		public override void HideOverlayImmediately()
 		{
 			NGUITools.SetActive(mOverlayDisplayer.gameObject, false);
+			if (mScreenshot != null) UnityEngine.Object.Destroy(mScreenshot);
 			mScreenshot = null;
 			mGameplayCamera.gameObject.SetActive(true);
 			FingerGesturesController.Instance.enabled = true;
