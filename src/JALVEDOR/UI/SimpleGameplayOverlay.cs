@@ -39,8 +39,9 @@ namespace JALVEDOR.UI
 			yield return new UnityEngine.WaitForEndOfFrame();
 			if (callback != null)
 			{
-				callback();
+				Action current = callback;
 				callback = null;
+				current();
 			}
 			yield return null;
 		}
