@@ -202,10 +202,11 @@ namespace JALVEDOR.UI
 			{
 				DialogInfo lTopDialog = loadedDialogs.Peek();
 				// With a fixed dialog on top the overlay is already shown, so it only deactivates
-				// that window; no callback moves the state on here.
+				// that window and moves the state on at once.
 				if (lTopDialog.type == DialogInfo.DialogType.Fixed)
 				{
 					lTopDialog.dialogSceneController.ActivateWindow(false);
+					lFinishedCallback();
 				}
 				else
 				{
@@ -373,9 +374,10 @@ namespace JALVEDOR.UI
             {
                 DialogInfo dInfo = null;
 
-                    // Any state except WaitingForDialog pops the top at once, even while another
-                    // animation runs.
-                    if (State != DialogManagerState.WaitingForDialog)
+                    // Pops the top unless it is still loading (no controller yet) or a hide
+                    // animation is already running.
+                    if (State != DialogManagerState.WaitingForDialog && State != DialogManagerState.PopingDialog
+                        && loadedDialogs.Peek().dialogSceneController != null)
                     {
                         dInfo = loadedDialogs.Pop();
 
