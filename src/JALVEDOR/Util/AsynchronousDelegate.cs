@@ -30,6 +30,8 @@ namespace JALVEDOR.Util
 
 		public object Data { get; private set; }
 
+		public Exception Error { get; private set; }
+
 		public void Start()
 		{
 			this.threadObject.Start();
@@ -39,20 +41,21 @@ namespace JALVEDOR.Util
 		{
 			try
 			{
-				// If the action throws, the exception is swallowed and the callback is never
-				// queued.
+				// If the action throws, the exception is logged and kept in Error, and the
+				// callback is still queued.
 				this.asynchronousAction();
-				dispatcher.AddCallback(
-					 ( ) =>
-				    {
-						this.callbackAction(this);
-					}
-				);
 			}
-			catch(Exception)
+			catch(Exception e)
 			{
-				
+				this.Error = e;
+				Debug.LogException(e);
 			}
+			dispatcher.AddCallback(
+				 ( ) =>
+			    {
+					this.callbackAction(this);
+				}
+			);
 		}
 
 	}

@@ -161,6 +161,11 @@ namespace JALVEDOR.ZenriTia.Replay
             // Reads finalBuffer as written by operation, so it must run only after operation has
             // finished.
             Action<JALVEDOR.Util.AsynchronousDelegate> uploadCallback = (pAsyncDelegate) => {
+                // A failed compression has no buffer to upload; it shows the upload failure text.
+                if (pAsyncDelegate.Error != null) {
+                    OverScreenText.Push(UI.TextHelper.GetText(34195), OverScreenText.Intention.Error);
+                    return;
+                }
                 MonoBehaviourUtility.Instance.StartCoroutine(UploadReplayData(finalBuffer, pReportId));
             };
 
