@@ -51,9 +51,10 @@ namespace JALVEDOR.Util
 				if (callbackList != null)
 				{
 					// Runs while holding the lock, so a callback calling AddCallback re-enters on
-					// the same thread and is then cleared without running.
-					callbackList();
+					// the same thread; the list is taken first, so such a callback runs next frame.
+					Action pending = callbackList;
 					callbackList = null;
+					pending();
 				}
 			}
 		}
