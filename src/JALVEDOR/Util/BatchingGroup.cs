@@ -204,13 +204,20 @@ namespace JALVEDOR.Util
 			}
 			if ((batchingFlags & BatchFlags.Normals) > 0 && mesh.normals.Length > 0) 
 			{
-				System.Array.Copy(mesh.normals, 0, Normals, 
-				                  batchedObject.vertexIndex, batchedObject.vertexCount);
+				Vector3[] meshNormals = mesh.normals;
+				Matrix4x4 normalMat = batchedObject.transform.localToWorldMatrix.inverse.transpose;
+				for (int i = 0; i < batchedObject.vertexCount; i++)
+				{
+					Normals[i + batchedObject.vertexIndex] = normalMat.MultiplyVector(meshNormals[i]).normalized;
+				}
 			}
 			if ((batchingFlags & BatchFlags.Tangents) > 0 && mesh.tangents.Length > 0) 
 			{
-				System.Array.Copy(mesh.tangents, 0, Tangents, 
-				                  batchedObject.vertexIndex, batchedObject.vertexCount);
+				Vector4[] meshTangents = mesh.tangents;
+				for (int i = 0; i < batchedObject.vertexCount; i++)
+				{
+					Tangents[i + batchedObject.vertexIndex] = meshTangents[i];
+				}
 			}
 
 			this.UpdateVertices(batchedObject);
