@@ -137,8 +137,10 @@ namespace JALVEDOR.Util
 				meshUsed = pRenderGroup.meshB;
 			}
 			
-			// Only positions are uploaded; bounds and normals keep their values from creation.
+			// Positions are uploaded, then bounds and normals are recalculated from them.
 			meshUsed.vertices = pRenderGroup.batchingGroup.Vertices;
+			meshUsed.RecalculateBounds();
+			meshUsed.RecalculateNormals();
 			pRenderGroup.meshFilter.sharedMesh = meshUsed; 
 		}
 
