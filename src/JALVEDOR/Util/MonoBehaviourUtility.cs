@@ -193,10 +193,11 @@ namespace JALVEDOR.Util
 				foreach(System.Delegate d in delegateList)
 				{
 					// One tab-indented line per subscriber, in the form Namespace.Type.Method.
+					System.Type targetType = (d.Target != null) ? d.Target.GetType() : d.Method.DeclaringType;
 					output.Append("\t");
-					output.Append(d.Target.GetType().Namespace);
+					output.Append(targetType.Namespace);
 					output.Append(".");
-					output.Append(d.Target.GetType().Name);
+					output.Append(targetType.Name);
 					output.Append(".");
 					output.Append(d.Method.Name);
 					output.Append("\n");
