@@ -197,6 +197,7 @@ namespace JALVEDOR.ZenriTia.Audio
                 // The tween is disabled rather than destroyed, so it can be restarted by
                 // TweenVolume.Begin.
                 tweenVolume.enabled = false;
+                tweenVolume.onFinished.Clear();
             }
         }
     }
