@@ -93,7 +93,7 @@ namespace JALVEDOR.ZenriTia.Audio
 				SoundEffectPlayer soundEffectPlayer = speakerObj.GetComponent<SoundEffectPlayer>();
 				// The per-play key becomes the player's soundEffectId, so its callbacks name the
 				// speakerList entry to release.
-				soundEffectPlayer.Play( key, audioClip, pDelayInSeconds, false, pIs3DSound: true);
+				soundEffectPlayer.Play( key, audioClip, pDelayInSeconds, false, pIs3DSound: pIs3DSound);
 								
 				speakerList[key]	= speakerObj;
 
