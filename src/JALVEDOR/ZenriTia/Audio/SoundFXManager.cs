@@ -88,9 +88,9 @@ namespace JALVEDOR.ZenriTia.Audio
 					});
 				
 
-				// wait for prefab class to load
-				while(prefab == null)
-					yield return null;
+				// skip a channel whose prefab could not be loaded
+				if(prefab == null)
+					continue;
 
 				
 				GameObject audioClipsPrefabObject = (GameObject)Instantiate(prefab); 
