@@ -243,9 +243,8 @@ namespace JALVEDOR.ZenriTia.Authentication
 			if(SopManager.IsEnable)
 			{
 				sopPlayerInfo.AccessKey = pAccessKey;
-				// Convert.ToInt32 throws on ids outside the int range or on non-numeric text, even
-				// though IGGID is a long.
-				sopPlayerInfo.IGGID = Convert.ToInt32(pJalvedorId);
+				// Convert.ToInt64 throws on non-numeric text.
+				sopPlayerInfo.IGGID = Convert.ToInt64(pJalvedorId);
 				sopPlayerInfo.PlatformUid = pPlatformId;
 			}
 		}
@@ -259,7 +258,7 @@ namespace JALVEDOR.ZenriTia.Authentication
 			//PLAYER INFO
 
 			sopPlayerInfo.AccessKey = pAccessKey;
-			sopPlayerInfo.IGGID = Convert.ToInt32(pJalvedorId);
+			sopPlayerInfo.IGGID = Convert.ToInt64(pJalvedorId);
 			sopPlayerInfo.PlatformUid = pPlatformId;
 
 			SopLoginServerData sopLoginInfo = SopGameProperty.Instance.GetLoginServerData();
@@ -318,7 +317,7 @@ namespace JALVEDOR.ZenriTia.Authentication
 			if(SopManager.IsEnable)
 			{
 				sopPlayerInfo.AccessKey = SopGameProperty.Instance.SignedKey;
-				sopPlayerInfo.IGGID = Convert.ToInt32(SopGameProperty.Instance.JalvedorId);
+				sopPlayerInfo.IGGID = Convert.ToInt64(SopGameProperty.Instance.JalvedorId);
 			}
 		
 			msg.UserId = sopPlayerInfo.IGGID;
