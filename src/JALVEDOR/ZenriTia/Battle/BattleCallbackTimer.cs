@@ -57,7 +57,7 @@ namespace JALVEDOR.ZenriTia.Battle {
                     // Runs before removal, so if a callback throws, it stays at the front and runs
                     // again on the next update.
                     currentCallback.callback();
-                    this.callbackList.RemoveAt(0);
+                    this.callbackList.Remove(currentCallback);
                 } else {
                     break;
                 }
