@@ -62,6 +62,10 @@ namespace JALVEDOR.ZenriTia.Battle
 
 		public void OnBattleOver()
 		{
+			if (this.state == InternalState.WaitingSubsequentialEvent)
+			{
+				FingerGesturesController.Instance.IgnoreGestures = false;
+			}
 			this.state = InternalState.BattleOver;
 			// Clearing the event drops every subscriber, so no cell events fire after the battle
 			// ends.
@@ -146,7 +150,7 @@ namespace JALVEDOR.ZenriTia.Battle
 					// Adding to the timestamp instead of resetting it keeps the repeats on a
 					// steady schedule. A long frame then fires only one event, not several to
 					// catch up.
-					timestamp += SUBSEQUENTIAL_EVENT_DURATION;
+					timestamp += FIRST_EVENT_DURATION;
 				}
 			}
 			else if (state==InternalState.WaitingSubsequentialEvent)
