@@ -415,7 +415,7 @@ namespace JALVEDOR.ZenriTia.Battle
 						heroUnit.Energy,
 						heroUnit.MaxEnergy,
 						heroUnit.SceneObject.transform,
-						true,
+						pTeam == FightClubConsts.Team.Attacker,
 						pLevel,
 						heroUnit.TalentId,
 						pHeroId,
