@@ -73,6 +73,7 @@ namespace JALVEDOR.ZenriTia.Battle
 
                 // The cached list is reused for the second query, so from here on it holds only
                 // non-hero targets.
+                cachedTargetList.Clear();
                 this.TargetingHelper.GetAvailableTargetsClosestFirst(
                     cachedTargetList, flags, TargetFactionFlags.ENEMIES, EntityLivingStateFlags.ALIVE,
                     this.SelfEntity.CurrentPosition, range * range);
