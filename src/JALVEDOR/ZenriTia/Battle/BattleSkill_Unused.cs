@@ -140,12 +140,11 @@ namespace JALVEDOR.ZenriTia.Battle
         #region callbacks
         private void HandleEntityWasHitEvent(IAttackableEntity pEntityHit, Damage pDamage)
         {
-            // This is negative: a 125 hit with scaling 1.25 gives 125 / 1.25 - 125 = -25, the
+            // This is positive: a 125 hit with scaling 1.25 gives 125 - 125 / 1.25 = 25, the
             // extra share caused by the buff.
-            float reverseDamageIncreasePower = (pDamage.BasicAttackDamage / damageSusceptibilityScaling) - pDamage.BasicAttackDamage;
+            float reverseDamageIncreasePower = pDamage.BasicAttackDamage - (pDamage.BasicAttackDamage / damageSusceptibilityScaling);
 
-            // The amount passed in is that negative share; how a negative value is applied depends
-            // on ReceiveDamage.
+            // The amount passed in is that extra share, which the caster absorbs as damage.
             this.SelfEntity.ReceiveDamage(new Damage(reverseDamageIncreasePower, DamageSourceCategory.Hero, AttackType.Magic, DamageType.Skill, (IAttackerEntity)this.SelfEntity));
         }
         #endregion
