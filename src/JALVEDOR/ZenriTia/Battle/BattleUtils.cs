@@ -529,9 +529,13 @@ namespace JALVEDOR.ZenriTia.Battle
                     break;
                 }
 
-                // Uses the true magnitude because GetClosestUnit squares its minimum. pMaxRange is
-                // not applied anywhere in this loop.
+                // Uses the true magnitude because GetClosestUnit squares its minimum.
                 minimumDistance = (target.CurrentPosition - pPosition).Magnitude;
+                if (minimumDistance > pMaxRange)
+                {
+                    // Units come near to far, so all remaining ones are out of range too.
+                    break;
+                }
                 pOutputResults.Add(target);
             }
             // index equals the number of units appended; pOutputResults is appended to, not
