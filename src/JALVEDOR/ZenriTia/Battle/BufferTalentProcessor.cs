@@ -72,7 +72,7 @@ namespace JALVEDOR.ZenriTia.Battle
             // Stop talent from stacking!
             if( HeroSkillBattleController.CanReceiveBuffer( talentData.BufferType, pTarget ) )
             {
-                bool hasExpired = (concurrentTimestamp - lastFiredTimestamp) >= talentData.Duration;
+                bool hasExpired = (concurrentTimestamp - lastFiredTimestamp) >= talentData.Duration * 0.001f;
                 // Switching targets lets the buff fire again at once, even before the duration has
                 // run out.
                 bool changedTarget = lastTarget != pTarget;
