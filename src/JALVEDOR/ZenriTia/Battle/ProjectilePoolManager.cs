@@ -52,21 +52,26 @@ namespace JALVEDOR.ZenriTia.Battle
 
         public void ReleasePoolResources()
         {
-            // Pools are disposed but stay in the dictionary, so a later request for the same key
-            // returns a disposed pool.
+            // Pools are disposed and removed from the dictionary, so a later request for the same key
+            // creates a fresh pool.
             foreach (var pool in battleProjectilePools)
             {
                 pool.Value.Dispose();
             }
+            battleProjectilePools.Clear();
         }
 
         void CleanupOnBattleFinish(BattleResultData x)
         {
             this.ReleasePoolResources();
-            // Listeners are removed after the first finish, so later battles do not trigger this
-            // cleanup.
+            // Listeners are removed after the finish; the next access to Instance creates a new
+            // manager that subscribes again for later battles.
             JALVEDOR.NC.NotificationCenter.Instance.RemoveListener<BattleResultData>(MissionBattleNotifications.MISSION_BATTLE_HAS_FINISHED, CleanupOnBattleFinish);
             JALVEDOR.NC.NotificationCenter.Instance.RemoveListener<BattleResultData>(PVPBattleNotifications.PVP_BATTLE_HAS_FINISHED, CleanupOnBattleFinish);
+            if (instance == this)
+            {
+                instance = null;
+            }
         }
     }
 }
