@@ -86,9 +86,9 @@ namespace JALVEDOR.ZenriTia.Battle
                 {
                     PlayerAttackingArmySharedData.HeroInfo hero = selectedUnit as PlayerAttackingArmySharedData.HeroInfo;
 
-                    // Every deployed hero passes FAKE_HERO_SERVERID_START itself, not the per-hero
-                    // id assigned in Initialize.
-                    battleController.MobileUnitManager.AddAttackerHero(pPoint, hero.Id, FAKE_HERO_SERVERID_START, hero.Level, hero.SkillLevel, hero.TalentId, true, null);
+                    // Each deployed hero passes the same per-hero fake server id assigned in
+                    // Initialize.
+                    battleController.MobileUnitManager.AddAttackerHero(pPoint, hero.Id, FAKE_HERO_SERVERID_START - hero.Id, hero.Level, hero.SkillLevel, hero.TalentId, true, null);
                     newSelected = UpdateDeployedHero(selectedUnit);
 
                     SoundFXManager.Instance.PlaySoundFX(DropSoundSpecification.BattleDropBoss);
