@@ -258,6 +258,11 @@ namespace JALVEDOR.ZenriTia.Buildings
 
 		protected void PlayDetonationSound()
 		{
+			if(this.SceneObject == null)
+			{
+				return;
+			}
+
 			BuildingSoundFXPlayer audioPlayer = this.SceneObject.GetComponent<BuildingSoundFXPlayer>();
 			if(audioPlayer != null)
 			{
@@ -267,6 +272,11 @@ namespace JALVEDOR.ZenriTia.Buildings
 
 		protected void PlayDetonationGraphics()
 		{
+			if(this.SceneObject == null)
+			{
+				return;
+			}
+
 			BuildingEffectsPlayer buildingEffects = this.SceneObject.GetComponent<BuildingEffectsPlayer>();
 			if(buildingEffects != null)
 			{
