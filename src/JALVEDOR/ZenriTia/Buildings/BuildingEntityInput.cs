@@ -213,6 +213,8 @@ namespace JALVEDOR.ZenriTia.Buildings
             {
                 justPickedUp = false;
                 lastTouchCoords = GridUtil.GetTileCoordAtScreenPoint(Input.mousePosition - new Vector3(pDelta.x, pDelta.y, 0f), CurrentGrid);
+                lastTouchCoords.x -= lastTouchCoords.x & 1;
+                lastTouchCoords.y -= lastTouchCoords.y & 1;
             }
 
             Point2D touchCoords = GridUtil.GetTouchedTileCoords(CurrentGrid);
