@@ -380,6 +380,8 @@ namespace JALVEDOR.ZenriTia.Buildings
 		{
 			buildingManager.BuildingSelectedEvent -= OnBuildingSelected;
 			buildingManager.BuildingDeselectedEvent -= OnBuildingDeselected;
+			MonoBehaviourUtility.Instance.OnLateUpdateEvent -= OnGridEntityMoved;
+			selectedEntity = null;
 			
 			arrowGroup.Clear();
 			arrowGroup = null;
