@@ -359,7 +359,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 	    private void UpgradeBuilding(BuildingManagerNotification.TransactionInfo pInfo)
 	    {
 	        MSG_REQUEST_CREATEBUILD msgCreateBuilding = new MSG_REQUEST_CREATEBUILD();
-	        BuildingEntity targetEntity = buildingsTable[pInfo.buildingId];
+	        BuildingEntity targetEntity = GetRegisteredBuildingEntity(pInfo.buildingId) as BuildingEntity;
 	        if (targetEntity == null)
 	            return;
 	
@@ -425,7 +425,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 	
 	    private void CancelBuilding(int pBuildingIndexId)
 	    {
-	        PlayerBuildingEntity targetBuilding = buildingsTable[pBuildingIndexId] as PlayerBuildingEntity;
+	        PlayerBuildingEntity targetBuilding = GetRegisteredBuildingEntity(pBuildingIndexId) as PlayerBuildingEntity;
 	        // Only a building with upgrade time still running can be cancelled or sped up.
 	        if (targetBuilding == null
 	           || targetBuilding.RemainingUpgradeTime <= 0)
@@ -441,7 +441,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 	
 	    private void SpeedBuilding(int pBuildingIndexId)
 	    {
-	        PlayerBuildingEntity targetBuilding = buildingsTable[pBuildingIndexId] as PlayerBuildingEntity;
+	        PlayerBuildingEntity targetBuilding = GetRegisteredBuildingEntity(pBuildingIndexId) as PlayerBuildingEntity;
 	        if (targetBuilding == null
 	           || targetBuilding.RemainingUpgradeTime <= 0)
 	        {
@@ -455,7 +455,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 	
 	    private void DeleteBuilding(BuildingManagerNotification.TransactionInfo pInfo)
 	    {
-	        PlayerBuildingEntity targetBuilding = buildingsTable[pInfo.buildingId] as PlayerBuildingEntity;
+	        PlayerBuildingEntity targetBuilding = GetRegisteredBuildingEntity(pInfo.buildingId) as PlayerBuildingEntity;
 	        if (targetBuilding == null)
 	        {
 	            return;
@@ -728,7 +728,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 			PlayerBuildingEntity targetBuilding = GetRegisteredBuildingEntity(msgDelBuildComplete.IndexId) as PlayerBuildingEntity;
 	
 			// Credit is passed on through the level field of the collected-resources notification.
-			if (msgDelBuildComplete.Credit > 0)
+			if (msgDelBuildComplete.Credit > 0 && targetBuilding != null)
 			{
 				BuildingManagerNotification.FactoryBuildingInfo info = new BuildingManagerNotification.FactoryBuildingInfo();
 				info.data = targetBuilding.EntityData;
@@ -772,7 +772,10 @@ namespace JALVEDOR.ZenriTia.Buildings
 				}
 				buildingsTable.Remove(targetBuilding.IndexId);
 				Grid.RemoveGridEntity(targetBuilding);
+				targetBuilding.Graphics.OnDeleteBuilding();
 				GameObject.Destroy(targetBuilding.SceneObject);
+				targetBuilding.Dispose();
+				playerBuildingSharedData.DeleteBuilding(msgCancelBuild.IndexId);
 			}
 	
 			UpdateAvailableStoreBuildingsTable();
