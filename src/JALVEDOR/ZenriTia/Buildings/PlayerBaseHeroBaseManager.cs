@@ -17,7 +17,7 @@ namespace JALVEDOR.ZenriTia.Buildings
         private System.Collections.Generic.Dictionary<int, PlayerHeroBaseBuildingEntity> heroBaseDictionary;
         /// <summary>
         /// Guard so that only one set-base request is in flight at a time. It is cleared when the
-        /// new unit spawns or the game connection drops.
+        /// new unit spawns, when a reply spawns no hero, or when the game connection drops.
         /// </summary>
         private bool isAlreadySpawningHero = false;
 
@@ -125,6 +125,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 			else
 			{
 				// The hero currently in the building is the only hero in the request, we put it back in inventory
+				isAlreadySpawningHero = false;
 				heroToSpawn = ZenriTia.Hero.HeroManager.Instance.getHeroEntityByHeroBaseId(msg.BuildingIndexId);
 				if(heroToSpawn != null)
 				{
