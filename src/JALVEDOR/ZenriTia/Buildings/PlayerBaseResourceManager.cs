@@ -27,9 +27,9 @@ namespace JALVEDOR.ZenriTia.Buildings
 		{
 			get
 			{
-				// Vault capacity is looked up with the mine type, so the total only counts vaults
-				// whose ID equals GoldMine.
-				return GetMaxStorage(BuildingDataBag.BuildingType.GoldMine);                
+				// Vault capacity is looked up with the vault type, so the total only counts vaults
+				// whose ID equals GoldVault.
+				return GetMaxStorage(BuildingDataBag.BuildingType.GoldVault);                
             }
         }
 		
@@ -37,7 +37,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 		{
 			get
 			{
-				return GetMaxStorage(BuildingDataBag.BuildingType.ManaMine);                
+				return GetMaxStorage(BuildingDataBag.BuildingType.ManaVault);                
             }
         }
 		
