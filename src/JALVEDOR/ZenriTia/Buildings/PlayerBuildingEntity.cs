@@ -231,9 +231,9 @@ namespace JALVEDOR.ZenriTia.Buildings
 
         private void CancelBuildingMove()
         {
-            // Only acts when the building sits away from its last valid spot. An already-placed
-            // building therefore sends no MOVE_COMPLETED.
-            if (TopLeftCoords != this.lastValidCoords)
+            // Only acts while a move is open or when the building sits away from its last valid
+            // spot. An already-placed building therefore sends no MOVE_COMPLETED.
+            if (this.IsBeingMoved || TopLeftCoords != this.lastValidCoords)
             {
                 TopLeftCoords = this.lastValidCoords;
                 FinalizeBuildingMoved();
