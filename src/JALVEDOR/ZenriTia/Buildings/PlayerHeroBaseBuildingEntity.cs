@@ -83,8 +83,9 @@ namespace JALVEDOR.ZenriTia.Buildings
 			{
 				UnitSpawner = new HeroBaseUnitSpawner(this);
 			}
-	        // Added on every call and removed only after a spawn completes, so calling this with
-	        // -1 repeatedly stacks handlers.
+	        // Removed before being added, so at most one handler is subscribed; it is removed
+	        // again after a spawn completes.
+	        UnitSpawner.HeroSpawned -= OnHeroMobileUnitSpawned;
 	        UnitSpawner.HeroSpawned += OnHeroMobileUnitSpawned;
 			if (pHeroID != -1)
 			{
