@@ -96,9 +96,9 @@ namespace JALVEDOR.ZenriTia.Buildings
                     gridEntity.SetSceneObject(result);
                     gridEntity.SceneObject.transform.parent = this.ParentObject.transform;
                     OnBuildingCreated(gridEntity);
-                    // Decrements the counter without calling FinishBuildingLoading, so the batch
-                    // check does not run from this path.
-                    BuildingCreatedCount--;
+                    // Decrements the counter through FinishBuildingLoading, so the batch
+                    // check also runs from this path.
+                    FinishBuildingLoading();
                 });
             }
             return gridEntity;
