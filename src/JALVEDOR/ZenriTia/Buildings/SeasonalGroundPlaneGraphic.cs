@@ -78,6 +78,11 @@ namespace JALVEDOR.ZenriTia.Buildings
 			}
 		}
 
+		private void OnDestroy()
+		{
+			SeasonUpdatedCallback -= UpdateSeasonaGroundPlane;
+		}
+
 		private void GraphicsInitializedEventHandler(BuildingEntityGraphics pGraphics)
 		{
 			// Switch to season specific ground plane materials if we know what the current season is
