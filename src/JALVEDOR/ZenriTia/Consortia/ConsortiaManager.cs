@@ -140,6 +140,7 @@ namespace JALVEDOR.ZenriTia.Consortia
                 consortiaMyself.BufferLen = 0;
                 consortiaMyself.SortId = message.WealthRankId;
                 consortiaMyself.BattlePowerSortId = message.BattlePowerRankId;
+                consortiaMyself.Level = 1;
 
                 consortiaMyself.Name = message.Name;
                 consortiaMyself.Proclaim = message.Proclaim;
