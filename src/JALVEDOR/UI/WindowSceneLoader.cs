@@ -28,10 +28,7 @@ namespace JALVEDOR.UI
 
         public static WindowSceneLoader Loader(string pSceneName)
         {
-            WindowSceneLoader result = new WindowSceneLoader(pSceneName);
-            loaderQueue.Enqueue(result);
-
-            return result;
+            return new WindowSceneLoader(pSceneName);
         }
 
         public static WindowSceneLoader NotifyWindowSceneLoaded(WindowSceneController pWindowSceneController)
@@ -55,7 +52,9 @@ namespace JALVEDOR.UI
         public void LoadWindow(Action<IWindowLoader> pOnWindowLoadedCallback)
         {
             // The additive load finishes on a later frame, so the callback assigned next is in
-            // place before the controller's Awake dequeues this loader.
+            // place before the controller's Awake dequeues this loader. It is queued only here, so a
+            // dialog dropped before loading leaves no loader behind.
+            loaderQueue.Enqueue(this);
             Application.LoadLevelAdditiveAsync(SceneName);
             WindowLoadedCallback = pOnWindowLoadedCallback;
         }

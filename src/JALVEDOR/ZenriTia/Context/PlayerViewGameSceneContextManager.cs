@@ -98,9 +98,9 @@ namespace JALVEDOR.ZenriTia.Context
             }
             else
             {
-                // On this path pPreAttackCallback is never run. It runs only after a popup calls
-                // OnAttackConfirm.
-                RequestAttackOtherPlayerFromOwnBase(pUserID);
+                // No popup is needed on this path, so OnAttackConfirm runs directly and
+                // pPreAttackCallback still runs before the battle.
+                OnAttackConfirm();
             }
         }
 
