@@ -12,6 +12,7 @@ namespace JALVEDOR.ZenriTia.Data
     {
 		private Dictionary<int, CorpsDataItem> idCorpsMap=null;
 		private Dictionary<int, CorpsDataItem> levelCorpsMap=null;
+		private List<CorpsDataItem> corpsList=null;
 
         public CorpsData()
         {
@@ -63,24 +64,21 @@ namespace JALVEDOR.ZenriTia.Data
 
 
         /// <summary>
-        /// Despite the name, this scans the level map, not the ID map; entries dropped from it
-        /// because another entry shared their Level cannot be found. It throws if Load has not run.
+        /// Despite the name, this scans every loaded entry, not the ID map. It throws if Load has not run.
         /// </summary>
         public CorpsDataItem GetCorpIDData(int pGroupID, int pLevel)
         {
 
-            Dictionary<int, CorpsDataItem>.Enumerator enumerator = levelCorpsMap.GetEnumerator();
+            List<CorpsDataItem>.Enumerator enumerator = corpsList.GetEnumerator();
 
             while (enumerator.MoveNext())
             {
-                KeyValuePair<int, CorpsDataItem> pair = enumerator.Current;
-                CorpsDataItem corp = pair.Value;
+                CorpsDataItem corp = enumerator.Current;
 
                 //遍历查找对应的CorpDataItem。
                 if (corp != null && corp.HasAttribute(CorpsDataItem.Attribute.GroupID) && corp.HasAttribute(CorpsDataItem.Attribute.Level))
                 {
-                    // For several matching entries the first in dictionary enumeration order is
-                    // returned, which is not guaranteed to be file order.
+                    // For several matching entries the first in file order is returned.
                     if (corp.GetAttribute(CorpsDataItem.Attribute.GroupID) == pGroupID
                         && corp.GetAttribute(CorpsDataItem.Attribute.Level) == pLevel)
                     {
@@ -101,6 +99,7 @@ namespace JALVEDOR.ZenriTia.Data
 			levelCorpsMap = new Dictionary<int, CorpsDataItem>();
 				//英雄ID-数据的映射
 			idCorpsMap = new Dictionary<int, CorpsDataItem>();
+			corpsList = new List<CorpsDataItem>();
 				
 			XmlNodeList childNodeLists = pXmlElem.ChildNodes;
 					
@@ -114,6 +113,7 @@ namespace JALVEDOR.ZenriTia.Data
                         //listItem
 					   CorpsDataItem item = new CorpsDataItem();
 					   item.Load(element);
+					   corpsList.Add(item);
 
                         if (item.HasAttribute(CorpsDataItem.Attribute.ID))
                         {
