@@ -185,7 +185,7 @@ namespace JALVEDOR.ZenriTia.Data
 
             // The array is sized by exact "Goal" names while the loop below matches by prefix, so
             // children named like "GoalX" would overrun the array.
-            int goalCount = XmlHelper.CountChildElements(pXmlElem, "Goal", XmlHelper.NameComparison.Equals);
+            int goalCount = XmlHelper.CountChildElements(pXmlElem, "Goal", XmlHelper.NameComparison.StartsWith);
             this.Goals = new DefensiveBattleChallengeGoal[goalCount];
             int goalIndex = 0;
             XmlNodeList childList = pXmlElem.ChildNodes;

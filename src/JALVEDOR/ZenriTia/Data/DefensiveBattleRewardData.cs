@@ -46,7 +46,7 @@ namespace JALVEDOR.ZenriTia.Data
 
             // The array is sized by exact "Reward" names, but the loop adds every child whose name
             // starts with "Reward", so the counts must agree.
-            int rewardCount = XmlHelper.CountChildElements(pXmlElem, "Reward", XmlHelper.NameComparison.Equals);
+            int rewardCount = XmlHelper.CountChildElements(pXmlElem, "Reward", XmlHelper.NameComparison.StartsWith);
             this.Items = new DefensiveBattleRewardDataItem[rewardCount];
             int rewardIndex = 0;
             XmlNodeList childList = pXmlElem.ChildNodes;

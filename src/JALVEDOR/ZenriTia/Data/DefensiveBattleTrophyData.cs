@@ -58,7 +58,7 @@ namespace JALVEDOR.ZenriTia.Data
 
             // Sized by exact "Trophy" names while the loop matches by prefix; the two must agree
             // or the index overruns the array.
-            int trophyCount = XmlHelper.CountChildElements(pXmlElem, "Trophy", XmlHelper.NameComparison.Equals);
+            int trophyCount = XmlHelper.CountChildElements(pXmlElem, "Trophy", XmlHelper.NameComparison.StartsWith);
             this.Items = new DefensiveBattleTrophyDataItem[trophyCount];
             int trophyIndex = 0;
             XmlNodeList childList = pXmlElem.ChildNodes;

@@ -40,7 +40,7 @@ namespace JALVEDOR.ZenriTia.Data
 
             // Sized by exact "Wave" names while the loop matches by prefix; both must select the
             // same children.
-            int count = XmlHelper.CountChildElements(pXmlElem, "Wave", XmlHelper.NameComparison.Equals);
+            int count = XmlHelper.CountChildElements(pXmlElem, "Wave", XmlHelper.NameComparison.StartsWith);
             this.Items = new DefensiveBattleWaveDataItem[count];
             int index = 0;
             XmlNodeList childList = pXmlElem.ChildNodes;

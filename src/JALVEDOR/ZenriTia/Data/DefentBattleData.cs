@@ -299,7 +299,7 @@ namespace JALVEDOR.ZenriTia.Data
             // read identify
             KindID = XmlHelper.ReadIntegerAttribute( pXmlElem, "KindID" );
             // read reward list
-            int battleCount = XmlHelper.CountChildElements( pXmlElem, "Battle", XmlHelper.NameComparison.Equals );
+            int battleCount = XmlHelper.CountChildElements( pXmlElem, "Battle", XmlHelper.NameComparison.StartsWith );
             Items = new DefensiveBattleDataItem[ battleCount ];
             XmlNodeList childNodes = pXmlElem.ChildNodes;
             int index = 0;

@@ -19,7 +19,7 @@ namespace JALVEDOR.ZenriTia.Data
 			// The array is sized by exact "List" names, but the loop below accepts any name
 			// starting with "List". An extra matching name or a Type outside 1..N throws
 			// IndexOutOfRangeException.
-			int subElemCount = XmlHelper.CountChildElements(elem, "List", XmlHelper.NameComparison.Equals);
+			int subElemCount = XmlHelper.CountChildElements(elem, "List", XmlHelper.NameComparison.StartsWith);
 			this.newGuideDataArray = new NewGuideData[subElemCount];
 			
 			XmlNodeList subNodes = elem.ChildNodes;

@@ -29,7 +29,7 @@ namespace JALVEDOR.ZenriTia.Data{
 			XmlNodeList subNodes = pElem.ChildNodes;
 			
 			// Uses the same exact-name count versus prefix-name fill as ShopData.
-			int subElemCount = XmlHelper.CountChildElements(pElem, "list", XmlHelper.NameComparison.Equals);
+			int subElemCount = XmlHelper.CountChildElements(pElem, "list", XmlHelper.NameComparison.StartsWith);
 			this.ShopItems = new PurchaseShopDataItem[subElemCount];
 			
 			int i = 0;

@@ -46,7 +46,7 @@ namespace JALVEDOR.ZenriTia.Data
 			
 			// Count and fill use different name tests, exact versus prefix, so their results must
 			// agree.
-			int subElemCount = XmlHelper.CountChildElements(pXmlElem, "List", XmlHelper.NameComparison.Equals);
+			int subElemCount = XmlHelper.CountChildElements(pXmlElem, "List", XmlHelper.NameComparison.StartsWith);
 			this.Items = new RacingIconDataItem[subElemCount];
 			
 			XmlNodeList subNodes = pXmlElem.ChildNodes;

@@ -47,7 +47,7 @@ namespace JALVEDOR.ZenriTia.Data
 
 			// Counts exact "List" names but fills any name starting with "List". Extra prefixed
 			// names overflow the array, and fewer leave null slots.
-			int subElemCount = XmlHelper.CountChildElements(pXmlElem, "List", XmlHelper.NameComparison.Equals);
+			int subElemCount = XmlHelper.CountChildElements(pXmlElem, "List", XmlHelper.NameComparison.StartsWith);
 			this.Items = new RacingRewardDataItem[subElemCount];
 
 			XmlNodeList subNodes = pXmlElem.ChildNodes;

@@ -30,7 +30,7 @@ namespace JALVEDOR.ZenriTia.Data{
 			
 			// Counts exact "list" names while the loop accepts names starting with "list". These
 			// must match or the array overflows or keeps nulls.
-			int subElemCount = XmlHelper.CountChildElements(pElem, "list", XmlHelper.NameComparison.Equals);
+			int subElemCount = XmlHelper.CountChildElements(pElem, "list", XmlHelper.NameComparison.StartsWith);
 			this.ShopItems = new RegularShopDataItem[subElemCount];
 
 			int i = 0;

@@ -50,7 +50,7 @@ namespace JALVEDOR.ZenriTia.Data
 			
 			// Ids must run 1..N with no gaps. An Id outside that range throws, and missing Ids
 			// leave null slots in the array.
-			int subElemCount = XmlHelper.CountChildElements(elem, "List", XmlHelper.NameComparison.Equals);
+			int subElemCount = XmlHelper.CountChildElements(elem, "List", XmlHelper.NameComparison.StartsWith);
 			this.SoldierData = new SoldierData[subElemCount];
 			this.soldierDataMap = new Dictionary<int, SoldierData>(subElemCount);
 			
