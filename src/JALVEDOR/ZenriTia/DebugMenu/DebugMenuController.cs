@@ -91,7 +91,7 @@ namespace JALVEDOR.ZenriTia.DebugMenu
         if (!isButtonPressed)
         {
           // PopAll runs after the toggle. With no submenus open, ShowMainMenu runs alone. With
-          // submenus open, the last PopSubMenu shows the main menu again whatever the toggle set.
+          // submenus open, PopAll closes them and keeps the main menu state the toggle set.
           ShowMainMenu( !isShowingMenus );
           PopAll();
         }
@@ -194,10 +194,12 @@ namespace JALVEDOR.ZenriTia.DebugMenu
 
     public void PopAll()
     {
+      bool wasShowing = isShowingMenus;
       while (subMenuStack.Count > 0)
       {
         PopSubMenu();
       }
+      ShowMainMenu( wasShowing );
     }
 
     private void OnDestroy()
