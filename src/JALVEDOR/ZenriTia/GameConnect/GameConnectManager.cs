@@ -109,7 +109,7 @@ namespace JALVEDOR.ZenriTia.GameConnect
 				string committime = getcurrentTime().ToString();
 				// Newlines are stripped so the message and stack trace each fit on one line of the
 				// report.
-				string titleString = "{\n\"logString\":\"" + logString.Replace("\n", string.Empty) + "\",\n\"stackTrace\":\"" + stackTrace.Replace("\n", string.Empty) + "\",\n\"time\":\"" + committime + "\"\n\"device\":\"\n}";
+				string titleString = "{\n\"logString\":\"" + logString.Replace("\n", string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\n\"stackTrace\":\"" + stackTrace.Replace("\n", string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\n\"time\":\"" + committime + "\",\n\"device\":\"\"\n}";
 				UploadBug(titleString);
 			}
 		}
