@@ -538,6 +538,7 @@ namespace JALVEDOR.ZenriTia.HBG
 			}
 			battleController.MobileUnitManager.ClearAttackerTombstones();
 
+			this.attackerUnits.Clear();
 			this.attackSoldierInfo.Clear();
 			this.attackBossInfo.Clear();
 		}
