@@ -254,7 +254,7 @@ namespace JALVEDOR.UI
             {
                 return false;
             }
-            float now = JALVEDOR.Util.Time.GetCurrentTimeStampSec();
+            int now = JALVEDOR.Util.Time.GetCurrentTimeStampSec();
             foreach (HeroEntity hero in heroes.Data.GetHeroMap().Values)
             {
                 if (pMustBeAssigned && hero.HeroSiteID <= 0)

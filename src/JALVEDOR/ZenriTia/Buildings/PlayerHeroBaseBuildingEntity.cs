@@ -268,7 +268,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 					playerHeroDataContainer.OnDataChanged += HeroDataChangeHandler;
 					// Whole seconds until revive, taken from the hero's DeathEndTime. Example:
 					// DeathEndTime 1000 at time 940 gives a 60 s timer.
-					float secondsUntilRevive = baseHero.DeathEndTime - Time.GetCurrentTimeStampSec ();
+					float secondsUntilRevive = (float)(baseHero.DeathEndTime - Time.GetCurrentTimeStampSec ());
 
 					NotificationCenter.Instance.Notify ( "HERO_REVIVE_TIMER_STARTED", baseHero.ServerIndexId, secondsUntilRevive );
 
@@ -291,7 +291,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 			{
 				yield return null;
 			}
-			NotificationCenter.Instance.Notify ( "JALVEDOR.NC.Manager.Building.HERO_KILLED", IndexId, Mathf.FloorToInt(pBaseHero.DeathEndTime - Time.GetCurrentTimeStampSec ()), this.SceneObject.transform );
+			NotificationCenter.Instance.Notify ( "JALVEDOR.NC.Manager.Building.HERO_KILLED", IndexId, Mathf.FloorToInt((float)(pBaseHero.DeathEndTime - Time.GetCurrentTimeStampSec ())), this.SceneObject.transform );
 		}
 		
         /// <summary>

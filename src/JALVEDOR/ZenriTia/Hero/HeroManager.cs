@@ -357,11 +357,11 @@ namespace JALVEDOR.ZenriTia.Hero
                 // The value is converted from remaining seconds to an absolute timestamp first,
                 // the same way the hero info and create-hero handlers do, so that Max compares
                 // like with like.
-                float deathEndTime = (long)_MSG_RESP_UPGRADEHERO.Data.DeathEndTime + Time.GetCurrentTimeStampSec();     
-                float currentDeathEndTime = heroEntity.DeathEndTime;     
+                var deathEndTime = (long)_MSG_RESP_UPGRADEHERO.Data.DeathEndTime + Time.GetCurrentTimeStampSec();     
+                var currentDeathEndTime = heroEntity.DeathEndTime;     
                 // The later of the two death end times is kept, so an upgrade reply can never
                 // shorten a death timer that is already running locally.
-                heroEntity.DeathEndTime = UnityEngine.Mathf.Max( deathEndTime, currentDeathEndTime );
+                heroEntity.DeathEndTime = Math.Max( deathEndTime, currentDeathEndTime );
                 
                 heroEntity.HeroID = (int)_MSG_RESP_UPGRADEHERO.Data.HeroId;
                 heroEntity.Lvl = GetHeroLevel(heroEntity.HeroID, heroEntity.Exp);
@@ -842,7 +842,7 @@ namespace JALVEDOR.ZenriTia.Hero
         public void Clear()
         {
             playerHeroDataContainer.Data.Clear();
-            playerDataContainer.NotifyChange();
+            playerHeroDataContainer.NotifyChange();
 
             playerBuildingBindHeroesData.Clear();
             playerBuildingBindHeroesDataContainer.NotifyChange();

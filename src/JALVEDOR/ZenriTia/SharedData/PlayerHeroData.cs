@@ -358,7 +358,7 @@ namespace JALVEDOR.ZenriTia.SharedData
 		public int Lvl { get; set; }						//hero level
 		public ushort SkillId { get; set; }					//hero current skill
 		public ushort TalentId { get; set; }						//talent on hero
-		public float DeathEndTime { get; set; } 				//time remaining until revive, 0 = hero always alive -- all times in seconds
+		public double DeathEndTime { get; set; } 				//time remaining until revive, 0 = hero always alive -- all times in seconds
 		//------------------------------------------------------------------
 		public int HeroSiteID { get; set; }					//reference to building hte hero is in
 		
