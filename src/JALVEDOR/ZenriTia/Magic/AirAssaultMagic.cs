@@ -123,6 +123,8 @@ namespace JALVEDOR.ZenriTia.Magic
                 IAttackableEntity target = targetList[i];
                 ApplyMagicDamage(target, fixedDamageToUnit, percentDamageToUnit);
             }
+
+            OnMagicEnd();
         }
     }
 }
