@@ -12,6 +12,8 @@ namespace JALVEDOR.ZenriTia.Magic
 		[SerializeField]
 		private float blockTime;
 
+		private float? baseStartSize;
+
 		#endregion
 		
 		#region Public Methods
@@ -24,7 +26,9 @@ namespace JALVEDOR.ZenriTia.Magic
 				transform.position = pPosition;
 				
 				// resize particle system based on magic radius
-				particleSystem.startSize *= pRadius;
+				if (baseStartSize == null)
+					baseStartSize = particleSystem.startSize;
+				particleSystem.startSize = baseStartSize.Value * pRadius;
 				particleSystem.Play();
 				
 				// lock ui until pre-start is complete

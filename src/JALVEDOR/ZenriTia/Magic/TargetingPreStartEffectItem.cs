@@ -15,6 +15,8 @@ namespace JALVEDOR.ZenriTia.Magic
 		
 		[SerializeField]
 		private float blockTime;
+
+		private float? baseStartSize;
 		
 		#endregion
 		
@@ -32,7 +34,9 @@ namespace JALVEDOR.ZenriTia.Magic
 			// resize particle system based on magic radius
 			if (particleSystem != null)
 			{
-				particleSystem.startSize *= pRadius;
+				if (baseStartSize == null)
+					baseStartSize = particleSystem.startSize;
+				particleSystem.startSize = baseStartSize.Value * pRadius;
 				// lock ui until pre-start is complete
 				particleSystem.Play();
 				
