@@ -227,9 +227,9 @@ namespace JALVEDOR.ZenriTia.Magic
 				{
 					foreach (BaseMagicEffectItem item in items)
 					{
-						// Destroy receives the component, not its GameObject, so the pooled
-						// objects themselves stay in the scene.
-						UnityEngine.Object.Destroy(item);
+						// Destroy receives the GameObject, so the pooled objects are removed
+						// from the scene along with the component.
+						UnityEngine.Object.Destroy(item.gameObject);
 					}
 					items.Clear();
 				}
