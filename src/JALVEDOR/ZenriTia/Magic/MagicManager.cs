@@ -178,7 +178,7 @@ namespace JALVEDOR.ZenriTia.Magic
 			sharedData.SetMagicUpgradingInfo(-1, 0);
 
 			int level = sharedData.GetMagicLevel(msg.magicID);
-			sharedData.SetMagicLevel(msg.magicID, level);
+			sharedData.SetMagicLevel(msg.magicID, level + 1);
 
 			sharedDataContainer.NotifyChange();
 		}
