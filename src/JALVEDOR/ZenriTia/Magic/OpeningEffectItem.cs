@@ -15,6 +15,10 @@ namespace JALVEDOR.ZenriTia.Magic
 		[SerializeField]
 		private bool IsUseTargetPosition;
 		
+		private float mBaseStartSize = -1f;
+		
+		private int mDespawnId;
+		
 		#endregion
 		
 		#region Public Methods
@@ -35,7 +39,11 @@ namespace JALVEDOR.ZenriTia.Magic
 				}
 
 				// resize particle system based on magic radius
-				particleSystem.startSize *= pRadius;
+				if (mBaseStartSize < 0f)
+				{
+					mBaseStartSize = particleSystem.startSize;
+				}
+				particleSystem.startSize = mBaseStartSize * pRadius;
 				
 				particleSystem.Play();
 				
@@ -55,7 +63,11 @@ namespace JALVEDOR.ZenriTia.Magic
                 transform.position = pPosition;
 				
 				// resize particle system based on magic radius
-				particleSystem.startSize *= pRadius;
+				if (mBaseStartSize < 0f)
+				{
+					mBaseStartSize = particleSystem.startSize;
+				}
+				particleSystem.startSize = mBaseStartSize * pRadius;
 				
 				particleSystem.Play();
 				
@@ -69,7 +81,12 @@ namespace JALVEDOR.ZenriTia.Magic
         /// </summary>
         public IEnumerator DespawnEmitterWhenTimePass(float pDuration)
         {
+            int despawnId = ++mDespawnId;
             yield return new PauseForSeconds(pDuration, BattleUtils.Time);
+            if (despawnId != mDespawnId)
+            {
+                yield break;
+            }
             particleSystem.Stop();
             gameObject.SetActive(false);
         }
