@@ -48,12 +48,12 @@ namespace JALVEDOR.ZenriTia.Magic
             float currentTime = pTime.Time;
             // Runs several catch-up ticks in one frame if a long frame skipped past more than one
             // interval, but never schedules a tick beyond AoeDuration from the start.
-            while(currentTime >= incrTickTime(lastTickTime) && incrTickTime(lastTickTime)-StartTime <= AoeDuration)
+            while(currentTime >= incrTickTime(lastTickTime) && incrTickTime(lastTickTime)-StartTime < AoeDuration)
             {
                 lastTickTime = incrTickTime(lastTickTime);
                 ProcessTick(TICK_INTERVAL);
             }
-            if(incrTickTime(lastTickTime)-StartTime > AoeDuration)
+            if(incrTickTime(lastTickTime)-StartTime >= AoeDuration)
             {
                 EndMagic();
             }
