@@ -89,6 +89,7 @@ namespace JALVEDOR.ZenriTia.Mission
         /// </summary>
         protected AbstractBattleRecorder battleRecorder;
         protected bool shouldRecordBattle;
+        private bool finishRequested;
 
 
 
@@ -672,6 +673,12 @@ namespace JALVEDOR.ZenriTia.Mission
         //----------------------------------------------------------------------
         private void OnMissionBattleFinishRequest()
         {
+            if (finishRequested)
+            {
+                return;
+            }
+            finishRequested = true;
+
             // Input is blocked first, so no deployment is made after the finish request.
             InputController.OnBattleOver();
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.MissionBattle.MISSION_BATTLE_FINISH", OnMissionBattleFinishRequest);

@@ -43,6 +43,7 @@ namespace JALVEDOR.ZenriTia.PVP
 		private bool wasAllHeroInfoReceived;
 		private bool wasAllBuildingInfoReceived;
 		private bool wasAllSoldierLevelInfoReceived;
+		private bool finishRequested;
 		private List<MSG_RESP_BUILDINFO> unprocessedBuildingInfo;
 		private List<MSG_RESP_SOLDIERINFO> unprocessedSoldierInfo;
 
@@ -245,6 +246,12 @@ namespace JALVEDOR.ZenriTia.PVP
 		
 		private void OnPVPBattleFinishRequest()
 		{
+			if (finishRequested)
+			{
+				return;
+			}
+			finishRequested = true;
+
 			InputController.OnBattleOver();
 			
 			// the finish message is sent two frames later, so that calls still pending
