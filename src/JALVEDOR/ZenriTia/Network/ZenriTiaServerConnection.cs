@@ -249,6 +249,8 @@ namespace JALVEDOR.ZenriTia.Network
         {
             // Every new session numbers its requests from 1.
             seqId = 1; 
+            this.lastDiscardedMessageSeqId = seqId - 1;
+            this.sentRequestMsgs.Clear();
             this.connection.Connect(pIpAddress, pPort, pState);
         }
 
