@@ -96,7 +96,10 @@ namespace JALVEDOR.ZenriTia.PVP
 			ParentObject = null;
 			
 			// BattleManager is created in InitializeManagers; this assumes OnStart created it.
-			this.BattleManager.Dispose();
+			if (this.BattleManager != null)
+			{
+				this.BattleManager.Dispose();
+			}
 
 			NotificationCenter.Instance.RemoveListener<int, int>("JALVEDOR.NC.Manager.PVPBattle.PVP_BATTLE_ATTACK_FAIL", BattleAttackFailedNotificationHandler);
 			NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.UI.POPUP_EXIT",BattleAttackFailedNotificationHandlerCancel);
@@ -131,16 +134,22 @@ namespace JALVEDOR.ZenriTia.PVP
 		
 		private void OnSceneLoaded()
 		{
+			if (this.ParentObject == null)
+				return;
 			this.BattleManager.IsSceneLoaded = true;	
 		}
 		
 		private void OnGameSceneObjectLoaded(UnityEngine.GameObject pObject)
 		{
+			if (this.ParentObject == null)
+				return;
 			pObject.transform.parent = this.ParentObject.transform;
 		}
 		
 		private void OnGroundColliderGameLogicSceneLoaded(UnityEngine.GameObject pParentObject)
 		{
+			if (this.ParentObject == null)
+				return;
 			GroundCollider collider = pParentObject.GetComponent<GroundCollider>();
 			
 			this.BattleManager.UpdateGroundCollider(collider);
@@ -154,6 +163,8 @@ namespace JALVEDOR.ZenriTia.PVP
 		{
 			// Camera can be any object; the world camera is only wrapped when a
 			// WorldCameraController is present.
+			if (this.ParentObject == null)
+				return;
 			this.BattleManager.SetUIReferenceToBattleCamera(pCameraObject.camera);
 			WorldCameraController controller = pCameraObject.GetComponent<WorldCameraController>();
 			if(controller != null)
