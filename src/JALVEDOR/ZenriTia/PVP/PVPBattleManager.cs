@@ -446,8 +446,13 @@ namespace JALVEDOR.ZenriTia.PVP
 				{
 					MSG_RESP_BUILDINFO info = unprocessedBuildingInfo[i];
 					ProcessBuildingInfo(info);
+					if (info.EndFlag == 1)
+					{
+						wasAllBuildingInfoReceived = true;
+					}
 				}
 				unprocessedBuildingInfo.Clear();
+				CheckAndHandleUnprocessedSoldierInfo();
 			}
 		}
 		
@@ -459,8 +464,8 @@ namespace JALVEDOR.ZenriTia.PVP
 			if (wasAllHeroInfoReceived)
 			{
 				ProcessBuildingInfo(response);
-				// EndFlag is only checked for messages handled directly. A final message that was
-				// buffered and replayed later never sets wasAllBuildingInfoReceived.
+				// EndFlag is checked here for messages handled directly. A final message that was
+				// buffered sets wasAllBuildingInfoReceived when it is replayed.
 				if (response.EndFlag == 1)
 				{
 					wasAllBuildingInfoReceived = true;
