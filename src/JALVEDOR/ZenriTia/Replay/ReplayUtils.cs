@@ -96,9 +96,10 @@ namespace JALVEDOR.ZenriTia.Replay
                 int bufferIncreaseFactor = 2;
                 byte[] outputBytes = null;
                 // A zero result is retried with a larger buffer, yielding a frame between
-                // attempts: 1000 downloaded bytes try 2000, then 3000, and so on. A negative
-                // result is reported as Corrupted.
-                while (bytesUncompressed == 0) {
+                // attempts: 1000 downloaded bytes try 2000, then 3000, and so on, up to the
+                // largest LZF expansion (a three-byte back reference yields at most 264 bytes).
+                // A negative or zero result is reported as Corrupted.
+                while (bytesUncompressed == 0 && downloadedBytes.Length > 0 && bufferIncreaseFactor <= 264 / 3 + 1) {
                     outputBytes = new byte[downloadedBytes.Length * bufferIncreaseFactor];
                     bytesUncompressed = CLZF2.lzf_decompress(downloadedBytes, ref outputBytes);
 
@@ -107,7 +108,7 @@ namespace JALVEDOR.ZenriTia.Replay
                 }
 
 
-                if (bytesUncompressed >= 0) {
+                if (bytesUncompressed > 0) {
                     // Only the first bytesUncompressed bytes are valid; the rest of the buffer is
                     // spare space.
                     MemoryStream stream = new MemoryStream(outputBytes, 0, bytesUncompressed);
