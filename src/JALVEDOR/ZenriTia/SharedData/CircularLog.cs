@@ -16,6 +16,7 @@ namespace JALVEDOR.ZenriTia.SharedData {
 		public void Clear()
 		{
 			list.Clear();
+			startIndex = 0;
 		}
 
 		public int MaxLength
