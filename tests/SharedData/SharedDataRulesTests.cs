@@ -41,7 +41,7 @@ namespace Tests.SharedData
             List<DailyLoginItemInfo> page = data.GetCurrentDailyLoginItemList();
 
             Assert.Equal(pFirstShownId, page[0].ID);
-            Assert.Equal(61 - pFirstShownId, page.Count);
+            Assert.Equal(data.MaxItemCount, page.Count);
         }
     }
 }

@@ -130,7 +130,7 @@ namespace JALVEDOR.ZenriTia.SharedData
             }
 
 
-            for (int i = nStartIndex; i < pDailyLoginItemList.Count; i++)
+            for (int i = nStartIndex; i < pDailyLoginItemList.Count && i < nStartIndex + MaxItemCount; i++)
             {
                 tmpList.Add(pDailyLoginItemList[i]);
             }
