@@ -144,8 +144,8 @@ public class SkillTargetingHelper
             closestHero = unitManager.GetClosestDefenderHero(heroUnit.CurrentPosition, heroUnit.AttackTargetType, out closestHeroDistance);
             closestUnit = unitManager.GetClosestDefenderSoldier(heroUnit.CurrentPosition, heroUnit.AttackTargetType, out closestUnitDistance);
             closestBuilding = buildingManager.GetClosestDefenderBuilding(heroUnit.CurrentPosition, out closestBuildingDistance);
-            // Only the building is passed through the validator here; hero and soldier candidates
-            // are taken as returned. The validator must accept a null argument.
+            // The building is passed through the validator here; hero and soldier candidates are
+            // checked below. The validator must accept a null argument.
             if (!pTargetValidator(closestBuilding))
             {
                 closestBuilding = null;
@@ -156,6 +156,25 @@ public class SkillTargetingHelper
             closestHero = unitManager.GetClosestAttackerHero(heroUnit.CurrentPosition, heroUnit.AttackTargetType, out closestHeroDistance);
             closestUnit = unitManager.GetClosestAttackerSoldier(heroUnit.CurrentPosition, heroUnit.AttackTargetType, out closestUnitDistance);
             closestBuilding = buildingManager.GetClosestAttackerBuilding(heroUnit.CurrentPosition, out closestBuildingDistance);
+            if (!pTargetValidator(closestBuilding))
+            {
+                closestBuilding = null;
+            }
+        }
+
+        if (closestUnit != null && (closestUnitDistance > pRange * pRange || !pTargetValidator(closestUnit)))
+        {
+            closestUnit = null;
+        }
+
+        if (closestHero != null && (closestHeroDistance > pRange * pRange || !pTargetValidator(closestHero)))
+        {
+            closestHero = null;
+        }
+
+        if (closestBuilding != null && closestBuildingDistance > pRange * pRange)
+        {
+            closestBuilding = null;
         }
 
         // Distances start at float.MaxValue, so any found candidate wins the first comparison.
