@@ -116,7 +116,7 @@ namespace JALVEDOR.ZenriTia.UI
             // Once the time reaches an hour, every smaller unit is written, using "00" for a zero
             // value, so no unit in between is skipped.
             if (time >= 3600) {
-                if (hour > 0) { ret += hour.ToString() + "h"; unit++; }
+                if (hour > 0) { ret += hour.ToString() + "h"; }
                 else { ret += "00h"; }
                 unit++;
             }
