@@ -237,6 +237,7 @@ namespace JALVEDOR.ZenriTia.UI
 				// Stats are read at the hero's current level, not from the base table entry.
 				HeroData heroData = HeroData.AtLevel(originalData, pHeroEntity.Lvl);
 
+				NGUITools.SetActive(HeroTexture.gameObject, true);
 				TextureImageManager.Instance.SetHeroBasePose(heroId, HeroTexture);
 
 				HeroNameLabel.text = GameData.Instance.Textdata.GetTextEntry(heroData.NameId).Text;

@@ -195,6 +195,7 @@ namespace JALVEDOR.ZenriTia.Tools.MissionEditor.UI
 				int heroId = pHeroEntity.HeroID;
 				HeroData heroData = GameData.Instance.HeroData.GetHeroData( heroId );
 				HeroData heroDataAtCurrentLevel = HeroData.AtLevel( heroData, pHeroEntity.Lvl );
+				NGUITools.SetActive( HeroTexture.gameObject, true );
 				TextureImageManager.Instance.SetHeroBasePose( heroId, HeroTexture );
 				HeroNameLabel.text = GameData.Instance.Textdata.GetTextEntry( heroDataAtCurrentLevel.NameId ).Text;
 
