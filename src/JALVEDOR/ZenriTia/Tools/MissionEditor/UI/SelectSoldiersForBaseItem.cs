@@ -147,12 +147,16 @@ namespace JALVEDOR.ZenriTia.Tools.MissionEditor.UI
         
 
         /// <summary>
-        /// int.Parse throws on an empty or non-numeric field, so callers that sum quantities fail
+        /// An empty or non-numeric field counts as zero, so callers that sum quantities still work
         /// while the input is cleared.
         /// </summary>
         public int GetQuantity()
         {
-            int quantity = int.Parse(quantityInput.value);
+            int quantity;
+            if (!int.TryParse(quantityInput.value, out quantity))
+            {
+                quantity = 0;
+            }
             return quantity;
         }
         
