@@ -130,6 +130,7 @@ namespace JALVEDOR.ZenriTia.UI
         public void SetGainButton(int pCost, bool isActive)
         {
             NGUITools.SetActive(GainButtonRoot, true);
+            NGUITools.SetActive(CompleteObject, false);
 
             // A reward that is not yet complete keeps its button visible but greyed out, with the
             // collider off so it cannot be pressed.
