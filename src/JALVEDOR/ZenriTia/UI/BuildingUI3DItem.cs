@@ -47,6 +47,10 @@ namespace JALVEDOR.ZenriTia.UI
             // returns.
             UIUtil.Add3dBuildingToRootInUI(pType, pLevel, renderQueue, BuildingRoot, (obj) =>
             {
+                if (item != null)
+                {
+                    GameObject.Destroy(item);
+                }
                 item = obj;
                 if (SetCallback != null)
                 {

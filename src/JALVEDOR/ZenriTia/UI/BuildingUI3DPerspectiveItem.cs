@@ -45,6 +45,10 @@ namespace JALVEDOR.ZenriTia.UI
             
             UIUtil.Add3dBuildingToRootInUIPerspective(pType, pLevel, BuildingRoot, (obj) =>
             {
+                if (item != null)
+                {
+                    GameObject.Destroy(item);
+                }
                 item = obj;
 
             }, UIScale);
