@@ -212,6 +212,7 @@ namespace JALVEDOR.ZenriTia.UI
 			NGUITools.SetActive(this.SelectSprite, false);
 			
 			NGUITools.SetActive(DeadSlash.gameObject, pIsDead);
+			NGUITools.SetActive(this.HealthBar.gameObject, true);
 			
 			HeroBacking.spriteName = UIUtil.getHeroColorInfoBackingSpriteName( heroData.Quality );
 			ValueLabel.text = TextHelper.GetFormattedText(1888, pLevel );
