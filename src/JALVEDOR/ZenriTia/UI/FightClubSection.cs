@@ -164,6 +164,19 @@ namespace JALVEDOR.ZenriTia.UI
 			{
 				InstantiateObject(list[i], i);
 			}
+
+			// Tiles beyond the current opponent count are hidden and deselected.
+			for(int i = list.Count; i < hashtableObject.Count; i++)
+			{
+				FightClubItem staleItem = hashtableObject[i] as FightClubItem;
+				if(staleItem == null)
+					continue;
+				pSelectedList.Remove(staleItem.Data.UserId);
+				staleItem.SetSelected(false);
+				NGUITools.SetActive(staleItem.gameObject, false);
+			}
+			ChallengeButton.isEnabled = pSelectedList.Count > 0;
+			ChallengeButtonSprite.IsGrayscaled = pSelectedList.Count == 0;
 			
 			bool isNoRecord = list.Count==0;
 			NGUITools.SetActive(gridPanel.gameObject, !isNoRecord);
@@ -212,6 +225,7 @@ namespace JALVEDOR.ZenriTia.UI
 			if(hashtableObject.Contains(pIndex))
 			{
 				FightClubItem fightClubItem = hashtableObject[pIndex] as FightClubItem;
+				NGUITools.SetActive(fightClubItem.gameObject, true);
 				fightClubItem.InitData(pEntity, pIndex);
 			}
 			else
