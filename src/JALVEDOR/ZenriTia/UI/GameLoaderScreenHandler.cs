@@ -281,8 +281,9 @@ public class GameLoaderScreenHandler : MonoBehaviour
         string  graphicsApiViolation = string.Empty;
 
         // Parses the device string as words split by spaces, e.g. "OpenGL ES 3.0" reads as version
-        // 3.0. It assumes at least three words, otherwise the indexing throws.
+        // 3.0. Fewer than three words are padded with empty entries.
         string[]        deviceComponents    = SystemInfo.graphicsDeviceVersion.Split(' ');
+        if (deviceComponents.Length < 3) Array.Resize(ref deviceComponents, 3);
         float           version             = 0.0f;
         bool            isOpenGlDevice      = (deviceComponents[0] == "OpenGL");
         bool            isOpenGlEsDevice    = false;
