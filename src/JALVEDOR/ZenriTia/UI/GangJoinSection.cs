@@ -416,8 +416,10 @@ namespace JALVEDOR.ZenriTia.UI
 
             playerGangInfo.Name = labelName.text;
             playerGangInfo.Notice = labelNotice.text;
-            // int.Parse throws if the reputation label is not a plain integer.
-            playerGangInfo.Reputation = int.Parse(labelReputation.text);
+            // A reputation label that is not a plain integer is treated as 0.
+            int _reputation;
+            int.TryParse(labelReputation.text, out _reputation);
+            playerGangInfo.Reputation = _reputation;
             NotificationCenter.Instance.Notify<GangSharedData.GangInfo>("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_CREATE", playerGangInfo);
         }
 
@@ -429,7 +431,9 @@ namespace JALVEDOR.ZenriTia.UI
         {
             playerGangInfo.Name = labelName.text;
             playerGangInfo.Notice = labelNotice.text;
-            playerGangInfo.Reputation = int.Parse(labelReputation.text);
+            int _reputation;
+            int.TryParse(labelReputation.text, out _reputation);
+            playerGangInfo.Reputation = _reputation;
             NotificationCenter.Instance.Notify<GangSharedData.GangInfo>("JALVEDOR.NC.Manager.GangManager.GANG_REQUEST_CREATE", playerGangInfo);
         }
 
