@@ -95,8 +95,11 @@ namespace JALVEDOR.ZenriTia.UI
 		}
 		
 		private void Destory() {
-			// The results controller must be loaded by now, or the call fails.
-			resultFX.Destroy();
+			// The results controller may not have loaded yet.
+			if ( resultFX != null )
+			{
+				resultFX.Destroy();
+			}
 			HUDRoot.SetActive(false);
 			NGUITools.Destroy(HUDRoot);
 		}
