@@ -330,6 +330,10 @@ namespace JALVEDOR.ZenriTia.UI
 				// The talent level is shown out of 5.
 				TalentLevelLabel.text = TextHelper.GetDividedText(heroTalentData.Level, 5);
 			}
+			else
+			{
+				ClearTalentInfo();
+			}
 		}
 		private void ClearTalentInfo()
 		{

@@ -306,6 +306,10 @@ namespace JALVEDOR.ZenriTia.Tools.MissionEditor.UI
 				// Talent level is shown out of a fixed 5.
 				TalentLevelLabel.text = TextHelper.GetDividedText( talentData.Level, 5 );
 			}
+			else
+			{
+				ClearTalentInfo();
+			}
 		}
 
 		private void ClearTalentInfo()
