@@ -132,7 +132,7 @@ namespace JALVEDOR.ZenriTia.UI
                 
                 // Excludes the main hero itself, locked heroes, defending and tower heroes, and
                 // heroes whose data says they cannot be consumed.
-                if (!isSelf && !entry.Value.Lock && !locked && !bindingTower && heroData.IsConsumable)
+                if (pMainHeroEntity != null && !isSelf && !entry.Value.Lock && !locked && !bindingTower && heroData.IsConsumable)
                 {
                     consumableList.Add(entry.Value);
                 }
