@@ -98,7 +98,7 @@ namespace JALVEDOR.ZenriTia.UI
 
 			playerDataContainerHonorHeros = DataCenter.Instance.GetData<PlayerData>("JALVEDOR.SharedData.PPLAYER_HONOR_HIRE");
 			playerDataContainerHonorHeros.OnDataChanged += OnPlayerDataHonorHerosChange;
-			this.OnPlayerDataHonorHerosChange(playerDataContainer.Data);
+			this.OnPlayerDataHonorHerosChange(playerDataContainerHonorHeros.Data);
 
 			// register events
 			NotificationCenter.Instance.AddListener<HeroConsts.Hero_Hire_Model, List<int>>("JALVEDOR.NC.Manager.HeroManager.HERO_RESPONSE_CREATEHERO", ResponseHireHero);
