@@ -266,6 +266,14 @@ namespace JALVEDOR.ZenriTia.UI
 		{
 			this.playerData = pPlayerData;
 		}
+
+		private void OnDestroy()
+		{
+			if (this.playerDataContainer != null)
+			{
+				this.playerDataContainer.OnDataChanged -= this.PlayerDataChangedHandler;
+			}
+		}
 		#endregion Funtionality
 		
 	}
