@@ -434,6 +434,7 @@ namespace JALVEDOR.ZenriTia.UI
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.Player.ANDROID_DEVICE_MENU", OnGameMenuMenuNotificationHandler);
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.UI.POPUP_EXIT", PopUpExitNotificationHandlerCancel);
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Manager.Tutorial.TUTORIAL_CHECK_MAIN_GUIDE", OnCheckTutorialNotificationHandler);
+            NotificationCenter.Instance.RemoveListener<GameObject>("JALVEDOR.NC.Context.GameScene.STARTED", OnGameSceneStarted);
         }
 
         #endregion
