@@ -26,6 +26,15 @@ namespace JALVEDOR.ZenriTia.UI.ResultsFX
 			// 3.
 			int amountOfDigits = GetNumericDigitCount(pAmount, 0);
 
+			if(Digits != null)
+			{
+				foreach(UISprite oldDigit in Digits)
+				{
+					if(oldDigit != null)
+						UnityEngine.Object.Destroy(oldDigit.gameObject);
+				}
+			}
+
 			Digits = new UISprite[amountOfDigits];
 			FadeInTweens = new TweenAlpha[amountOfDigits];
 
@@ -33,8 +42,8 @@ namespace JALVEDOR.ZenriTia.UI.ResultsFX
 
 			for(int index = 0; index < amountOfDigits; index ++)
 			{
-				// Clones the template digit under its parent on every call, so repeated calls add
-				// more digits.
+				// Clones the template digit under its parent; digits from an earlier call are
+				// destroyed first.
 				GameObject gO = NGUITools.AddChild(parentDigit, DigitSprite.gameObject);
 				NGUITools.SetActive(gO, true);
 				Digits[index] = gO.GetComponent<UISprite>();
