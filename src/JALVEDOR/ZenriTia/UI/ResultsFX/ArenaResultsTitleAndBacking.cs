@@ -26,6 +26,9 @@ namespace JALVEDOR.ZenriTia.UI.ResultsFX
 		/// </summary>
 		private bool isWinner;
 
+		private float litSignTo;
+		private bool litSignToKept;
+
 		public void SetDisplay(bool pIsWinner)
 		{
 			TitleSprite.spriteName = pIsWinner ? victorySpriteName : defeatSpriteName;
@@ -47,9 +50,10 @@ namespace JALVEDOR.ZenriTia.UI.ResultsFX
 				lPosTween.ResetToBeginning();
 				lPosTween.enabled = true;
 			}
-			// On a loss the sign fades almost out instead of lighting. The value is written into
-			// the tween and never reset, so a later win on the same instance stays dim.
-			if(!isWinner){LitSignTween.to = 0.01f;}
+			// On a loss the sign fades almost out instead of lighting. The tween's own target is
+			// kept on first play and restored on a win, so a later win on the same instance lights.
+			if(!litSignToKept){litSignTo = LitSignTween.to; litSignToKept = true;}
+			LitSignTween.to = isWinner ? litSignTo : 0.01f;
 			LitSignTween.ResetToBeginning();
 			LitSignTween.enabled = true;
 		}
