@@ -47,7 +47,7 @@ namespace JALVEDOR.ZenriTia.UI
 			NotificationCenter.Instance.AddListener<BuildingManagerNotification.BuildingInfo>("JALVEDOR.NC.Manager.Building.BUILDING_SELECTED", this.BuildingSelectHandler);
 			NotificationCenter.Instance.AddListener<BuildingManagerNotification.BuildingInfo>("JALVEDOR.NC.Manager.Building.BUILDING_DESELECTED", this.BuildingDeselectHandler);
 			NotificationCenter.Instance.AddListener<BuildingManagerNotification.BuildingInfo>("JALVEDOR.NC.Manager.Building.BUILDING_DELETED", this.BuildingDeselectHandler);
-			NotificationCenter.Instance.AddListener<WallRowManagerNotification.WallRowInfo>("JALVEDOR.NC.Manager.WallRowManager.WALL_ROW_UPGRADED", this.WallRowSelectHandler);
+			NotificationCenter.Instance.AddListener<WallRowManagerNotification.WallRowInfo>("JALVEDOR.NC.Manager.WallRowManager.WALL_ROW_SELECTED", this.WallRowSelectHandler);
 			NotificationCenter.Instance.AddListener<WallRowManagerNotification.WallRowInfo>("JALVEDOR.NC.Manager.WallRowManager.WALL_ROW_DESELECTED", this.WallRowDeselectHandler);
 			NotificationCenter.Instance.AddListener<int, Transform>("JALVEDOR.NC.Manager.Building.BUILDING_MODEL_CHANGED", this.ModelChangeHandler);
 			NotificationCenter.Instance.AddListener("JALVEDOR.NC.Manager.GameConnectManagerNotification.MSG_REQUEST_RELOAD_GAME", this.GameReloadHandler);
@@ -509,7 +509,7 @@ namespace JALVEDOR.ZenriTia.UI
 			NotificationCenter.Instance.RemoveListener<BuildingManagerNotification.BuildingInfo>("JALVEDOR.NC.Manager.Building.BUILDING_SELECTED", this.BuildingSelectHandler);
 			NotificationCenter.Instance.RemoveListener<BuildingManagerNotification.BuildingInfo>("JALVEDOR.NC.Manager.Building.BUILDING_DESELECTED", this.BuildingDeselectHandler);
 			NotificationCenter.Instance.RemoveListener<BuildingManagerNotification.BuildingInfo>("JALVEDOR.NC.Manager.Building.BUILDING_DELETED", this.BuildingDeselectHandler);
-			NotificationCenter.Instance.RemoveListener<WallRowManagerNotification.WallRowInfo>("JALVEDOR.NC.Manager.WallRowManager.WALL_ROW_UPGRADED", this.WallRowSelectHandler);
+			NotificationCenter.Instance.RemoveListener<WallRowManagerNotification.WallRowInfo>("JALVEDOR.NC.Manager.WallRowManager.WALL_ROW_SELECTED", this.WallRowSelectHandler);
 			NotificationCenter.Instance.RemoveListener<WallRowManagerNotification.WallRowInfo>("JALVEDOR.NC.Manager.WallRowManager.WALL_ROW_DESELECTED", this.WallRowDeselectHandler);
 
 			// Both data-container subscriptions must be dropped here, since the containers outlive
