@@ -161,6 +161,14 @@ namespace JALVEDOR.ZenriTia.UI
 
             BattleDataChangeHandler(battleDataContainer.Data);
 
+            SharedData.BattleData tData = battleDataContainer.Data;
+            if ((pType == StatusType.Building && !tData.BuildingData.ContainsKey(ID))
+                || (pType == StatusType.Soldier && !tData.SoldierData.ContainsKey(ID))
+                || (pType == StatusType.Hero && !tData.HeroData.ContainsKey(ID)))
+            {
+                return;
+            }
+
             ScreenOffsetY = 25.0f;
 
             bool isAir = false;
