@@ -43,9 +43,9 @@ namespace JALVEDOR.ZenriTia.UI
                 isDisposed = false;
 
                 hudHeight = pUIScale * 2;
-                // Both pixel sizes are ints, so the aspect ratio is integer-divided. For example,
-                // 1920/1080 gives 1.
-                hudWidth = hudHeight * (pUICamera.pixelWidth / pUICamera.pixelHeight);
+                // Both pixel sizes are ints, so one is cast to float to keep the fractional
+                // aspect ratio. For example, 1920/1080 gives about 1.78.
+                hudWidth = hudHeight * ((float)pUICamera.pixelWidth / pUICamera.pixelHeight);
             }
 
             public void SetOffsets(float pX3D, float pY3D, float pZ3d, float pX2D, float pY2D)
