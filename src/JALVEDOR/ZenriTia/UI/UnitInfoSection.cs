@@ -80,6 +80,8 @@ namespace JALVEDOR.ZenriTia.UI
 		
 		bool needsToClose;
 		
+		bool showAnimationDone;
+		
 		/// <summary>
 		/// Setup order: data and labels first, then the data-change subscription, then the base
 		/// call that reports setup done through onSetupDone.
@@ -145,9 +147,9 @@ namespace JALVEDOR.ZenriTia.UI
 				}
 			}
 
-			// Unlocked soldiers draw the full pose at 127/255 (about half) alpha; locked ones draw
+			// Locked soldiers draw the full pose at 127/255 (about half) alpha; unlocked ones draw
 			// it fully opaque.
-			FullCharaterTexture.alpha = pLevel <= 0 ? 1f : (127f / 255f);
+			FullCharaterTexture.alpha = pLevel <= 0 ? (127f / 255f) : 1f;
 			
 			SetStar(pLevel);
 			
@@ -185,15 +187,22 @@ namespace JALVEDOR.ZenriTia.UI
 			// available.
 			if(canUpgrade && !isUpgrading)
 			{
-				WindowManager.Instance.PopDialog();
-				// needsToClose lets ShowAnimationFinished pop the dialog again if the change
-				// arrives while the show animation is still running.
-				needsToClose = true;
+				if(showAnimationDone)
+				{
+					WindowManager.Instance.PopDialog();
+				}
+				else
+				{
+					// needsToClose lets ShowAnimationFinished pop the dialog if the change
+					// arrives while the show animation is still running.
+					needsToClose = true;
+				}
 			}
 		}
 
 		protected override void ShowAnimationFinished()
 		{
+			showAnimationDone = true;
 			if(needsToClose)
 			{
 				WindowManager.Instance.PopDialog();
