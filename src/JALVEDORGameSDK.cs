@@ -10,9 +10,8 @@ public class JALVEDORGameSDK : UnityEngine.MonoBehaviour
 {
     private static JALVEDORGameSDK instance = null;
     /// <summary>
-    /// The first access creates the "JALVEDORGameSDK" GameObject. Nothing here keeps it across
-    /// scene loads, so a scene change destroys it, and the next access creates a fresh instance
-    /// with no listeners.
+    /// The first access creates the "JALVEDORGameSDK" GameObject and keeps it across scene
+    /// loads, so its listeners survive a scene change.
     /// </summary>
     public static JALVEDORGameSDK Instance
     {
@@ -22,6 +21,7 @@ public class JALVEDORGameSDK : UnityEngine.MonoBehaviour
             {
                 UnityEngine.GameObject gameobject = new UnityEngine.GameObject("JALVEDORGameSDK");
                 instance = gameobject.AddComponent<JALVEDORGameSDK>();
+                DontDestroyOnLoad(gameobject);
             }
             return instance;
         }
