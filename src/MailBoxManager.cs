@@ -13,6 +13,9 @@ public class MailBoxManager
     // Stores the number of emails on the server
     private static int emailCount;
 
+    // Stores the number of server emails skipped because they cannot be shown
+    private static int skippedEmailCount;
+
 	///	<summary>
 	///	Initializes the MailBoxManager.
 	///	</summary>
@@ -26,6 +29,7 @@ public class MailBoxManager
 		JALVEDOR.ZenriTia.Network.ZenriTiaServerConnection.Instance.RegisterOnMessageReceivedDelegate<MSG_DBSERVER_ROLEINFO>(OnMessageReceived_MSG_DBSERVER_ROLEINFO, JALVEDOR.ZenriTia.Network.ZenriTiaServerConnection.StateGame);
 		// Reset so that a repeated Create starts with no expected mail count.
 		emailCount = 0;
+		skippedEmailCount = 0;
 	}
 
 	static void OnMessageReceived_MSG_DBSERVER_ROLEINFO(JALVEDOR.Network.IMessage pMessage)
@@ -78,9 +82,13 @@ public class MailBoxManager
 				MailBoxData.MailBoxItemData mailboxItem = new MailBoxData.MailBoxItemData(emailInfo.AutoId, messageAssetType, resourceAmount, message, dateTimeValue);
 				mailBoxDataContainer.Data.AddMailBoxItem(ref mailboxItem);
 			}
+			else
+			{
+				skippedEmailCount++;
+			}
 		}
         // Only notify if we've receive all email
-        if (emailCount <= mailBoxDataContainer.Data.GetList().Count)
+        if (emailCount <= mailBoxDataContainer.Data.GetList().Count + skippedEmailCount)
         {
             mailBoxDataContainer.NotifyChange();
         }
@@ -144,6 +152,7 @@ public class MailBoxManager
         // The list is cleared before the request so the incoming responses rebuild it from empty
         // instead of adding duplicates.
         mailBoxDataContainer.Data.Clear();
+        skippedEmailCount = 0;
         // Fire off network request to refresh the list of messages
 
         MSG_REQUEST_GOODSEMAILINFO request = new MSG_REQUEST_GOODSEMAILINFO();
