@@ -137,9 +137,9 @@ public class MeshAnimator : MonoBehaviour, IUpdatableJalvedorBehaviour
 	
 	public void Play(string pAnimName, bool pRepeat = false)
 	{
-		CurrentAnimation = AnimationGroup.GetAnimation(pAnimName);
+		JALVEDOR.Animation.MeshAnimation animation = AnimationGroup.GetAnimation(pAnimName);
 
-		if (CurrentAnimation != null) 
+		if (animation != null) 
 		{
 			int start_frame = 0;
 			PlayRange(pAnimName, pRepeat, start_frame, -1);
@@ -282,6 +282,7 @@ public class MeshAnimator : MonoBehaviour, IUpdatableJalvedorBehaviour
 					// Turns the relative delay set in PlayRange into an absolute time, counted
 					// from the previous tick.
 					nextUpdate += pTime.Time - pTime.DeltaTime;
+					lastUsedAnimationTime = pTime.Time - pTime.DeltaTime;
 					wasUpdateSincePlay = true;
 				}
 
@@ -304,13 +305,13 @@ public class MeshAnimator : MonoBehaviour, IUpdatableJalvedorBehaviour
 						CurrentFrame += framesToIncrement;
 						SetNormalizedTime();
 						
-						// This must be taken before nextUpdate is overwritten. Two lines down it
-						// pins lastUsedAnimationTime to the old scheduled time, so lateness does
-						// not add up across frames.
+						// This must be taken before nextUpdate is overwritten. Two lines down
+						// lastUsedAnimationTime moves by whole consumed intervals, so lateness
+						// does not add up across frames.
 						float elapsedTime = lastTimeRunningAnimation - nextUpdate;
 						
 						nextUpdate = lastUsedAnimationTime + (framesToIncrement + 1)*animationFrameInterval;
-						lastUsedAnimationTime = lastTimeRunningAnimation - elapsedTime;
+						lastUsedAnimationTime = lastUsedAnimationTime + framesToIncrement*animationFrameInterval;
 					}
 				}
 				
@@ -331,9 +332,9 @@ public class MeshAnimator : MonoBehaviour, IUpdatableJalvedorBehaviour
 						} 
 						else 
 						{
-							// Wraps counting from 0, not from startFrame. Example: with endFrame
-							// 9, frame 11 becomes 2.
-							CurrentFrame = CurrentFrame % endFrame;
+							// Wraps within the range counting from startFrame. Example: with
+							// frames 0 to 9, frame 11 becomes 1.
+							CurrentFrame = startFrame + (CurrentFrame - startFrame) % (endFrame - startFrame + 1);
 						}
 						
 					} 
