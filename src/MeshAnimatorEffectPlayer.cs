@@ -148,6 +148,10 @@ public class MeshAnimatorEffectPlayer : MonoBehaviour
 			foreach (EffectsTiming effect_timing in a_particle_bone_info.timing)
 			{
 				EffectsContainer effect = InstantiateEffect(a_particle_bone_info.effectPrefab, particleBoneTransform, effect_timing, ref temp_particle_object);
+				if (effect == null)
+				{
+					continue;
+				}
 
 				if (!animationEffectMap.ContainsKey(effect_timing.animationName))
 				{	
