@@ -43,8 +43,10 @@ public class MeshAnimatorRandomSoundFXPlayer : MonoBehaviour
         {
             List<string> soundIdList = eventToSoundFXMap[pEventName];
             int count = soundIdList.Count;
+            if (count == 0)
+                return;
             // The upper bound is exclusive, so any index in the list can be picked; an empty list
-            // makes Next return 0 and the lookup fails.
+            // plays nothing.
             int randomIndex = radomIndexGenerator.Next(0, count);
             string sfxId = soundIdList[randomIndex];
             
