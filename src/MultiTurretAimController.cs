@@ -95,7 +95,7 @@ public class MultiTurretAimController : MonoBehaviour, ITurretedAimer
 		TurretJointRotator horizontalJoint = pGun.HorizontalRotationJoint;
 		var jointRotator = horizontalJoint ?? pGun.VerticalRotationJoint;
 		var neutralAimOrientation = jointRotator != null ? jointRotator.NeutralAimPose() : Vector3.forward;
-		return jointRotator.transform.position + neutralAimOrientation;
+		return (jointRotator != null ? jointRotator.transform.position : transform.position) + neutralAimOrientation;
 	}
 
 	public void Init(JalvedorRandom pRandom)
