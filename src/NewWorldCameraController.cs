@@ -353,7 +353,7 @@ public class NewWorldCameraController : MonoBehaviour
 	{
 		// Unlike the swipe handler this bound has no offset in its fraction, so at the far zoom
 		// limit the area is only ±pSwipeOffset.
-		TemppSwipeSizeMax = (pPinchPosition - pPinchValueMin) / (pPinchValueMax - pPinchValueMin) * pSwipeSizeMax * 0.4f;
+		TemppSwipeSizeMax = Mathf.Max(0f, (pPinchPosition - pPinchValueMin) / (pPinchValueMax - pPinchValueMin) * pSwipeSizeMax * 0.4f);
 		if (TempMovingX < -TemppSwipeSizeMax - pSwipeOffset)
 		{
 			TempMovingX = -TemppSwipeSizeMax - pSwipeOffset;
