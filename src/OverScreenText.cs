@@ -174,6 +174,7 @@ public class OverScreenText : ScriptableObject
         if(null == textRoot)
         {
             textRoot = (GameObject) Instantiate(Resources.Load("Prefabs/UIPrefabs/Popups/OverText", typeof(GameObject)));
+            textLinePrefab = null;
         }
 
         if(null == textLinePrefab)
