@@ -129,7 +129,10 @@ public class PathFollower : MonoBehaviour, JALVEDOR.Util.IUpdatableJalvedorBehav
         this.transformCached = this.transform;
 
         // Preload elements to avoid fly-weight
-        path = new AStarList<Point2D>();
+        if (path == null)
+        {
+            path = new AStarList<Point2D>();
+        }
         // Reserved capacity limits reallocation while paths are copied in.
         path.Reserve(42);
 
@@ -254,6 +257,11 @@ public class PathFollower : MonoBehaviour, JALVEDOR.Util.IUpdatableJalvedorBehav
             nextTile = path.Pop();
         }
 
+        if (transformCached == null)
+        {
+            return;
+        }
+
         targetPosition = GridUtil.TileCoordToWorldPoint(NextTile, Grid);
         // Fix height
         targetPosition.y = transformCached.position.y;
@@ -300,6 +308,11 @@ public class PathFollower : MonoBehaviour, JALVEDOR.Util.IUpdatableJalvedorBehav
     /// </summary>
     public void Stop()
     {
+        if (path == null)
+        {
+            path = new AStarList<Point2D>();
+        }
+
         path.Clear();
 
         // Stop may run from the Path setter before Awake has cached the transform.
