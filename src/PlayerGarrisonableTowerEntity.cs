@@ -26,14 +26,15 @@ public class PlayerGarrisonableTowerEntity : PlayerTowerEntity
     }
 
     /// <summary>
-    /// Subscribes on every scene object change, so repeated model swaps add the same handler again
-    /// while Dispose removes it once.
+    /// Subscribes on every scene object change, replacing any earlier subscription so that Dispose
+    /// removes it once.
     /// </summary>
     public override void SetSceneObject (GameObject pSceneObject)
     {
         base.SetSceneObject (pSceneObject);
 
         DataContainer<BuildingBindHeroesData> garrisonData = DataCenter.Instance.GetData<BuildingBindHeroesData> ("JALVEDOR.ZenriTia.SharedData.BuildingBindHerosData.Player.BUILDING_BIND_HERO");
+        garrisonData.OnDataChanged -= OnBuildingBindHeroesDataChangeHandler;
         garrisonData.OnDataChanged += OnBuildingBindHeroesDataChangeHandler;
         // Applies the current data right away instead of waiting for the first change event.
         OnBuildingBindHeroesDataChangeHandler (garrisonData.Data);
