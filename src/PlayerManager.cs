@@ -111,9 +111,14 @@ public class PlayerManager
 	{
 		MSG_REQUEST_CREATEROLE payload = new MSG_REQUEST_CREATEROLE();
 		
-		// Copies at most payload.Name.Length characters. This counts characters, not encoded
-		// bytes, so multi-byte UTF-8 characters can need more room than the buffer has.
-		System.Text.Encoding.UTF8.GetBytes(name, 0, Math.Min(payload.Name.Length, name.Length), payload.Name, 0);
+		// Copies as many whole characters as fit in payload.Name once encoded as UTF-8, so
+		// multi-byte characters never need more room than the buffer has.
+		int charCount = Math.Min(payload.Name.Length, name.Length);
+		while (charCount > 0 && (char.IsHighSurrogate(name[charCount - 1]) || System.Text.Encoding.UTF8.GetByteCount(name.Substring(0, charCount)) > payload.Name.Length))
+		{
+			charCount--;
+		}
+		System.Text.Encoding.UTF8.GetBytes(name, 0, charCount, payload.Name, 0);
 		
 		ZenriTiaServerConnection.Instance.SendMessage(payload);
 	}
