@@ -389,7 +389,11 @@ public class RankingManager
 
         //进入排行榜个人查询
         int tPageTemp = -1;
-        tPageTemp = Convert.ToInt32(nPage);
+        if (!int.TryParse(nPage, out tPageTemp))
+        {
+            OverScreenText.Push(TextHelper.GetText(153), OverScreenText.Intention.Error);
+            return;
+        }
         // The typed page is 1-based and the server page is 0-based, so an input of "5" requests
         // page 4.
         tPageTemp--;//服务器的页码比其次多1
@@ -416,7 +420,14 @@ public class RankingManager
 						"type;" + typeTemp
 					});
 
-        RankingRequestRankInfo(tPageTemp, typeTemp);
+        if (pType == RankingDataType.GuildBattlePower || pType == RankingDataType.GuildWealth)
+        {
+            RequestGangRank(pType == RankingDataType.GuildBattlePower ? 0 : 1, tPageTemp, string.Empty);
+        }
+        else
+        {
+            RankingRequestRankInfo(tPageTemp, typeTemp);
+        }
     }
 
     private void OnRequestRankingInfo(RankingDataPageType pPage, RankingDataType pType)
