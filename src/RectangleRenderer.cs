@@ -31,7 +31,7 @@ public class RectangleRenderer : MonoBehaviour
                                             "SubShader { Tags { \"Queue\" = \"Transparent\" \"RenderType\"=\"Transparent\"}" +
                                             "Pass { " +
                                             "BindChannels { Bind \"vertex\", vertex Bind \"color\", color }" +
-                                            " Blend Zero OneMinusDstColor " +
+                                            " Blend SrcAlpha OneMinusSrcAlpha " +
                                             "ZWrite Off Cull Off Fog { Mode Off }" +
                                             "} } }" );
             lineMaterial.hideFlags = HideFlags.HideAndDontSave;
