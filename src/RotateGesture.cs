@@ -44,9 +44,10 @@ public class RotateGesture : GenericGesture
             case InternalState.WaitingTwoTouches:
                 if (Input.mousePresent && Input.GetMouseButton(1))
                 {
-                    // The right mouse button records a start vector from the screen centre but
-                    // never leaves WaitingTwoTouches.
+                    // The right mouse button records a start vector from the screen centre and
+                    // moves on to TwoTouchesDown.
                     initialTouchVector = (Vector2)Input.mousePosition - new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+                    state = InternalState.TwoTouchesDown;
                 }
                 else if (Input.touchCount == 2)
                 {
@@ -57,9 +58,9 @@ public class RotateGesture : GenericGesture
 
             case InternalState.TwoTouchesDown:
             case InternalState.GestureDetected:
-                // Leaves this state unless the right button is held, so a rotate done only with
-                // touch is dropped here.
-                if (!Input.GetMouseButton(1) || (Input.multiTouchEnabled && Input.touchCount < 2))
+                // Leaves this state once neither the right button is held nor two touches are
+                // down.
+                if (!Input.GetMouseButton(1) && (!Input.multiTouchEnabled || Input.touchCount < 2))
                 {
                     state = InternalState.WaitingTwoTouches;
                     break;
@@ -120,7 +121,7 @@ public class RotateGesture : GenericGesture
 
     public override bool ProcessGesture()
     {
-        if ((Input.multiTouchEnabled && Input.touchCount < 2) || !Input.GetMouseButton(1))
+        if ((!Input.multiTouchEnabled || Input.touchCount < 2) && !Input.GetMouseButton(1))
         {
 			state = InternalState.WaitingTwoTouches;
             return false;
