@@ -71,6 +71,7 @@ public class SoundEffectPlayer : MonoBehaviour
 			fTimer -= Time.deltaTime;
 			if(fTimer<=0) // consumed over
 			{
+				bIsConsumeTime = false;
 				if(AudioPlayFinished != null)
 				{
 					AudioPlayFinished( soundEffectId );
