@@ -47,7 +47,7 @@ namespace System.Net.Sockets
 				byte[] outValue = BitConverter.GetBytes(0);
 
 				// Write SIO_VALS to Socket IOControl (Keep-alive=true, Keep_Alive interval, Keep_Alive-TimeOut):
-				socket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.KeepAlive, true);
+				socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
 				// Failures are reported only for SocketException; other exceptions from IOControl,
 				// for example on platforms without this control code, reach the caller.
 				socket.IOControl(IOControlCode.KeepAliveValues, inValue, outValue);
