@@ -56,9 +56,9 @@ public abstract class TurretJointRotator : MonoBehaviour
     {
         cachedJointTransform = transform;
         originalLocalOrientation = cachedJointTransform.localRotation;
-        // World equals inherited times local, so inherited is inverse(local) times world; the
+        // World equals inherited times local, so inherited is world times inverse(local); the
         // inverse is cached for every update.
-        originalInheritedOrientation = Quaternion.Inverse(cachedJointTransform.localRotation) * cachedJointTransform.rotation;
+        originalInheritedOrientation = cachedJointTransform.rotation * Quaternion.Inverse(cachedJointTransform.localRotation);
         inverseOriginalInheritedOrientation = Quaternion.Inverse(originalInheritedOrientation);
         // World forward at wake time; never updated afterwards.
         neutralAimPose = cachedJointTransform.forward;
