@@ -27,7 +27,7 @@ public class TurretVerticalConstrainedJointRotator : TurretVerticalJointRotator
 		// that aimConvergenceRateDeg allows.
 		pDeltaTime *= pPercentMaxRotationRate;
 		
-		float inheritedAngle = originalInheritedOrientation.eulerAngles.x;
+		float inheritedAngle = Mathf.DeltaAngle(0.0f, originalInheritedOrientation.eulerAngles.x);
 		
 		Vector3 aimDirection = pAimAlgorithm(this.cachedJointTransform.position, pTarget);
 		// Pitch is Atan2 of minus the height over the horizontal distance, because a positive X
