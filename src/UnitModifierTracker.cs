@@ -42,7 +42,7 @@ public class UnitModifierTracker : IDisposable
             // now survives this pass.
             modifierList.FastRemoveUnless((UnitModifier modifier, float param) =>
             {
-                return modifier.StartTime + modifier.Duration < param;
+                return modifier.StartTime + modifier.Duration >= param;
             }, pTimeProvider.Time );
         }
     }
