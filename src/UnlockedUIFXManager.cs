@@ -102,7 +102,7 @@ public class UnlockedUIFXManager : MonoBehaviour
 	{
 		// With nothing queued the timer is not started, so PlayFX never dequeues from an empty
 		// queue.
-		if (this.onShowEventQueue.Count == 0)
+		if (this.onShowEventQueue.Count == 0 || !this.CanPlayFX())
 		{
 			return;
 		}
