@@ -228,7 +228,7 @@ public class WorldCameraController : MonoBehaviour
 		{
 			// Mathf.Lerp clamps, so past the duration values hold at the target while position
 			// keeps converging.
-			float lerpTime = (Time.time - startTime) / localTweeningInfo.duration;
+			float lerpTime = localTweeningInfo.duration > 0f ? (Time.time - startTime) / localTweeningInfo.duration : 1f;
 			
 			// lerp zoom
 			zoomInputAccumulated = Mathf.Lerp(originalSetup.zoomInputAccumulated, localTweeningInfo.setup.zoomInputAccumulated, lerpTime);
@@ -258,9 +258,13 @@ public class WorldCameraController : MonoBehaviour
 			                                                (localTweeningInfo.duration) * 0.5f);
 
 			bool clampX, clampY;
-			// Clamping each frame can keep the position outside the target, which would keep the
-			// loop running until cancelled.
+			// Clamping each frame can keep the position outside the target, so once the duration
+			// has passed a clamped position ends the loop.
 			MovementLimitCheck(out clampX, out clampY);
+			if (lerpTime >= 1f && (clampX || clampY))
+			{
+				break;
+			}
 			
 			yield return null;
 		}
