@@ -65,6 +65,37 @@ namespace Tests.EndToEnd.Platform
         }
 
         [Fact]
+        public void AnEventWithoutALinkIsListedWithTheOthers()
+        {
+            lock (game.Servers.Http.Events)
+            {
+                // A plain event sent without a Url, then a shop event.
+                game.Servers.Http.Events.Add(new Dictionary<string, string>
+                {
+                    { "Name", "Town fair" }, { "Comment", "" }, { "Time", "" }, { "RewardComment", "" }, { "TaskID", "0" },
+                    { "ImageIcon", "1" }, { "SmallIcon", "" }, { "StartTime", "" }, { "EndTime", "" }, { "Remark", "" },
+                });
+                game.Servers.Http.Events.Add(new Dictionary<string, string>
+                {
+                    { "Name", "Gem week" }, { "Comment", "" }, { "Time", "" }, { "RewardComment", "" }, { "TaskID", "1" },
+                    { "ImageIcon", "1" }, { "SmallIcon", "" }, { "Url", "" }, { "StartTime", "" }, { "EndTime", "" }, { "Remark", "" },
+                });
+            }
+            game.Servers.Http.EventsOpen = true;
+
+            IGGSDKPlugin.AutoLogin();
+            bool loaded = game.RunUntil(() => DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data.GetCount() == 2);
+            game.Servers.Http.EventsOpen = false;
+            lock (game.Servers.Http.Events)
+            {
+                game.Servers.Http.Events.Clear();
+            }
+
+            Assert.True(loaded);
+            Assert.True(DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data.IsOpen);
+        }
+
+        [Fact]
         public void ThePromotedAppOpensWhenTheLoginGiftBoxCloses()
         {
             game.Servers.Http.Promotion = new Dictionary<string, string>
