@@ -68,5 +68,32 @@ namespace Tests.Buildings
             Assert.Single(grid.EntityList);
             Assert.True(grid.CanPlaceGridEntity(Building(10, 10), 2));
         }
+
+        [Fact]
+        public void ABuildingsRandomWalkableTileIsOnItsFootprintOutsideItsCore()
+        {
+            Footprint building = Building(10, 10);
+            for (int seed = 1; seed <= 40; seed++)
+            {
+                Point2D tile = GridUtil.GetRandomBuildingWalkableTile(building, new JALVEDOR.JalvedorRandom(seed));
+                Assert.InRange(tile.x, 10, 12);
+                Assert.InRange(tile.y, 10, 12);
+                Assert.NotEqual(new Point2D(11, 11), tile);
+            }
+        }
+
+        [Fact]
+        public void TilesTwoBuildingsDefendStayDefendedWhenOneLeaves()
+        {
+            Grid grid = NewGrid();
+            Footprint first = Building(10, 10), second = Building(13, 10);
+            grid.AddGridEntity(first);
+            grid.AddGridEntity(second);
+
+            grid.RemoveGridEntity(first);
+
+            Assert.True(grid.IsTileDefend(new Point2D(12, 10)));
+            Assert.False(grid.IsTileDefend(new Point2D(9, 10)));
+        }
     }
 }
