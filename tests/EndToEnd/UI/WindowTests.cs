@@ -91,6 +91,23 @@ namespace Tests.EndToEnd.UI
             thrown.None();
         }
 
+        [Fact]
+        public void AWindowClosedWhileStillQueuedLeavesTheNextWindowOpening()
+        {
+            using Thrown thrown = new Thrown();
+            MascotGreeting.OpenWindow("text");
+            Assert.True(game.RunUntil(() => Shown("MascotGreeting") != null, 5));
+            // Queued behind the greeting (as a window restored after a battle is), then every window closed before it loads.
+            ReportsSection.OpenWindow();
+            WindowManager.Instance.PopAllDialogs();
+            Assert.True(game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 5));
+            SettingSection.OpenWindow();
+            Assert.True(game.RunUntil(() => Shown("Setting") != null, 5), "Setting did not open");
+            WindowManager.Instance.PopAllDialogs();
+            Assert.True(game.RunUntil(() => WindowManager.Instance.GetLoadedDialogsCount() == 0, 5));
+            thrown.None();
+        }
+
         /// <summary>The close button the window's frame carries: the popup frame's, the section frame's close, else the window's own.</summary>
         private static void Close(WindowSceneController pWindow)
         {
