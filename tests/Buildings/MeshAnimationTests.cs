@@ -73,5 +73,53 @@ namespace Tests.Buildings
             Assert.Equal(new List<int> { 5 }, hitFrames);
             Assert.Equal(new Vector3(9, 0, 0), animator.GetParticleBone("muzzle").localPosition);
         }
+
+        /// <summary>An attack first played two seconds into the game starts at its first frames instead of ending at once.</summary>
+        [Fact]
+        public void AnAttackPlayedLateStartsAtItsFirstFrames()
+        {
+            MeshAnimator animator = Animator();
+            for (int i = 0; i < 40; i++)
+            {
+                EngineLoop.Frame(0.05f);
+            }
+            animator.Play("Attack");
+            for (int i = 0; i < 3; i++)
+            {
+                EngineLoop.Frame(0.05f);
+                animator.UpdateMonoBehaviour(JALVEDOR.Time.Default);
+            }
+            Assert.True(animator.IsPlaying);
+            Assert.InRange(animator.CurrentFrame, 0, 2);
+        }
+
+        /// <summary>A one-frame range played on repeat (a held pose) stays on that frame.</summary>
+        [Fact]
+        public void AHeldFrameStaysOnItsFrame()
+        {
+            MeshAnimator animator = Animator();
+            animator.PlayRange("Attack", true, 4, 4);
+            var frames = new List<int>();
+            for (int i = 0; i < 20; i++)
+            {
+                EngineLoop.Frame(0.05f);
+                animator.UpdateMonoBehaviour(JALVEDOR.Time.Default);
+                frames.Add(animator.CurrentFrame);
+            }
+            Assert.All(frames, f => Assert.Equal(4, f));
+        }
+
+        private static MeshAnimator Animator()
+        {
+            MeshAnimationGroup group = null;
+            MeshAnimationLoader.Instance.LoadAnimationGroup(7002, StoredGroup(10f, 10), g => group = g);
+            Assert.True(EngineLoop.RunUntil(() => group != null, 20, 0.02f));
+            var unit = new GameObject("unit");
+            unit.AddComponent<MeshFilter>();
+            unit.AddComponent<MeshRenderer>();
+            MeshAnimator animator = unit.AddComponent<MeshAnimator>();
+            animator.SetAnimationGroup(group);
+            return animator;
+        }
     }
 }
