@@ -45,6 +45,21 @@ namespace Tests.Framework
         }
 
         [Fact]
+        public void AListenerThatThrowsLeavesItsKeyWorking()
+        {
+            string key = Key("throws");
+            var got = new List<int>();
+            bool thrown = false;
+            NotificationCenter.Instance.AddListener<int>(key, n => { if (!thrown) { thrown = true; throw new System.InvalidOperationException(); } });
+            NotificationCenter.Instance.AddListener<int>(key, n => got.Add(n));
+
+            Assert.Throws<System.InvalidOperationException>(() => NotificationCenter.Instance.Notify(key, 1));
+            NotificationCenter.Instance.Notify(key, 2);
+
+            Assert.Contains(2, got);
+        }
+
+        [Fact]
         public void JointNotificationFiresOnceAfterAllKeys()
         {
             string a = Key("a"), b = Key("b");
