@@ -83,8 +83,9 @@ namespace JALVEDOR.ZenriTia.Buildings
 			{
 				UnitSpawner = new HeroBaseUnitSpawner(this);
 			}
-	        // Added on every call and removed only after a spawn completes, so calling this with
-	        // -1 repeatedly stacks handlers.
+	        // Removed before being added, so at most one handler is subscribed; it is removed
+	        // again after a spawn completes.
+	        UnitSpawner.HeroSpawned -= OnHeroMobileUnitSpawned;
 	        UnitSpawner.HeroSpawned += OnHeroMobileUnitSpawned;
 			if (pHeroID != -1)
 			{
@@ -267,7 +268,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 					playerHeroDataContainer.OnDataChanged += HeroDataChangeHandler;
 					// Whole seconds until revive, taken from the hero's DeathEndTime. Example:
 					// DeathEndTime 1000 at time 940 gives a 60 s timer.
-					float secondsUntilRevive = baseHero.DeathEndTime - Time.GetCurrentTimeStampSec ();
+					float secondsUntilRevive = (float)(baseHero.DeathEndTime - Time.GetCurrentTimeStampSec ());
 
 					NotificationCenter.Instance.Notify ( "HERO_REVIVE_TIMER_STARTED", baseHero.ServerIndexId, secondsUntilRevive );
 
@@ -290,7 +291,7 @@ namespace JALVEDOR.ZenriTia.Buildings
 			{
 				yield return null;
 			}
-			NotificationCenter.Instance.Notify ( "JALVEDOR.NC.Manager.Building.HERO_KILLED", IndexId, Mathf.FloorToInt(pBaseHero.DeathEndTime - Time.GetCurrentTimeStampSec ()), this.SceneObject.transform );
+			NotificationCenter.Instance.Notify ( "JALVEDOR.NC.Manager.Building.HERO_KILLED", IndexId, Mathf.FloorToInt((float)(pBaseHero.DeathEndTime - Time.GetCurrentTimeStampSec ())), this.SceneObject.transform );
 		}
 		
         /// <summary>

@@ -43,6 +43,7 @@ namespace JALVEDOR.ZenriTia.PVP
 		private bool wasAllHeroInfoReceived;
 		private bool wasAllBuildingInfoReceived;
 		private bool wasAllSoldierLevelInfoReceived;
+		private bool finishRequested;
 		private List<MSG_RESP_BUILDINFO> unprocessedBuildingInfo;
 		private List<MSG_RESP_SOLDIERINFO> unprocessedSoldierInfo;
 
@@ -245,6 +246,12 @@ namespace JALVEDOR.ZenriTia.PVP
 		
 		private void OnPVPBattleFinishRequest()
 		{
+			if (finishRequested)
+			{
+				return;
+			}
+			finishRequested = true;
+
 			InputController.OnBattleOver();
 			
 			// the finish message is sent two frames later, so that calls still pending
@@ -439,8 +446,13 @@ namespace JALVEDOR.ZenriTia.PVP
 				{
 					MSG_RESP_BUILDINFO info = unprocessedBuildingInfo[i];
 					ProcessBuildingInfo(info);
+					if (info.EndFlag == 1)
+					{
+						wasAllBuildingInfoReceived = true;
+					}
 				}
 				unprocessedBuildingInfo.Clear();
+				CheckAndHandleUnprocessedSoldierInfo();
 			}
 		}
 		
@@ -452,8 +464,8 @@ namespace JALVEDOR.ZenriTia.PVP
 			if (wasAllHeroInfoReceived)
 			{
 				ProcessBuildingInfo(response);
-				// EndFlag is only checked for messages handled directly. A final message that was
-				// buffered and replayed later never sets wasAllBuildingInfoReceived.
+				// EndFlag is checked here for messages handled directly. A final message that was
+				// buffered sets wasAllBuildingInfoReceived when it is replayed.
 				if (response.EndFlag == 1)
 				{
 					wasAllBuildingInfoReceived = true;

@@ -237,6 +237,7 @@ namespace JALVEDOR.ZenriTia.UI
 				// Stats are read at the hero's current level, not from the base table entry.
 				HeroData heroData = HeroData.AtLevel(originalData, pHeroEntity.Lvl);
 
+				NGUITools.SetActive(HeroTexture.gameObject, true);
 				TextureImageManager.Instance.SetHeroBasePose(heroId, HeroTexture);
 
 				HeroNameLabel.text = GameData.Instance.Textdata.GetTextEntry(heroData.NameId).Text;
@@ -328,6 +329,10 @@ namespace JALVEDOR.ZenriTia.UI
                 TalentLabel.text = GameData.Instance.Textdata.GetTextEntry(heroTalentData.NameId).Text;
 				// The talent level is shown out of 5.
 				TalentLevelLabel.text = TextHelper.GetDividedText(heroTalentData.Level, 5);
+			}
+			else
+			{
+				ClearTalentInfo();
 			}
 		}
 		private void ClearTalentInfo()
