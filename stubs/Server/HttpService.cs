@@ -114,7 +114,7 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// The maintenance/config JSON (startup-network.md §2.3): the maintenance message, versions and bulletin of the
+		/// The maintenance/config JSON: the maintenance message, versions and bulletin of the
 		/// options, this login server; the promotion, offer, cash and rating flags "1" while the service holds a promotion,
 		/// offers the offer wall, cash, the rating reward.
 		/// </summary>
@@ -241,7 +241,7 @@ namespace StandInServer
 			}
 		}
 
-		/// <summary>Anonymous sign-in JSON (startup-network.md §2.1), or errCode 1 for a missing guest or a bad signature.</summary>
+		/// <summary>Anonymous sign-in JSON, or errCode 1 for a missing guest or a bad signature.</summary>
 		public string AnonymousLogin(string pGuest, string pAppKey, string pSignature)
 		{
 			if (string.IsNullOrEmpty(pGuest))
