@@ -10,7 +10,7 @@ using static Tests.Base.BaseFixture;
 namespace Tests.Base
 {
     /// <summary>
-    /// P12/P13: army camps fed with the soldier messages the server sends (1401 SOLDIERINFO, 1409 BUILDSOLDIERINFO,
+    /// Army camps fed with the soldier messages the server sends (1401 SOLDIERINFO, 1409 BUILDSOLDIERINFO,
     /// 1404 CREATESOLDIER, 1406 CANCELSOLDIER, 1407 SOLDIERCOMPLETE), the housing they fill, and the training center's
     /// levels (1410 SOLDIERLEVEL, 1413 UPGRADESOLDIERCOMPLETE). Soldier spaces: 1 and 2 take 1, 3 takes 2, 4 takes 5.
     /// </summary>

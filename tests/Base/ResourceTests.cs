@@ -8,7 +8,7 @@ using static Tests.Base.BaseFixture;
 
 namespace Tests.Base
 {
-    /// <summary>P10: mines fill on PlayerBaseResourceManager's timer up to their storage, and the player's gold and mana are spread over the vaults.</summary>
+    /// <summary>Mines fill on PlayerBaseResourceManager's timer up to their storage, and the player's gold and mana are spread over the vaults.</summary>
     [Collection("Engine")]
     public class ResourceTests
     {

@@ -8,7 +8,7 @@ using static Tests.Base.BaseFixture;
 namespace Tests.Base
 {
     /// <summary>
-    /// P4/P5: what the shop may still offer and which upgrades are open, from the town hall's level and the buildings the
+    /// What the shop may still offer and which upgrades are open, from the town hall's level and the buildings the
     /// server reports (1302 BUILDINFO, 1301 CREATEBUILD, 1304 BUILDCOMPLETE).
     /// </summary>
     [Collection("Engine")]

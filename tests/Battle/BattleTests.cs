@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests.Battle
 {
-    /// <summary>L1: the battle engine runs headless on the engine stand-in, from a base layout and deploys to its result.</summary>
+    /// <summary>The battle engine runs headless on the engine stand-in, from a base layout and deploys to its result.</summary>
     [Collection("Engine")]
     public class BattleTests
     {

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests.Buildings
 {
-    /// <summary>P4/P5: where a building may stand on the base grid, and what it holds after a move.</summary>
+    /// <summary>Where a building may stand on the base grid, and what it holds after a move.</summary>
     public class GridPlacementTests
     {
         private class Footprint : IGridEntity

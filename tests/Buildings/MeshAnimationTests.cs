@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.Buildings
 {
-    /// <summary>L1 timing: a unit's stored animation group loads, plays, and fires its attack event once per swing.</summary>
+    /// <summary>Timing: a unit's stored animation group loads, plays, and fires its attack event once per swing.</summary>
     [Collection("Engine")]
     public class MeshAnimationTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests.Data
 {
-    /// <summary>L13: the shipped game data loads through GameData and each bag answers its lookups. In the Engine collection: an
+    /// <summary>The shipped game data loads through GameData and each bag answers its lookups. In the Engine collection: an
     /// engine test points Resources at another folder for a while.</summary>
     [Collection("Engine")]
     public class GameDataTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.DebugTools
 {
-    /// <summary>D1: the battle settings panel sends the kill and destroy orders the battle listens to and writes its toggles
+    /// <summary>The battle settings panel sends the kill and destroy orders the battle listens to and writes its toggles
     /// into the shared BattleSettingsData.</summary>
     [Collection("Engine")]
     public class DebugBattleSettingsTests

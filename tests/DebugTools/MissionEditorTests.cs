@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests.DebugTools
 {
     /// <summary>
-    /// D4: the mission editor reads the dungeon file, checks each mission's layout on a scratch grid and writes the file back;
+    /// The mission editor reads the dungeon file, checks each mission's layout on a scratch grid and writes the file back;
     /// from its scene, its menu loads a mission, creates a building and saves.
     /// </summary>
     [Collection("Engine")]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.DebugTools
 {
-    /// <summary>D9: the memory averages are the means of the rows written, each data write counted once.</summary>
+    /// <summary>The memory averages are the means of the rows written, each data write counted once.</summary>
     [Collection("Engine")]
     public class ProfilerTestsTests
     {

@@ -7,8 +7,8 @@ using Xunit;
 namespace Tests.DebugTools
 {
     /// <summary>
-    /// D6, D8, D10: each test scene, booted as `--scene NAME` boots it, runs to its end on its own (the skill scene then
-    /// spawns a skill from its button) with no exception or error logged (D11's scene: BattleTests).
+    /// Each test scene, booted as `--scene NAME` boots it, runs to its end on its own (the skill scene then
+    /// spawns a skill from its button) with no exception or error logged (the battle scene: BattleTests).
     /// </summary>
     [Collection("Engine")]
     public class TestScenesTests
@@ -41,7 +41,7 @@ namespace Tests.DebugTools
         }
 
         /// <summary>
-        /// D8: a hero asset picked in the scene's list (one of it spawned), then Spawn Skill: its enhancement and timed-damage
+        /// A hero asset picked in the scene's list (one of it spawned), then Spawn Skill: its enhancement and timed-damage
         /// effects play on the target, and their callbacks run as the scene's timer advances.
         /// </summary>
         private static void SpawnSkill(List<string> pLogged)

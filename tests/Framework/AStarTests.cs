@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Framework
 {
-    /// <summary>L2: the generic A* over a small 4-connected grid with walls.</summary>
+    /// <summary>The generic A* over a small 4-connected grid with walls.</summary>
     public class AStarTests
     {
         private sealed class Grid : AStarStorage<(int, int)>, AStarEnvironment<(int, int)>

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Framework
 {
-    /// <summary>L8/L9: the engine-free coroutine processor and the generic stack pool.</summary>
+    /// <summary>The engine-free coroutine processor and the generic stack pool.</summary>
     public class CoroutineAndPoolTests
     {
         private sealed class ManualTime : ITime

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests.Framework
 {
-    /// <summary>L3–L8: the framework parts that run on the engine's frames.</summary>
+    /// <summary>The framework parts that run on the engine's frames.</summary>
     [Collection("Engine")]
     public class EngineFrameworkTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests.Modes
 {
-    /// <summary>P22/P25: the combat log of a battle result (defender losses; attacker losses; spells lost).</summary>
+    /// <summary>The combat log of a battle result (defender losses; attacker losses; spells lost).</summary>
     public class BattleResultDataTests
     {
         private static BattleResultData Parse(string pLog)

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.Modes
 {
-    /// <summary>P26/P39: a battle recorded by BattleRecorder, written, read back and played through ReplayTime/ReplayInput.</summary>
+    /// <summary>A battle recorded by BattleRecorder, written, read back and played through ReplayTime/ReplayInput.</summary>
     public class ReplayTests
     {
         private sealed class Clock : ITime

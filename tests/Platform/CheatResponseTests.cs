@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Platform
 {
-    /// <summary>P46: a detection by the anti-cheat detector reaches CheatResponder, which keeps the cheater message on screen.</summary>
+    /// <summary>A detection by the anti-cheat detector reaches CheatResponder, which keeps the cheater message on screen.</summary>
     [Collection("Engine")]
     public class CheatResponseTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.Platform
 {
-    /// <summary>P31: the day cards DailyLoginManager builds from the server's streak (1913), over the shipped 7-day DailyLogin data.</summary>
+    /// <summary>The day cards DailyLoginManager builds from the server's streak (1913), over the shipped 7-day DailyLogin data.</summary>
     [Collection("Engine")]
     public class DailyLoginTests
     {

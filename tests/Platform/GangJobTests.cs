@@ -11,7 +11,7 @@ using GangJob = JALVEDOR.ZenriTia.SharedData.GangSharedData.GangJob;
 namespace Tests.Platform
 {
     /// <summary>
-    /// P34: what a gang member may do by job, as the gang screens decide from the job GangManager keeps from the
+    /// What a gang member may do by job, as the gang screens decide from the job GangManager keeps from the
     /// server (2207 own gang info, 2257 gang broadcasts).
     /// </summary>
     [Collection("Engine")]

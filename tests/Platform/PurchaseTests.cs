@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Platform
 {
-    /// <summary>P41: a gem purchase goes the game's own way (shop item notice, SopManager, the SDK) and ends unpaid.</summary>
+    /// <summary>A gem purchase goes the game's own way (shop item notice, SopManager, the SDK) and ends unpaid.</summary>
     [Collection("Engine")]
     public class PurchaseTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Platform
 {
-    /// <summary>P37: RankingManager's pager: which page a pager button or a typed page asks the server for, after a page of 10 arrived.</summary>
+    /// <summary>RankingManager's pager: which page a pager button or a typed page asks the server for, after a page of 10 arrived.</summary>
     [Collection("Engine")]
     public class RankingPageTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.UI
 {
-    /// <summary>P24: the tutorial's steps start, complete and are skipped through their notices.</summary>
+    /// <summary>The tutorial's steps start, complete and are skipped through their notices.</summary>
     public class TutorialManagerTests
     {
         private const string START = "JALVEDOR.NC.Manager.Tutorial.TUTORIAL_START_STEP";

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Tests.EndToEnd
 {
-	/// <summary>P12 training soldiers in an army camp, P13 upgrading a soldier type, P14 re-arming traps.</summary>
+	/// <summary>Training soldiers in an army camp, upgrading a soldier type, re-arming traps.</summary>
 	// Run after the battles: the heroes and the spell left behind join the attacking army, whose HUD the host cannot show yet.
 	[Collection("Zz army, hero and magic jobs")]
 	public class ArmyJobsTests
@@ -83,7 +83,7 @@ namespace Tests.EndToEnd
 		}
 
 		/// <summary>
-		/// P13 from the upgrade screen (UnitInfoSection): it shows the current level's price; short of gold, its prompt asks
+		/// From the upgrade screen (UnitInfoSection): it shows the current level's price; short of gold, its prompt asks
 		/// the gems for the rest, and the server takes the shown gold and those gems.
 		/// </summary>
 		[Fact]
@@ -128,7 +128,7 @@ namespace Tests.EndToEnd
 		}
 
 		/// <summary>
-		/// P14 from a set-off trap's menu: its re-arm button shows the trap's level price; with 10 gold, pressed, it opens the
+		/// From a set-off trap's menu: its re-arm button shows the trap's level price; with 10 gold, pressed, it opens the
 		/// gem prompt for the rest, and confirmed, the server arms the trap for the gold and those gems.
 		/// </summary>
 		[Fact]

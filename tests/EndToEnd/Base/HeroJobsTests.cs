@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests.EndToEnd
 {
-	/// <summary>P15–P20: hiring, the hero bag, consuming and re-rolling, hero base, garrison and revive.</summary>
+	/// <summary>Hiring, the hero bag, consuming and re-rolling, hero base, garrison and revive.</summary>
 	// Run after the battles: the heroes and the spell left behind join the attacking army, whose HUD the host cannot show yet.
 	[Collection("Zz army, hero and magic jobs")]
 	public class HeroJobsTests
@@ -44,7 +44,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(shards - exchange.HeroChipNum, StartedGame.Player.Shards);
 		}
 
-		/// <summary>P16: the bag's hero item opens its info, where it is locked; the bag's add-slot button buys a slot.</summary>
+		/// <summary>The bag's hero item opens its info, where it is locked; the bag's add-slot button buys a slot.</summary>
 		[Fact]
 		public void BagItemOpensItsInfoWhereItIsLockedAndASlotIsBought()
 		{
@@ -75,7 +75,7 @@ namespace Tests.EndToEnd
 			thrown.None();
 		}
 
-		/// <summary>P17: the info's consume button, the trainee picked in the consume window, its consume button; then a talent re-roll.</summary>
+		/// <summary>The info's consume button, the trainee picked in the consume window, its consume button; then a talent re-roll.</summary>
 		[Fact]
 		public void ConsumedHeroFeedsTheOtherAndATalentReRollIsConfirmed()
 		{
@@ -111,7 +111,7 @@ namespace Tests.EndToEnd
 			Assert.Equal(offered, main.TalentId);
 		}
 
-		/// <summary>P17: a hero at its star's top level, with the gold, honor and mission flames its entry names, starred up from its info.</summary>
+		/// <summary>A hero at its star's top level, with the gold, honor and mission flames its entry names, starred up from its info.</summary>
 		[Fact]
 		public void HeroAtItsTopLevelIsStarredUp()
 		{

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.EndToEnd
 {
-	/// <summary>P21: buying a spell at the Relic Hall and upgrading it (with the speed-up).</summary>
+	/// <summary>Buying a spell at the Relic Hall and upgrading it (with the speed-up).</summary>
 	// Run after the battles: the heroes and the spell left behind join the attacking army, whose HUD the host cannot show yet.
 	[Collection("Zz army, hero and magic jobs")]
 	public class MagicJobsTests

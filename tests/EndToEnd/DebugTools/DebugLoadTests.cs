@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests.EndToEnd.DebugTools
 {
     /// <summary>
-    /// D2: the developer login screen, booted by the host as the editor opens its scene, logs in through its own
+    /// The developer login screen, booted by the host as the editor opens its scene, logs in through its own
     /// server field (127.0.0.1) with the platform sign-in off and reaches the base. It replaces the running scenes
     /// and logs in anew, so it runs in a host process of its own, not in the shared started game.
     /// </summary>

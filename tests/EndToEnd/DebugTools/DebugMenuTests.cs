@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests.EndToEnd.DebugTools
 {
     /// <summary>
-    /// D1: the debug menu the base's logic scene holds opens on F1; its "Reset Tutorial" reaches the server, and its
+    /// The debug menu the base's logic scene holds opens on F1; its "Reset Tutorial" reaches the server, and its
     /// Attack ID field takes a typed id that the attack button sends on.
     /// </summary>
     public class DebugMenuTests

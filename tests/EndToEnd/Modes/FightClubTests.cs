@@ -17,7 +17,7 @@ using FightClubBattleResult = JALVEDOR.ZenriTia.FightClub.FightClubBattleResult;
 namespace Tests.EndToEnd.Modes
 {
 	/// <summary>
-	/// The fight club screen: the server's arena rank, tries and opponents reach the screen's data; P39: an arena challenge
+	/// The fight club screen: the server's arena rank, tries and opponents reach the screen's data; an arena challenge
 	/// (1704/1705) fought until a base falls (1711) to its result, its replay, then extra tries (1712/1713).
 	/// </summary>
 	public class FightClubTests

@@ -74,7 +74,7 @@ namespace Tests.EndToEnd.Modes
 		}
 
 		/// <summary>
-		/// P40: a turf tactics run of the lowest tier (1830-1836: waves asked for and started, the end button's finish), then
+		/// A turf tactics run of the lowest tier (1830-1836: waves asked for and started, the end button's finish), then
 		/// a boss fight (1850-1855), each from HBGSection's challenge to the results screen's button and back to the base.
 		/// </summary>
 		[Fact]

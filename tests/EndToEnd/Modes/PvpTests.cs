@@ -18,7 +18,7 @@ using static JALVEDOR.NC.Manager.PVPBattleNotification;
 
 namespace Tests.EndToEnd.Modes
 {
-    /// <summary>P22 PvP attack, P25 reports, P26 replay, P27 visit: each from the base screen back to the base.</summary>
+    /// <summary>PvP attack, reports, replay, visit: each from the base screen back to the base.</summary>
     public class PvpTests
     {
         private readonly StartedGame game = StartedGame.Instance;

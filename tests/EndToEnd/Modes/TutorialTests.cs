@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests.EndToEnd.Modes
 {
-	/// <summary>P24: a new save's tutorial, from the mascot's greeting through its pages to the tutorial battle and back, then its hire steps up to the missions step.</summary>
+	/// <summary>A new save's tutorial, from the mascot's greeting through its pages to the tutorial battle and back, then its hire steps up to the missions step.</summary>
 	public class TutorialTests
 	{
 		private readonly StartedGame game = StartedGame.Instance;

@@ -12,9 +12,9 @@ using Xunit;
 namespace Tests.EndToEnd.Platform
 {
     /// <summary>
-    /// P42: binding the account to the device's account from the settings window, then switching to it, and the platform
+    /// Binding the account to the device's account from the settings window, then switching to it, and the platform
     /// service's check (maintenance, update and bulletin prompts), asked again from the running game;
-    /// P47: the push sign-up the platform login makes (the code schedules no local notifications of its own).
+    /// The push sign-up the platform login makes (the code schedules no local notifications of its own).
     /// </summary>
     public class AccountTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.EndToEnd.Platform
 {
     /// <summary>
-    /// P43: the events the platform service publishes, in the gift box's events tab, and its app promotion, shown when
+    /// The events the platform service publishes, in the gift box's events tab, and its app promotion, shown when
     /// the login gift box closes; both as the SDK's start (its auto login) loads them.
     /// </summary>
     public class EventTests : ThrownLog

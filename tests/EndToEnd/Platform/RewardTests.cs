@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests.EndToEnd.Platform
 {
-    /// <summary>P28-P31: mail goods, gift box tasks and the daily login reward, claimed from the gift box's rows; achievements.</summary>
+    /// <summary>Mail goods, gift box tasks and the daily login reward, claimed from the gift box's rows; achievements.</summary>
     public class RewardTests : ThrownLog
     {
         private readonly StartedGame game = StartedGame.Instance;

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.EndToEnd.Platform
 {
     /// <summary>
-    /// P44: the settings window's music switch turns the music off and on, shows it and keeps the choice in PlayerPrefs;
+    /// The settings window's music switch turns the music off and on, shows it and keeps the choice in PlayerPrefs;
     /// its language button opens the language window, whose choice of a language with texts reloads them (and builds the gift
     /// box again: an offered rating reward is asked for, then listed).
     /// </summary>

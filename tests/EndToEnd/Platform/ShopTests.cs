@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.EndToEnd.Platform
 {
-    /// <summary>P41: a gem pack bought from the shop ends unpaid at the billing stand-in; P43: free gold opens the offer wall.</summary>
+    /// <summary>A gem pack bought from the shop ends unpaid at the billing stand-in; free gold opens the offer wall.</summary>
     public class ShopTests
     {
         private readonly StartedGame game = StartedGame.Instance;
