@@ -920,10 +920,10 @@ public class GiftBoxManager
 	string GetBuildingIcon( int pBuildingID )
 	{
 		string buildIcon = string.Empty;
-		BuT buildID = (BuT)pBuildingID;
-		switch(buildID)
+		BuildingDataBag.BuildingType buildingType = (BuildingDataBag.BuildingType)pBuildingID;
+		switch(buildingType)
 		{
-		case BuT.BuTIcMafia:
+		case BuildingDataBag.BuildingType.HereBeGangsters:
 			buildIcon = "HBG_icon";
 			break;
 		}
