@@ -31,33 +31,33 @@ public class ShopItemTag:MonoBehaviour
 	
 	public void SetData(ShopItemTag.TagType pType)
 	{
-		string text = string.Empty;
-		string text2 = string.Empty;
+		string labelText = string.Empty;
+		string backgroundSpriteName = string.Empty;
 		// White is kept only if pType matches no case; the label text and sprite name then stay
 		// empty.
-		Color red = Color.white;
+		Color tagColor = Color.white;
 		if (pType == ShopItemTag.TagType.Animated)
 		{
-			red = new Color(52f / 255f, 254f / 255f, 1f);
-			text = TextHelper.GetText(34189);
-			text2 = "label_animated";
+			tagColor = new Color(52f / 255f, 254f / 255f, 1f);
+			labelText = TextHelper.GetText(34189);
+			backgroundSpriteName = "label_animated";
 		}
 		else if (pType == ShopItemTag.TagType.Seasonal)
 		{
-			red = new Color(55f / 255f, 252f / 255f, 164f / 255f);
-			text = TextHelper.GetText(34190);
-			text2 = "label_seasonal";
+			tagColor = new Color(55f / 255f, 252f / 255f, 164f / 255f);
+			labelText = TextHelper.GetText(34190);
+			backgroundSpriteName = "label_seasonal";
 			
 		}
 		else if (pType == ShopItemTag.TagType.Sale)
 		{
-			text = TextHelper.GetText(34188);
-			red = new Color(250f / 255f, 184f / 255f, 0f);
-			text2 = "label_sale";
+			labelText = TextHelper.GetText(34188);
+			tagColor = new Color(250f / 255f, 184f / 255f, 0f);
+			backgroundSpriteName = "label_sale";
 		}
 		
-		this.labelName.text = text;
-		this.labelName.color = red;
-		this.spriteBackground.spriteName = text2;
+		this.labelName.text = labelText;
+		this.labelName.color = tagColor;
+		this.spriteBackground.spriteName = backgroundSpriteName;
 	}
 }
