@@ -88,23 +88,23 @@ namespace JALVEDOR.ZenriTia.FightClub
             foreach (System.Collections.Generic.KeyValuePair<int, JALVEDOR.ZenriTia.Buildings.BuildingEntity> current in buildingsTable)
             {
                 JALVEDOR.ZenriTia.Buildings.BuildingEntity entity = current.Value;
-                int num = 0;
+                int squaredDistance = 0;
                 Rectangle nonWalkableArea = entity.NonWalkableArea;
                 // The non-walkable area is stored relative to the building, so it is shifted by
                 // the building's top-left coordinates before measuring.
                 nonWalkableArea.TopLeft = nonWalkableArea.TopLeft + entity.TopLeftCoords;
-                JALVEDOR.ZenriTia.Battle.BattleUtils.GetClosestCorner(pUnit.CurrentPosition, nonWalkableArea, out num);
+                JALVEDOR.ZenriTia.Battle.BattleUtils.GetClosestCorner(pUnit.CurrentPosition, nonWalkableArea, out squaredDistance);
                 // Strictly less, so a building exactly at the range edge is left out.
-                bool flag = (float)num < pRange;
-                if (flag)
+                bool inRange = (float)squaredDistance < pRange;
+                if (inRange)
                 {
                     JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity battleBuildingEntity = entity as JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity;
                     FightClubBattleController controller = battleController as FightClubBattleController;
-                    bool flag2 = JALVEDOR.ZenriTia.Battle.BattleUtils.IsDestroyable(battleBuildingEntity);
-                    bool flag3 = battleBuildingEntity == controller.GetOwnBase(pTeam);
+                    bool isDestroyable = JALVEDOR.ZenriTia.Battle.BattleUtils.IsDestroyable(battleBuildingEntity);
+                    bool isOwnBase = battleBuildingEntity == controller.GetOwnBase(pTeam);
 
-                    bool flag4 = !battleBuildingEntity.IsDestroyed && flag2 && !battleBuildingEntity.IsWall() && flag3;
-                    if (flag4)
+                    bool isCandidate = !battleBuildingEntity.IsDestroyed && isDestroyable && !battleBuildingEntity.IsWall() && isOwnBase;
+                    if (isCandidate)
                     {
                         pOutputList.Add(battleBuildingEntity);
                     }
@@ -133,24 +133,24 @@ namespace JALVEDOR.ZenriTia.FightClub
             pDistance = 2.1474836E+09f;
             foreach (JALVEDOR.ZenriTia.Buildings.BuildingEntity current in buildingsTable.Values)
             {
-                int num = 0;
+                int squaredDistance = 0;
                 Rectangle nonWalkableArea = current.NonWalkableArea;
                 nonWalkableArea.TopLeft = nonWalkableArea.TopLeft + current.TopLeftCoords;
-                JALVEDOR.ZenriTia.Battle.BattleUtils.GetClosestCorner(pPoint, nonWalkableArea, out num);
+                JALVEDOR.ZenriTia.Battle.BattleUtils.GetClosestCorner(pPoint, nonWalkableArea, out squaredDistance);
                 // Only a strictly closer building replaces the current best, so on ties the first
                 // one found is kept.
-                bool flag = (float)num < pDistance;
-                if (flag)
+                bool isCloser = (float)squaredDistance < pDistance;
+                if (isCloser)
                 {
                     JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity battleBuildingEntity = current as JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity;
                     FightClubBattleController controller = battleController as FightClubBattleController;
-                    bool flag2 = JALVEDOR.ZenriTia.Battle.BattleUtils.IsDestroyable(battleBuildingEntity);
-                    bool flag3 = battleBuildingEntity == controller.GetOwnBase(pTeam);
+                    bool isDestroyable = JALVEDOR.ZenriTia.Battle.BattleUtils.IsDestroyable(battleBuildingEntity);
+                    bool isOwnBase = battleBuildingEntity == controller.GetOwnBase(pTeam);
 
-                    bool flag4 = !battleBuildingEntity.IsDestroyed && flag2 && !battleBuildingEntity.IsWall() && flag3;
-                    if (flag4)
+                    bool isCandidate = !battleBuildingEntity.IsDestroyed && isDestroyable && !battleBuildingEntity.IsWall() && isOwnBase;
+                    if (isCandidate)
                     {
-                        pDistance = (float)num;
+                        pDistance = (float)squaredDistance;
                         result = battleBuildingEntity;
                     }
                 }
