@@ -95,7 +95,7 @@ namespace JALVEDOR.ZenriTia.FightClub
                 nonWalkableArea.TopLeft = nonWalkableArea.TopLeft + entity.TopLeftCoords;
                 JALVEDOR.ZenriTia.Battle.BattleUtils.GetClosestCorner(pUnit.CurrentPosition, nonWalkableArea, out squaredDistance);
                 // Strictly less, so a building exactly at the range edge is left out.
-                bool inRange = (float)squaredDistance < pRange;
+                bool inRange = squaredDistance < pRange;
                 if (inRange)
                 {
                     JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity battleBuildingEntity = entity as JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity;
@@ -130,7 +130,7 @@ namespace JALVEDOR.ZenriTia.FightClub
         {
             JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity result = null;
             // Starts near int.MaxValue, so any real corner distance replaces it.
-            pDistance = 2.1474836E+09f;
+            pDistance = int.MaxValue;
             foreach (JALVEDOR.ZenriTia.Buildings.BuildingEntity current in buildingsTable.Values)
             {
                 int squaredDistance = 0;
@@ -139,7 +139,7 @@ namespace JALVEDOR.ZenriTia.FightClub
                 JALVEDOR.ZenriTia.Battle.BattleUtils.GetClosestCorner(pPoint, nonWalkableArea, out squaredDistance);
                 // Only a strictly closer building replaces the current best, so on ties the first
                 // one found is kept.
-                bool isCloser = (float)squaredDistance < pDistance;
+                bool isCloser = squaredDistance < pDistance;
                 if (isCloser)
                 {
                     JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity battleBuildingEntity = current as JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity;
@@ -150,7 +150,7 @@ namespace JALVEDOR.ZenriTia.FightClub
                     bool isCandidate = !battleBuildingEntity.IsDestroyed && isDestroyable && !battleBuildingEntity.IsWall() && isOwnBase;
                     if (isCandidate)
                     {
-                        pDistance = (float)squaredDistance;
+                        pDistance = squaredDistance;
                         result = battleBuildingEntity;
                     }
                 }
