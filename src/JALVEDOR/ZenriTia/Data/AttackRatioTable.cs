@@ -30,10 +30,10 @@ namespace JALVEDOR.ZenriTia.Data
 			xmlDocument.XmlResolver = null;
 			xmlDocument.LoadXml(pXmlString);
 			XmlElement documentElement = xmlDocument.DocumentElement;
-			int num = XmlHelper.CountChildElements(documentElement, "List");
+			int tableSize = XmlHelper.CountChildElements(documentElement, "List");
 			// The table is square, sized by the number of attack rows, so defense types must also
 			// stay within 1 to N. Pairs not listed in the data stay at 0.
-			attackDefenseRatio = new float[num, num];
+			attackDefenseRatio = new float[tableSize, tableSize];
 			XmlNodeList childNodes = documentElement.ChildNodes;
 			foreach (XmlNode item in childNodes)
 			{
@@ -45,7 +45,7 @@ namespace JALVEDOR.ZenriTia.Data
 				if (xmlElement.Name.Equals("List"))
 				{
 					int attackType = XmlHelper.ReadIntegerAttribute(xmlElement, "AttackType");
-					ProcessDefenseItems(num, attackType, xmlElement);
+					ProcessDefenseItems(tableSize, attackType, xmlElement);
 				}
 			}
 		}
@@ -78,9 +78,9 @@ namespace JALVEDOR.ZenriTia.Data
 				XmlElement xmlElement = (XmlElement)item;
 				if (xmlElement.Name.Equals("Items"))
 				{
-					int num2 = XmlHelper.ReadIntegerAttribute(xmlElement, "DefenseType");
+					int defenseType = XmlHelper.ReadIntegerAttribute(xmlElement, "DefenseType");
 					float value = XmlHelper.ReadFloatAttribute(xmlElement, "Ratio");
-					attackDefenseRatio[pAttackType - 1, num2 - 1] = value;
+					attackDefenseRatio[pAttackType - 1, defenseType - 1] = value;
 				}
 			}
 		}
