@@ -45,8 +45,8 @@ namespace JALVEDOR.ZenriTia.Data
 		private void LoadLevels(XmlElement pXmlElem)
 		{
 			XmlNodeList childNodes = pXmlElem.ChildNodes;
-			int num = XmlHelper.CountChildElements(pXmlElem, "List");
-			effectLevelTable = new int[num];
+			int levelCount = XmlHelper.CountChildElements(pXmlElem, "List");
+			effectLevelTable = new int[levelCount];
 			foreach (XmlNode item in childNodes)
 			{
 				if (!(item is XmlElement))
@@ -56,10 +56,10 @@ namespace JALVEDOR.ZenriTia.Data
 				XmlElement xmlElement = (XmlElement)item;
 				if (xmlElement.Name.Equals("List"))
 				{
-					int num2 = XmlHelper.ReadIntegerAttribute(xmlElement, "Level");
-					int num3 = XmlHelper.ReadIntegerAttribute(xmlElement, "TotalExp");
+					int level = XmlHelper.ReadIntegerAttribute(xmlElement, "Level");
+					int totalExp = XmlHelper.ReadIntegerAttribute(xmlElement, "TotalExp");
 					// Index level-1 holds the total experience required to reach that level.
-					effectLevelTable[num2 - 1] = num3;
+					effectLevelTable[level - 1] = totalExp;
 				}
 			}
 		}
@@ -87,12 +87,12 @@ namespace JALVEDOR.ZenriTia.Data
 		/// </summary>
 		public int GetEffectLevelFromEXP(int pExperience)
 		{
-			int num = 0;
+			int effectLevel = 0;
 			for (int i = 0; i < effectLevelTable.Length && pExperience >= effectLevelTable[i]; i++)
 			{
-				num++;
+				effectLevel++;
 			}
-			return num;
+			return effectLevel;
 		}
 
 		/// <summary>
