@@ -52,23 +52,23 @@ namespace JALVEDOR.ZenriTia.UI
 			// Items from this page are added to the grid's existing children; nothing is removed
 			// here first.
 			Dictionary<int, MSG_RESP_EMAILINFO_TEMP> currentPageEmailInfoMap = pBattleReportData.GetCurrentPageEmailInfoMap();
-			int num = 0;
+			int addedCount = 0;
 			// Keys are copied into a list before the loop, so each key is read from a fixed
 			// snapshot of the page map.
 			ArrayList arrayList = new ArrayList(currentPageEmailInfoMap.Keys);
 			for (int i = 0; i < arrayList.Count; i++)
 			{
-				int num2 = (int)arrayList[i];
-				if (currentPageEmailInfoMap.ContainsKey(num2))
+				int emailId = (int)arrayList[i];
+				if (currentPageEmailInfoMap.ContainsKey(emailId))
 				{
-					MSG_RESP_EMAILINFO_TEMP mSG_RESP_EMAILINFO_TEMP = currentPageEmailInfoMap[num2];
-					this.InstantiateMailItem(mSG_RESP_EMAILINFO_TEMP, pBattleReportData.GetWinFlag(mSG_RESP_EMAILINFO_TEMP.WinFlag), pBattleReportData.FormateTimeTrim(mSG_RESP_EMAILINFO_TEMP.DateTime, 1));
-					num++;
+					MSG_RESP_EMAILINFO_TEMP emailInfo = currentPageEmailInfoMap[emailId];
+					this.InstantiateMailItem(emailInfo, pBattleReportData.GetWinFlag(emailInfo.WinFlag), pBattleReportData.FormateTimeTrim(emailInfo.DateTime, 1));
+					addedCount++;
 				}
 			}
 			this.UIGridResetPosition();
 			// The "no reports" label shows only when this pass added no item.
-			NGUITools.SetActive(this.NoReportsLabel, num == 0);
+			NGUITools.SetActive(this.NoReportsLabel, addedCount == 0);
 		}
 
 		private void InstantiateMailItem(MSG_RESP_EMAILINFO_TEMP pEmailInfo, ReportWinFlag pReportWinFlag, string strTime)
