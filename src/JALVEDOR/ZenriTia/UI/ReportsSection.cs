@@ -55,10 +55,10 @@ namespace JALVEDOR.ZenriTia.UI
 			int addedCount = 0;
 			// Keys are copied into a list before the loop, so each key is read from a fixed
 			// snapshot of the page map.
-			ArrayList arrayList = new ArrayList(currentPageEmailInfoMap.Keys);
-			for (int i = 0; i < arrayList.Count; i++)
+			List<int> emailIds = new List<int>(currentPageEmailInfoMap.Keys);
+			for (int i = 0; i < emailIds.Count; i++)
 			{
-				int emailId = (int)arrayList[i];
+				int emailId = emailIds[i];
 				if (currentPageEmailInfoMap.ContainsKey(emailId))
 				{
 					MSG_RESP_EMAILINFO_TEMP emailInfo = currentPageEmailInfoMap[emailId];
