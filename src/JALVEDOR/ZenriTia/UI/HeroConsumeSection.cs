@@ -225,17 +225,15 @@ namespace JALVEDOR.ZenriTia.UI
         /// </summary>
         private string GetHeroItemName(HeroEntity pHeroEntity)
         {
-            string str1 = "1";
-            string str2 = "2";
             string resultStr = string.Empty;
             HeroData heroData = GameData.Instance.HeroData.GetHeroData(pHeroEntity.HeroID);
             if (heroData.UnFight != 1)
             {
-                resultStr = str2;
+                resultStr = "2";
             }
             else
             {
-                resultStr = str1;
+                resultStr = "1";
             }
             resultStr += "heroItem";
             resultStr += (100000 - heroData.Exp).ToString();
