@@ -58,19 +58,19 @@ namespace JALVEDOR.ZenriTia.Data{
         /// </summary>
         public static BuildingType GetBuildingType(int id)
         {
-            if (id >= 1 && id <= 23)
+            if (id >= (int)BuildingType.TownHall && id <= (int)BuildingType.HereBeGangsters)
             {
                 return (BuildingType)id;
             }
-            else if (id >= 101 && id < 201)
+            else if (id >= (int)BuildingType.Decoration && id < (int)BuildingType.Debris)
             {
                 return BuildingType.Decoration;
             }
-            else if (id >= 201 && id < 300)
+            else if (id >= (int)BuildingType.Debris && id < 300)
             {
                 return BuildingType.Debris;
             }
-            else if (id == 1000)
+            else if (id == (int)BuildingType.FightClub)
             {
                 return BuildingType.FightClub;
             }
@@ -298,7 +298,7 @@ namespace JALVEDOR.ZenriTia.Data{
         public List<int> GetNewBuildingsListForNextTownHallLevel(int pLevel)
         {
             List<int> iniated = new List<int>(20);
-            BaseBuildingData btd = GetBaseBuildingDataById(1);
+            BaseBuildingData btd = GetBaseBuildingDataById((int)BuildingType.TownHall);
             TownHallBuildingLevelData[] data = ExtractLevelInfo<TownHallBuildingLevelData>(btd);
             // Only type ids 0..20 are compared, so ids 21 to 23 are never reported.
             int[] earlyQuantities = new int[21];
