@@ -298,8 +298,8 @@ namespace JALVEDOR.ZenriTia.Data{
         public List<int> GetNewBuildingsListForNextTownHallLevel(int pLevel)
         {
             List<int> iniated = new List<int>(20);
-            BaseBuildingData btd = GetBaseBuildingDataById((int)BuildingType.TownHall);
-            TownHallBuildingLevelData[] data = ExtractLevelInfo<TownHallBuildingLevelData>(btd);
+            BaseBuildingData townHallData = GetBaseBuildingDataById((int)BuildingType.TownHall);
+            TownHallBuildingLevelData[] data = ExtractLevelInfo<TownHallBuildingLevelData>(townHallData);
             // Only type ids 0..20 are compared, so ids 21 to 23 are never reported.
             int[] earlyQuantities = new int[21];
             int[] curQuantities = new int[21];
