@@ -296,7 +296,7 @@ namespace JALVEDOR.ZenriTia.Data
 		//according to skillexp get hero skill level
 		public static int GetSkillLevel(int nExp, HeroQuality pQuality)
 		{
-			int nlv = 1;
+			int nSkillLevel = 1;
 			HeroSkillLevelsDataBag bag = GameData.Instance.HeroSkillLevelsData;
 			// Assumes levels are numbered 1..Count without gaps; a missing index makes
 			// GetSkillLevelsDataByIndex return null and throws.
@@ -323,11 +323,11 @@ namespace JALVEDOR.ZenriTia.Data
 				}
 				if (nExp >= nSkExp)
 				{
-					nlv = nlv + 1;
+					nSkillLevel = nSkillLevel + 1;
 				}
 
 			}
-			return nlv;
+			return nSkillLevel;
 		}
 		//according to hero skill level and quality, return skill exp
 		public static int GetSkillExpForSkillLevel(int pSkillLevel, HeroQuality pQuality)
