@@ -162,13 +162,13 @@ namespace JALVEDOR.ZenriTia.UI.ResultsFX
 
 		private int GetPlayerSoldierLevel(int pSoldierID)
 		{
-			SharedData.TrainingCenterSharedData lTCSD = DC.DataCenter.Instance.GetData<SharedData.TrainingCenterSharedData>("JALVEDOR.SharedData.TrainingCenterSharedData.Data").Data;
-			bool lIsDiscovered = lTCSD.IsSoldierAvailable(pSoldierID);
+			SharedData.TrainingCenterSharedData lTrainingCenterData = DC.DataCenter.Instance.GetData<SharedData.TrainingCenterSharedData>("JALVEDOR.SharedData.TrainingCenterSharedData.Data").Data;
+			bool lIsDiscovered = lTrainingCenterData.IsSoldierAvailable(pSoldierID);
 			int lLevel = 1;
 			if(lIsDiscovered)
 			{
 				// Stored levels are zero-based; undiscovered soldiers show level 1.
-				lLevel = lTCSD.GetLevelForSoldier(pSoldierID) + 1;	// +1 for the active level.
+				lLevel = lTrainingCenterData.GetLevelForSoldier(pSoldierID) + 1;	// +1 for the active level.
 			}
 			return lLevel;
 		}
