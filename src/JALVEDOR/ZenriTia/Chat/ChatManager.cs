@@ -197,11 +197,11 @@ namespace JALVEDOR.ZenriTia.Chat
 				var rUserInfo = MSG.Data[i] ;
 				string name = chatCoder.DecodeString( rUserInfo.Name ) ;
 
-				var _Fd = new FriendData( ) {
+				var friendData = new FriendData( ) {
 					Id = rUserInfo.UserId ,
 					Name = name ,
 				} ;
-				this.sharedFriendData.AddFriend( _Fd ) ;
+				this.sharedFriendData.AddFriend( friendData ) ;
 			}
 			this.sharedFriendDataContainer.NotifyChange() ;
 
