@@ -26,13 +26,13 @@ namespace JALVEDOR.ZenriTia.Network
             // throws for a type without a marshallable layout.
             Array.Sort<FieldInfo>(sortedFields, (f1, f2) =>
             {
-                IntPtr p1 = Marshal.OffsetOf(ObjType, f1.Name);
-                IntPtr p2 = Marshal.OffsetOf(ObjType, f2.Name);
+                IntPtr offset1 = Marshal.OffsetOf(ObjType, f1.Name);
+                IntPtr offset2 = Marshal.OffsetOf(ObjType, f2.Name);
 
-                if (p1.ToInt32() > p2.ToInt32()) {
+                if (offset1.ToInt32() > offset2.ToInt32()) {
                     return 1;
                 }
-                else if (p1.ToInt32() < p2.ToInt32()) {
+                else if (offset1.ToInt32() < offset2.ToInt32()) {
                     return -1;
                 }
                 return 0;
@@ -299,13 +299,13 @@ namespace JALVEDOR.ZenriTia.Network
             FieldInfo[] fields = ObjType.GetFields();
             Array.Sort<FieldInfo>(fields, (f1, f2) =>
             {
-                IntPtr p1 = Marshal.OffsetOf(ObjType, f1.Name);
-                IntPtr p2 = Marshal.OffsetOf(ObjType, f2.Name);
+                IntPtr offset1 = Marshal.OffsetOf(ObjType, f1.Name);
+                IntPtr offset2 = Marshal.OffsetOf(ObjType, f2.Name);
 
-                if (p1.ToInt32() > p2.ToInt32()) {
+                if (offset1.ToInt32() > offset2.ToInt32()) {
                     return 1;
                 }
-                else if (p1.ToInt32() < p2.ToInt32()) {
+                else if (offset1.ToInt32() < offset2.ToInt32()) {
                     return -1;
                 }
                 return 0;
