@@ -129,7 +129,7 @@ namespace JALVEDOR.ZenriTia.UI
 				this.buttonList.Add(menuButton);
 			}
 
-			if (this.buildingData.ID == 13)
+			if (this.buildingData.ID == (int)BuildingDataBag.BuildingType.Wall)
 			{
 				menuButton = factory.CreateFullRowButton();
 				this.buttonList.Add(menuButton);
@@ -170,7 +170,7 @@ namespace JALVEDOR.ZenriTia.UI
 
 			if (Contains(buttonsTypes, 3))
 			{
-				if (this.buildingData.ID == 11)
+				if (this.buildingData.ID == (int)BuildingDataBag.BuildingType.Arena)
 				{
 					menuButton = factory.CreateFightClubDefenseButton();
 					this.buttonList.Add(menuButton);
@@ -179,7 +179,7 @@ namespace JALVEDOR.ZenriTia.UI
 					this.buttonList.Add(menuButton);
 				}
 
-				if (this.buildingData.ID == 3)
+				if (this.buildingData.ID == (int)BuildingDataBag.BuildingType.Barrack)
 				{
 					menuButton = factory.CreateHireButton(isUnderConstruction);
 					this.buttonList.Add(menuButton);
@@ -200,13 +200,13 @@ namespace JALVEDOR.ZenriTia.UI
 					}
 				}
 
-				if (this.buildingData.ID == 12)
+				if (this.buildingData.ID == (int)BuildingDataBag.BuildingType.RelicHall)
 				{
 					menuButton = factory.CreateMagicButton(isUnderConstruction);
 					this.buttonList.Add(menuButton);
 				}
 
-				if (this.buildingData.ID == 23)
+				if (this.buildingData.ID == (int)BuildingDataBag.BuildingType.HereBeGangsters)
 				{
 					menuButton = factory.CreateEnterHereBeGangstersButton();
 					this.buttonList.Add(menuButton);
@@ -217,7 +217,7 @@ namespace JALVEDOR.ZenriTia.UI
 			{
 				// The first argument is 0 for building ID 4 and 1 for every other collecting
 				// building.
-				menuButton = factory.CreateCollectButton(this.buildingData.ID == 4 ? 0 : 1, isUnderConstruction);
+				menuButton = factory.CreateCollectButton(this.buildingData.ID == (int)BuildingDataBag.BuildingType.GoldMine ? 0 : 1, isUnderConstruction);
 				this.buttonList.Add(menuButton);
 			}
 
@@ -231,7 +231,7 @@ namespace JALVEDOR.ZenriTia.UI
 					this.buttonList.Add(menuButton);
 				}
 
-				if (this.buildingData.ID != 8)
+				if (this.buildingData.ID != (int)BuildingDataBag.BuildingType.WatchTower)
 				{
 					menuButton = factory.CreateEnterGarrisonButton();
 					this.buttonList.Add(menuButton);
@@ -256,13 +256,13 @@ namespace JALVEDOR.ZenriTia.UI
 				this.buttonList.Add(menuButton);
 			}
 
-			if (this.buildingData.ID == 2)
+			if (this.buildingData.ID == (int)BuildingDataBag.BuildingType.HeroAltar)
 			{
 				menuButton = factory.CreateEnterAltarButton(isUnderConstruction);
 				this.buttonList.Add(menuButton);
 			}
 
-			if (this.buildingData.ID == 15)
+			if (this.buildingData.ID == (int)BuildingDataBag.BuildingType.HeroBase)
 			{
 				// Drops the previous subscription before fetching the container again, so repeated
 				// rebuilds of this building do not stack HeroRevivedChangeHandler.
@@ -291,7 +291,7 @@ namespace JALVEDOR.ZenriTia.UI
 				}
 			}
 
-			if (this.buildingData.ID == 22 || this.buildingData.ID == 14 || this.buildingData.ID == 20)
+			if (this.buildingData.ID == (int)BuildingDataBag.BuildingType.AirTrap || this.buildingData.ID == (int)BuildingDataBag.BuildingType.BombTrap || this.buildingData.ID == (int)BuildingDataBag.BuildingType.HeroTrap)
 			{
 				if (TrapsManager.Instance.GetPlayerTrapState(this.uniqueServerID) == TrapState.Triggered)
 				{
@@ -310,7 +310,7 @@ namespace JALVEDOR.ZenriTia.UI
 
 			}
 
-			if (this.buildingData.ID == 21)
+			if (this.buildingData.ID == (int)BuildingDataBag.BuildingType.GuildHall)
 			{
 				// Subscribes only once per menu instance; later rebuilds reuse the same container
 				// and handler.
