@@ -500,7 +500,7 @@ namespace JALVEDOR.ZenriTia.HBG
             {
                 // Building type 23 is matched here and in the create-building handler; both checks
                 // must stay the same.
-                if (infoMessage.Data[i].BuildingId == 23)
+                if (infoMessage.Data[i].BuildingId == (int)BuildingDataBag.BuildingType.HereBeGangsters)
                 {
                     hbgBuildingIndexID = infoMessage.Data[i].IndexId;
                     break;
@@ -519,7 +519,7 @@ namespace JALVEDOR.ZenriTia.HBG
             MSG_RESP_CREATEBUILD response = NetMsg.Cast<MSG_RESP_CREATEBUILD>(pMessage);
             // A newly created building of type 23 sets the landmark index if no earlier list
             // supplied one.
-            if(response.BuildingId == 23)
+            if(response.BuildingId == (int)BuildingDataBag.BuildingType.HereBeGangsters)
             {
                 hbgBuildingIndexID = response.IndexId;
             }
