@@ -144,24 +144,15 @@ public class SkillTargetingHelper
             closestHero = unitManager.GetClosestDefenderHero(heroUnit.CurrentPosition, heroUnit.AttackTargetType, out closestHeroDistance);
             closestUnit = unitManager.GetClosestDefenderSoldier(heroUnit.CurrentPosition, heroUnit.AttackTargetType, out closestUnitDistance);
             closestBuilding = buildingManager.GetClosestDefenderBuilding(heroUnit.CurrentPosition, out closestBuildingDistance);
-            // The building is passed through the validator here; hero and soldier candidates are
-            // checked below. The validator must accept a null argument.
-            if (!pTargetValidator(closestBuilding))
-            {
-                closestBuilding = null;
-            }
         }
         else
         {
             closestHero = unitManager.GetClosestAttackerHero(heroUnit.CurrentPosition, heroUnit.AttackTargetType, out closestHeroDistance);
             closestUnit = unitManager.GetClosestAttackerSoldier(heroUnit.CurrentPosition, heroUnit.AttackTargetType, out closestUnitDistance);
             closestBuilding = buildingManager.GetClosestAttackerBuilding(heroUnit.CurrentPosition, out closestBuildingDistance);
-            if (!pTargetValidator(closestBuilding))
-            {
-                closestBuilding = null;
-            }
         }
 
+        // Each side's closest candidates are dropped when out of range or refused by the validator.
         if (closestUnit != null && (closestUnitDistance > pRange * pRange || !pTargetValidator(closestUnit)))
         {
             closestUnit = null;
@@ -172,7 +163,7 @@ public class SkillTargetingHelper
             closestHero = null;
         }
 
-        if (closestBuilding != null && closestBuildingDistance > pRange * pRange)
+        if (closestBuilding != null && (closestBuildingDistance > pRange * pRange || !pTargetValidator(closestBuilding)))
         {
             closestBuilding = null;
         }
