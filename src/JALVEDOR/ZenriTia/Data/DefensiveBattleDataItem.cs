@@ -183,8 +183,7 @@ namespace JALVEDOR.ZenriTia.Data
             this.EndID = XmlHelper.ReadIntegerAttribute(pXmlElem, "EndID");
             this.StoryID = XmlHelper.ReadIntegerAttribute(pXmlElem, "StoryID");
 
-            // The array is sized by exact "Goal" names while the loop below matches by prefix, so
-            // children named like "GoalX" would overrun the array.
+            // The array is sized by the same prefix match as the loop below, one slot per "Goal" child.
             int goalCount = XmlHelper.CountChildElements(pXmlElem, "Goal", XmlHelper.NameComparison.StartsWith);
             this.Goals = new DefensiveBattleChallengeGoal[goalCount];
             int goalIndex = 0;

@@ -44,8 +44,7 @@ namespace JALVEDOR.ZenriTia.Data
         {
             this.KindID = XmlHelper.ReadIntegerAttribute(pXmlElem, "KindID");
 
-            // The array is sized by exact "Reward" names, but the loop adds every child whose name
-            // starts with "Reward", so the counts must agree.
+            // The array is sized by the same prefix match as the loop, one slot per "Reward" child.
             int rewardCount = XmlHelper.CountChildElements(pXmlElem, "Reward", XmlHelper.NameComparison.StartsWith);
             this.Items = new DefensiveBattleRewardDataItem[rewardCount];
             int rewardIndex = 0;

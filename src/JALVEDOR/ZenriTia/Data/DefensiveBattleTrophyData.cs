@@ -56,8 +56,7 @@ namespace JALVEDOR.ZenriTia.Data
         {
             this.KindID = XmlHelper.ReadIntegerAttribute(pXmlElem, "KindID");
 
-            // Sized by exact "Trophy" names while the loop matches by prefix; the two must agree
-            // or the index overruns the array.
+            // Sized by the same prefix match as the loop, one slot per "Trophy" child.
             int trophyCount = XmlHelper.CountChildElements(pXmlElem, "Trophy", XmlHelper.NameComparison.StartsWith);
             this.Items = new DefensiveBattleTrophyDataItem[trophyCount];
             int trophyIndex = 0;

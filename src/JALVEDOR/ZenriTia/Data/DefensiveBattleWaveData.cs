@@ -38,8 +38,7 @@ namespace JALVEDOR.ZenriTia.Data
         {
             this.KindID = XmlHelper.ReadIntegerAttribute(pXmlElem, "KindID");
 
-            // Sized by exact "Wave" names while the loop matches by prefix; both must select the
-            // same children.
+            // Sized by the same prefix match as the loop, one slot per "Wave" child.
             int count = XmlHelper.CountChildElements(pXmlElem, "Wave", XmlHelper.NameComparison.StartsWith);
             this.Items = new DefensiveBattleWaveDataItem[count];
             int index = 0;

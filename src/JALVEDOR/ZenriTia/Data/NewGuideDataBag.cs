@@ -16,8 +16,7 @@ namespace JALVEDOR.ZenriTia.Data
 			
 			XmlElement elem = doc.DocumentElement;
 			
-			// The array is sized by exact "List" names, but the loop below accepts any name
-			// starting with "List". An extra matching name or a Type outside 1..N throws
+			// The array is sized by the same prefix match as the loop below. A Type outside 1..N throws
 			// IndexOutOfRangeException.
 			int subElemCount = XmlHelper.CountChildElements(elem, "List", XmlHelper.NameComparison.StartsWith);
 			this.newGuideDataArray = new NewGuideData[subElemCount];

@@ -28,7 +28,7 @@ namespace JALVEDOR.ZenriTia.Data{
 			
 			XmlNodeList subNodes = pElem.ChildNodes;
 			
-			// Uses the same exact-name count versus prefix-name fill as ShopData.
+			// Counts and fills by the same prefix match, as ShopData does.
 			int subElemCount = XmlHelper.CountChildElements(pElem, "list", XmlHelper.NameComparison.StartsWith);
 			this.ShopItems = new PurchaseShopDataItem[subElemCount];
 			

@@ -44,8 +44,7 @@ namespace JALVEDOR.ZenriTia.Data
 		{
 			this.Type = XmlHelper.ReadIntegerAttribute(pXmlElem, "Type");
 			
-			// Count and fill use different name tests, exact versus prefix, so their results must
-			// agree.
+			// Count and fill use the same prefix match, so every slot is filled.
 			int subElemCount = XmlHelper.CountChildElements(pXmlElem, "List", XmlHelper.NameComparison.StartsWith);
 			this.Items = new RacingIconDataItem[subElemCount];
 			

@@ -45,8 +45,7 @@ namespace JALVEDOR.ZenriTia.Data
 		{
 			this.Type = XmlHelper.ReadIntegerAttribute(pXmlElem, "Type");
 
-			// Counts exact "List" names but fills any name starting with "List". Extra prefixed
-			// names overflow the array, and fewer leave null slots.
+			// Counts and fills every child whose name starts with "List".
 			int subElemCount = XmlHelper.CountChildElements(pXmlElem, "List", XmlHelper.NameComparison.StartsWith);
 			this.Items = new RacingRewardDataItem[subElemCount];
 

@@ -28,8 +28,7 @@ namespace JALVEDOR.ZenriTia.Data{
 
 			XmlNodeList subNodes = pElem.ChildNodes;
 			
-			// Counts exact "list" names while the loop accepts names starting with "list". These
-			// must match or the array overflows or keeps nulls.
+			// Counts the names starting with "list", as the loop accepts them.
 			int subElemCount = XmlHelper.CountChildElements(pElem, "list", XmlHelper.NameComparison.StartsWith);
 			this.ShopItems = new RegularShopDataItem[subElemCount];
 
