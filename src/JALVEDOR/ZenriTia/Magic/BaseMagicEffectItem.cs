@@ -11,6 +11,7 @@ namespace JALVEDOR.ZenriTia.Magic
 		public MagicEffectType effectType;
 		public int preloadCapacity = 1;
 		private Transform cachedTransform;
+		private float baseStartSize = -1f;
 		public Transform CachedTransform
 		{
 			get {
@@ -60,6 +61,19 @@ namespace JALVEDOR.ZenriTia.Magic
 		public virtual void Dispose()
 		{
 
+		}
+
+		/// <summary>
+		/// Sizes the particles for the magic radius from the prefab's own start size, so a pooled item reused keeps the
+		/// same size for the same radius.
+		/// </summary>
+		protected void ScaleStartSize(int pRadius)
+		{
+			if (baseStartSize < 0f)
+			{
+				baseStartSize = particleSystem.startSize;
+			}
+			particleSystem.startSize = baseStartSize * pRadius;
 		}
 	}
 }

@@ -6,18 +6,12 @@ namespace JALVEDOR.ZenriTia.Magic
 {
 	public class BattleFieldEffectItem : BaseMagicEffectItem
 	{
-		private float? baseStartSize;
-
 		public override void OnStartMagic(Vector3 pPosition, int pRadius, float pDuration)
 		{
 			if (particleSystem != null)
 			{
 				transform.position = pPosition;
-				// Scales the prefab's original start size, so reusing the same pooled item
-				// keeps the same size for the same radius.
-				if (baseStartSize == null)
-					baseStartSize = particleSystem.startSize;
-				particleSystem.startSize = baseStartSize.Value * pRadius;
+				ScaleStartSize(pRadius);
 				particleSystem.Play();
 				// A duration of zero or less falls back to the particle system's own duration.
 				BattleUtils.CoroutineProcessor.StartCoroutine(DespawnEmitterWhenTimePass(pDuration <= 0 ? particleSystem.duration : pDuration));

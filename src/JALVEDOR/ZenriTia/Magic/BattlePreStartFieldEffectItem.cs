@@ -12,8 +12,6 @@ namespace JALVEDOR.ZenriTia.Magic
 		[SerializeField]
 		private float blockTime;
 
-		private float? baseStartSize;
-
 		#endregion
 		
 		#region Public Methods
@@ -26,9 +24,7 @@ namespace JALVEDOR.ZenriTia.Magic
 				transform.position = pPosition;
 				
 				// resize particle system based on magic radius
-				if (baseStartSize == null)
-					baseStartSize = particleSystem.startSize;
-				particleSystem.startSize = baseStartSize.Value * pRadius;
+				ScaleStartSize(pRadius);
 				particleSystem.Play();
 				
 				// lock ui until pre-start is complete

@@ -15,8 +15,6 @@ namespace JALVEDOR.ZenriTia.Magic
 		[SerializeField]
 		private bool IsUseTargetPosition;
 		
-		private float mBaseStartSize = -1f;
-		
 		private int mDespawnId;
 		
 		#endregion
@@ -39,11 +37,7 @@ namespace JALVEDOR.ZenriTia.Magic
 				}
 
 				// resize particle system based on magic radius
-				if (mBaseStartSize < 0f)
-				{
-					mBaseStartSize = particleSystem.startSize;
-				}
-				particleSystem.startSize = mBaseStartSize * pRadius;
+				ScaleStartSize(pRadius);
 				
 				particleSystem.Play();
 				
@@ -63,11 +57,7 @@ namespace JALVEDOR.ZenriTia.Magic
                 transform.position = pPosition;
 				
 				// resize particle system based on magic radius
-				if (mBaseStartSize < 0f)
-				{
-					mBaseStartSize = particleSystem.startSize;
-				}
-				particleSystem.startSize = mBaseStartSize * pRadius;
+				ScaleStartSize(pRadius);
 				
 				particleSystem.Play();
 				

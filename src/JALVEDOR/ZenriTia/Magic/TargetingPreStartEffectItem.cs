@@ -15,8 +15,6 @@ namespace JALVEDOR.ZenriTia.Magic
 		
 		[SerializeField]
 		private float blockTime;
-
-		private float? baseStartSize;
 		
 		#endregion
 		
@@ -34,9 +32,7 @@ namespace JALVEDOR.ZenriTia.Magic
 			// resize particle system based on magic radius
 			if (particleSystem != null)
 			{
-				if (baseStartSize == null)
-					baseStartSize = particleSystem.startSize;
-				particleSystem.startSize = baseStartSize.Value * pRadius;
+				ScaleStartSize(pRadius);
 				// lock ui until pre-start is complete
 				particleSystem.Play();
 				
