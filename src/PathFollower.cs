@@ -21,7 +21,7 @@ public class PathFollower : MonoBehaviour, JALVEDOR.Util.IUpdatableJalvedorBehav
     /// <summary>
     /// Points are taken with Pop, so the next tile comes from the end of this list.
     /// </summary>
-    private AStarList<Point2D> path;
+    private AStarList<Point2D> path = new AStarList<Point2D>();
     private Point2D nextTile;
     private Grid grid;
     private Vector3 targetPosition;
@@ -129,10 +129,6 @@ public class PathFollower : MonoBehaviour, JALVEDOR.Util.IUpdatableJalvedorBehav
         this.transformCached = this.transform;
 
         // Preload elements to avoid fly-weight
-        if (path == null)
-        {
-            path = new AStarList<Point2D>();
-        }
         // Reserved capacity limits reallocation while paths are copied in.
         path.Reserve(42);
 
@@ -308,11 +304,6 @@ public class PathFollower : MonoBehaviour, JALVEDOR.Util.IUpdatableJalvedorBehav
     /// </summary>
     public void Stop()
     {
-        if (path == null)
-        {
-            path = new AStarList<Point2D>();
-        }
-
         path.Clear();
 
         // Stop may run from the Path setter before Awake has cached the transform.
