@@ -21,31 +21,12 @@ namespace Tests.EndToEnd.Platform
         [Fact]
         public void AnOpenWebEventFromTheServiceIsListedAndItsButtonOpensTheSignedLink()
         {
-            lock (game.Servers.Http.Events)
+            Assert.True(Published(new Dictionary<string, string>
             {
-                game.Servers.Http.Events.Add(new Dictionary<string, string>
-                {
-                    { "Name", "Gold rush" }, { "Comment", "Double loot" }, { "Time", "" }, { "RewardComment", "" }, { "TaskID", "2" },
-                    { "ImageIcon", "2" }, { "SmallIcon", "1" }, { "Url", game.Servers.Http.BaseUrl + "/rush?key={signed_key}" },
-                    { "StartTime", "" }, { "EndTime", "" }, { "Remark", "" },
-                });
-                game.Servers.Http.Events.Add(new Dictionary<string, string>
-                {
-                    { "Name", "Gem week" }, { "Comment", "" }, { "Time", "" }, { "RewardComment", "" }, { "TaskID", "1" },
-                    { "ImageIcon", "1" }, { "SmallIcon", "" }, { "Url", "" }, { "StartTime", "" }, { "EndTime", "" }, { "Remark", "" },
-                });
-            }
-            game.Servers.Http.EventsOpen = true;
-
-            IGGSDKPlugin.AutoLogin();
-            EventCarnivalData events = DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data;
-            bool loaded = game.RunUntil(() => DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data.GetCount() == 2);
-            game.Servers.Http.EventsOpen = false;
-            lock (game.Servers.Http.Events)
-            {
-                game.Servers.Http.Events.Clear();
-            }
-            Assert.True(loaded);
+                { "Name", "Gold rush" }, { "Comment", "Double loot" }, { "Time", "" }, { "RewardComment", "" }, { "TaskID", "2" },
+                { "ImageIcon", "2" }, { "SmallIcon", "1" }, { "Url", game.Servers.Http.BaseUrl + "/rush?key={signed_key}" },
+                { "StartTime", "" }, { "EndTime", "" }, { "Remark", "" },
+            }, GemWeek()));
 
             GiftBoxSection box = RewardTests.OpenGiftBox(game);
             box.OnEventsTabPress();
@@ -67,33 +48,40 @@ namespace Tests.EndToEnd.Platform
         [Fact]
         public void AnEventWithoutALinkIsListedWithTheOthers()
         {
+            // A plain event sent without a Url, then a shop event.
+            Assert.True(Published(new Dictionary<string, string>
+            {
+                { "Name", "Town fair" }, { "Comment", "" }, { "Time", "" }, { "RewardComment", "" }, { "TaskID", "0" },
+                { "ImageIcon", "1" }, { "SmallIcon", "" }, { "StartTime", "" }, { "EndTime", "" }, { "Remark", "" },
+            }, GemWeek()));
+            Assert.True(DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data.IsOpen);
+        }
+
+        /// <summary>The platform service publishes pEvents to the next sign-in and takes them back; true once the game lists them all.</summary>
+        private bool Published(params Dictionary<string, string>[] pEvents)
+        {
             lock (game.Servers.Http.Events)
             {
-                // A plain event sent without a Url, then a shop event.
-                game.Servers.Http.Events.Add(new Dictionary<string, string>
-                {
-                    { "Name", "Town fair" }, { "Comment", "" }, { "Time", "" }, { "RewardComment", "" }, { "TaskID", "0" },
-                    { "ImageIcon", "1" }, { "SmallIcon", "" }, { "StartTime", "" }, { "EndTime", "" }, { "Remark", "" },
-                });
-                game.Servers.Http.Events.Add(new Dictionary<string, string>
-                {
-                    { "Name", "Gem week" }, { "Comment", "" }, { "Time", "" }, { "RewardComment", "" }, { "TaskID", "1" },
-                    { "ImageIcon", "1" }, { "SmallIcon", "" }, { "Url", "" }, { "StartTime", "" }, { "EndTime", "" }, { "Remark", "" },
-                });
+                game.Servers.Http.Events.AddRange(pEvents);
             }
             game.Servers.Http.EventsOpen = true;
 
             IGGSDKPlugin.AutoLogin();
-            bool loaded = game.RunUntil(() => DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data.GetCount() == 2);
+            bool loaded = game.RunUntil(() => DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data.GetCount() == pEvents.Length);
             game.Servers.Http.EventsOpen = false;
             lock (game.Servers.Http.Events)
             {
                 game.Servers.Http.Events.Clear();
             }
-
-            Assert.True(loaded);
-            Assert.True(DataCenter.Instance.GetData<EventCarnivalData>(EventCarnivalData.EVENT_CARNIVAL_DATA_ID).Data.IsOpen);
+            return loaded;
         }
+
+        /// <summary>A shop event (task 1).</summary>
+        private static Dictionary<string, string> GemWeek() => new Dictionary<string, string>
+        {
+            { "Name", "Gem week" }, { "Comment", "" }, { "Time", "" }, { "RewardComment", "" }, { "TaskID", "1" },
+            { "ImageIcon", "1" }, { "SmallIcon", "" }, { "Url", "" }, { "StartTime", "" }, { "EndTime", "" }, { "Remark", "" },
+        };
 
         [Fact]
         public void ThePromotedAppOpensWhenTheLoginGiftBoxCloses()
