@@ -472,9 +472,9 @@ namespace JALVEDOR.Network
 						// BeginRead is only issued when bytes are already waiting, so a read never
 						// stays pending on an idle connection and ReadDone stays true until data
 						// arrives.
-						if (pState.tcpClient.GetStream().DataAvailable)
+						try
 						{
-							try
+							if (pState.tcpClient.GetStream().DataAvailable)
 							{
 								// Cleared before BeginRead: a read that completes at once runs its
 								// callback (which sets ReadDone) before BeginRead returns.
@@ -482,11 +482,11 @@ namespace JALVEDOR.Network
 								pState.tcpClient.GetStream().BeginRead(pState.connection.readBuffer, 0, pState.connection.readBuffer.Length,
 									new AsyncCallback(OnDataReceived), pState);
 							}
-							catch (Exception e)
-							{
-								pState.connection.CleanUp(pState, State.DisconnectedWithError);
-								pState.connection.HandleException(e, ErrorInternalLocation.BeginRead);
-							}
+						}
+						catch (Exception e)
+						{
+							pState.connection.CleanUp(pState, State.DisconnectedWithError);
+							pState.connection.HandleException(e, ErrorInternalLocation.BeginRead);
 						}
 					}
 				} // Mutex Released -----
@@ -507,6 +507,9 @@ namespace JALVEDOR.Network
 						try
 						{
 							numBytes = state.tcpClient.GetStream().EndRead(pAsynResult);
+							// Copied into the queue before ReadDone goes true, so the next BeginRead
+							// cannot overwrite the buffer while it is being copied.
+							state.connection.ReadByteQueue.Enqueue(state.connection.readBuffer, 0, numBytes);
 						}
 						catch (Exception e)
 						{
@@ -523,11 +526,6 @@ namespace JALVEDOR.Network
 
 				if (numBytes > 0)
 				{
-					// The buffer is copied into the queue outside the lock; this relies on no new
-					// BeginRead starting before ReadDone goes true, and the worker thread sees
-					// that flag only after this callback's lock is released.
-					state.connection.ReadByteQueue.Enqueue(state.connection.readBuffer, 0, numBytes);
-
 					if (NetworkSettings.Logger.IsLoggable(SocketLogLevel.Verbose))
 					{
 						NetworkSettings.Logger.Log(SocketLogLevel.Verbose, COMPONENT_NAME, "Data Received\n", BitConverter.ToString(state.connection.readBuffer, 0, numBytes));
