@@ -381,9 +381,8 @@ namespace JALVEDOR.ZenriTia.Consortia
 
             MSG_RESP_RANKCONSORTIA message = (MSG_RESP_RANKCONSORTIA)NetMsg.Cast<MSG_RESP_RANKCONSORTIA>(pMessage);
 
-            // Rank replies raise the same event name as the chat broadcast and pass no payload, so
-            // those listeners run for both.
-            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Consortia.CONSORTIA_RESPONSE_CONSORTIACHATBRO");
+            // The reply object is passed as the payload, as the other replies are.
+            NotificationCenter.Instance.Notify("JALVEDOR.NC.Manager.Consortia.CONSORTIA_RESPONSEP_RANKCONSORTIA",message);
         }
 
         public void OnMessageReceived_MSG_RESP_CONSORTIAPROCLAIM(JALVEDOR.Network.IMessage pMessage)
