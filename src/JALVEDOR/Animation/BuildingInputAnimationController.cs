@@ -1,13 +1,14 @@
 using UnityEngine;
 using JALVEDOR.Util;
+using JALVEDOR.Extensions;
 
 using System.Collections.Generic;
 
 namespace JALVEDOR.Animation
 {
 	/// <summary>
-	/// Subscribes to the provider's selection event in Start. OnDestroy unsubscribes only when the
-	/// provider is set.
+	/// In Start, takes the selection provider on its own object and subscribes to its selection event.
+	/// OnDestroy unsubscribes only when the provider is set.
 	/// </summary>
 	public class BuildingInputAnimationController : MonoBehaviourBase
 	{
@@ -21,6 +22,7 @@ namespace JALVEDOR.Animation
 		// Use this for initialization
 		void Start()
 		{
+			provider = gameObject.GetComponentWithInterface<IEntitySelectionInputProvider>();
 			provider.OnEntitySelected += HandleAction;
 		}
 		
