@@ -116,8 +116,8 @@ namespace JALVEDOR
         }
         
         /// <summary>
-        /// Coroutines parked on a PauseForSeconds are in neither place checked, so they count as
-        /// not running.
+        /// A coroutine counts as running while it is in the list or parked on another coroutine or
+        /// on a PauseForSeconds.
         /// </summary>
         public bool IsCoroutineStillRuning(uint pRoutineId)
         {
@@ -127,7 +127,7 @@ namespace JALVEDOR
                 }
             }
 
-            return waitCoroutineStructure.IsCoroutineBlocked(pRoutineId);
+            return waitCoroutineStructure.IsCoroutineBlocked(pRoutineId) || waitForSecondsStructure.IsCoroutineBlocked(pRoutineId);
         }
     }
 }

@@ -45,6 +45,18 @@ namespace JALVEDOR
             }
         }
 
+        public bool IsCoroutineBlocked(uint pId)
+        {
+            int i = 0;
+            while (i < waitingCoroutines.Count) {
+                if (waitingCoroutines[i].waitingRoutine.Id == pId) {
+                    return true;
+                }
+                i++;
+            }
+            return false;
+        }
+
         public void Clear()
         {
             waitingCoroutines.Clear();

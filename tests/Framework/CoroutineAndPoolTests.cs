@@ -47,6 +47,36 @@ namespace Tests.Framework
         }
 
         [Fact]
+        public void ParentWaitsForChildAlreadyParkedOnPause()
+        {
+            var time = new ManualTime();
+            var processor = new CoroutineProcessor();
+            var log = new List<string>();
+
+            IEnumerator Child()
+            {
+                log.Add("child");
+                yield return new PauseForSeconds(1f, time);
+                log.Add("child done");
+            }
+            JalvedorCoroutine child = processor.StartCoroutine(Child());
+            IEnumerator Parent()
+            {
+                yield return child;
+                log.Add("parent resumed");
+            }
+
+            processor.Update();
+            processor.StartCoroutine(Parent());
+            for (int frame = 0; frame < 3; frame++) processor.Update();
+            Assert.Equal(new[] { "child" }, log);
+
+            time.Time = 1f;
+            for (int frame = 0; frame < 3; frame++) processor.Update();
+            Assert.Equal(new[] { "child", "child done", "parent resumed" }, log);
+        }
+
+        [Fact]
         public void StackPoolReusesRecycledElementsAndDestroysOnClear()
         {
             int allocated = 0;
