@@ -38,9 +38,8 @@ public class GamePlayCameraControllerDemo : MonoBehaviour {
 
 	void Awake()
 	{
-        // Always set false here, so MouseInput is never reached unless the flag is changed
-        // elsewhere.
-        isUnityEditorInput = false;
+        // Mouse input in the editor; touch gestures everywhere else.
+        isUnityEditorInput = Application.isEditor;
 
 
         // Reads the singleton so it exists before the handlers are subscribed just below.
