@@ -109,6 +109,24 @@ namespace Tests.Buildings
             Assert.All(frames, f => Assert.Equal(4, f));
         }
 
+        /// <summary>A clip queued after a looping clip plays at once, since the looping clip never ends.</summary>
+        [Fact]
+        public void AClipQueuedAfterALoopingClipPlaysAtOnce()
+        {
+            var building = new GameObject("building");
+            UnityEngine.Animation clips = building.AddComponent<UnityEngine.Animation>();
+            clips.AddClip(new AnimationClip { length = 1f, wrapMode = WrapMode.Loop }, "Idle");
+            clips.AddClip(new AnimationClip { length = 1f }, "Click");
+            var adapter = new AnimationClipsPlaybackAdapter(building, clips);
+            adapter.PlayAnimation(new AnimationPlaybackInfo { AnimationName = "Idle", Looping = true });
+            EngineLoop.Frame(0.05f);
+
+            adapter.QueueAnimation(new AnimationPlaybackInfo { AnimationName = "Click" });
+
+            Assert.True(clips.IsPlaying("Click"));
+            adapter.Dispose();
+        }
+
         private static MeshAnimator Animator()
         {
             MeshAnimationGroup group = null;

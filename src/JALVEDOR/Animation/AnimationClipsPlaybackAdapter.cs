@@ -53,6 +53,7 @@ namespace JALVEDOR.Animation
                 // Example: frame starts at 12.0 s, clip 2.5 s long, so completion is at 14.5 s. A
                 // missing clip leaves the previous completion time.
                 this.clipCompletionTime = Time.GetTimeAtStartOfCurrentFrame() + clip.length;
+                this.currentClipIsLooping = pPlaybackInfo.Looping;
             } else {
                 this.currentClipIsLooping = false;
             }
