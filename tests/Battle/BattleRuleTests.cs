@@ -16,6 +16,7 @@ namespace Tests.Battle
     public class BattleRuleTests
     {
         private const float FRAME = 0.05f;
+        private const int ArcherTower = 9;
         private const int MagicTower = 10;
         private const int Brawler = 1;
         private const int Chopper = 5;
@@ -28,9 +29,10 @@ namespace Tests.Battle
             public float Time { get { return CurrentFrame * FRAME; } }
         }
 
-        /// <summary>A battle on pBuildings (id, x, y) with the attackers pSoldiers (id, x, y), run until pDone holds; then pCheck.</summary>
+        /// <summary>A battle on pBuildings (id, x, y) with the attackers pSoldiers (id, x, y), run until pDone holds; then pCheck.
+        /// pSetup, if given, runs on the controller once all are in, before the battle starts.</summary>
         private static void Fight((int, int, int)[] pBuildings, (int, int, int)[] pSoldiers, Func<List<BattleBuildingEntity>, List<BattleSoldierAttackerMobileUnit>, bool> pDone,
-            Action<List<BattleBuildingEntity>, List<BattleSoldierAttackerMobileUnit>> pCheck)
+            Action<List<BattleBuildingEntity>, List<BattleSoldierAttackerMobileUnit>> pCheck, Action<BattleController> pSetup = null)
         {
             ForgetCachedArt();
             using (new BattleStage())
@@ -57,6 +59,10 @@ namespace Tests.Battle
                     controller.MobileUnitManager.AddAttackerSoldier(new Point2D(x, y), id, 1, 1, true, soldiers.Add);
                 }
                 Assert.True(BattleStage.Run(() => soldiers.Count == pSoldiers.Length, 100, FRAME));
+                if (pSetup != null)
+                {
+                    pSetup(controller);
+                }
                 controller.StartBattle();
                 bool done = false;
                 for (int frame = 0; frame < 4000 && !done; frame++)
@@ -93,6 +99,21 @@ namespace Tests.Battle
             Fight(new[] { (MagicTower, 40, 40) }, new[] { (Chopper, 41, 36), (Brawler, 41, 49) },
                 (pBuildings, pSoldiers) => pSoldiers.Any(s => s.CurrentHealth < s.MaxHealth),
                 (pBuildings, pSoldiers) => Assert.Equal(new[] { true, false }, pSoldiers.Select(s => s.CurrentHealth == s.MaxHealth)));
+        }
+
+        [Fact]
+        public void GuardTowerGarrisonedWithoutAnEliteHeroKeepsItsBaseHealth()
+        {
+            // The archer tower's garrison holds an ordinary hero only, so no elite health scale applies to it.
+            Fight(new[] { (ArcherTower, 40, 40) }, new (int, int, int)[0], (pBuildings, pSoldiers) => true,
+                (pBuildings, pSoldiers) => Assert.Equal(pBuildings[0].BaseMaxHealth, pBuildings[0].MaxHealth),
+                pController =>
+                {
+                    // The garrison is applied once the tower's art is in and its health is in the shared battle data.
+                    BattleData data = JALVEDOR.DC.DataCenter.Instance.GetData<BattleData>("JALVEDOR.SharedData.BattleData").Data;
+                    Assert.True(BattleStage.Run(() => data.BuildingData.ContainsKey(1), 100, FRAME));
+                    pController.BuildingManager.AddGarrisonData(1, 1, 0, 0);
+                });
         }
 
         [Theory]

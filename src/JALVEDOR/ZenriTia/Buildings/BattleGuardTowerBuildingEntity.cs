@@ -49,10 +49,9 @@ namespace JALVEDOR.ZenriTia.Buildings
 	        legendaryGarrisonBossDamageMultiplier = GetGarrisonModifier(HeroQuality.Purple, BuildingBindHeroLevelData.FloatAttribute.HeroDamageScale, 1f);
             
 	        var bonusHealthMultiplier = GetGarrisonModifier(HeroQuality.Blue, BuildingBindHeroLevelData.FloatAttribute.HpScale, 1.0f);
-	        // The bonus adds BaseMaxHealth times the multiplier, so the default 1.0 doubles base
-	        // health. For example, base 1000 with multiplier 0.5 gives 1500 more, and 1.0 gives
-	        // 2000 more.
-	        MaxHealth += BaseMaxHealth * bonusHealthMultiplier;
+	        // The multiplier scales base health, so the bonus is the part above 1.0: the default
+	        // 1.0 leaves health unchanged, and base 1000 with multiplier 1.2 gives 200 more.
+	        MaxHealth += BaseMaxHealth * (bonusHealthMultiplier - 1f);
 	        CurrentHealth = MaxHealth;
 	        // The new health values are copied into the shared battle data so it matches the
 	        // raised MaxHealth.
