@@ -200,11 +200,11 @@ public class MobileUnitSkillEffectPlayer : MonoBehaviour, IHeroSkillFirer
 			return;
 		}
 		GameObject gameObject = BattleUtils.GetGameObject(target);
-		Transform pParent = DetermineEffectTransform(target, gameObject, pInfo.subtarget);
 		if (!(gameObject != null))
 		{
 			return;
 		}
+		Transform pParent = DetermineEffectTransform(target, gameObject, pInfo.subtarget);
 		// A positive time spawns an emitter that lasts that long; zero or less spawns one with its
 		// default lifetime.
 		if (pTime > 0f)
