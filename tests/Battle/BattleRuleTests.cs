@@ -6,6 +6,7 @@ using JALVEDOR.ZenriTia.Battle;
 using JALVEDOR.ZenriTia.Buildings;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
+using JALVEDOR.ZenriTia.Skill;
 using UnityEngine;
 using Xunit;
 
@@ -113,6 +114,24 @@ namespace Tests.Battle
                     BattleData data = JALVEDOR.DC.DataCenter.Instance.GetData<BattleData>("JALVEDOR.SharedData.BattleData").Data;
                     Assert.True(BattleStage.Run(() => data.BuildingData.ContainsKey(1), 100, FRAME));
                     pController.BuildingManager.AddGarrisonData(1, 1, 0, 0);
+                });
+        }
+
+        [Fact]
+        public void RandomAreaSkillHitsTheBuildingsAroundItsCentreNotAroundTheHero()
+        {
+            // A hero at (41,41) between two towers: the east one (tiles 43-45) is the only target within 3, so it is the centre;
+            // the west one (tiles 36-38) lies within 4 of the hero but not of that centre.
+            var targets = new List<IAttackableEntity>();
+            Fight(new[] { (MagicTower, 36, 40), (MagicTower, 43, 40) }, new (int, int, int)[0], (pBuildings, pSoldiers) => true,
+                (pBuildings, pSoldiers) => Assert.Equal(new IAttackableEntity[] { pBuildings[1] }, targets),
+                pController =>
+                {
+                    BattleHeroAttackerMobileUnit hero = null;
+                    pController.MobileUnitManager.AddAttackerHero(new Point2D(41, 41), 201, 1, 1, 1, 1, true, pHero => hero = pHero);
+                    Assert.True(BattleStage.Run(() => hero != null, 100, FRAME));
+                    new SkillTargetingHelper(pController, hero).GatherTargets(targets, HeroSkillTargetType.Enemies, HeroSkillTargetSelection.RandomAreaOfEffect,
+                        1, 3, 4, null, pEntity => true);
                 });
         }
 

@@ -710,11 +710,11 @@ public class BattleBuildingManager : BuildingManager
         return null;
     }
 
-    public virtual void GetDefenderBuildingsInRange(AbstractBattleMobileUnit pUnit, float pRange, ICollection<BattleBuildingEntity> pOutputList)
+    public virtual void GetDefenderBuildingsInRange(AbstractBattleMobileUnit pUnit, float pRange, ICollection<BattleBuildingEntity> pOutputList, Point2D? pCenter = null)
     {
         if (!pUnit.IsDefender)
         {
-            GetBuildingsInRange(pUnit.CurrentPosition, pRange, pOutputList);
+            GetBuildingsInRange(pCenter ?? pUnit.CurrentPosition, pRange, pOutputList);
         }
     }
 
@@ -748,7 +748,7 @@ public class BattleBuildingManager : BuildingManager
         GetBuildingsInRange(pPoint, pRange, pOutputList);
     }
 
-    public virtual void GetAttackerBuildingsInRange(AbstractBattleMobileUnit pUnit, float pRange, ICollection<BattleBuildingEntity> pOutputList) { }
+    public virtual void GetAttackerBuildingsInRange(AbstractBattleMobileUnit pUnit, float pRange, ICollection<BattleBuildingEntity> pOutputList, Point2D? pCenter = null) { }
 
     private void GetBuildingsInRange(Point2D pPoint, float pRange, ICollection<BattleBuildingEntity> pOutputList)
     {

@@ -66,21 +66,21 @@ namespace JALVEDOR.ZenriTia.FightClub
             UpdateDestroyableBuilding(pBaseEntity);
         }
 
-        public override void GetDefenderBuildingsInRange(JALVEDOR.ZenriTia.Battle.AbstractBattleMobileUnit pUnit, float pRange, System.Collections.Generic.ICollection<JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity> pOutputList)
+        public override void GetDefenderBuildingsInRange(JALVEDOR.ZenriTia.Battle.AbstractBattleMobileUnit pUnit, float pRange, System.Collections.Generic.ICollection<JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity> pOutputList, Point2D? pCenter = null)
         {
-            GetTeamBuildingsInRange(pUnit, pRange, FightClubConsts.Team.Defender, pOutputList);
+            GetTeamBuildingsInRange(pUnit, pRange, FightClubConsts.Team.Defender, pOutputList, pCenter);
         }
 
-        public override void GetAttackerBuildingsInRange(JALVEDOR.ZenriTia.Battle.AbstractBattleMobileUnit pUnit, float pRange, System.Collections.Generic.ICollection<JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity> pOutputList)
+        public override void GetAttackerBuildingsInRange(JALVEDOR.ZenriTia.Battle.AbstractBattleMobileUnit pUnit, float pRange, System.Collections.Generic.ICollection<JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity> pOutputList, Point2D? pCenter = null)
         {
-            GetTeamBuildingsInRange(pUnit, pRange, FightClubConsts.Team.Attacker, pOutputList);
+            GetTeamBuildingsInRange(pUnit, pRange, FightClubConsts.Team.Attacker, pOutputList, pCenter);
         }
 
         /// <summary>
         /// Adds to the output list only the team's own base, when it is in range, not destroyed,
         /// destroyable and not a wall. The list is not cleared first.
         /// </summary>
-        private void GetTeamBuildingsInRange(JALVEDOR.ZenriTia.Battle.AbstractBattleMobileUnit pUnit, float pRange, FightClubConsts.Team pTeam, System.Collections.Generic.ICollection<JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity> pOutputList)
+        private void GetTeamBuildingsInRange(JALVEDOR.ZenriTia.Battle.AbstractBattleMobileUnit pUnit, float pRange, FightClubConsts.Team pTeam, System.Collections.Generic.ICollection<JALVEDOR.ZenriTia.Buildings.BattleBuildingEntity> pOutputList, Point2D? pCenter)
         {
             // The corner distance is compared against the squared range, so a range of 5 accepts
             // values below 25.
@@ -93,7 +93,7 @@ namespace JALVEDOR.ZenriTia.FightClub
                 // The non-walkable area is stored relative to the building, so it is shifted by
                 // the building's top-left coordinates before measuring.
                 nonWalkableArea.TopLeft = nonWalkableArea.TopLeft + entity.TopLeftCoords;
-                JALVEDOR.ZenriTia.Battle.BattleUtils.GetClosestCorner(pUnit.CurrentPosition, nonWalkableArea, out squaredDistance);
+                JALVEDOR.ZenriTia.Battle.BattleUtils.GetClosestCorner(pCenter ?? pUnit.CurrentPosition, nonWalkableArea, out squaredDistance);
                 // Strictly less, so a building exactly at the range edge is left out.
                 bool inRange = squaredDistance < pRange;
                 if (inRange)

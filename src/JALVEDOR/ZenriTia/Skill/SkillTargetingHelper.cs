@@ -200,8 +200,8 @@ public class SkillTargetingHelper
     }
 
     /// <summary>
-    /// Appends every valid unit and building in range. pCenterOfEffect moves the unit search only;
-    /// buildings are always searched around the hero with the same range.
+    /// Appends every valid unit and building in range of pCenterOfEffect, or of the hero when no
+    /// centre is given.
     /// </summary>
     void GatherAllTargetsInRange(List<IAttackableEntity> pTargetListOutput, int pRange, bool pIsAlly, SkillTargetValidator pTargetValidator, Point2D? pCenterOfEffect = null)
     {
@@ -217,12 +217,12 @@ public class SkillTargetingHelper
         if (pIsAlly && heroUnit.IsDefender || !pIsAlly && !heroUnit.IsDefender)
         {
             unitManager.GetDefendersOnRange(center, pRange, auxiliarUnitList);
-            buildingManager.GetDefenderBuildingsInRange(heroUnit, pRange, auxiliarBuildingList);
+            buildingManager.GetDefenderBuildingsInRange(heroUnit, pRange, auxiliarBuildingList, center);
         }
         else
         {
             unitManager.GetAttackersOnRange(center, pRange, auxiliarUnitList);
-            buildingManager.GetAttackerBuildingsInRange(heroUnit, pRange, auxiliarBuildingList);
+            buildingManager.GetAttackerBuildingsInRange(heroUnit, pRange, auxiliarBuildingList, center);
         }
             
         // Filtering happens in the scratch lists before copying, so rejected entities never reach
