@@ -32,15 +32,15 @@ namespace JALVEDOR.ZenriTia.Replay
 		public override void RecordSynchronizationCheck(string pCheckId, params object[] pDataList)
 		{
 			// An unknown check id is flagged. When too few recorded values remain for the passed
-			// list, the call leaves the queue untouched.
+			// list, that is flagged too and the call leaves the queue untouched.
 			if( synchronizationData.ContainsKey(pCheckId) )
 			{	
 				Queue<object> recordedData = synchronizationData[pCheckId];
 				
+				anyIssueFound |= !(recordedData.Count >= pDataList.Length);
+				
 				if( recordedData.Count >= pDataList.Length )
 				{
-					anyIssueFound |= !(recordedData.Count >= pDataList.Length);
-					
 					foreach(object currentData in pDataList)
 					{
 						object recordedObject = recordedData.Dequeue();
