@@ -32,15 +32,15 @@ namespace JALVEDOR.ZenriTia.Replay
 		public override void RecordSynchronizationCheck(string pCheckId, params object[] pDataList)
 		{
 			// A check id with no recorded data counts as an issue. If fewer recorded values remain
-			// than are passed, nothing is dequeued.
+			// than are passed, that counts as an issue too and nothing is dequeued.
 			if( synchronizationData.ContainsKey(pCheckId) )
 			{	
 				Queue<object> recordedData = synchronizationData[pCheckId];
 				
+				anyIssueFound |= !(recordedData.Count >= pDataList.Length);
+				
 				if( recordedData.Count >= pDataList.Length )
 				{
-					anyIssueFound |= !(recordedData.Count >= pDataList.Length);
-					
 					foreach(object currentData in pDataList)
 					{
 						object recordedObject = recordedData.Dequeue();
