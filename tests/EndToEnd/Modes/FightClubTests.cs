@@ -18,8 +18,11 @@ namespace Tests.EndToEnd.Modes
 {
 	/// <summary>
 	/// The fight club screen: the server's arena rank, tries and opponents reach the screen's data; an arena challenge
-	/// (1704/1705) fought until a base falls (1711) to its result, its replay, then extra tries (1712/1713).
+	/// (1704/1705) fought until a base falls (1711) to its result, its replay, then extra tries (1712/1713); a challenge left
+	/// before its battle starts. Run in this order: the report the left challenge files would otherwise be the first report row,
+	/// which the replay step plays.
 	/// </summary>
+	[TestCaseOrderer("Tests.EndToEnd.DeclarationOrder", "EndToEndTests")]
 	public class FightClubTests
 	{
 		private const string CONTEXT = "JALVEDOR.NC.Context.FightClubContext.";
@@ -47,14 +50,7 @@ namespace Tests.EndToEnd.Modes
 		[Fact]
 		public void ChallengeRunsToItsResultAndReplayThenTriesAreBought()
 		{
-			// The arena takes a living fighting hero set at a hero base.
-			Func<HeroState, bool> fights = h => JALVEDOR.ZenriTia.Data.GameData.Instance.HeroData.GetHeroData(h.HeroId).UnFight != 1;
-			if (!UIUtil.DoesPlayerHaveHeroes(true, true) || !game.Save.Heroes.Any(fights))
-			{
-				BuildingState heroBase = ArmyJobSetup.Building(game, JALVEDOR.ZenriTia.Data.BuildingDataBag.BuildingType.HeroBase);
-				ArmyJobSetup.SetAtHeroBase(game, heroBase, game.Save.Heroes.FirstOrDefault(fights) ?? ArmyJobSetup.HireFighter(game));
-			}
-			Opponent();
+			Fighters();
 			FightClubData arena = DataCenter.Instance.GetData<FightClubData>(FightClubData.FIGHT_CLUB_DATA_ID).Data;
 			FightClubBattleHudData hud = DataCenter.Instance.GetData<FightClubBattleHudData>(FightClubBattleHudData.FIGHT_CLUB_BATTLE_HUD_DATA_ID).Data;
 			int tries = game.Save.RacingNum;
@@ -127,6 +123,62 @@ namespace Tests.EndToEnd.Modes
 			Assert.Equal(game.Save.RacingNum.ToString(), section.labelBattleChances.text);
 			Screens.PopAll(game, 10);
 			thrown.None();
+		}
+
+		[Fact]
+		public void LeavingBeforeTheBattleStartsTakesTheCamerasBattleStartListenerAlong()
+		{
+			Fighters();
+			string startBattle = CONTEXT + "START_BATTLE";
+			int listening = Listeners(startBattle);
+			using Thrown thrown = new Thrown();
+
+			// A challenge up to its deployment, where the attacker's camera waits for the battle start beside the battle manager.
+			FightClubSection section = Open();
+			FightClubItem tile = null;
+			Assert.True(game.RunUntil(() => (tile = section.gridPanel.GetComponentsInChildren<FightClubItem>().FirstOrDefault(i => i.Data.HeroLen > 0)) != null));
+			long opponentId = tile.Data.UserId;
+			tile.SendMessage("OnClick");
+			section.OnChallenge();
+			Func<FightClubContext> fight = () => GameContextManager.Instance.GetCurrentContext<FightClubContext>();
+			Assert.True(game.RunUntil(() => fight()?.BattleManager.GetBattleController() is FightClubBattleController c && c.CurrentStage == FightClubBattleController.Stage.Deployment, 30));
+			uint reportId = fight().ReportId;
+			Assert.Equal(listening + 2, Listeners(startBattle));
+
+			// The HUD leaves the arena on a game server login that succeeds (a new login before the start).
+			UnityEngine.Object.FindObjectOfType<FightClubBattleHud>().SendMessage("OnMessageReceived_MSG_GAMESERVER_LOGINRESP", MsgFactory.Create<MSG_GAMESERVER_LOGINRESP>());
+			AtBase();
+			// The next battle start reaches no listener of the left arena.
+			Assert.Equal(listening, Listeners(startBattle));
+
+			// The server's challenge, which no battle ended, is ended as lost so the next challenge is taken.
+			MSG_REQUEST_RACINGBATTLEEND end = MsgFactory.Create<MSG_REQUEST_RACINGBATTLEEND>();
+			end.UserId = game.UserId;
+			end.ObjUserId = opponentId;
+			end.ReportId = reportId;
+			ZenriTiaServerConnection.Instance.SendMessage(end);
+			Assert.True(game.RunUntil(() => game.Servers.Game.SocialOf(game.UserId).RacingReports.Any(r => r.ReportId == reportId)));
+			Screens.PopAll(game, 10);
+			thrown.None();
+		}
+
+		/// <summary>The number of listeners NotificationCenter lists for the key.</summary>
+		private static int Listeners(string pKey)
+		{
+			string line = NotificationCenter.Instance.GetAllListeners().Split('\n').FirstOrDefault(l => l.StartsWith("Notification " + pKey + " has "));
+			return line == null ? 0 : int.Parse(line.Substring(("Notification " + pKey + " has ").Length).Split(' ')[0]);
+		}
+
+		/// <summary>A living fighting hero set at a hero base, which the arena takes, and an opponent for it.</summary>
+		private void Fighters()
+		{
+			Func<HeroState, bool> fights = h => JALVEDOR.ZenriTia.Data.GameData.Instance.HeroData.GetHeroData(h.HeroId).UnFight != 1;
+			if (!UIUtil.DoesPlayerHaveHeroes(true, true) || !game.Save.Heroes.Any(fights))
+			{
+				BuildingState heroBase = ArmyJobSetup.Building(game, JALVEDOR.ZenriTia.Data.BuildingDataBag.BuildingType.HeroBase);
+				ArmyJobSetup.SetAtHeroBase(game, heroBase, game.Save.Heroes.FirstOrDefault(fights) ?? ArmyJobSetup.HireFighter(game));
+			}
+			Opponent();
 		}
 
 		/// <summary>Back at the base, where a save still in the tutorial is greeted over the window the battle or replay opened again.</summary>

@@ -128,6 +128,7 @@ namespace JALVEDOR.ZenriTia.Context
 
             // Stop listening
             NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Context.BattleReplayContext.REQUEST_EXIT", OnRequestExit);
+            NotificationCenter.Instance.RemoveListener("JALVEDOR.NC.Context.FightClubContext.START_BATTLE", BattleStartedEventHandler);
             NotificationCenter.Instance.RemoveListener<FightClubBattleResult>("JALVEDOR.NC.Context.FightClubContext.PRE_END_BATTLE", BattlePreEndedEventHandler);
 
             base.OnFinish();

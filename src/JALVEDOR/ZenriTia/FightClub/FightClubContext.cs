@@ -113,8 +113,9 @@ namespace JALVEDOR.ZenriTia.FightClub
             // cleanup battle manager as it will not be used any longer
             BattleManager.Dispose();
 
-            // The listener is only added for the attacking player and is also removed once it
-            // fires, so this covers a context finished before the battle ended.
+            // These listeners are only added for the attacking player and each is also removed
+            // once it fires, so this covers a context finished before the battle started or ended.
+            NotificationCenter.Instance.RemoveListener(FightClubContextNotifications.START_BATTLE, BattleStartedEventHandler);
             NotificationCenter.Instance.RemoveListener<FightClubBattleResult>(FightClubContextNotifications.PRE_END_BATTLE, BattlePreEndedEventHandler);
             
             BattleUtils.Reset();
