@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using JALVEDOR.GameContext;
 using JALVEDOR.UI;
+using JALVEDOR.ZenriTia.Asset;
 using JALVEDOR.ZenriTia.Data;
 using JALVEDOR.ZenriTia.SharedData;
+using UnityEngine;
 using Xunit;
 using static Tests.Base.BaseFixture;
 
@@ -116,6 +119,30 @@ namespace Tests.Base
                 Assert.Equal(103, next.indexId);
                 // The finish-now price follows the time left on the next building.
                 Assert.Equal(UIUtil.ConvertBuildingTimeToGems(900), UIUtil.ConvertBuildingTimeToGems(next.completedTimeStamp - now));
+            }
+        }
+
+        [Fact]
+        public void APreloadedBuildingWhosePrefabIsMissingStillLetsLoadingFinish()
+        {
+            using (new BaseFixture())
+            {
+                // An asset index without the town hall's battle prefab: its load hands back nothing.
+                JALVEDOR.Asset.AssetManager.Load("{\"core_bundles\":[],\"bundle_info\":[],\"asset_info\":[]}");
+                LoadingManager.Create();
+                try
+                {
+                    LoadingManager.Instance.SetAllInfoReceived();
+                    var definition = ScriptableObject.CreateInstance<AssetPreloadDefinition>();
+                    definition.preloadAssets = new[] { new AssetPreloadEntry { type = LoadingAssetType.Building, context = GameAssetContext.Battle, id = 1, level = 0 } };
+                    AssetPreloader.PreloadAsset(definition);
+                    Assert.True(LoadingManager.Instance.IsLoadingDone());
+                }
+                finally
+                {
+                    LoadingManager.Dispose();
+                    JALVEDOR.Asset.AssetManager.LoadDefaultIndex();
+                }
             }
         }
     }

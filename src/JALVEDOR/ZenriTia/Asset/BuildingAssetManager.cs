@@ -172,7 +172,8 @@ namespace JALVEDOR.ZenriTia.Asset
 		
 		/// <summary>
 		/// Unlike GetBuilding, the name uses pContext, so only Base preloads fill the cache that
-		/// GetBuilding reads. The callback fires on a cache hit or a successful load only.
+		/// GetBuilding reads. The callback fires on a cache hit and after every load, failed ones
+		/// included.
 		/// </summary>
 		public void PreloadBuilding(int pBuildingId, int pBuildingLevel, GameAssetContext pContext, System.Action<LoadingAssetType> pCallback)
 		{
@@ -187,8 +188,8 @@ namespace JALVEDOR.ZenriTia.Asset
 						{
 							cachedPrefabs[aPrefabName] = bd;
 						}
-						pCallback(LoadingAssetType.Building);
 					}
+					pCallback(LoadingAssetType.Building);
 				});
 			}
 			else
