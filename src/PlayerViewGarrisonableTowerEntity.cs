@@ -9,13 +9,18 @@ public class PlayerViewGarrisonableTowerEntity : JALVEDOR.ZenriTia.Buildings.Bui
         // Reads the opponent's hero binding data, so this entity shows ranks on a tower being
         // viewed rather than the player's own.
         JALVEDOR.DC.DataContainer<JALVEDOR.ZenriTia.SharedData.BuildingBindHeroesData> bindData = JALVEDOR.DC.DataCenter.Instance.GetData<JALVEDOR.ZenriTia.SharedData.BuildingBindHeroesData>("JALVEDOR.ZenriTia.SharedData.BuildingBindHerosData.Opponent.BUILDING_BIND_HERO");
-        // The handler stays subscribed for the life of the data container, so the entity keeps
-        // receiving updates.
+        // The handler stays subscribed until Dispose removes it.
         bindData.OnDataChanged += HandleOnDataChanged;
         // When no data has arrived yet, all ranks stay 0 until the first change event.
         if(bindData.Data != null) {
             DetermineGarrisonBuffRanks(bindData.Data);
         }
+    }
+
+    public override void Dispose() {
+        base.Dispose();
+        JALVEDOR.DC.DataContainer<JALVEDOR.ZenriTia.SharedData.BuildingBindHeroesData> bindData = JALVEDOR.DC.DataCenter.Instance.GetData<JALVEDOR.ZenriTia.SharedData.BuildingBindHeroesData>("JALVEDOR.ZenriTia.SharedData.BuildingBindHerosData.Opponent.BUILDING_BIND_HERO");
+        bindData.OnDataChanged -= HandleOnDataChanged;
     }
 
     private void HandleOnDataChanged(JALVEDOR.ZenriTia.SharedData.BuildingBindHeroesData pData) {

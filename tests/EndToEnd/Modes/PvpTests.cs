@@ -96,6 +96,37 @@ namespace Tests.EndToEnd.Modes
         }
 
         [Fact]
+        public void VisitABaseWithATower_AfterReturning_TheTowerNoLongerListensToTheOpponentsGarrisons()
+        {
+            PlayerSave other = Opponent();
+            // An archer tower in the visited base: the view builds a garrisonable tower for it.
+            BuildingState tower = other.AddBuilding(9, 1, 60, 42);
+            try
+            {
+                // What a player's visit button (reports, ranking, chat, gang) sends.
+                NotificationCenter.Instance.Notify<long, byte>("JALVEDOR.NC.Context.PlayerViewContext.PLAYERVIEW_CONTEXT_REQUEST_VIEW_PLAYER_BASE", other.UserId, 0);
+                Func<PlayerViewGameSceneContext> view = () => GameContextManager.Instance.GetCurrentContext<PlayerViewGameSceneContext>();
+                Assert.True(game.RunUntil(() => view() != null && view().ViewedManager != null
+                    && view().ViewedManager.BuildingManager.GetAllBuildings().ContainsKey(tower.IndexId), 20));
+                // The handlers the opponent's garrison data calls on a change that are viewed towers.
+                var garrisons = JALVEDOR.DC.DataCenter.Instance.GetData<BuildingBindHeroesData>("JALVEDOR.ZenriTia.SharedData.BuildingBindHerosData.Opponent.BUILDING_BIND_HERO");
+                Func<int> towersListening = () => ((Delegate)typeof(JALVEDOR.DC.DataContainer<BuildingBindHeroesData>)
+                    .GetField("OnDataChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(garrisons))
+                    ?.GetInvocationList().Count(d => d.Target is PlayerViewGarrisonableTowerEntity) ?? 0;
+                Assert.Equal(1, towersListening());
+
+                UnityEngine.Object.FindObjectOfType<PlayerViewMenu>().OnButtonReturnGetClick();
+                game.BackAtBase(15);
+                Assert.Equal(0, towersListening());
+                Screens.PopAll(game);
+            }
+            finally
+            {
+                other.Buildings.Remove(tower);
+            }
+        }
+
+        [Fact]
         public void BattleReports_ListAndReadTheServersReport()
         {
             BattleReport report = LastAttackReport();
