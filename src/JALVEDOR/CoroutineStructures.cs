@@ -47,14 +47,7 @@ namespace JALVEDOR
 
         public bool IsCoroutineBlocked(uint pId)
         {
-            int i = 0;
-            while (i < waitingCoroutines.Count) {
-                if (waitingCoroutines[i].waitingRoutine.Id == pId) {
-                    return true;
-                }
-                i++;
-            }
-            return false;
+            return waitingCoroutines.Exists(pair => pair.waitingRoutine.Id == pId);
         }
 
         public void Clear()

@@ -16,8 +16,11 @@ namespace Tests.Framework
             public float Time { get; set; }
         }
 
-        [Fact]
-        public void ParentWaitsForChildCoroutineAndPause()
+        /// <summary>The parent waits whether it starts the child itself or yields a child already parked on its pause.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ParentWaitsForChildCoroutineAndPause(bool pChildParkedFirst)
         {
             var time = new ManualTime();
             var processor = new CoroutineProcessor();
@@ -29,10 +32,16 @@ namespace Tests.Framework
                 yield return new PauseForSeconds(1f, time);
                 log.Add("child done");
             }
+            JalvedorCoroutine child = null;
             IEnumerator Parent()
             {
-                yield return processor.StartCoroutine(Child());
+                yield return child ?? processor.StartCoroutine(Child());
                 log.Add("parent resumed");
+            }
+            if (pChildParkedFirst)
+            {
+                child = processor.StartCoroutine(Child());
+                processor.Update();
             }
 
             JalvedorCoroutine parent = processor.StartCoroutine(Parent());
@@ -44,36 +53,6 @@ namespace Tests.Framework
             for (int frame = 0; frame < 3; frame++) processor.Update();
             Assert.Equal(new[] { "child", "child done", "parent resumed" }, log);
             Assert.False(processor.IsCoroutineStillRuning(parent.Id));
-        }
-
-        [Fact]
-        public void ParentWaitsForChildAlreadyParkedOnPause()
-        {
-            var time = new ManualTime();
-            var processor = new CoroutineProcessor();
-            var log = new List<string>();
-
-            IEnumerator Child()
-            {
-                log.Add("child");
-                yield return new PauseForSeconds(1f, time);
-                log.Add("child done");
-            }
-            JalvedorCoroutine child = processor.StartCoroutine(Child());
-            IEnumerator Parent()
-            {
-                yield return child;
-                log.Add("parent resumed");
-            }
-
-            processor.Update();
-            processor.StartCoroutine(Parent());
-            for (int frame = 0; frame < 3; frame++) processor.Update();
-            Assert.Equal(new[] { "child" }, log);
-
-            time.Time = 1f;
-            for (int frame = 0; frame < 3; frame++) processor.Update();
-            Assert.Equal(new[] { "child", "child done", "parent resumed" }, log);
         }
 
         [Fact]
