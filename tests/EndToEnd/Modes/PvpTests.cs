@@ -100,7 +100,7 @@ namespace Tests.EndToEnd.Modes
         {
             PlayerSave other = Opponent();
             // An archer tower in the visited base: the view builds a garrisonable tower for it.
-            BuildingState tower = other.AddBuilding(9, 1, 60, 42);
+            BuildingState tower = other.AddBuilding((int)JALVEDOR.ZenriTia.Data.BuildingDataBag.BuildingType.ArcherTower, 1, 60, 42);
             try
             {
                 // What a player's visit button (reports, ranking, chat, gang) sends.
